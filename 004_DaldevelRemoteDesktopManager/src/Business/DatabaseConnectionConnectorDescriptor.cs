@@ -1,0 +1,9 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    /// <summary>
+    /// Adds nothing; it relies on the base descriptor for export and connecting.
+    /// </summary>
+    public class DatabaseConnectionConnectorDescriptor : ConnectionConnectorDescriptor
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using Daldevel.RemoteDesktopManager.Business.Connectors;
+using Core;
+
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    /// <summary>
+    /// Adds nothing; it relies on the base descriptor for export and connecting.
+    /// </summary>
+    public class ITermConnectionConnectorDescriptor : ConnectionConnectorDescriptor
+    {
+    }
+}

@@ -1,0 +1,13 @@
+using Daldevel.RemoteDesktopManager.Business;
+using Core;
+
+
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    /// <summary>
+    /// Adds nothing; it relies on the base descriptor for export and connecting.
+    /// </summary>
+    public class JumpDesktopConnectionConnectorDescriptor : ConnectionConnectorDescriptor
+    {
+    }
+}
