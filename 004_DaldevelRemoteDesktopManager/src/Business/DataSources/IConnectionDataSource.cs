@@ -1,0 +1,24 @@
+namespace Daldevel.RemoteDesktopManager.Business.DataSources
+{
+    /// <summary>
+    /// A store of entries.
+    /// </summary>
+    public interface IConnectionDataSource
+    {
+        System.Guid ID { get; }
+
+        bool IsEnterpriseDataSource { get; }
+
+        bool IsOffline { get; }
+
+        bool IsReadOnly { get; }
+
+        string Name { get; }
+
+        bool DeleteConnection(Connection connection);
+
+        Connection[] GetConnections();
+
+        bool? SaveConnection(Connection connection);
+    }
+}

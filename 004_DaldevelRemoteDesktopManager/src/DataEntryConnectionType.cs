@@ -1,0 +1,30 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum DataEntryConnectionType
+    {
+        None,
+        Unknown,
+        Alarm,
+        ApplicationSendKey,
+        BankAccount,
+        BankInfo,
+        Credential,
+        CreditCard,
+        CryptoColdStorage,
+        DigitalWallet,
+        EmailAccount,
+        Generic,
+        Loyalty,
+        Other,
+        Passport,
+        PolpassManager,
+        SafeDeposit,
+        SafetyDeposit,
+        SecureNote,
+        SocialSecurityNumber,
+        Software,
+        Web,
+        Website,
+        Wifi
+    }
+}

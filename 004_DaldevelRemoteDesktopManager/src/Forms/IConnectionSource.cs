@@ -1,0 +1,26 @@
+using Daldevel.RemoteDesktopManager.Business;
+
+namespace Daldevel.RemoteDesktopManager.Forms
+{
+    /// <summary>
+    /// A control whose selection the actions work on.
+    /// </summary>
+    public interface IConnectionSource
+    {
+        Connection CurrentConnection { get; }
+
+        Connection[] CurrentConnections { get; }
+
+        Connection[] CurrentConnectionsWithGroups { get; }
+
+        Connection CurrentConnectionWithGroup { get; }
+
+        string CurrentGroup { get; }
+
+        Connection CurrentGroupConnection { get; }
+
+        bool IsConnectionRootSelected { get; }
+
+        bool IsGroupSelected { get; }
+    }
+}

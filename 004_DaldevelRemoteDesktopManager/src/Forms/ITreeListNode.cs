@@ -1,0 +1,6 @@
+namespace Daldevel.RemoteDesktopManager.Forms
+{
+    public interface ITreeListNode
+    {
+    }
+}

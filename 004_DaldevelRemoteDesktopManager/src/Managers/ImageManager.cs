@@ -1,0 +1,27 @@
+using Core.Graphics;
+using Daldevel.Images;
+using Daldevel.RemoteDesktopManager.Business;
+
+namespace Daldevel.RemoteDesktopManager.Managers
+{
+    /// <summary>
+    /// The image of each entry: one image per entry type, found by its index.
+    /// </summary>
+    public static class ImageManager
+    {
+        public static int GetImageIndex(Connection connection)
+        {
+            return connection == null ? -1 : (int)connection.ConnectionType;
+        }
+
+        public static IImage GetLargeImage(int index)
+        {
+            return ImageStore.Get(((ConnectionType)index) + "Large");
+        }
+
+        public static IImage GetSmallImage(int index)
+        {
+            return ImageStore.Get(((ConnectionType)index) + "Small");
+        }
+    }
+}

@@ -1,0 +1,38 @@
+using System.Collections.Generic;
+using System.Linq;
+using Daldevel.RemoteDesktopManager.Business;
+
+namespace Daldevel.RemoteDesktopManager.Managers
+{
+    /// <summary>
+    /// The entries that are opened, and whether each is shown embedded in the main window.
+    /// </summary>
+    public static class OpenedConnectionManager
+    {
+        private static readonly Dictionary<Connection, bool> opened = new Dictionary<Connection, bool>();
+
+        public static void Add(Connection connection, bool embedded)
+        {
+            lock (opened)
+            {
+                opened[connection] = embedded;
+            }
+        }
+
+        public static bool IsOpenedEmbedded(Connection connection)
+        {
+            lock (opened)
+            {
+                return opened.Any(pair => pair.Value && pair.Key.ID == connection.ID);
+            }
+        }
+
+        public static void Remove(Connection connection)
+        {
+            lock (opened)
+            {
+                opened.Remove(connection);
+            }
+        }
+    }
+}

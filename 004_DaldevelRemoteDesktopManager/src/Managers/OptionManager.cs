@@ -1,0 +1,51 @@
+using System;
+using System.IO;
+using System.Xml.Serialization;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Kernel;
+
+namespace Daldevel.RemoteDesktopManager.Managers
+{
+    /// <summary>
+    /// The user's options, read from the options file at the start and written back on save.
+    /// </summary>
+    public static class OptionManager
+    {
+        private static readonly XmlSerializer serializer = new XmlSerializer(typeof(Option));
+
+        private static Option options;
+
+        public static Option Options => options ?? (options = new Option());
+
+        /// <summary>
+        /// Reads the options file; a missing or unreadable file gives the default options.
+        /// </summary>
+        public static void LoadOptions()
+        {
+            var fileName = FileService.DefaultConfigurationFileName;
+            options = null;
+            if (File.Exists(fileName))
+            {
+                try
+                {
+                    using (var stream = File.OpenRead(fileName))
+                    {
+                        options = (Option)serializer.Deserialize(stream);
+                    }
+                }
+                catch (InvalidOperationException ex)
+                {
+                    LogManager.LogSilentError(ex);
+                }
+            }
+        }
+
+        public static void SaveOptions()
+        {
+            using (var stream = File.Create(FileService.DefaultConfigurationFileName))
+            {
+                serializer.Serialize(stream, Options);
+            }
+        }
+    }
+}

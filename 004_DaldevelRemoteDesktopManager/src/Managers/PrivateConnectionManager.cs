@@ -1,0 +1,18 @@
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Kernel;
+
+namespace Daldevel.RemoteDesktopManager.Managers
+{
+    /// <summary>
+    /// The entries of the user's private vault, the one that the current data source offers.
+    /// </summary>
+    public static class PrivateConnectionManager
+    {
+        public static bool IsSupported => DataSourceService.PrivateDataSource != null;
+
+        public static Connection FindConnectionGroup(string groupName, bool allowNull = true)
+        {
+            return null;
+        }
+    }
+}

@@ -1,0 +1,30 @@
+using System.Linq;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.Exceptions;
+using Daldevel.RemoteDesktopManager.Kernel;
+
+namespace Daldevel.RemoteDesktopManager.Managers
+{
+    /// <summary>
+    /// The root entry of the current data source: the entry of type Root, or a default one named
+    /// DEFAULT_ROOT_NAME where the data source has none.
+    /// </summary>
+    public static class RootConnectionManager
+    {
+        public const string DEFAULT_ROOT_NAME = "Root";
+
+        public static Connection RootConnection
+        {
+            get
+            {
+                if (DataSourceService.DataSource == null)
+                {
+                    throw new RootException("No data source is loaded.");
+                }
+
+                return ConnectionService.Connections.FirstOrDefault(c => c.ConnectionType == ConnectionType.Root)
+                    ?? new Connection { ConnectionType = ConnectionType.Root, Name = DEFAULT_ROOT_NAME };
+            }
+        }
+    }
+}

@@ -1,0 +1,81 @@
+using System;
+using System.Threading;
+
+namespace Daldevel.RemoteDesktopManager.Managers
+{
+    /// <summary>
+    /// Runs work on the UI thread, the thread that started the program's main loop.
+    /// </summary>
+    public static class ThreadManager
+    {
+        private static Thread uiThread;
+
+        public static bool IsUIThread => uiThread == null || Thread.CurrentThread == uiThread;
+
+        /// <summary>
+        /// Marks the calling thread as the UI thread; the program calls it at its start.
+        /// </summary>
+        public static void SetUIThread()
+        {
+            uiThread = Thread.CurrentThread;
+        }
+
+        /// <summary>
+        /// Runs the action on the UI thread: at once when called there, else queued to the main
+        /// loop, waiting for it unless it is asynchronous. An error is logged when it is to be
+        /// ignored, else handed back to the caller.
+        /// </summary>
+        public static void Invoke(Action action, bool async = false, bool ignoreErrors = false)
+        {
+            Action run = () =>
+            {
+                try
+                {
+                    action();
+                }
+                catch (Exception ex) when (ignoreErrors || async)
+                {
+                    LogManager.LogError(ex);
+                }
+            };
+
+            if (IsUIThread)
+            {
+                run();
+                return;
+            }
+
+            if (async)
+            {
+                Gtk.Application.Invoke((sender, args) => run());
+                return;
+            }
+
+            Exception error = null;
+            using (var done = new ManualResetEventSlim())
+            {
+                Gtk.Application.Invoke((sender, args) =>
+                {
+                    try
+                    {
+                        run();
+                    }
+                    catch (Exception ex)
+                    {
+                        error = ex;
+                    }
+                    finally
+                    {
+                        done.Set();
+                    }
+                });
+                done.Wait();
+            }
+
+            if (error != null)
+            {
+                throw error;
+            }
+        }
+    }
+}

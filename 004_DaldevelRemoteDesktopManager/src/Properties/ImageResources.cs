@@ -1,0 +1,129 @@
+using Daldevel.Drawing;
+using Daldevel.Images;
+
+namespace Daldevel.RemoteDesktopManager.Properties
+{
+    /// <summary>
+    /// The application's named images (blank placeholders, see ImageStore).
+    /// </summary>
+    public static class ImageResources
+    {
+        public static Image ApplicationLarge => ImageStore.Get(nameof(ApplicationLarge));
+
+        public static Image BatchActionAutomaticAutofillWebLarge => ImageStore.Get(nameof(BatchActionAutomaticAutofillWebLarge));
+
+        public static Image BatchActionAutomaticAutofillWebSmall => ImageStore.Get(nameof(BatchActionAutomaticAutofillWebSmall));
+
+        public static Image CredentialBitwardenLarge => ImageStore.Get(nameof(CredentialBitwardenLarge));
+
+        public static Image CredentialDefaultSmall => ImageStore.Get(nameof(CredentialDefaultSmall));
+
+        public static Image CredentialOnePasswordLarge => ImageStore.Get(nameof(CredentialOnePasswordLarge));
+
+        public static Image DashboardDODLarge => ImageStore.Get(nameof(DashboardDODLarge));
+
+        public static Image DashboardDataSourcesLarge => ImageStore.Get(nameof(DashboardDataSourcesLarge));
+
+        public static Image DashboardDuoLarge => ImageStore.Get(nameof(DashboardDuoLarge));
+
+        public static Image DashboardFtpLarge => ImageStore.Get(nameof(DashboardFtpLarge));
+
+        public static Image DashboardSFtpLarge => ImageStore.Get(nameof(DashboardSFtpLarge));
+
+        public static Image DashboardSQLiteLarge => ImageStore.Get(nameof(DashboardSQLiteLarge));
+
+        public static Image DataEntryCreditCardSmall => ImageStore.Get(nameof(DataEntryCreditCardSmall));
+
+        public static Image DataEntrySerialSmall => ImageStore.Get(nameof(DataEntrySerialSmall));
+
+        public static Image DataEntryWebSmall => ImageStore.Get(nameof(DataEntryWebSmall));
+
+        public static Image DataSourceDODLarge => ImageStore.Get(nameof(DataSourceDODLarge));
+
+        public static Image DataSourceDODSmall => ImageStore.Get(nameof(DataSourceDODSmall));
+
+        public static Image DataSourceFtpLarge => ImageStore.Get(nameof(DataSourceFtpLarge));
+
+        public static Image DataSourceFtpSmall => ImageStore.Get(nameof(DataSourceFtpSmall));
+
+        public static Image DataSourceSFtpLarge => ImageStore.Get(nameof(DataSourceSFtpLarge));
+
+        public static Image DataSourceSFtpSmall => ImageStore.Get(nameof(DataSourceSFtpSmall));
+
+        public static Image DataSourceSOLROTIALarge => ImageStore.Get(nameof(DataSourceSOLROTIALarge));
+
+        public static Image DataSourceSQLServerLarge => ImageStore.Get(nameof(DataSourceSQLServerLarge));
+
+        public static Image DataSourceSQLiteLarge => ImageStore.Get(nameof(DataSourceSQLiteLarge));
+
+        public static Image DataSourceSQLiteSmall => ImageStore.Get(nameof(DataSourceSQLiteSmall));
+
+        public static Image GetCustomSvgRaw => ImageStore.Get(nameof(GetCustomSvgRaw));
+
+        public static Image GetSvgLargeImage => ImageStore.Get(nameof(GetSvgLargeImage));
+
+        public static Image GetSvgRaw => ImageStore.Get(nameof(GetSvgRaw));
+
+        public static Image GroupFolderSmall => ImageStore.Get(nameof(GroupFolderSmall));
+
+        public static Image NavAllSmall => ImageStore.Get(nameof(NavAllSmall));
+
+        public static Image NavDataSourcesSmall => ImageStore.Get(nameof(NavDataSourcesSmall));
+
+        public static Image NavDocumentSmall => ImageStore.Get(nameof(NavDocumentSmall));
+
+        public static Image RibbonAddSmall => ImageStore.Get(nameof(RibbonAddSmall));
+
+        public static Image RibbonChangePasswordLarge => ImageStore.Get(nameof(RibbonChangePasswordLarge));
+
+        public static Image RibbonEditBatchLarge => ImageStore.Get(nameof(RibbonEditBatchLarge));
+
+        public static Image RibbonGoOfflineLarge => ImageStore.Get(nameof(RibbonGoOfflineLarge));
+
+        public static Image RibbonLockLarge => ImageStore.Get(nameof(RibbonLockLarge));
+
+        public static Image RibbonLockSmall => ImageStore.Get(nameof(RibbonLockSmall));
+
+        public static Image RibbonPasswordGeneratorSmall => ImageStore.Get(nameof(RibbonPasswordGeneratorSmall));
+
+        public static Image RibbonRDMOBackupSmall => ImageStore.Get(nameof(RibbonRDMOBackupSmall));
+
+        public static Image RibbonViewPasswordSmall => ImageStore.Get(nameof(RibbonViewPasswordSmall));
+
+        public static Image RibbonViewSmall => ImageStore.Get(nameof(RibbonViewSmall));
+
+        public static Image SectionHardwareSmall => ImageStore.Get(nameof(SectionHardwareSmall));
+
+        public static Image SessionEdgeLarge => ImageStore.Get(nameof(SessionEdgeLarge));
+
+        public static Image SessionEdgeSmall => ImageStore.Get(nameof(SessionEdgeSmall));
+
+        public static Image SessionFirefoxLarge => ImageStore.Get(nameof(SessionFirefoxLarge));
+
+        public static Image SessionFirefoxSmall => ImageStore.Get(nameof(SessionFirefoxSmall));
+
+        public static Image SessionGoogleChromeLarge => ImageStore.Get(nameof(SessionGoogleChromeLarge));
+
+        public static Image SessionGoogleChromeSmall => ImageStore.Get(nameof(SessionGoogleChromeSmall));
+
+        public static Image SessionIELarge => ImageStore.Get(nameof(SessionIELarge));
+
+        public static Image SessionIESmall => ImageStore.Get(nameof(SessionIESmall));
+
+        public static Image SessionOperaLarge => ImageStore.Get(nameof(SessionOperaLarge));
+
+        public static Image SessionOperaSmall => ImageStore.Get(nameof(SessionOperaSmall));
+
+        public static Image SessionSafariLarge => ImageStore.Get(nameof(SessionSafariLarge));
+
+        public static Image SessionSafariSmall => ImageStore.Get(nameof(SessionSafariSmall));
+
+        public static Image SessionWebBrowserLarge => ImageStore.Get(nameof(SessionWebBrowserLarge));
+
+        public static Image SessionWebBrowserSmall => ImageStore.Get(nameof(SessionWebBrowserSmall));
+
+        public static Image StatusConnectedSmall => ImageStore.Get(nameof(StatusConnectedSmall));
+
+        public static Image StatusWarningLarge => ImageStore.Get(nameof(StatusWarningLarge));
+    }
+}

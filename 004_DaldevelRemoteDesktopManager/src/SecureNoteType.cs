@@ -1,0 +1,9 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum SecureNoteType
+    {
+        Default,
+        RTF,
+        Ssh
+    }
+}

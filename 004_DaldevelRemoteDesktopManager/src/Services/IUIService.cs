@@ -1,0 +1,12 @@
+using Daldevel.RemoteDesktopManager.Business;
+
+namespace Daldevel.RemoteDesktopManager.Services
+{
+    /// <summary>
+    /// The dialogs that the core shows; the client implements them.
+    /// </summary>
+    public interface IUIService : IService
+    {
+        void ShowAccessDenied(SecurityResult result);
+    }
+}
