@@ -1,14 +1,37 @@
 using System;
+using Client.Business;
+using Client.Windows;
+using Daldevel.RemoteDesktopManager.Kernel;
+using Daldevel.RemoteDesktopManager.Kernel.Services;
+using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Services;
 
 namespace Client
 {
     public static class Program
     {
         [STAThread]
-        public static int Main(string[] args)
+        public static void Main(string[] args)
+        {
+            Start().Show();
+            Gtk.Application.Run();
+        }
+
+        /// <summary>
+        /// The program's start up to its main window: GTK, the options, the services and the data
+        /// sources, then the main window, which checks the registration and loads the vault.
+        /// </summary>
+        public static MainWindow Start()
         {
             Gtk.Application.Init();
-            return 0;
+            ThreadManager.SetUIThread();
+            OptionManager.LoadOptions();
+
+            ServiceLocator.Register<IUIService>(new GtkUIService());
+            ServiceLocator.Register<IGroupConnectionService>(new DefaultGroupConnectionService());
+
+            DataSourceService.LoadDataSources();
+            return new MainWindow();
         }
     }
 }

@@ -63,6 +63,22 @@ namespace Daldevel.RemoteDesktopManager
         WindowsVirtualPC,
         XWindow,
         XenServer,
-        Root
+        Root,
+        ConnectionRoot,
+        MetaSafeRoot,
+        RootCredentialGroup,
+        ProtectedGroup,
+        Connection,
+        DemoConnection,
+        File,
+        CommandLineCredentials,
+        KeePassEntryReference,
+        PasswordManagerAccess,
+        MicrosoftRdp,
+        RDP,
+        SSH,
+        Telnet,
+        Web,
+        OneDrive
     }
 }

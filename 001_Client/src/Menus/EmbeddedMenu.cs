@@ -25,7 +25,7 @@ namespace Client.Menus
 		{
 		}
 
-		EmbeddedMenu(IEmbeddedView embedded, Gtk.Builder builder) : base(builder.GetObject("EmbeddedMenu").Handle)
+		EmbeddedMenu(IEmbeddedView embedded, Gtk.Builder builder) : base(builder.GetRawOwnedObject("EmbeddedMenu"))
 		{
 			builder.Autoconnect(this);
 			BuilderHelper.Translate(this);

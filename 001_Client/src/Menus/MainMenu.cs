@@ -159,7 +159,7 @@ namespace Client.Menus
         /// </summary>
         private readonly List<ActionButton> actionButtons = new List<ActionButton>();
 
-        private MainMenu(Builder builder) : base(builder.GetObject("MainWidget").Handle)
+        private MainMenu(Builder builder) : base(builder.GetRawOwnedObject("MainWidget"))
         {
             // Autoconnect must come first: it fills every Builder.Object field and hooks up the
             // OnToggle handlers. Translate and the ActionButton wrappers below would otherwise see

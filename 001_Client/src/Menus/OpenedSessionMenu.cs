@@ -27,7 +27,7 @@ namespace Client.Menus
         }
 
         private OpenedSessionMenu(OpenedConnection connection, Builder builder)
-            : base(builder.GetObject("OpenedSessionMenu").Handle)
+            : base(builder.GetRawOwnedObject("OpenedSessionMenu"))
         {
             builder.Autoconnect(this);
             BuilderHelper.Translate(this);

@@ -115,7 +115,7 @@ namespace Client.Menus
         /// Autoconnect fills the fields first, then Source is stored, because RefreshActionButtons
         /// reads Source at the end of this constructor.
         /// </summary>
-        private SessionMenu(IConnectionSource source, Builder builder) : base(builder.GetObject("SessionMenu").Handle)
+        private SessionMenu(IConnectionSource source, Builder builder) : base(builder.GetRawOwnedObject("SessionMenu"))
         {
             builder.Autoconnect(this);
             BuilderHelper.Translate(this);

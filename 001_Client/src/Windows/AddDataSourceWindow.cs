@@ -32,7 +32,7 @@ namespace Client.Windows
 		{}
 		public AddDataSourceWindow(BaseConnectionDataSource[] supportedDataSources) : this(supportedDataSources, BuilderHelper.CreateBuilder("Windows.AddDataSourceWindow"))
 		{}
-		private AddDataSourceWindow(BaseConnectionDataSource[] supportedDataSources, Builder builder) : base(builder.GetObject("AddDataSourceWindow").Handle)
+		private AddDataSourceWindow(BaseConnectionDataSource[] supportedDataSources, Builder builder) : base(builder.GetRawOwnedObject("AddDataSourceWindow"))
 		{
 			builder.Autoconnect(this);
 			BuilderHelper.Translate(this);

@@ -22,7 +22,7 @@ namespace Client.Windows
 		#region Constructor
 		public AddEntryAsChildWindow(Connection connection) : this(connection, BuilderHelper.CreateBuilder("Windows.AddEntryAsChildWindow"))
 		{}
-		private AddEntryAsChildWindow(Connection connection, Builder builder) : base(builder.GetObject("AddEntryAsChildWindow").Handle)
+		private AddEntryAsChildWindow(Connection connection, Builder builder) : base(builder.GetRawOwnedObject("AddEntryAsChildWindow"))
 		{
 			builder.Autoconnect(this);
 			BuilderHelper.Translate(this);

@@ -22,7 +22,7 @@ namespace Client.Windows
 			// Runs after the private constructor, so the builder widgets are already bound.
 			imgDatasourceLock.Pixbuf = (Gdk.Pixbuf)ImageResources.RibbonLockLarge;
 		}
-		private AskMasterKeyWindow(Builder builder) : base(builder.GetObject("AskMasterKeyWindow").Handle)
+		private AskMasterKeyWindow(Builder builder) : base(builder.GetRawOwnedObject("AskMasterKeyWindow"))
 		{
 			builder.Autoconnect(this);
 			BuilderHelper.Translate(this);

@@ -26,7 +26,7 @@ namespace Client.Windows
 		#region Constructor
 		public AzureKeyVaultMyAccountSettingsWindow() : this(BuilderHelper.CreateBuilder("Windows.AzureKeyVaultMyAccountSettingsWindow"))
 		{}
-		private AzureKeyVaultMyAccountSettingsWindow(Builder builder) : base(builder.GetObject("MainWidget").Handle)
+		private AzureKeyVaultMyAccountSettingsWindow(Builder builder) : base(builder.GetRawOwnedObject("MainWidget"))
 		{
 			builder.Autoconnect(this);
 			BuilderHelper.Translate(this);

@@ -27,7 +27,7 @@ namespace Client.Windows
 		#region Constructor
         protected BaseConnectionSettingsWindow(Connection connection, IConnectionTypeDescriptor typeDescriptor, bool isNew, bool showGeneral = true, bool canChangeType = false) : this(connection, typeDescriptor, isNew, showGeneral, canChangeType, BuilderHelper.CreateBuilder("Windows.BaseConnectionSettingsWindow"))
         {}
-		private BaseConnectionSettingsWindow(Connection connection, IConnectionTypeDescriptor typeDescriptor, bool isNew, bool showGeneral, bool canChangeType, Builder builder) : base(builder.GetObject("SettingsWindow").Handle)
+		private BaseConnectionSettingsWindow(Connection connection, IConnectionTypeDescriptor typeDescriptor, bool isNew, bool showGeneral, bool canChangeType, Builder builder) : base(builder.GetRawOwnedObject("SettingsWindow"))
         {
             // Connection and Descriptor must be set before GetGeneralSettings and AddCustomView,
             // which read them.

@@ -23,7 +23,7 @@ namespace Client.Windows
         #region Constructor
 		public BeforeConnectionPromptMessageWindow(ConnectionEvents connectionEvents) : this(connectionEvents, BuilderHelper.CreateBuilder("Windows.BeforeConnectionPromptMessageWindow"))
 		{}
-        private BeforeConnectionPromptMessageWindow(ConnectionEvents connectionEvents, Builder builder) : base(builder.GetObject("MainWidget").Handle)
+        private BeforeConnectionPromptMessageWindow(ConnectionEvents connectionEvents, Builder builder) : base(builder.GetRawOwnedObject("MainWidget"))
         {
 			builder.Autoconnect(this);
 			BuilderHelper.Translate(this);

@@ -42,7 +42,7 @@ namespace Client.Windows
         {
         }
 
-        private DataSourceSettingsWindow(BaseConnectionDataSource dataSource, Builder builder) : base(builder.GetObject("SystemSettingsDialog").Handle)
+        private DataSourceSettingsWindow(BaseConnectionDataSource dataSource, Builder builder) : base(builder.GetRawOwnedObject("SystemSettingsDialog"))
         {
             builder.Autoconnect(this);
             BuilderHelper.Translate(this);

@@ -22,7 +22,7 @@ namespace Client.Windows
         {
         }
 
-        private EquivalentUrlsWindow(EquivalentUrlItem[] urlItems, Builder builder) : base(builder.GetObject("MainWidget").Handle)
+        private EquivalentUrlsWindow(EquivalentUrlItem[] urlItems, Builder builder) : base(builder.GetRawOwnedObject("MainWidget"))
         {
             builder.Autoconnect(this);
             BuilderHelper.Translate(this);

@@ -10,6 +10,7 @@ using Daldevel.RemoteDesktopManager.Forms;
 using Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Gtk;
+using Action = System.Action;
 
 namespace Client.Windows
 {
@@ -69,7 +70,7 @@ namespace Client.Windows
         /// </summary>
         private readonly MainMenu mainMenu = new MainMenu();
 
-        private MainWindow(Builder builder) : base(builder.GetObject("MainWindow").Handle)
+        private MainWindow(Builder builder) : base(builder.GetRawOwnedObject("MainWindow"))
         {
             // Autoconnect fills the [Builder.Object] fields and wires the handlers. Every widget
             // access below depends on it running first.

@@ -45,7 +45,7 @@ namespace Client.Windows
         /// Widgets are bound by Autoconnect, so every field marked Builder.Object must exist in the
         /// builder before any of them is used below.
         /// </summary>
-        private ManagePasswordWindow(Builder builder) : base(builder.GetObject("ManagePasswordWindow").Handle)
+        private ManagePasswordWindow(Builder builder) : base(builder.GetRawOwnedObject("ManagePasswordWindow"))
         {
             builder.Autoconnect(this);
             BuilderHelper.Translate(this);

@@ -79,7 +79,7 @@ namespace Client.Windows
             this.excludedPorts = excludedPorts;
         }
 
-        private PortGeneratorWindow(Builder builder) : base(builder.GetObject("MainWidget").Handle)
+        private PortGeneratorWindow(Builder builder) : base(builder.GetRawOwnedObject("MainWidget"))
         {
             builder.Autoconnect(this);
             BuilderHelper.Translate(this);

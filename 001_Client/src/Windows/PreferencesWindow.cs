@@ -76,7 +76,7 @@ namespace Client.Windows
         {
 
         }
-        private PreferencesWindow(Builder builder) : base(builder.GetObject("PreferencesWindow").Handle)
+        private PreferencesWindow(Builder builder) : base(builder.GetRawOwnedObject("PreferencesWindow"))
         {
             builder.Autoconnect(this);
             BuilderHelper.Translate(this);

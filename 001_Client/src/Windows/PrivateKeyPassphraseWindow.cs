@@ -18,7 +18,7 @@ namespace Client.Windows
         {
         }
 
-        private PrivateKeyPassphraseWindow(Builder builder) : base(builder.GetObject("AskMasterKeyWindow").Handle)
+        private PrivateKeyPassphraseWindow(Builder builder) : base(builder.GetRawOwnedObject("AskMasterKeyWindow"))
         {
             builder.Autoconnect(this);
             BuilderHelper.Translate(this);

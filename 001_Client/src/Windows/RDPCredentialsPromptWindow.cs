@@ -40,7 +40,7 @@ namespace Client.Windows
         /// connection must be non-null and have RDP settings, because both are read here.
         /// </summary>
         private RDPCredentialsPromptWindow(Connection connection
-            , Builder builder) : base(builder.GetObject("RDPCredentialsPromptWindow").Handle)
+            , Builder builder) : base(builder.GetRawOwnedObject("RDPCredentialsPromptWindow"))
         {
             builder.Autoconnect(this);
             BuilderHelper.Translate(this);

@@ -10,6 +10,7 @@ using Daldevel.Utils;
 using Gdk;
 using Gtk;
 using Application = Gtk.Application;
+using License = Daldevel.RemoteDesktopManager.Business.License;
 using UIResources = Daldevel.RemoteDesktopManager.Properties.UIResources;
 
 namespace Client.Windows
@@ -50,7 +51,7 @@ namespace Client.Windows
 
         }
 
-        private RegistrationFreeOptionWindow(Builder builder) : base(builder.GetObject("RegistrationFreeOptionWindow").Handle)
+        private RegistrationFreeOptionWindow(Builder builder) : base(builder.GetRawOwnedObject("RegistrationFreeOptionWindow"))
         {
             builder.Autoconnect(this);
             BuilderHelper.Translate(this);

@@ -23,7 +23,7 @@ namespace Client.Windows
 		#region Constructor
 		public SolroTiarkMyAccountSettingsWindow() : this(BuilderHelper.CreateBuilder("Windows.SolroTiarkMyAccountSettingsWindow"))
 		{}
-		private SolroTiarkMyAccountSettingsWindow(Builder builder) : base(builder.GetObject("MainWidget").Handle)
+		private SolroTiarkMyAccountSettingsWindow(Builder builder) : base(builder.GetRawOwnedObject("MainWidget"))
 		{
 			builder.Autoconnect(this);
 			BuilderHelper.Translate(this);

@@ -43,7 +43,7 @@ namespace Client.Windows
         /// The message goes into the text buffer, not a label, so long or multi-line text can
         /// scroll.
         /// </summary>
-        private SystemMessageWindow(string message, Builder builder) : base(builder.GetObject("SystemMessageWindow").Handle)
+        private SystemMessageWindow(string message, Builder builder) : base(builder.GetRawOwnedObject("SystemMessageWindow"))
         {
             builder.Autoconnect(this);
             BuilderHelper.Translate(this);

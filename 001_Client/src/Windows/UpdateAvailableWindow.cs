@@ -24,7 +24,7 @@ namespace Client.Windows
         {
         }
 
-        private UpdateAvailableWindow(System.Version version, string versionHistoryUrl, Builder builder) : base(builder.GetObject("UpdateAvailableWindow").Handle)
+        private UpdateAvailableWindow(System.Version version, string versionHistoryUrl, Builder builder) : base(builder.GetRawOwnedObject("UpdateAvailableWindow"))
         {
             builder.Autoconnect(this);
             BuilderHelper.Translate(this);

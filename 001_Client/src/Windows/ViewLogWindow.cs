@@ -29,7 +29,7 @@ namespace Client.Windows
         {
         }
 
-        private ViewLogWindow(string text, string fileName, bool scrollToEnd, bool canClear, Builder builder) : base(builder.GetObject("ViewLogWindow").Handle)
+        private ViewLogWindow(string text, string fileName, bool scrollToEnd, bool canClear, Builder builder) : base(builder.GetRawOwnedObject("ViewLogWindow"))
         {
             builder.Autoconnect(this);
             BuilderHelper.Translate(this);

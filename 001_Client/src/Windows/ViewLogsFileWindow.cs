@@ -39,7 +39,7 @@ namespace Client.Windows
         {
         }
 
-        private ViewLogsFileWindow(EmailInfo emailInfo, string body, Core.IWindow window, Builder builder) : base(builder.GetObject("Main").Handle)
+        private ViewLogsFileWindow(EmailInfo emailInfo, string body, Core.IWindow window, Builder builder) : base(builder.GetRawOwnedObject("Main"))
         {
             builder.Autoconnect(this);
             BuilderHelper.Translate(this);

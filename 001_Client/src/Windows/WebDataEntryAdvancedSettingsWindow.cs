@@ -53,7 +53,7 @@ namespace Client.Windows
 		}
 
 		private WebDataEntryAdvancedSettingsWindow(WebCustomAutoFillHtmlItem[] customControlItems, Builder builder) :
-			base(builder.GetObject("MainWidget").Handle)
+			base(builder.GetRawOwnedObject("MainWidget"))
 		{
 			builder.Autoconnect(this);
 			this.Translate();

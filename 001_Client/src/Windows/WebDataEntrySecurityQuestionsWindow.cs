@@ -35,7 +35,7 @@ namespace Client.Windows
         {
         }
 
-        private WebDataEntrySecurityQuestionsWindow(Connection connection, Builder builder) : base(builder.GetObject("MainWidget").Handle)
+        private WebDataEntrySecurityQuestionsWindow(Connection connection, Builder builder) : base(builder.GetRawOwnedObject("MainWidget"))
         {
             builder.Autoconnect(this);
             BuilderHelper.Translate(this);

@@ -29,7 +29,7 @@ namespace Client.Windows
         {
         }
 
-        private YesNoCancelMessageDialog(Daldevel.Drawing.Image image, string message, string yesText, string noText, string cancelText , string informativeText, Builder builder) : base(builder.GetObject("YesNoCancelMessageDialog").Handle)
+        private YesNoCancelMessageDialog(Daldevel.Drawing.Image image, string message, string yesText, string noText, string cancelText , string informativeText, Builder builder) : base(builder.GetRawOwnedObject("YesNoCancelMessageDialog"))
         {
             builder.Autoconnect(this);
             BuilderHelper.Translate(this);

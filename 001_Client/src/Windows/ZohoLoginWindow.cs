@@ -19,7 +19,7 @@ namespace Client.Windows
         {
         }
 
-        private ZohoLoginWindow(Builder builder) : base(builder.GetObject("MainWidget").Handle)
+        private ZohoLoginWindow(Builder builder) : base(builder.GetRawOwnedObject("MainWidget"))
         {
             builder.Autoconnect(this);
             BuilderHelper.Translate(this);

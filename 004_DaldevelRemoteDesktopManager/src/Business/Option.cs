@@ -15,6 +15,9 @@ namespace Daldevel.RemoteDesktopManager.Business
         [DefaultValue(true)]
         public bool CheckForUpdateAtStartup { get; set; } = true;
 
+        [DefaultValue("")]
+        public string CheckForUpdateVersionToSkip { get; set; } = string.Empty;
+
         [DefaultValue(DebugLevel.Error)]
         public DebugLevel DebugLevel { get; set; } = DebugLevel.Error;
 
@@ -27,11 +30,27 @@ namespace Daldevel.RemoteDesktopManager.Business
         [DefaultValue(false)]
         public bool IncludeOnlyFavoriteOnlyInFilter { get; set; }
 
+        /// <summary>
+        /// When the program first started for this user.
+        /// </summary>
+        public DateTime InstallationDate { get; set; } = DateTime.Now;
+
         [DefaultValue(LinuxUITheme.Light)]
         public LinuxUITheme LinuxTheme { get; set; }
 
         [DefaultValue(true)]
         public bool LoadSubConnectionInTreeView { get; set; } = true;
+
+        /// <summary>
+        /// The address of the online service.
+        /// </summary>
+        public string RDMOUrl { get; set; } = System.Configuration.ConfigurationManager.AppSettings["RDMOUrl"] ?? string.Empty;
+
+        [DefaultValue("")]
+        public string RegistrationName { get; set; } = string.Empty;
+
+        [DefaultValue("")]
+        public string RegistrationSerial { get; set; } = string.Empty;
 
         [DefaultValue(false)]
         public bool ShowTreeViewGroupLast { get; set; }

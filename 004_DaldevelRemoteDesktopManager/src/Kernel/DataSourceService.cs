@@ -1,17 +1,42 @@
+using System.IO;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 
 namespace Daldevel.RemoteDesktopManager.Kernel
 {
     /// <summary>
-    /// The current data source.
+    /// The data sources and the current one.
     /// </summary>
     public static class DataSourceService
     {
-        public static IConnectionDataSource DataSource { get; set; }
+        public static IConnectionDataSource DataSource { get; private set; }
+
+        public static IConnectionDataSource[] DataSources { get; private set; } = new IConnectionDataSource[0];
 
         /// <summary>
         /// The user's private vault of the current data source; null where it offers none.
         /// </summary>
         public static IConnectionDataSource PrivateDataSource { get; set; }
+
+        /// <summary>
+        /// Makes the data source the current one and reads its entries.
+        /// </summary>
+        public static void ChangeDataSource(IConnectionDataSource dataSource)
+        {
+            DataSource = dataSource;
+            ConnectionService.RefreshConnections();
+        }
+
+        /// <summary>
+        /// Loads the data sources; the first start gets the local data source, an XML file in the
+        /// user's settings folder.
+        /// </summary>
+        public static void LoadDataSources()
+        {
+            DataSources = new IConnectionDataSource[]
+            {
+                new XmlConnectionDataSource { Name = "Local Data Source", FileName = Path.Combine(FileService.ApplicationDataDirectory, "Connections.xml") }
+            };
+            ChangeDataSource(DataSources[0]);
+        }
     }
 }

@@ -25,5 +25,25 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         {
             Service.ShowAccessDenied(result);
         }
+
+        public static void ShowErrorMessage(string message)
+        {
+            Service.ShowErrorMessage(message);
+        }
+
+        public static void ShowMessage(string message)
+        {
+            Service.ShowMessage(message);
+        }
+
+        public static System.Windows.Forms.DialogResult ShowYesNoQuestionMessage(string message)
+        {
+            return Service.ShowYesNoQuestionMessage(message);
+        }
+
+        public static void ShowUpdateAvailable(System.Version version, string versionHistoryUrl)
+        {
+            Service.ShowUpdateAvailable(version, versionHistoryUrl);
+        }
     }
 }

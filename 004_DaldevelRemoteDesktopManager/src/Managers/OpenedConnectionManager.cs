@@ -19,6 +19,20 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
         }
 
+        /// <summary>
+        /// The opened entries, in no particular order.
+        /// </summary>
+        public static Connection[] Connections
+        {
+            get
+            {
+                lock (opened)
+                {
+                    return opened.Keys.ToArray();
+                }
+            }
+        }
+
         public static bool IsOpenedEmbedded(Connection connection)
         {
             lock (opened)

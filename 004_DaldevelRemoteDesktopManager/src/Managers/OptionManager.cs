@@ -18,7 +18,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static Option Options => options ?? (options = new Option());
 
         /// <summary>
-        /// Reads the options file; a missing or unreadable file gives the default options.
+        /// Reads the options file; a missing or unreadable file gives the default options, and a
+        /// missing one is written at once so that the first start is kept.
         /// </summary>
         public static void LoadOptions()
         {
@@ -38,9 +39,16 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     LogManager.LogSilentError(ex);
                 }
             }
+            else
+            {
+                SaveOptions();
+            }
         }
 
-        public static void SaveOptions()
+        /// <summary>
+        /// Writes the options file.
+        /// </summary>
+        public static void SaveOptions(bool forceSave = false)
         {
             using (var stream = File.Create(FileService.DefaultConfigurationFileName))
             {

@@ -8,6 +8,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
     /// </summary>
     public static class PrivateConnectionManager
     {
+        /// <summary>
+        /// The private vault's entries; none where there is no private vault.
+        /// </summary>
+        public static Connection[] Connections => DataSourceService.PrivateDataSource?.GetConnections() ?? new Connection[0];
+
         public static bool IsSupported => DataSourceService.PrivateDataSource != null;
 
         public static Connection FindConnectionGroup(string groupName, bool allowNull = true)

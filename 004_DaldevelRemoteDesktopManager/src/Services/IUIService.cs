@@ -8,5 +8,13 @@ namespace Daldevel.RemoteDesktopManager.Services
     public interface IUIService : IService
     {
         void ShowAccessDenied(SecurityResult result);
+
+        void ShowErrorMessage(string message);
+
+        void ShowMessage(string message);
+
+        System.Windows.Forms.DialogResult ShowYesNoQuestionMessage(string message);
+
+        void ShowUpdateAvailable(System.Version version, string versionHistoryUrl);
     }
 }

@@ -34,7 +34,7 @@ namespace Client.Views.Connections
         }
 
         private ConnectionWakeOnLanSettingsView(Connection connection, Builder builder)
-            : base(builder.GetObject("MainWidget").Handle)
+            : base(builder.GetRawOwnedObject("MainWidget"))
         {
             builder.Autoconnect(this);
             BuilderHelper.Translate(this);

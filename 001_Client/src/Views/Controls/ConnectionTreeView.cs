@@ -330,7 +330,7 @@ namespace Client.Views.Controls
             {
                 // Favourites view never reports group selection, so group-specific actions stay
                 // disabled there.
-                if (ViewMode == ConnectionViewMode.Favorites)
+                if (ViewMode == ViewMode.Favorites)
                 {
                     return false;
                 }
@@ -363,7 +363,7 @@ namespace Client.Views.Controls
 
         public bool UseOptionFilter { get; set; }
 
-        public ConnectionViewMode ViewMode { get; set; }
+        public ViewMode ViewMode { get; set; }
 
         /// <summary>
         /// Null when the model is not a filter over a TreeStore. Several callers dereference it
@@ -574,7 +574,7 @@ namespace Client.Views.Controls
         {
             var current = CurrentConnection;
 
-            if (firstLoadDone && saveState && ViewMode != ConnectionViewMode.Favorites)
+            if (firstLoadDone && saveState && ViewMode != ViewMode.Favorites)
             {
                 ConnectionTreeStateHelper.SaveState();
             }
@@ -674,7 +674,7 @@ namespace Client.Views.Controls
             }
 
             // If no saved state could be restored, it falls back to expanding only the root.
-            if (ViewMode != ConnectionViewMode.Favorites && !ConnectionTreeStateHelper.LoadState())
+            if (ViewMode != ViewMode.Favorites && !ConnectionTreeStateHelper.LoadState())
             {
                 ExpandRoot();
             }
@@ -984,7 +984,7 @@ namespace Client.Views.Controls
 
             // Falls back to scanning the children when the cache misses, matching the group tag
             // against the full path.
-            if (connectionStore.IterChildren(ref child, root))
+            if (connectionStore.IterChildren(out child, root))
             {
                 do
                 {
@@ -1104,7 +1104,7 @@ namespace Client.Views.Controls
                 }
                 else
                 {
-                    objs.Add(ViewMode == ConnectionViewMode.Encryption
+                    objs.Add(ViewMode == ViewMode.Encryption
                         ? ConnectionManager.CreateVirtualGroupConnection(str.Value)
                         : ConnectionManager.GetVirtualGroupConnection(str.Value));
                 }
@@ -1120,7 +1120,7 @@ namespace Client.Views.Controls
 
                     // If fetching a child fails, the loop stops instead of skipping, so later
                     // siblings are not collected.
-                    if (!model.IterNthChild(ref child, nodeParam, i))
+                    if (!model.IterNthChild(out child, nodeParam, i))
                     {
                         break;
                     }
@@ -1194,10 +1194,10 @@ namespace Client.Views.Controls
 
                 switch (ViewMode)
                 {
-                    case ConnectionViewMode.Favorites:
+                    case ViewMode.Favorites:
                         return UIResources.lblFavorites;
 
-                    case ConnectionViewMode.Encryption:
+                    case ViewMode.Encryption:
                         rootText = UIResources.mnuPrivateVault;
                         break;
                 }
@@ -1293,7 +1293,7 @@ namespace Client.Views.Controls
         /// ConnectBefore runs the handler before the default handler, so the right-click is seen
         /// before the tree changes the selection.
         /// </summary>
-        [ConnectBefore()]
+        [GLib.ConnectBefore()]
         private void OnButtonPressed(object sender, ButtonPressEventArgs arg)
         {
             var button = arg.Event;

@@ -35,7 +35,7 @@ namespace Client.Views.Dashboard
         }
 
         private DashboardCredentialView(Builder builder)
-            : base(builder.GetObject("MainView").Handle)
+            : base(builder.GetRawOwnedObject("MainView"))
         {
             builder.Autoconnect(this);
 

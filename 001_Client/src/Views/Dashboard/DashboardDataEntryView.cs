@@ -34,7 +34,7 @@ namespace Client.Views.Dashboard
         }
 
         private DashboardDataEntryView(Builder builder)
-            : base(builder.GetObject("MainView").Handle)
+            : base(builder.GetRawOwnedObject("MainView"))
         {
             builder.Autoconnect(this);
 

@@ -38,7 +38,7 @@ namespace Client.Views.Dashboard
         }
 
         private DashboardRootView(Builder builder)
-            : base(builder.GetObject("MainView").Handle)
+            : base(builder.GetRawOwnedObject("MainView"))
         {
             builder.Autoconnect(this);
 

@@ -26,7 +26,7 @@ namespace Client.Views.Dashboard
         }
 
         private DashboardUnsupportedConnectionView(Builder builder)
-            : base(builder.GetObject("MainView").Handle)
+            : base(builder.GetRawOwnedObject("MainView"))
         {
             builder.Autoconnect(this);
             

@@ -43,7 +43,7 @@ namespace Client.Views.DataSources
         private TwoFactorInfo twoFactorInfo;
 
         public RDMOConnectionView(BaseConnectionDataSource dataSource, bool isReadOnly) : this(dataSource, isReadOnly, BuilderHelper.CreateBuilder("Views.DataSources.RDMOConnectionView")) {}
-        private RDMOConnectionView(BaseConnectionDataSource dataSource, bool isReadOnly, Builder builder) : base(builder.GetObject("MainView").Handle)
+        private RDMOConnectionView(BaseConnectionDataSource dataSource, bool isReadOnly, Builder builder) : base(builder.GetRawOwnedObject("MainView"))
         {
             builder.Autoconnect(this);
             this.dataSource = dataSource as RDMOConnectionDataSource;

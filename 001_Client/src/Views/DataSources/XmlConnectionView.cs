@@ -60,7 +60,7 @@ namespace Client.Views.DataSources
         /// Builder.Object is filled before the body reads it.
         /// </summary>
         private XmlConnectionView(BaseConnectionDataSource dataSource, bool isReadOnly, Builder builder)
-            : base(builder.GetObject("MainView").Handle)
+            : base(builder.GetRawOwnedObject("MainView"))
         {
             builder.Autoconnect(this);
 

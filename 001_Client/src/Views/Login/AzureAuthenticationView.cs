@@ -21,7 +21,7 @@ namespace Client.Views.Login
         {
         }
 
-        private AzureAuthenticationView(Gtk.Builder builder) : base(builder.GetObject("AzureAuthenticationWindow").Handle)
+        private AzureAuthenticationView(Gtk.Builder builder) : base(builder.GetRawOwnedObject("AzureAuthenticationWindow"))
         {
             // Autoconnect must run before vbox is used, since it fills the builder-bound fields.
             builder.Autoconnect(this);

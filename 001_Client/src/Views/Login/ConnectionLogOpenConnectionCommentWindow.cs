@@ -25,7 +25,7 @@ namespace Client.Views.Login
         }
 
         private ConnectionLogOpenConnectionCommentWindow(string name, bool isRequired, bool readOnly, string comment, Builder builder) :
-            base(builder.GetObject("MainWidget").Handle)
+            base(builder.GetRawOwnedObject("MainWidget"))
         {
             builder.Autoconnect(this);
             BuilderHelper.Translate(this);

@@ -33,7 +33,7 @@ namespace Client.Views.Login
         }
 
         private DropboxValidationView(string appKey, Gtk.Builder builder) :
-            base(builder.GetObject("DropboxAuthenticationWindow").Handle)
+            base(builder.GetRawOwnedObject("DropboxAuthenticationWindow"))
         {
             builder.Autoconnect(this);
             BuilderHelper.Translate(this);

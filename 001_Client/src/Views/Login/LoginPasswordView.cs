@@ -25,7 +25,7 @@ namespace Client.Views.Login
         }
 
         private LoginPasswordView(string title, IImage icon, Builder builder) :
-            base(builder.GetObject("LoginPasswordWindow").Handle)
+            base(builder.GetRawOwnedObject("LoginPasswordWindow"))
         {
             builder.Autoconnect(this);
             BuilderHelper.Translate(this);
@@ -41,7 +41,7 @@ namespace Client.Views.Login
                 this.imgLogo.Pixbuf = icon.ToPixbuf();
             }
 
-            this.visibiltyButton = new PasswordVisibiltyButton(builder.GetObject("butTogglePasswordVisibility").Handle, this.txtPassword);
+            this.visibiltyButton = new PasswordVisibiltyButton(builder.GetRawOwnedObject("butTogglePasswordVisibility"), this.txtPassword);
         }
         
         public string Password { get; private set; }

@@ -26,7 +26,7 @@ namespace Client.Views.Login
         }
 
         private LoginUsernamePasswordView(string title, IImage icon, Builder builder) :
-            base(builder.GetObject("LoginUsernamePasswordWindow").Handle)
+            base(builder.GetRawOwnedObject("LoginUsernamePasswordWindow"))
         {
             builder.Autoconnect(this);
             BuilderHelper.Translate(this);
@@ -43,7 +43,7 @@ namespace Client.Views.Login
                 this.imgLogo.Pixbuf = icon.ToPixbuf();
             }
 
-            this.visibiltyButton = new PasswordVisibiltyButton(builder.GetObject("butTogglePasswordVisibility").Handle, this.txtPassword);
+            this.visibiltyButton = new PasswordVisibiltyButton(builder.GetRawOwnedObject("butTogglePasswordVisibility"), this.txtPassword);
         }
         
         public string Password { get; private set; }

@@ -22,7 +22,7 @@ namespace Client.Views.Login
         {
         }
 
-        private LucidAuthenticationView(Gtk.Builder builder) : base(builder.GetObject("LucidAuthenticationWindow").Handle)
+        private LucidAuthenticationView(Gtk.Builder builder) : base(builder.GetRawOwnedObject("LucidAuthenticationWindow"))
         {
             builder.Autoconnect(this);
             BuilderHelper.Translate(this);

@@ -21,12 +21,12 @@ namespace Client.Views.Login
         }
 
         private PromptSharePasswordView(Gtk.Builder builder) :
-            base(builder.GetObject("PromptSharePassword").Handle)
+            base(builder.GetRawOwnedObject("PromptSharePassword"))
         {
             builder.Autoconnect(this);
             BuilderHelper.Translate(this);
 
-            this.visibiltyButton = new PasswordVisibiltyButton(builder.GetObject("butTogglePasswordVisibility").Handle,
+            this.visibiltyButton = new PasswordVisibiltyButton(builder.GetRawOwnedObject("butTogglePasswordVisibility"),
                 this.txtPassword);
         }
         

@@ -35,7 +35,7 @@ namespace Client.Views.Login
         }
 
         private RDMSLoginView(Gtk.Builder builder) :
-            base(builder.GetObject("RDMSLoginWindow").Handle)
+            base(builder.GetRawOwnedObject("RDMSLoginWindow"))
         {
             builder.Autoconnect(this);
             BuilderHelper.Translate(this);

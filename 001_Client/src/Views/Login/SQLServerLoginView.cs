@@ -48,7 +48,7 @@ namespace Client.Views.Login
         }
 
         private SQLServerLoginView(Gtk.Builder builder) :
-            base(builder.GetObject("MainWidget").Handle)
+            base(builder.GetRawOwnedObject("MainWidget"))
         {
             builder.Autoconnect(this);
             BuilderHelper.Translate(this);

@@ -27,7 +27,7 @@ namespace Client.Views.Login
         }
 
         private VaultLoginView(string vaultName, IImage vaultImage, Builder builder) :
-            base(builder.GetObject("VaultLogin").Handle)
+            base(builder.GetRawOwnedObject("VaultLogin"))
         {
             builder.Autoconnect(this);
             BuilderHelper.Translate(this);
@@ -36,7 +36,7 @@ namespace Client.Views.Login
             // vaultImage is used without a null check, unlike the other login prompts.
             this.imgVault.Pixbuf = vaultImage.ToPixbuf();
 
-            this.visibiltyButton = new PasswordVisibiltyButton(builder.GetObject("butTogglePasswordVisibility").Handle, this.txtPassword);
+            this.visibiltyButton = new PasswordVisibiltyButton(builder.GetRawOwnedObject("butTogglePasswordVisibility"), this.txtPassword);
         }
         
         public string Password { get; private set; }

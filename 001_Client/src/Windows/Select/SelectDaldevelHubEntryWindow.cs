@@ -56,7 +56,7 @@ namespace Client.Windows.Select
         private readonly string[] supportedEntryType = { "!WebLogin", "!Credentials" };
 
         private SelectDaldevelHubEntryWindow(HubInstance hubInstance, Daldevel.Hub.Interoperability.Entities.HubVault hubVault, Builder builder)
-            : base(builder.GetObject("MainWidget").Handle)
+            : base(builder.GetRawOwnedObject("MainWidget"))
         {
             builder.Autoconnect(this);
             

@@ -33,7 +33,7 @@ namespace Client.Windows.Select
         }
 
         private SelectEntryWindow(Builder builder)
-            : base(builder.GetObject("MainWidget").Handle)
+            : base(builder.GetRawOwnedObject("MainWidget"))
         {
             builder.Autoconnect(this);
 

@@ -53,7 +53,7 @@ namespace Client.Windows.Select
 
 
         private SelectLastPassEntryWindow(CredentialsConnection credentialsConnection, System.Collections.Generic.IEnumerable<Account> accountList, string accountName, Builder builder)
-            : base(builder.GetObject("MainWidget").Handle)
+            : base(builder.GetRawOwnedObject("MainWidget"))
         {
             builder.Autoconnect(this);
 

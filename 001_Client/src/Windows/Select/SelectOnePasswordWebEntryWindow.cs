@@ -38,7 +38,7 @@ namespace Client.Windows.Select
         }
 
         private SelectOnePasswordWebEntryWindow(Vault[] vaults, Builder builder)
-            : base(builder.GetObject("MainWidget").Handle)
+            : base(builder.GetRawOwnedObject("MainWidget"))
         {
             builder.Autoconnect(this);
 

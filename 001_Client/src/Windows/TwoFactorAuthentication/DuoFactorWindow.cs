@@ -36,7 +36,7 @@ namespace Client.Windows.TwoFactorAuthentication
         /// canConfigureLater is passed to the base class, which decides whether the user may
         /// postpone setup.
         /// </summary>
-        private DuoFactorWindow(bool canConfigureLater, BaseConnectionDataSource dataSource, TwoFactorUsageMode twoFactorUsageMode, ISecurityManager manager, Builder builder) : base(canConfigureLater, builder.GetObject("DuoFactorWindow").Handle)
+        private DuoFactorWindow(bool canConfigureLater, BaseConnectionDataSource dataSource, TwoFactorUsageMode twoFactorUsageMode, ISecurityManager manager, Builder builder) : base(canConfigureLater, builder.GetRawOwnedObject("DuoFactorWindow"))
         {
             builder.Autoconnect(this);
             BuilderHelper.Translate(this);

@@ -60,7 +60,7 @@ namespace Client.Views.Connections.ConnectionSettings
         /// Autoconnect must run before the fields are used, since it fills the Builder.Object
         /// widgets from the layout.
         /// </summary>
-        private ConnectionGeneralSettingsView(Connection connection, Builder builder, string selectedGroup = null) : base(builder.GetObject("MainWidget").Handle)
+        private ConnectionGeneralSettingsView(Connection connection, Builder builder, string selectedGroup = null) : base(builder.GetRawOwnedObject("MainWidget"))
         {
             builder.Autoconnect(this);
             BuilderHelper.Translate(this);

@@ -32,7 +32,7 @@ namespace Client.Views.Connections.CredentialSettings
         /// Autoconnect must run before any widget field is touched, because it fills the
         /// [Builder.Object] fields and binds the signal handlers named in the builder file.
         /// </summary>
-        private ConnectionStringCredentialSettingsView(Connection credentialsConnection, Builder builder) : base(builder.GetObject("MainWidget").Handle)
+        private ConnectionStringCredentialSettingsView(Connection credentialsConnection, Builder builder) : base(builder.GetRawOwnedObject("MainWidget"))
         {
             builder.Autoconnect(this);
             this.Translate();

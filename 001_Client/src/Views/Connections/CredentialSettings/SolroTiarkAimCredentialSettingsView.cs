@@ -30,7 +30,7 @@ namespace Client.Views.Connections.CredentialSettings
         {
         }
 
-        private SolroTiarkAimCredentialSettingsView(Connection credentialsConnection, Builder builder) : base(builder.GetObject("MainWidget").Handle)
+        private SolroTiarkAimCredentialSettingsView(Connection credentialsConnection, Builder builder) : base(builder.GetRawOwnedObject("MainWidget"))
         {
             builder.Autoconnect(this);
             this.Translate();

@@ -42,7 +42,7 @@ namespace Client.Views.Connections.CredentialSettings
         {
         }
 
-        private SolroTiarkCredentialSettingsView(Connection credentialsConnection, Builder builder) : base(builder.GetObject("MainWidget").Handle)
+        private SolroTiarkCredentialSettingsView(Connection credentialsConnection, Builder builder) : base(builder.GetRawOwnedObject("MainWidget"))
         {
             builder.Autoconnect(this);
             this.Translate();

@@ -28,7 +28,7 @@ namespace Client.Views.Connections.GroupSettings
         {
         }
 
-        private DatabaseGroupSettings(Connection connection, Builder builder) : base(builder.GetObject("MainWidget").Handle)
+        private DatabaseGroupSettings(Connection connection, Builder builder) : base(builder.GetRawOwnedObject("MainWidget"))
         {
             builder.Autoconnect(this);
             BuilderHelper.Translate(this);

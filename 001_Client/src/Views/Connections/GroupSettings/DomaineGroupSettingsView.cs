@@ -24,7 +24,7 @@ namespace Client.Views.Connections.GroupSettings
         {
         }
 
-        private DomaineGroupSettingsView(Connection connection, Builder builder) : base(builder.GetObject("MainWidget").Handle)
+        private DomaineGroupSettingsView(Connection connection, Builder builder) : base(builder.GetRawOwnedObject("MainWidget"))
         {
             builder.Autoconnect(this);
             BuilderHelper.Translate(this);

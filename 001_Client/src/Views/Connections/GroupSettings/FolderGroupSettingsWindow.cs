@@ -31,7 +31,7 @@ namespace Client.Views.Connections.GroupSettings
         {
         }
 
-        private FolderGroupSettingsWindow(Connection connection, Builder builder) : base(builder.GetObject("MainWidget").Handle)
+        private FolderGroupSettingsWindow(Connection connection, Builder builder) : base(builder.GetRawOwnedObject("MainWidget"))
         {
             builder.Autoconnect(this);
             BuilderHelper.Translate(this);

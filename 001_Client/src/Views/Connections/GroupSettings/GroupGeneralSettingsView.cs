@@ -43,7 +43,7 @@ namespace Client.Views.Connections.GroupSettings
         {
         }
 
-        private GroupGeneralSettingsView(Connection connection, bool isNew, Builder builder) : base(builder.GetObject("MainWidget").Handle)
+        private GroupGeneralSettingsView(Connection connection, bool isNew, Builder builder) : base(builder.GetRawOwnedObject("MainWidget"))
         {
             builder.Autoconnect(this);
             BuilderHelper.Translate(this);

@@ -126,7 +126,7 @@ namespace Client.Views.Connections.ConnectionSettings.SshShellConnectionSettings
 		/// Autoconnect must run before LoadSettings, since the Builder.Object fields stay null
 		/// until it binds them.
 		/// </summary>
-		SshShellConnectionSettingsTerminalView(Connection connection, Gtk.Builder builder) : base(builder.GetObject("MainWidget").Handle)
+		SshShellConnectionSettingsTerminalView(Connection connection, Gtk.Builder builder) : base(builder.GetRawOwnedObject("MainWidget"))
 		{
 			builder.Autoconnect(this);
 			BuilderHelper.Translate(this);

@@ -26,7 +26,7 @@ namespace Client.Views.Connections.ConnectionSettings.SshShellConnectionSettings
 		{
 		}
 
-		SshShellConnectionSettingsView(Connection connection, Gtk.Builder builder) : base(builder.GetObject("MainWidget").Handle)
+		SshShellConnectionSettingsView(Connection connection, Gtk.Builder builder) : base(builder.GetRawOwnedObject("MainWidget"))
 		{
 			builder.Autoconnect(this);
 			BuilderHelper.Translate(this);

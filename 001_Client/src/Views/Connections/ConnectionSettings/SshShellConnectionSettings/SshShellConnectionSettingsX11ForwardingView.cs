@@ -34,7 +34,7 @@ namespace Client.Views.Connections.ConnectionSettings.SshShellConnectionSettings
 		{
 		}
 
-		SshShellConnectionSettingsX11ForwardingView(Connection connection, Gtk.Builder builder) : base(builder.GetObject("MainWidget").Handle)
+		SshShellConnectionSettingsX11ForwardingView(Connection connection, Gtk.Builder builder) : base(builder.GetRawOwnedObject("MainWidget"))
 		{
 			builder.Autoconnect(this);
 			BuilderHelper.Translate(this);

@@ -1,0 +1,126 @@
+using Client;
+using Client.Views.Controls;
+using Daldevel.RemoteDesktopManager.Forms;
+using Daldevel.RemoteDesktopManager.Kernel;
+
+namespace Daldevel.RemoteDesktopManager.Managers
+{
+    /// <summary>
+    /// The state of each action of the ribbon, the menus and the dashboards: when it is enabled
+    /// and what it does on the selection it is given.
+    /// </summary>
+    public static class ActionStateManager
+    {
+        public static ActionState AboutState { get; } = new ActionState { Command = source => ActionManager.ShowAbout() };
+
+        public static ActionState AddConnectionState { get; } = new ActionState { Enabled = (source, states) => states.IsEditable };
+
+        public static ActionState AddCredentialState { get; } = new ActionState { Enabled = (source, states) => states.IsEditable };
+
+        public static ActionState AddDataEntryState { get; } = new ActionState { Enabled = (source, states) => states.IsEditable };
+
+        public static ActionState AddEntryState { get; } = new ActionState { Enabled = (source, states) => states.IsEditable };
+
+        public static ActionState AddGroupState { get; } = new ActionState { Enabled = (source, states) => states.IsEditable };
+
+        public static ActionState AllConnectionState { get; } = new ActionState { Enabled = (source, states) => states.IsDataSourceReady };
+
+        public static ActionState CheckVersionState { get; } = new ActionState { Command = source => UpdateService.CheckForUpdateAsync(false, false) };
+
+        public static ActionState ClipboardDomainState { get; } = new ActionState { Enabled = (source, states) => states.HasSingleConnection };
+
+        public static ActionState ClipboardHostState { get; } = new ActionState { Enabled = (source, states) => states.HasSingleConnection };
+
+        public static ActionState ClipboardPasswordState { get; } = new ActionState { Enabled = (source, states) => states.HasSingleConnection };
+
+        public static ActionState ClipboardUrlState { get; } = new ActionState { Enabled = (source, states) => states.HasSingleConnection };
+
+        public static ActionState ClipboardUserNameAndPasswordState { get; } = new ActionState { Enabled = (source, states) => states.HasSingleConnection };
+
+        public static ActionState ClipboardUserNameState { get; } = new ActionState { Enabled = (source, states) => states.HasSingleConnection };
+
+        public static ActionState CloneConnectionState { get; } = new ActionState { Enabled = (source, states) => states.IsEditable && states.HasSingleConnection };
+
+        public static ActionState CloseSessionState { get; } = new ActionState { Enabled = (source, states) => states.Connection != null && OpenedConnectionManager.IsOpenedEmbedded(states.Connection) };
+
+        public static ActionState DashlaneMyAccountSettingsState { get; } = new ActionState();
+
+        public static ActionState DatabaseSettingsState { get; } = new ActionState { Enabled = (source, states) => states.IsDataSourceReady };
+
+        public static ActionState DataSourcesState { get; } = new ActionState();
+
+        public static ActionState DeleteConnectionState { get; } = new ActionState
+        {
+            Enabled = (source, states) => states.IsEditable && states.HasSelection && !states.IsRootSelected,
+            Command = source => ActionManager.DeleteConnections(source)
+        };
+
+        public static ActionState EditConnectionState { get; } = new ActionState { Enabled = (source, states) => states.IsEditable && states.HasSelection && !states.IsRootSelected };
+
+        public static ActionState ExitState { get; } = new ActionState { Command = source => ActionManager.QuitApplication() };
+
+        public static ActionState ExportAllConnectionsState { get; } = new ActionState { Enabled = (source, states) => states.IsDataSourceReady };
+
+        public static ActionState ExportAllConnectionsXmlState { get; } = new ActionState { Enabled = (source, states) => states.IsDataSourceReady };
+
+        public static ActionState ExportSelectionState { get; } = new ActionState { Enabled = (source, states) => states.HasSelection };
+
+        public static ActionState ExportSelectionXmlState { get; } = new ActionState { Enabled = (source, states) => states.HasSelection };
+
+        /// <summary>
+        /// The ribbon's export button only opens its submenu.
+        /// </summary>
+        public static ActionState ExportState { get; } = new ActionState { Enabled = (source, states) => states.IsDataSourceReady };
+
+        public static ActionState ForumState { get; } = new ActionState { Command = source => TrackingManager.OpenUrl(ApplicationManager.Descriptor.WebSiteForum) };
+
+        public static ActionState HelpOnlineState { get; } = new ActionState { Command = source => TrackingManager.OpenUrl(ApplicationManager.Descriptor.WebSiteHelp) };
+
+        public static ActionState HomePageState { get; } = new ActionState { Command = source => TrackingManager.OpenUrl(ApplicationManager.Descriptor.WebSiteHome) };
+
+        public static ActionState ImportConnectionState { get; } = new ActionState { Enabled = (source, states) => states.IsEditable };
+
+        /// <summary>
+        /// The ribbon's import button only opens its submenu.
+        /// </summary>
+        public static ActionState ImportState { get; } = new ActionState { Enabled = (source, states) => states.IsEditable };
+
+        public static ActionState MyAccountInfoState { get; } = new ActionState();
+
+        public static ActionState OpenEmbeddedState { get; } = new ActionState { Enabled = (source, states) => states.HasSingleConnection };
+
+        public static ActionState OpenedConnectionState { get; } = new ActionState { Command = source => UIManager.ViewMode = ViewMode.OpenedSession };
+
+        public static ActionState OpenFullscreenState { get; } = new ActionState { Enabled = (source, states) => states.HasSingleConnection };
+
+        public static ActionState OpenSessionState { get; } = new ActionState { Enabled = (source, states) => states.Connection != null };
+
+        public static ActionState OptionsState { get; } = new ActionState();
+
+        public static ActionState PasswordGeneratorState { get; } = new ActionState();
+
+        public static ActionState PersonalConnectionState { get; } = new ActionState
+        {
+            Enabled = (source, states) => PrivateConnectionManager.IsSupported,
+            Command = source => UIManager.ViewMode = ViewMode.PersonalVault
+        };
+
+        public static ActionState PMProUserSettingsManagerState { get; } = new ActionState();
+
+        public static ActionState RefreshState { get; } = new ActionState
+        {
+            Enabled = (source, states) => states.IsDataSourceReady,
+            Command = source => ActionManager.RefreshConnections()
+        };
+
+        public static ActionState RegisterVersionState { get; } = new ActionState();
+
+        public static ActionState RenameConnectionState { get; } = new ActionState
+        {
+            Enabled = (source, states) => states.IsEditable && (states.HasSingleConnection || states.IsGroupSelected) && !states.IsRootSelected,
+            Command = source => (source as ConnectionTreeView)?.BeginRename()
+        };
+
+        public static ActionState ViewLogState { get; } = new ActionState();
+    }
+}

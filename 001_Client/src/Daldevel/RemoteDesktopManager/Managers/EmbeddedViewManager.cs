@@ -1,0 +1,152 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Cairo;
+using Client;
+using Client.Interfaces;
+using Client.Menus;
+using Client.Model;
+using Client.Utils;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Forms;
+using Daldevel.RemoteDesktopManager.Kernel;
+using Daldevel.RemoteDesktopManager.Properties;
+using Gtk;
+
+namespace Daldevel.RemoteDesktopManager.Managers
+{
+    /// <summary>
+    /// The tabs of the main window: the dashboard, the thumbnail overview and the opened entries.
+    /// </summary>
+    public static class EmbeddedViewManager
+    {
+        private static Box dashboard;
+
+        private static FlowBox thumbnails;
+
+        public static Notebook TabContainer { get; set; }
+
+        public static void Close(Connection connection)
+        {
+            var page = FindPage(connection);
+            if (page != null)
+            {
+                TabContainer.Remove(page);
+                page.Destroy();
+            }
+        }
+
+        public static void CloseDashboard()
+        {
+            if (dashboard == null)
+            {
+                return;
+            }
+
+            TabContainer.Remove(dashboard);
+            dashboard = null;
+        }
+
+        public static void CloseThumbnailOverview()
+        {
+            if (thumbnails != null)
+            {
+                TabContainer.Remove(thumbnails.Parent);
+                thumbnails = null;
+            }
+        }
+
+        /// <summary>
+        /// Whether the current tab shows the entry.
+        /// </summary>
+        public static bool IsConnectionFocused(Connection connection)
+        {
+            return connection != null
+                && TabContainer.CurrentPageWidget is IFormConnectionContainer container
+                && container.EmbeddedView.Connection?.ID == connection.ID;
+        }
+
+        /// <summary>
+        /// Shows the dashboard as the first tab and brings it to the front.
+        /// </summary>
+        public static void OpenDashboard()
+        {
+            if (dashboard == null)
+            {
+                dashboard = new Box(Orientation.Vertical, 0);
+                TabContainer.InsertPage(dashboard, new Label(UIResources.lblDashboard), 0);
+                dashboard.ShowAll();
+            }
+
+            TabContainer.CurrentPage = TabContainer.PageNum(dashboard);
+            RefreshDashboard(UIService.FrmMain);
+        }
+
+        /// <summary>
+        /// The context menu of the current tab's opened entry.
+        /// </summary>
+        public static void OpenEmbeddedMenu()
+        {
+            if (TabContainer.CurrentPageWidget is IFormConnectionContainer container && container.EmbeddedView is IEmbeddedView view)
+            {
+                new EmbeddedMenu(view).PopupAtPointer(null);
+            }
+        }
+
+        /// <summary>
+        /// A tab with a picture of each opened entry's tab.
+        /// </summary>
+        public static void OpenThumbnailOverview()
+        {
+            if (thumbnails == null)
+            {
+                thumbnails = new FlowBox { SelectionMode = Gtk.SelectionMode.None };
+                var scrolled = new ScrolledWindow { thumbnails };
+                TabContainer.AppendPage(scrolled, new Label(UIResources.lblThumbnails));
+            }
+
+            foreach (var child in thumbnails.Children)
+            {
+                thumbnails.Remove(child);
+                child.Destroy();
+            }
+
+            foreach (var page in TabContainer.Children.OfType<IFormConnectionContainer>())
+            {
+                var widget = (Widget)page;
+                var box = new Box(Orientation.Vertical, 2);
+                box.PackStart(new Image(Snapshot(widget)), false, false, 0);
+                box.PackStart(new Label(page.EmbeddedView.Connection?.Name), false, false, 0);
+                thumbnails.Add(box);
+            }
+
+            thumbnails.Parent.ShowAll();
+            TabContainer.CurrentPage = TabContainer.PageNum(thumbnails.Parent);
+        }
+
+        public static void RefreshDashboard(IMainForm form)
+        {
+        }
+
+        private static Widget FindPage(Connection connection)
+        {
+            return TabContainer.Children.FirstOrDefault(page => page is IFormConnectionContainer container && container.EmbeddedView.Connection?.ID == connection.ID);
+        }
+
+        private static Gdk.Pixbuf Snapshot(Widget widget)
+        {
+            var width = Math.Max(widget.AllocatedWidth, 1);
+            var height = Math.Max(widget.AllocatedHeight, 1);
+            using (var surface = new ImageSurface(Format.Argb32, width, height))
+            {
+                using (var context = new Context(surface))
+                {
+                    widget.Draw(context);
+                }
+
+                var scale = 240.0 / width;
+                return surface.ToPixbuf(0, 0, width, height).ScaleSimple(240, Math.Max((int)(height * scale), 1), Gdk.InterpType.Bilinear);
+            }
+        }
+    }
+}

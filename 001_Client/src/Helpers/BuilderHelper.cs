@@ -1,0 +1,92 @@
+using System.Linq;
+using Daldevel.RemoteDesktopManager.Properties;
+using Gtk;
+
+namespace Client.Helpers
+{
+    /// <summary>
+    /// Loads the GtkBuilder layouts that the client embeds and translates their texts.
+    /// </summary>
+    public static class BuilderHelper
+    {
+        /// <summary>
+        /// The layout named like "Windows.MainWindow", from the embedded file
+        /// Windows/MainWindow.glade.
+        /// </summary>
+        public static Builder CreateBuilder(string name)
+        {
+            return new Builder(typeof(BuilderHelper).Assembly, name + ".glade", null);
+        }
+
+        /// <summary>
+        /// Makes every input under the widget read-only.
+        /// </summary>
+        public static void SetReadOnly(Widget widget)
+        {
+            switch (widget)
+            {
+                case Entry entry:
+                    entry.IsEditable = false;
+                    break;
+                case TextView textView:
+                    textView.Editable = false;
+                    break;
+                case Button _:
+                case ComboBox _:
+                    widget.Sensitive = false;
+                    break;
+                case Container container:
+                    foreach (var child in container.Children)
+                    {
+                        SetReadOnly(child);
+                    }
+
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// Replaces each text under the widget that names a string resource (a label, a button,
+        /// a title or a tooltip holding "lblName", say) by that resource's text.
+        /// </summary>
+        public static void Translate(Widget widget)
+        {
+            if (widget == null)
+            {
+                return;
+            }
+
+            widget.TooltipText = Lookup(widget.TooltipText);
+            switch (widget)
+            {
+                case Window window:
+                    window.Title = Lookup(window.Title);
+                    break;
+                case Label label:
+                    label.Text = Lookup(label.Text);
+                    break;
+                case Button button when !string.IsNullOrEmpty(button.Label):
+                    button.Label = Lookup(button.Label);
+                    break;
+            }
+
+            if (widget is Container container)
+            {
+                foreach (var child in container.Children.ToArray())
+                {
+                    Translate(child);
+                }
+            }
+        }
+
+        private static string Lookup(string text)
+        {
+            if (string.IsNullOrEmpty(text))
+            {
+                return text;
+            }
+
+            return UIResources.ResourceManager.GetString(text, UIResources.Culture) ?? text;
+        }
+    }
+}

@@ -1,0 +1,80 @@
+using System.Collections.Generic;
+using Client.Interfaces;
+using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.Kernel;
+using Gtk;
+
+namespace Client
+{
+    /// <summary>
+    /// The client's user interface state: the main window, the navigation mode and the stack of
+    /// modal windows.
+    /// </summary>
+    public static class UIManager
+    {
+        private static readonly Stack<Window> modalWindows = new Stack<Window>();
+
+        private static ILinuxMainForm frmMain;
+
+        private static ViewMode viewMode;
+
+        public static ILinuxMainForm FrmMain
+        {
+            get => frmMain;
+            set
+            {
+                frmMain = value;
+                UIService.FrmMain = value;
+            }
+        }
+
+        /// <summary>
+        /// Setting the mode switches the main window's navigation to it. The core sees the
+        /// personal vault as its Encryption mode.
+        /// </summary>
+        public static ViewMode ViewMode
+        {
+            get => viewMode;
+            set
+            {
+                viewMode = value;
+                UIService.ViewMode = value == ViewMode.PersonalVault ? ViewMode.Encryption : value;
+                FrmMain?.RefreshView(false);
+            }
+        }
+
+        /// <summary>
+        /// The window that a new dialog belongs to: the last modal window opened, else the main
+        /// window.
+        /// </summary>
+        public static Window GetCurrentModalWindow()
+        {
+            return modalWindows.Count > 0 ? modalWindows.Peek() : FrmMain as Window;
+        }
+
+        public static void RegisterModalWindow(Window window)
+        {
+            modalWindows.Push(window);
+        }
+
+        /// <summary>
+        /// Tells the user that something entered is missing or wrong.
+        /// </summary>
+        public static void ShowValidationMessage(string message)
+        {
+            using (var dialog = new MessageDialog(GetCurrentModalWindow(), DialogFlags.Modal, MessageType.Warning, ButtonsType.Ok, false, "{0}", message))
+            {
+                dialog.Run();
+                dialog.Destroy();
+            }
+        }
+
+        public static void UnregisterModalWindow()
+        {
+            if (modalWindows.Count > 0)
+            {
+                modalWindows.Pop();
+            }
+        }
+    }
+}
