@@ -171,6 +171,7 @@ typedef struct freevnc_context
 
     /* The buffer the managed side reads, and the size it was handed in for. */
     uint8_t *display;
+    uint8_t *stale_display;    /* the buffer handed in before the last resize: too small now */
     int display_width;
     int display_height;
     int full_copy_pending;
@@ -382,8 +383,12 @@ static rfbBool on_malloc_frame_buffer(rfbClient *client)
     client->frameBuffer = buffer;
     if (had_buffer && c)
     {
-        /* The managed buffer no longer fits; it is dropped until the next
-           freevnc_set_display_buffer hands in one of the new size. */
+        /* The managed buffer no longer fits; it is dropped until freevnc_set_display_buffer
+           hands in another one, allocated for the new size. */
+        if (c->display)
+        {
+            c->stale_display = c->display;
+        }
         c->display = NULL;
         c->resize_pending = 1;
         c->display_info_pending = 1;
@@ -1091,9 +1096,14 @@ EXPORT int freevnc_set_display_buffer(void *context, void *buffer)
         ctx_put(c);
         return FREEVNC_ERROR_CLOSED;
     }
-    if (buffer != c->display || c->display_width != c->client->width ||
-        c->display_height != c->client->height)
+    if (buffer != NULL && buffer == c->stale_display)
     {
+        /* Still the buffer of the old size: nothing is written until the new one comes. */
+    }
+    else if (buffer != c->display || c->display_width != c->client->width ||
+             c->display_height != c->client->height)
+    {
+        c->stale_display = NULL;
         /* A new buffer (the first one, or one of a new size) gets the whole picture. */
         c->display = buffer;
         c->display_width = c->client->width;
@@ -1253,6 +1263,29 @@ EXPORT void freevnc_send_mouse_input(void *context, uint8_t buttonMask, uint16_t
     ctx_put(c);
 }
 
+/* Sends SetDesktopSize with the one screen the server announced, resized. libvncclient 0.9.14's
+   own SendExtDesktopSize leaves the screen id, position, flags and padding uninitialised, which
+   servers reject or take as a new screen (TigerVNC), so the message is built here. */
+static rfbBool send_set_desktop_size(rfbClient *client, uint16_t width, uint16_t height)
+{
+    uint8_t message[8 + 16];
+    memset(message, 0, sizeof(message));
+    message[0] = rfbSetDesktopSize;
+    message[2] = (uint8_t) (width >> 8);
+    message[3] = (uint8_t) width;
+    message[4] = (uint8_t) (height >> 8);
+    message[5] = (uint8_t) height;
+    message[6] = 1; /* number of screens */
+    /* client->screen holds the screen as received, in network byte order. */
+    memcpy(message + 8, &client->screen.id, 4);
+    message[8 + 8] = (uint8_t) (width >> 8);
+    message[8 + 9] = (uint8_t) width;
+    message[8 + 10] = (uint8_t) (height >> 8);
+    message[8 + 11] = (uint8_t) height;
+    memcpy(message + 8 + 12, &client->screen.flags, 4);
+    return WriteToRFBServer(client, (const char *) message, sizeof(message));
+}
+
 EXPORT void freevnc_set_desktop_size(void *context, uint16_t width, uint16_t height)
 {
     freevnc_context *c = ctx_get(context);
@@ -1262,9 +1295,17 @@ EXPORT void freevnc_set_desktop_size(void *context, uint16_t width, uint16_t hei
     }
     if (c->connected && width > 0 && height > 0)
     {
-        pthread_mutex_lock(&c->send_lock);
-        SendExtDesktopSize(c->client, width, height);
-        pthread_mutex_unlock(&c->send_lock);
+        if (c->client->screen.width == 0 && c->client->screen.height == 0)
+        {
+            log_error("the server has not announced remote resizing; %ux%u not sent", width, height);
+        }
+        else if (width != c->client->width || height != c->client->height)
+        {
+            pthread_mutex_lock(&c->send_lock);
+            send_set_desktop_size(c->client, width, height);
+            pthread_mutex_unlock(&c->send_lock);
+            log_info("asked the server for a %ux%u desktop", width, height);
+        }
     }
     ctx_put(c);
 }

@@ -6,8 +6,8 @@ using Daldevel.RemoteDesktopManager.Kernel;
 namespace Daldevel.RemoteDesktopManager.Managers
 {
     /// <summary>
-    /// The root entry of the current data source: the entry of type Root, or a default one named
-    /// DEFAULT_ROOT_NAME where the data source has none.
+    /// The root entry of the current data source: the entry of type ConnectionRoot, or a default
+    /// one named DEFAULT_ROOT_NAME where the data source has none.
     /// </summary>
     public static class RootConnectionManager
     {
@@ -22,8 +22,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     throw new RootException("No data source is loaded.");
                 }
 
-                return ConnectionService.Connections.FirstOrDefault(c => c.ConnectionType == ConnectionType.Root)
-                    ?? new Connection { ConnectionType = ConnectionType.Root, Name = DEFAULT_ROOT_NAME };
+                return ConnectionService.Connections.FirstOrDefault(c => c.ConnectionType == ConnectionType.ConnectionRoot)
+                    ?? new Connection { ConnectionType = ConnectionType.ConnectionRoot, Name = DEFAULT_ROOT_NAME };
             }
         }
     }

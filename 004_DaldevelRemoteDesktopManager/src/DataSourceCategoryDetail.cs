@@ -1,0 +1,12 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    /// <summary>
+    /// Where a data source keeps its entries.
+    /// </summary>
+    public enum DataSourceCategoryDetail
+    {
+        File,
+
+        Database,
+    }
+}

@@ -1,0 +1,21 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    /// <summary>
+    /// The kind of store a data source is; its name also prefixes the data source's image names
+    /// ("DataSource" + type).
+    /// </summary>
+    public enum DataSourceType
+    {
+        Xml,
+
+        Sqlite,
+
+        PrivateVault,
+
+        FTP,
+
+        SFTP,
+
+        DaldevelOnline,
+    }
+}

@@ -1,0 +1,5 @@
+// Some entry type descriptors import this namespace; none of its types is part of the program
+// yet, so it is declared here for their using directives.
+namespace Daldevel.RemoteDesktopManager.Kernel.Context
+{
+}

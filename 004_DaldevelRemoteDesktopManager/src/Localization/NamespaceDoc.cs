@@ -1,0 +1,5 @@
+// Several entry type descriptors import this namespace; none of its types is part of the
+// program yet, so it is declared here for their using directives.
+namespace Daldevel.RemoteDesktopManager.Localization
+{
+}

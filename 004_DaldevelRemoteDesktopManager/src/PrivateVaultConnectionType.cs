@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    /// <summary>
+    /// How the user's private vault of a data source is opened.
+    /// </summary>
+    public enum PrivateVaultConnectionType
+    {
+        MasterKeyPassword,
+    }
+}
