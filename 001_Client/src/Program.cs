@@ -29,6 +29,11 @@ namespace Client
 
             ServiceLocator.Register<IUIService>(new GtkUIService());
             ServiceLocator.Register<IGroupConnectionService>(new DefaultGroupConnectionService());
+            ServiceLocator.Register<IEncryptionService>(new DefaultEncryptionService());
+            ServiceLocator.Register<IErrorService>(new DefaultErrorService());
+            ServiceLocator.Register<IProfileService>(new DefaultProfileService());
+            ServiceLocator.Register<IRepositoryService>(new DefaultRepositoryService());
+            ServiceLocator.Register<IPingService>(new DefaultPingService());
 
             DataSourceService.LoadDataSources();
             return new MainWindow();

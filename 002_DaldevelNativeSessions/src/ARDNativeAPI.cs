@@ -12,7 +12,13 @@ namespace Daldevel.NativeSessions
         Hextile = 5,
         ZLib = 6,
         Tight = 7,
+        Ultra = 9,
         Zrle = 16,
+
+        /// <summary>
+        /// No RFB encoding number: the library keeps its own order of encodings.
+        /// </summary>
+        RemoteFx = -1,
     }
 
     public enum ARDQuality

@@ -15,7 +15,8 @@ namespace Daldevel.NativeSessions
         public const string LibName = "libDaldevelRdp.so";
 
         /// <summary>
-        /// A rectangle of the buffer was redrawn (BGRA, 4 bytes a pixel, rows of Width * 4 bytes).
+        /// A rectangle of the buffer was redrawn (bytes B, G, R and an unused fourth, as a Cairo
+        /// RGB24 surface; rows of Width * 4 bytes, Width rounded up to even).
         /// </summary>
         public delegate void RegionUpdatedCallback(IntPtr instance, int x, int y, int width, int height);
 

@@ -6,6 +6,16 @@ namespace Daldevel.RemoteDesktopManager
     public enum ConnectionDataSourceDestination
     {
         Unknown,
-        MainDataSource
+        MainDataSource,
+
+        /// <summary>
+        /// The user's private vault (the notifications list its entries under this value).
+        /// </summary>
+        Source,
+
+        /// <summary>
+        /// The shared data source (the notifications list its entries under this value).
+        /// </summary>
+        Destination
     }
 }

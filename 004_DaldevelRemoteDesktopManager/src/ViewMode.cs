@@ -10,6 +10,11 @@ namespace Daldevel.RemoteDesktopManager
         PersonalVault,
         OpenedSession,
         Encryption,
-        Favorites
+        Favorites,
+
+        /// <summary>
+        /// The personal vault as Kernel.UIService.ViewMode reports it.
+        /// </summary>
+        Personal = Encryption
     }
 }

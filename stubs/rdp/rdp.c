@@ -8,8 +8,9 @@
  *  - nrdp_create_instance returns the freerdp instance, which every call and every callback
  *    carries; nrdp_free_instance releases it;
  *  - the frame buffer is the managed side's memory (UnmanagedMemoryBuffer): FreeRDP's software
- *    GDI draws straight into it, 32 bits a pixel in the byte order B, G, R, A (PIXEL_FORMAT_BGRA32,
- *    Cairo's ARGB32 layout), rows of (width rounded up to even) * 4 bytes. It is handed in with
+ *    GDI draws straight into it, 32 bits a pixel in the byte order B, G, R, X (PIXEL_FORMAT_BGRX32;
+ *    the fourth byte has no meaning, so it reads as a Cairo RGB24 surface), rows of (width
+ *    rounded up to even) * 4 bytes. It is handed in with
  *    nrdp_set_initial_buffer, again with every nrdp_check_event_handles, and as the return value
  *    of the desktop-size-changed callback (the managed side frees the old one in that callback);
  *  - the managed update thread runs the loop: nrdp_wait_for_single_object waits for the server,
@@ -19,6 +20,12 @@
  */
 #include <ctype.h>
 #include <dlfcn.h>
+#include <errno.h>
+#include <fcntl.h>
+#include <netdb.h>
+#include <poll.h>
+#include <sys/socket.h>
+#include <unistd.h>
 #include <pthread.h>
 #include <stdint.h>
 #include <stdio.h>
@@ -64,9 +71,13 @@ typedef void (*default_cursor_cb)(void *instance);
 typedef void (*clipboard_cb)(void *instance, const char *buffer, int length);
 typedef void (*error_cb)(void *instance, int code);
 
-typedef struct
+typedef struct nrdp_context
 {
     rdpContext context; /* first: FreeRDP allocates ContextSize bytes */
+
+    struct nrdp_context *next; /* registry of live instances */
+    int refs;
+    BOOL released;
 
     region_updated_cb on_region_updated;
     authenticate_cb on_authenticate;
@@ -107,11 +118,70 @@ typedef struct
 #define CF_TEXT_ID 1
 #define CF_UNICODETEXT_ID 13
 
-static nrdpContext *get_context(void *instance)
+/* Security protocols of the RDP negotiation (MS-RDPBCGR 2.2.1.1.1), as in SelectedProtocol. */
+#define PROTOCOL_HYBRID 0x00000002
+#define PROTOCOL_HYBRID_EX 0x00000008
+
+/* Live instances. Every exported call holds a reference while it runs, so an instance that
+   nrdp_free_instance releases on one thread (the managed update thread) is only destroyed once
+   calls from other threads (input from the UI thread) have returned; later calls with the
+   pointer are ignored. */
+static pthread_mutex_t registry_lock = PTHREAD_MUTEX_INITIALIZER;
+static struct nrdp_context *registry;
+
+static void destroy_instance(freerdp *instance);
+
+static nrdpContext *acquire(void *handle)
 {
-    freerdp *rdp = instance;
-    return rdp ? (nrdpContext *) rdp->context : NULL;
+    nrdpContext *found = NULL;
+    pthread_mutex_lock(&registry_lock);
+    for (nrdpContext *c = registry; c; c = c->next)
+    {
+        if (c->context.instance == handle && !c->released)
+        {
+            c->refs++;
+            found = c;
+            break;
+        }
+    }
+    pthread_mutex_unlock(&registry_lock);
+    return found;
 }
+
+static void release(nrdpContext *c)
+{
+    BOOL destroy = FALSE;
+    pthread_mutex_lock(&registry_lock);
+    if (--c->refs == 0)
+    {
+        nrdpContext **link = &registry;
+        while (*link && *link != c)
+        {
+            link = &(*link)->next;
+        }
+        if (*link)
+        {
+            *link = c->next;
+        }
+        destroy = TRUE;
+    }
+    pthread_mutex_unlock(&registry_lock);
+    if (destroy)
+    {
+        destroy_instance(c->context.instance);
+    }
+}
+
+static void release_on_exit(nrdpContext **c)
+{
+    if (*c)
+    {
+        release(*c);
+    }
+}
+
+/* Takes a reference on the instance for the rest of the calling function. */
+#define ACQUIRE(handle) nrdpContext *c __attribute__((cleanup(release_on_exit))) = acquire(handle)
 
 static UINT32 buffer_stride(UINT32 width)
 {
@@ -727,6 +797,86 @@ static UINT32 local_toggle_states(void)
     return flags;
 }
 
+/* ---- connect errors ---------------------------------------------------------------------- */
+
+/* Whether a TCP connection to host:port can be opened (within 3 seconds). */
+static BOOL tcp_reachable(const char *host, UINT32 port)
+{
+    struct addrinfo hints, *list = NULL;
+    char service[16];
+    memset(&hints, 0, sizeof(hints));
+    hints.ai_family = AF_UNSPEC;
+    hints.ai_socktype = SOCK_STREAM;
+    snprintf(service, sizeof(service), "%u", port);
+    if (!host || getaddrinfo(host, service, &hints, &list) != 0)
+    {
+        return FALSE;
+    }
+    BOOL reachable = FALSE;
+    for (struct addrinfo *ai = list; ai && !reachable; ai = ai->ai_next)
+    {
+        int s = socket(ai->ai_family, ai->ai_socktype | SOCK_CLOEXEC, ai->ai_protocol);
+        if (s < 0)
+        {
+            continue;
+        }
+        fcntl(s, F_SETFL, fcntl(s, F_GETFL) | O_NONBLOCK);
+        if (connect(s, ai->ai_addr, ai->ai_addrlen) == 0)
+        {
+            reachable = TRUE;
+        }
+        else if (errno == EINPROGRESS)
+        {
+            struct pollfd fd = { s, POLLOUT, 0 };
+            int error = 0;
+            socklen_t length = sizeof(error);
+            if (poll(&fd, 1, 3000) == 1 && getsockopt(s, SOL_SOCKET, SO_ERROR, &error, &length) == 0 &&
+                error == 0)
+            {
+                reachable = TRUE;
+            }
+        }
+        close(s);
+    }
+    freeaddrinfo(list);
+    return reachable;
+}
+
+/* FreeRDP 2 reports a refused connection (its TCP connect does not notice the refusal) and a
+   server that drops the connection during NLA alike, as a transport failure. These are told apart
+   here from the negotiated protocol: a connect that negotiated NLA (PROTOCOL_HYBRID) and then
+   failed before it was established was refused by the server's authentication; one that never
+   negotiated anything, to a host and port that take no TCP connection, failed to connect. Servers
+   that report why they refuse the logon (Windows) already leave a precise code
+   (FREERDP_ERROR_CONNECT_LOGON_FAILURE, ..._WRONG_PASSWORD, ...), which stays. */
+static void refine_connect_error(nrdpContext *c)
+{
+    rdpContext *context = &c->context;
+    rdpSettings *settings = context->settings;
+    UINT32 error = freerdp_get_last_error(context);
+    if (error != FREERDP_ERROR_SUCCESS && error != FREERDP_ERROR_CONNECT_TRANSPORT_FAILED &&
+        error != FREERDP_ERROR_CONNECT_UNDEFINED && error != FREERDP_ERROR_TLS_CONNECT_FAILED)
+    {
+        return;
+    }
+    UINT32 selected = freerdp_settings_get_uint32(settings, FreeRDP_SelectedProtocol);
+    if (selected & (PROTOCOL_HYBRID | PROTOCOL_HYBRID_EX))
+    {
+        freerdp_set_last_error(context, FREERDP_ERROR_AUTHENTICATION_FAILED);
+    }
+    else if (selected == 0 &&
+             !freerdp_settings_get_bool(settings, FreeRDP_GatewayEnabled) &&
+             !tcp_reachable(freerdp_settings_get_string(settings, FreeRDP_ServerHostname),
+                            freerdp_settings_get_uint32(settings, FreeRDP_ServerPort)))
+    {
+        freerdp_set_last_error(context, FREERDP_ERROR_CONNECT_FAILED);
+    }
+    else if (error == FREERDP_ERROR_SUCCESS)
+    {
+        freerdp_set_last_error(context, FREERDP_ERROR_CONNECT_UNDEFINED);
+    }
+}
+
 /* ---- exported API ------------------------------------------------------------------------ */
 
 static pthread_once_t addin_once = PTHREAD_ONCE_INIT;
@@ -759,53 +909,78 @@ EXPORT void *nrdp_create_instance(void)
     nrdpContext *c = (nrdpContext *) instance->context;
     pthread_mutex_init(&c->clipboard_lock, NULL);
     c->codec_level = 8;
+    c->refs = 1; /* the registry's reference, dropped by nrdp_free_instance */
     rdpSettings *settings = instance->settings;
     freerdp_settings_set_bool(settings, FreeRDP_SoftwareGdi, TRUE);
     freerdp_settings_set_uint32(settings, FreeRDP_ServerPort, 3389);
+    pthread_mutex_lock(&registry_lock);
+    c->next = registry;
+    registry = c;
+    pthread_mutex_unlock(&registry_lock);
     return instance;
 }
 
+static void destroy_instance(freerdp *instance)
+{
+    nrdpContext *c = (nrdpContext *) instance->context;
+    if (c->connected)
+    {
+        freerdp_disconnect(instance);
+    }
+    if (c->null_cursor_id)
+    {
+        release_cursor(c, c->null_cursor_id, c->null_cursor_data);
+        c->null_cursor_id = 0;
+    }
+    free(c->local_text);
+    pthread_mutex_destroy(&c->clipboard_lock);
+    freerdp_context_free(instance);
+    freerdp_free(instance);
+}
+
+/* Releases the instance (disconnecting it if needed); the pointer is invalid afterwards. */
 EXPORT void nrdp_free_instance(void *handle)
 {
-    freerdp *instance = handle;
-    nrdpContext *c = get_context(instance);
-    if (!instance)
+    ACQUIRE(handle);
+    if (!c)
     {
         return;
     }
-    if (c)
+    BOOL drop = FALSE;
+    pthread_mutex_lock(&registry_lock);
+    if (!c->released)
     {
-        if (c->connected)
-        {
-            freerdp_disconnect(instance);
-        }
-        if (c->null_cursor_id)
-        {
-            release_cursor(c, c->null_cursor_id, c->null_cursor_data);
-            c->null_cursor_id = 0;
-        }
-        free(c->local_text);
-        pthread_mutex_destroy(&c->clipboard_lock);
+        c->released = TRUE;
+        drop = TRUE;
     }
-    freerdp_context_free(instance);
-    freerdp_free(instance);
+    pthread_mutex_unlock(&registry_lock);
+    if (drop)
+    {
+        release(c); /* the registry's reference; ACQUIRE's is dropped on return */
+    }
 }
 
 EXPORT int nrdp_connect(void *handle)
 {
     freerdp *instance = handle;
-    nrdpContext *c = get_context(instance);
+    ACQUIRE(instance);
     if (!c)
     {
         return 0;
     }
-    return freerdp_connect(instance) ? 1 : 0;
+    freerdp_settings_set_uint32(instance->settings, FreeRDP_SelectedProtocol, 0);
+    if (freerdp_connect(instance))
+    {
+        return 1;
+    }
+    refine_connect_error(c);
+    return 0;
 }
 
 EXPORT int nrdp_disconnect(void *handle)
 {
     freerdp *instance = handle;
-    nrdpContext *c = get_context(instance);
+    ACQUIRE(instance);
     if (!c)
     {
         return 0;
@@ -819,13 +994,13 @@ EXPORT int nrdp_disconnect(void *handle)
 
 EXPORT int nrdp_get_last_error(void *handle)
 {
-    nrdpContext *c = get_context(handle);
+    ACQUIRE(handle);
     return c ? (int) freerdp_get_last_error(&c->context) : 0;
 }
 
 EXPORT int nrdp_wait_for_single_object(void *handle)
 {
-    nrdpContext *c = get_context(handle);
+    ACQUIRE(handle);
     if (!c)
     {
         return -1;
@@ -842,7 +1017,7 @@ EXPORT int nrdp_wait_for_single_object(void *handle)
 EXPORT int nrdp_check_event_handles(void *handle, void *buffer)
 {
     freerdp *instance = handle;
-    nrdpContext *c = get_context(instance);
+    ACQUIRE(instance);
     if (!c || !c->connected)
     {
         return 0;
@@ -876,7 +1051,7 @@ EXPORT int nrdp_check_event_handles(void *handle, void *buffer)
 
 EXPORT void nrdp_set_initial_buffer(void *handle, void *buffer)
 {
-    nrdpContext *c = get_context(handle);
+    ACQUIRE(handle);
     if (c)
     {
         c->buffer = buffer;
@@ -886,7 +1061,7 @@ EXPORT void nrdp_set_initial_buffer(void *handle, void *buffer)
 /* The home folder, and FreeRDP's configuration folder under it (certificates, known hosts). */
 EXPORT void nrdp_set_paths(void *handle, const char *home)
 {
-    nrdpContext *c = get_context(handle);
+    ACQUIRE(handle);
     if (!c || !home || !*home)
     {
         return;
@@ -899,7 +1074,7 @@ EXPORT void nrdp_set_paths(void *handle, const char *home)
 
 EXPORT void nrdp_set_console_mode(void *handle, int console, int restrictedAdmin)
 {
-    nrdpContext *c = get_context(handle);
+    ACQUIRE(handle);
     if (!c)
     {
         return;
@@ -911,7 +1086,7 @@ EXPORT void nrdp_set_console_mode(void *handle, int console, int restrictedAdmin
 
 EXPORT void nrdp_set_smart_sizing(void *handle, int smartSizing)
 {
-    nrdpContext *c = get_context(handle);
+    ACQUIRE(handle);
     if (c)
     {
         freerdp_settings_set_bool(c->context.settings, FreeRDP_SmartSizing, smartSizing != 0);
@@ -921,7 +1096,7 @@ EXPORT void nrdp_set_smart_sizing(void *handle, int smartSizing)
 /* 0 lets FreeRDP detect the local layout. */
 EXPORT void nrdp_set_keyboard_layout(void *handle, int layoutId)
 {
-    nrdpContext *c = get_context(handle);
+    ACQUIRE(handle);
     if (c)
     {
         freerdp_settings_set_uint32(c->context.settings, FreeRDP_KeyboardLayout, (UINT32) layoutId);
@@ -933,7 +1108,7 @@ EXPORT void nrdp_set_performance_flags(void *handle, int disableWallpaper, int a
                                        int disableFullWindowDrag, int disableMenuAnims,
                                        int disableThemes)
 {
-    nrdpContext *c = get_context(handle);
+    ACQUIRE(handle);
     if (!c)
     {
         return;
@@ -951,7 +1126,7 @@ EXPORT void nrdp_set_performance_flags(void *handle, int disableWallpaper, int a
 
 EXPORT void nrdp_set_redirect_clipboard(void *handle, int redirect)
 {
-    nrdpContext *c = get_context(handle);
+    ACQUIRE(handle);
     if (c)
     {
         freerdp_settings_set_bool(c->context.settings, FreeRDP_RedirectClipboard, redirect != 0);
@@ -971,7 +1146,7 @@ static void add_device(nrdpContext *c, const char *kind, const char *name, const
 
 EXPORT void nrdp_set_redirect_smart_cards(void *handle, int redirect)
 {
-    nrdpContext *c = get_context(handle);
+    ACQUIRE(handle);
     if (!c || !redirect)
     {
         return;
@@ -983,7 +1158,7 @@ EXPORT void nrdp_set_redirect_smart_cards(void *handle, int redirect)
 /* The toggle states go to the server once the session is active. */
 EXPORT void nrdp_sync_toggle_keys(void *handle)
 {
-    nrdpContext *c = get_context(handle);
+    ACQUIRE(handle);
     if (c)
     {
         c->sync_toggle_pending = TRUE;
@@ -992,7 +1167,7 @@ EXPORT void nrdp_sync_toggle_keys(void *handle)
 
 EXPORT void nrdp_set_alternate_shell(void *handle, const char *shell)
 {
-    nrdpContext *c = get_context(handle);
+    ACQUIRE(handle);
     if (c)
     {
         freerdp_settings_set_string(c->context.settings, FreeRDP_AlternateShell, shell);
@@ -1001,7 +1176,7 @@ EXPORT void nrdp_set_alternate_shell(void *handle, const char *shell)
 
 EXPORT void nrdp_set_shell_working_directory(void *handle, const char *directory)
 {
-    nrdpContext *c = get_context(handle);
+    ACQUIRE(handle);
     if (c)
     {
         freerdp_settings_set_string(c->context.settings, FreeRDP_ShellWorkingDirectory, directory);
@@ -1011,7 +1186,7 @@ EXPORT void nrdp_set_shell_working_directory(void *handle, const char *directory
 /* FreeRDP's drive channel: path "*" shares every mounted drive, "%" the home folder. */
 EXPORT void nrdp_set_redirect_all_drives(void *handle, int redirect)
 {
-    nrdpContext *c = get_context(handle);
+    ACQUIRE(handle);
     if (!c || !redirect)
     {
         return;
@@ -1022,7 +1197,7 @@ EXPORT void nrdp_set_redirect_all_drives(void *handle, int redirect)
 
 EXPORT void nrdp_set_redirect_home_drive(void *handle, int redirect)
 {
-    nrdpContext *c = get_context(handle);
+    ACQUIRE(handle);
     if (!c || !redirect)
     {
         return;
@@ -1033,7 +1208,7 @@ EXPORT void nrdp_set_redirect_home_drive(void *handle, int redirect)
 
 EXPORT void nrdp_redirect_drive(void *handle, const char *name, const char *path)
 {
-    nrdpContext *c = get_context(handle);
+    ACQUIRE(handle);
     if (!c || !name || !path)
     {
         return;
@@ -1044,7 +1219,7 @@ EXPORT void nrdp_redirect_drive(void *handle, const char *name, const char *path
 
 EXPORT void nrdp_set_load_balance_info(void *handle, const char *info)
 {
-    nrdpContext *c = get_context(handle);
+    ACQUIRE(handle);
     if (!c || !info)
     {
         return;
@@ -1060,7 +1235,7 @@ EXPORT void nrdp_set_connection_info(void *handle, const char *host, const char 
                                      uint32_t height, uint32_t colorDepth, uint32_t port,
                                      int codecLevel)
 {
-    nrdpContext *c = get_context(handle);
+    ACQUIRE(handle);
     if (!c)
     {
         return;
@@ -1100,7 +1275,7 @@ EXPORT void nrdp_set_connection_info(void *handle, const char *host, const char 
 /* Standard RDP security only when neither TLS nor NLA is asked for. */
 EXPORT void nrdp_set_security_info(void *handle, int useTLS, int useNLA)
 {
-    nrdpContext *c = get_context(handle);
+    ACQUIRE(handle);
     if (!c)
     {
         return;
@@ -1117,7 +1292,7 @@ EXPORT void nrdp_set_security_info(void *handle, int useTLS, int useNLA)
 /* Hyper-V console (VMConnect): the VM id goes in the preconnection PDU. */
 EXPORT void nrdp_set_hyperv_info(void *handle, const char *preConnectionBlob)
 {
-    nrdpContext *c = get_context(handle);
+    ACQUIRE(handle);
     if (!c || !preConnectionBlob)
     {
         return;
@@ -1133,7 +1308,7 @@ EXPORT void nrdp_set_gateway_settings(void *handle, const char *hostname, uint32
                                       const char *username, const char *password,
                                       const char *domain, int bypassLocal)
 {
-    nrdpContext *c = get_context(handle);
+    ACQUIRE(handle);
     if (!c || !hostname || !*hostname)
     {
         return;
@@ -1155,19 +1330,19 @@ EXPORT void nrdp_set_gateway_settings(void *handle, const char *hostname, uint32
 
 EXPORT void nrdp_set_on_region_updated(void *handle, region_updated_cb callback)
 {
-    nrdpContext *c = get_context(handle);
+    ACQUIRE(handle);
     if (c) c->on_region_updated = callback;
 }
 
 EXPORT void nrdp_set_on_authenticate(void *handle, authenticate_cb callback)
 {
-    nrdpContext *c = get_context(handle);
+    ACQUIRE(handle);
     if (c) c->on_authenticate = callback;
 }
 
 EXPORT void nrdp_set_on_desktop_size_changed(void *handle, desktop_size_changed_cb callback)
 {
-    nrdpContext *c = get_context(handle);
+    ACQUIRE(handle);
     if (c) c->on_desktop_size_changed = callback;
 }
 
@@ -1175,7 +1350,7 @@ EXPORT void nrdp_set_on_desktop_size_changed(void *handle, desktop_size_changed_
    instead of FreeRDP's known-hosts store. */
 EXPORT void nrdp_set_on_verify_x509_certificate(void *handle, verify_x509_cb callback)
 {
-    nrdpContext *c = get_context(handle);
+    ACQUIRE(handle);
     if (!c)
     {
         return;
@@ -1189,7 +1364,7 @@ EXPORT void nrdp_set_on_cursor_notifications(void *handle, new_cursor_cb newCurs
                                              free_cursor_cb freeCursor, set_cursor_cb setCursor,
                                              default_cursor_cb defaultCursor)
 {
-    nrdpContext *c = get_context(handle);
+    ACQUIRE(handle);
     if (!c)
     {
         return;
@@ -1202,13 +1377,13 @@ EXPORT void nrdp_set_on_cursor_notifications(void *handle, new_cursor_cb newCurs
 
 EXPORT void nrdp_set_on_clipboard_update(void *handle, clipboard_cb callback)
 {
-    nrdpContext *c = get_context(handle);
+    ACQUIRE(handle);
     if (c) c->on_clipboard = callback;
 }
 
 EXPORT void nrdp_set_on_error(void *handle, error_cb callback)
 {
-    nrdpContext *c = get_context(handle);
+    ACQUIRE(handle);
     if (c) c->on_error = callback;
 }
 
@@ -1227,7 +1402,7 @@ EXPORT uint32_t nrdp_get_scancode_from_vk(uint32_t vk, uint32_t keyboardType)
 EXPORT void nrdp_send_scancode(void *handle, int flags, uint32_t scancode)
 {
     freerdp *instance = handle;
-    nrdpContext *c = get_context(instance);
+    ACQUIRE(instance);
     if (!c || !c->connected)
     {
         return;
@@ -1249,7 +1424,7 @@ static void send_unicode_unit(freerdp *instance, UINT16 unit)
 EXPORT void nrdp_send_unicode(void *handle, int unicode)
 {
     freerdp *instance = handle;
-    nrdpContext *c = get_context(instance);
+    ACQUIRE(instance);
     if (!c || !c->connected || unicode <= 0)
     {
         return;
@@ -1278,7 +1453,7 @@ EXPORT void nrdp_send_unicode(void *handle, int unicode)
 EXPORT void nrdp_send_cursor_event(void *handle, int x, int y, int flags)
 {
     freerdp *instance = handle;
-    nrdpContext *c = get_context(instance);
+    ACQUIRE(instance);
     if (!c || !c->connected)
     {
         return;
@@ -1297,7 +1472,7 @@ EXPORT void nrdp_send_cursor_event(void *handle, int x, int y, int flags)
    offered to the server, which fetches it when it pastes. */
 EXPORT void nrdp_send_clipboard(void *handle, const char *text, int length)
 {
-    nrdpContext *c = get_context(handle);
+    ACQUIRE(handle);
     if (!c || !text)
     {
         return;

@@ -14,9 +14,50 @@ namespace Client.Business
     /// </summary>
     public class GtkUIService : IUIService
     {
+        private Gtk.Window waitWindow;
+
+        private uint waitTimer;
+
+        /// <summary>
+        /// Whether the Control key is held down, as the keyboard's modifiers say.
+        /// </summary>
+        public bool ControlPressed
+        {
+            get
+            {
+                var keymap = Gdk.Keymap.GetForDisplay(Gdk.Display.Default);
+                return keymap != null && (keymap.ModifierState & (uint)Gdk.ModifierType.ControlMask) != 0;
+            }
+        }
+
+        public void HideWaitProgress()
+        {
+            if (this.waitTimer != 0)
+            {
+                GLib.Source.Remove(this.waitTimer);
+                this.waitTimer = 0;
+            }
+
+            this.waitWindow?.Destroy();
+            this.waitWindow = null;
+        }
+
         public void ShowAccessDenied(SecurityResult result)
         {
             this.ShowErrorMessage(string.IsNullOrEmpty(result?.Message) ? MsgResources.AccessDenied : result.Message);
+        }
+
+        public bool ShowConfirmationMessage(string message, bool defaultYes, MessageBoxIcon icon)
+        {
+            var type = icon == MessageBoxIcon.Exclamation || icon == MessageBoxIcon.Warning ? MessageType.Warning : MessageType.Question;
+            using (var dialog = new MessageDialog(UIManager.GetCurrentModalWindow(), DialogFlags.Modal | DialogFlags.DestroyWithParent, type, ButtonsType.YesNo, false, "{0}", message))
+            {
+                dialog.Title = ApplicationManager.ApplicationName;
+                dialog.DefaultResponse = defaultYes ? ResponseType.Yes : ResponseType.No;
+                var response = (ResponseType)dialog.Run();
+                dialog.Destroy();
+                return response == ResponseType.Yes;
+            }
         }
 
         public void ShowErrorMessage(string message)
@@ -27,6 +68,129 @@ namespace Client.Business
         public void ShowMessage(string message)
         {
             Show(MessageType.Info, ButtonsType.Ok, message);
+        }
+
+        public string ShowPassPortalTwoFactorLogin(string method)
+        {
+            using (var dialog = new Dialog(UIResources.lblTwoFactorAuthentication, UIManager.GetCurrentModalWindow(), DialogFlags.Modal | DialogFlags.DestroyWithParent, "_Cancel", ResponseType.Cancel, "_OK", ResponseType.Ok))
+            {
+                var code = new Gtk.Entry { ActivatesDefault = true };
+                dialog.ContentArea.Spacing = 6;
+                dialog.ContentArea.PackStart(new Gtk.Label(string.Format(UIResources.lblTwoFactorCodeX, method)) { Xalign = 0 }, false, false, 0);
+                dialog.ContentArea.PackStart(code, false, false, 0);
+                dialog.DefaultResponse = ResponseType.Ok;
+                dialog.ShowAll();
+
+                var result = (ResponseType)dialog.Run() == ResponseType.Ok ? code.Text : null;
+                dialog.Destroy();
+                return result;
+            }
+        }
+
+        public Connection ShowSelectCredentialsFromList(Connection[] connections, string group, bool promptFromPrivateVault, bool isPrivateVaultSearch)
+        {
+            connections = connections ?? new Connection[0];
+            using (var dialog = new Dialog(UIResources.lblSelectCredential, UIManager.GetCurrentModalWindow(), DialogFlags.Modal | DialogFlags.DestroyWithParent, "_Cancel", ResponseType.Cancel, "_OK", ResponseType.Ok))
+            {
+                var store = new ListStore(typeof(string), typeof(int));
+                for (var i = 0; i < connections.Length; i++)
+                {
+                    var folder = connections[i].GroupMain;
+                    store.AppendValues(string.IsNullOrEmpty(folder) ? connections[i].Name : folder + "\\" + connections[i].Name, i);
+                }
+
+                var list = new Gtk.TreeView(store) { HeadersVisible = false };
+                list.AppendColumn(string.Empty, new CellRendererText(), "text", 0);
+                list.RowActivated += (sender, args) => dialog.Respond(ResponseType.Ok);
+                var scroll = new ScrolledWindow { HeightRequest = 300, WidthRequest = 400 };
+                scroll.Add(list);
+                dialog.ContentArea.PackStart(scroll, true, true, 0);
+                dialog.DefaultResponse = ResponseType.Ok;
+                dialog.ShowAll();
+
+                Connection selected = null;
+                if ((ResponseType)dialog.Run() == ResponseType.Ok && list.Selection.GetSelected(out var iter))
+                {
+                    selected = connections[(int)store.GetValue(iter, 1)];
+                }
+
+                dialog.Destroy();
+                return selected;
+            }
+        }
+
+        /// <summary>
+        /// Asks for the new password twice until both agree (empty means no password), or until
+        /// the user cancels.
+        /// </summary>
+        public Daldevel.RemoteDesktopManager.Business.Setup.ISQLiteLoginResult ShowSQLiteChangePassword(bool isNew)
+        {
+            while (true)
+            {
+                var entries = AskPasswords(isNew ? UIResources.lblNewDatabasePassword : UIResources.lblChangeDatabasePassword, UIResources.lblPassword, UIResources.lblConfirmPassword);
+                if (entries == null)
+                {
+                    return new SQLiteLoginResult(true, null);
+                }
+
+                if (entries[0] == entries[1])
+                {
+                    return new SQLiteLoginResult(false, entries[0]);
+                }
+
+                this.ShowValidationMessage(MsgResources.ThePasswordsDoNotMatch);
+            }
+        }
+
+        /// <summary>
+        /// A list of the displays ("1: 1920 x 1080, primary"), the primary one selected first.
+        /// </summary>
+        public int ShowSelectScreenDisplay(Core.DataTable displays)
+        {
+            using (var dialog = new Dialog(UIResources.lblSelectDisplay, UIManager.GetCurrentModalWindow(), DialogFlags.Modal | DialogFlags.DestroyWithParent, "_Cancel", ResponseType.Cancel, "_OK", ResponseType.Ok))
+            {
+                var store = new ListStore(typeof(string), typeof(int));
+                var primary = 0;
+                for (var i = 0; i < displays.Rows.Count; i++)
+                {
+                    var row = displays.Rows[i];
+                    var isPrimary = string.Equals(row["IsPrimary"] as string, bool.TrueString, StringComparison.OrdinalIgnoreCase);
+                    if (isPrimary)
+                    {
+                        primary = i;
+                    }
+
+                    var text = string.Format(UIResources.lblDisplayXWidthYHeightZ, row["DisplayNo"], row["Width"], row["Height"]);
+                    store.AppendValues(isPrimary ? text + ", " + UIResources.lblPrimary : text, i);
+                }
+
+                var list = new Gtk.TreeView(store) { HeadersVisible = false };
+                list.AppendColumn(string.Empty, new CellRendererText(), "text", 0);
+                list.RowActivated += (sender, args) => dialog.Respond(ResponseType.Ok);
+                if (store.IterNthChild(out var first, primary))
+                {
+                    list.Selection.SelectIter(first);
+                }
+
+                dialog.ContentArea.PackStart(list, true, true, 0);
+                dialog.DefaultResponse = ResponseType.Ok;
+                dialog.ShowAll();
+
+                var selected = -1;
+                if ((ResponseType)dialog.Run() == ResponseType.Ok && list.Selection.GetSelected(out var iter))
+                {
+                    selected = (int)store.GetValue(iter, 1);
+                }
+
+                dialog.Destroy();
+                return selected;
+            }
+        }
+
+        public Daldevel.RemoteDesktopManager.Business.Setup.ISQLiteLoginResult ShowSQLiteLogin()
+        {
+            var entries = AskPasswords(UIResources.lblDatabasePassword, UIResources.lblPassword);
+            return entries == null ? new SQLiteLoginResult(true, null) : new SQLiteLoginResult(false, entries[0]);
         }
 
         public void ShowUpdateAvailable(Version version, string versionHistoryUrl)
@@ -45,6 +209,76 @@ namespace Client.Business
         public DialogResult ShowYesNoQuestionMessage(string message)
         {
             return Show(MessageType.Question, ButtonsType.YesNo, message) == ResponseType.Yes ? DialogResult.Yes : DialogResult.No;
+        }
+
+        public void ShowValidationMessage(string message)
+        {
+            Show(MessageType.Warning, ButtonsType.Ok, message);
+        }
+
+        /// <summary>
+        /// Shows a small busy window with the text once delay milliseconds have passed on the
+        /// main loop without HideWaitProgress.
+        /// </summary>
+        public void ShowWaitProgress(string text, int delay)
+        {
+            this.HideWaitProgress();
+            this.waitTimer = GLib.Timeout.Add((uint)Math.Max(0, delay), () =>
+            {
+                this.waitTimer = 0;
+                var bar = new Gtk.ProgressBar { PulseStep = 0.1 };
+                var box = new Gtk.Box(Gtk.Orientation.Vertical, 6) { BorderWidth = 12 };
+                box.PackStart(new Gtk.Label(text), false, false, 0);
+                box.PackStart(bar, false, false, 0);
+                this.waitWindow = new Gtk.Window(Gtk.WindowType.Toplevel) { Decorated = false, Modal = true, TransientFor = UIManager.GetCurrentModalWindow(), WindowPosition = WindowPosition.CenterOnParent };
+                this.waitWindow.Add(box);
+                this.waitWindow.ShowAll();
+                GLib.Timeout.Add(100, () =>
+                {
+                    bar.Pulse();
+                    return this.waitWindow != null;
+                });
+                return false;
+            });
+        }
+
+        public DialogResult ShowYesNoCancelMessage(string message, string yesText, string noText)
+        {
+            using (var dialog = new MessageDialog(UIManager.GetCurrentModalWindow(), DialogFlags.Modal | DialogFlags.DestroyWithParent, MessageType.Question, ButtonsType.None, false, "{0}", message))
+            {
+                dialog.Title = ApplicationManager.ApplicationName;
+                dialog.AddButton(UIResources.lblCancel, ResponseType.Cancel);
+                dialog.AddButton(noText, ResponseType.No);
+                dialog.AddButton(yesText, ResponseType.Yes);
+                var response = (ResponseType)dialog.Run();
+                dialog.Destroy();
+                return response == ResponseType.Yes ? DialogResult.Yes : response == ResponseType.No ? DialogResult.No : DialogResult.Cancel;
+            }
+        }
+
+        /// <summary>
+        /// A dialog of password entries, one per label; their texts, or null when cancelled.
+        /// </summary>
+        private static string[] AskPasswords(string title, params string[] labels)
+        {
+            using (var dialog = new Dialog(title, UIManager.GetCurrentModalWindow(), DialogFlags.Modal | DialogFlags.DestroyWithParent, UIResources.lblCancel, ResponseType.Cancel, "_OK", ResponseType.Ok))
+            {
+                var grid = new Grid { RowSpacing = 6, ColumnSpacing = 6, BorderWidth = 6 };
+                var entries = new Gtk.Entry[labels.Length];
+                for (var i = 0; i < labels.Length; i++)
+                {
+                    entries[i] = new Gtk.Entry { Visibility = false, ActivatesDefault = true, Hexpand = true };
+                    grid.Attach(new Gtk.Label(labels[i]) { Xalign = 0 }, 0, i, 1, 1);
+                    grid.Attach(entries[i], 1, i, 1, 1);
+                }
+
+                dialog.ContentArea.PackStart(grid, true, true, 0);
+                dialog.DefaultResponse = ResponseType.Ok;
+                dialog.ShowAll();
+                var result = (ResponseType)dialog.Run() == ResponseType.Ok ? Array.ConvertAll(entries, e => e.Text) : null;
+                dialog.Destroy();
+                return result;
+            }
         }
 
         private static ResponseType Show(MessageType type, ButtonsType buttons, string message)

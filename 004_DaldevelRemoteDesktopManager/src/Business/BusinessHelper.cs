@@ -30,7 +30,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// <summary>
         /// The port of "host:port", or defaultPort when the host carries none.
         /// </summary>
-        public static int ExtractPort(string host, int defaultPort)
+        public static int ExtractPort(this string host, int defaultPort)
         {
             var index = FindPortSeparator(host);
             if (index < 0)
@@ -42,9 +42,17 @@ namespace Daldevel.RemoteDesktopManager.Business
         }
 
         /// <summary>
+        /// The port of "host:port", or -1 when the host carries none.
+        /// </summary>
+        public static int ExtractPort(this string host)
+        {
+            return ExtractPort(host, -1);
+        }
+
+        /// <summary>
         /// The host without its ":port" part; a host without a port is returned unchanged.
         /// </summary>
-        public static string TrimPort(string host)
+        public static string TrimPort(this string host)
         {
             var index = FindPortSeparator(host);
             return index < 0 ? host : host.Substring(0, index);

@@ -14,7 +14,7 @@ using MsgResources = Daldevel.RemoteDesktopManager.Properties.MsgResources;
 namespace Daldevel.RemoteDesktopManager.Business
 {
 	[Obfuscation]
-	public abstract class DataEntryConnectionTypeDescriptor : BaseConnectionTypeDescriptor, IConnectionTypeDescriptor, ITypeDescriptor
+	public abstract partial class DataEntryConnectionTypeDescriptor : BaseConnectionTypeDescriptor, IConnectionTypeDescriptor, ITypeDescriptor
 	{
 		private readonly List<ConnectionCustomAction> clipboardCustomActionList = new List<ConnectionCustomAction>();
 
@@ -150,7 +150,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 		/// </summary>
 		public virtual String HtmlExportProtectedData(String data, String password)
 		{
-			return string.Format("<span id=\"{0}\" data=\"{1}\"><a class=\"encrypted\" onclick=\"javascript:decryptText('{0}')\">******</a></span>", Guid.NewGuid(), Utils.EncryptionUtils.GibberishAesEncrypt(data, password));
+			return string.Format("<span id=\"{0}\" data=\"{1}\"><a class=\"encrypted\" onclick=\"javascript:decryptText('{0}')\">******</a></span>", Guid.NewGuid(), EncryptionUtils.GibberishAesEncrypt(data, password));
 		}
 
 		public override Boolean IsOfType(Object connectionType, String connectionSubType)

@@ -2,11 +2,13 @@ using System;
 using System.Text;
 using Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
-using Resources = Daldevel.RemoteDesktopManager.Properties.BusinessResources;
 using UIResources = Daldevel.RemoteDesktopManager.Properties.UIResources;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {
+	// Inside the namespace: the namespace Daldevel.Resources would otherwise hide this alias.
+	using Resources = Daldevel.RemoteDesktopManager.Properties.BusinessResources;
+
 	/// <summary>
 	/// Descriptor for the deprecated credential data entry; its password is included in exports
 	/// only when revealing is permitted.

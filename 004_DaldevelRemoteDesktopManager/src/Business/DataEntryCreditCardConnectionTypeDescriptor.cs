@@ -2,11 +2,13 @@ using System;
 using System.Text;
 using Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
-using Resources = Daldevel.RemoteDesktopManager.Properties.BusinessResources;
 using UIResources = Daldevel.RemoteDesktopManager.Properties.UIResources;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {
+	// Inside the namespace: the namespace Daldevel.Resources would otherwise hide this alias.
+	using Resources = Daldevel.RemoteDesktopManager.Properties.BusinessResources;
+
 	/// <summary>
 	/// Descriptor for credit card entries; adds a clipboard action for the card number.
 	/// </summary>

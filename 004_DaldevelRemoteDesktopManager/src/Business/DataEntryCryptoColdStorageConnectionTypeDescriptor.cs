@@ -1,10 +1,12 @@
 using System;
 using Daldevel.RemoteDesktopManager.Managers;
-using Resources = Daldevel.RemoteDesktopManager.Properties.BusinessResources;
 using UIResources = Daldevel.RemoteDesktopManager.Properties.UIResources;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {
+	// Inside the namespace: the namespace Daldevel.Resources would otherwise hide this alias.
+	using Resources = Daldevel.RemoteDesktopManager.Properties.BusinessResources;
+
 	/// <summary>
 	/// Descriptor for cryptocurrency cold storage entries; only adds a clipboard action for the
 	/// public address and keeps the base export behaviour.

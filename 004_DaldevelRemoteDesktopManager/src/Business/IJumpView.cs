@@ -1,7 +1,7 @@
 using System;
 using System.Security;
 
-using Daldevel.RemoteDesktopManager.Business.Properties;
+using Daldevel.RemoteDesktopManager.Properties;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {

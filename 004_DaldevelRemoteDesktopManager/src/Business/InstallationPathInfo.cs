@@ -20,6 +20,21 @@ namespace Daldevel.RemoteDesktopManager.Business
             this.SvgName = svgName;
         }
 
+        /// <summary>
+        /// An application that may also be installed as a 32-bit build (searchX86Folder: looked
+        /// for in the 32-bit program folder too), that the type can do without (isOptional), or
+        /// that is not listed in the preferences (isHidden); launchName is the name the system
+        /// starts it by when no path is known.
+        /// </summary>
+        public InstallationPathInfo(string id, string applicationName, ConnectionType connectionType, string optionName, string defaultPath, string fileName, string description, string category, string webSite, string svgName, bool isOptional, bool searchX86Folder, bool isHidden, string launchName)
+            : this(id, applicationName, connectionType, optionName, defaultPath, fileName, description, category, webSite, svgName)
+        {
+            this.IsOptional = isOptional;
+            this.SearchX86Folder = searchX86Folder;
+            this.IsHidden = isHidden;
+            this.LaunchName = launchName;
+        }
+
         public string ApplicationName { get; }
 
         /// <summary>
@@ -47,9 +62,30 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string ID { get; }
 
         /// <summary>
+        /// Not listed among the applications of the preferences.
+        /// </summary>
+        public bool IsHidden { get; }
+
+        /// <summary>
+        /// The type still opens without the application (e.g. with a built-in client).
+        /// </summary>
+        public bool IsOptional { get; }
+
+        /// <summary>
+        /// The name the system starts the application by when no path is set; empty when it has
+        /// to be found by path.
+        /// </summary>
+        public string LaunchName { get; } = string.Empty;
+
+        /// <summary>
         /// The name of the option that keeps the path the user chose.
         /// </summary>
         public string OptionName { get; }
+
+        /// <summary>
+        /// The application is also looked for in the 32-bit program folder.
+        /// </summary>
+        public bool SearchX86Folder { get; }
 
         public string SvgName { get; }
 

@@ -1,5 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
+using System.Security;
+using System.Xml.Serialization;
+using Daldevel.RemoteDesktopManager.Business.Options;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {
@@ -7,10 +12,34 @@ namespace Daldevel.RemoteDesktopManager.Business
     /// The user's options, kept in the options file.
     /// </summary>
     [Serializable]
-    public class Option
+    public partial class Option
     {
         [DefaultValue(false)]
+        public bool AddAttachmentWithPrompt { get; set; }
+
+        /// <summary>
+        /// Seconds to wait for the agent of a jump session.
+        /// </summary>
+        [DefaultValue(30)]
+        public int AgentConnectionTimeOut { get; set; } = 30;
+
+        [DefaultValue(false)]
+        public bool AllowMultipleConnectionPerSession { get; set; }
+
+        [DefaultValue(false)]
+        public bool ApplicationPasswordEncrypt { get; set; }
+
+        [DefaultValue(false)]
         public bool AutoFocusItemOnTabSelect { get; set; }
+
+        [DefaultValue(false)]
+        public bool AutomaticallyOpenFileLocationAfterSessionRecording { get; set; }
+
+        [DefaultValue(false)]
+        public bool AutoRefreshTodo { get; set; }
+
+        [DefaultValue(false)]
+        public bool CaseSensitiveFilter { get; set; }
 
         [DefaultValue(true)]
         public bool CheckForUpdateAtStartup { get; set; } = true;
@@ -21,14 +50,298 @@ namespace Daldevel.RemoteDesktopManager.Business
         [DefaultValue(DebugLevel.Error)]
         public DebugLevel DebugLevel { get; set; } = DebugLevel.Error;
 
+        /// <summary>
+        /// What opening a credential entry does when the entry itself says Default.
+        /// </summary>
+        [DefaultValue(CredentialEntryAction.Default)]
+        public CredentialEntryAction DefaultCredentialEntryAction { get; set; }
+
+        [DefaultValue(GroupEntryAction.Default)]
+        public GroupEntryAction DefaultGroupEntryAction { get; set; }
+
+        /// <summary>
+        /// Which display of a server with several a VNC/ARD entry shows when the entry says
+        /// Default.
+        /// </summary>
+        [DefaultValue(VNCSelectDisplayMode.Primary)]
+        public VNCSelectDisplayMode DefaultVNCSelectDisplayMode { get; set; } = VNCSelectDisplayMode.Primary;
+
+        [DefaultValue("")]
+        public string DefaultSaveAsDocumentPath { get; set; } = string.Empty;
+
+        public List<string> DeleteOnStartUp { get; set; } = new List<string>();
+
         [DefaultValue(false)]
         public bool DisableAutoUpdate { get; set; }
+
+        [DefaultValue(false)]
+        public bool DisableHttpLinker { get; set; }
+
+        [DefaultValue(false)]
+        public bool DisableHttpLinkerPrivateVault { get; set; }
+
+        [DefaultValue(false)]
+        public bool DisableMultiThreadLoading { get; set; }
+
+        [DefaultValue(false)]
+        public bool DisableOfflineMultiThread { get; set; }
 
         [DefaultValue(false)]
         public bool DisableSmartAutoExpandFilter { get; set; }
 
         [DefaultValue(false)]
+        public bool DisableStackTrace { get; set; }
+
+        [DefaultValue(false)]
+        public bool EnableOfflineReadWriteLocks { get; set; }
+
+        [DefaultValue("")]
+        public string EncryptionInfo { get; set; } = string.Empty;
+
+        [DefaultValue(false)]
+        public bool EnsurePasswordVaultManagerPresent { get; set; }
+
+        [DefaultValue(false)]
+        public bool FilterIgnoreDiacriticalMarks { get; set; }
+
+        /// <summary>
+        /// The graphics codecs of RDP entries whose level is Inherited; Inherited here offers
+        /// them all.
+        /// </summary>
+        [DefaultValue(FreeRDPCodecLevel.Inherited)]
+        public FreeRDPCodecLevel FreeRDPCodecLevel { get; set; }
+
+        [DefaultValue(FilterLocation.Default)]
+        public FilterLocation FilterLocation { get; set; }
+
+        /// <summary>
+        /// The most items the navigation filter lists; 0 for no limit.
+        /// </summary>
+        [DefaultValue(0)]
+        public int FilterMaxItem { get; set; }
+
+        [DefaultValue(NavigationFilterMode.Default)]
+        public NavigationFilterMode FilterMode { get; set; }
+
+        [DefaultValue(DefaultBoolean.Default)]
+        public DefaultBoolean ForceLocalhostWithDynamicPort { get; set; } = DefaultBoolean.Default;
+
+        [DefaultValue(false)]
+        public bool IncludeAddressInFilter { get; set; }
+
+        [DefaultValue(false)]
+        public bool IncludeAlternateHostInFilter { get; set; }
+
+        [DefaultValue(false)]
+        public bool IncludeCellInFilter { get; set; }
+
+        [DefaultValue(false)]
+        public bool IncludeCityInFilter { get; set; }
+
+        [DefaultValue(false)]
+        public bool IncludeCompanyInFilter { get; set; }
+
+        [DefaultValue(false)]
+        public bool IncludeContactNameInFilter { get; set; }
+
+        [DefaultValue(false)]
+        public bool IncludeContactReferenceInFilter { get; set; }
+
+        [DefaultValue(false)]
+        public bool IncludeContactsInFilter { get; set; }
+
+        [DefaultValue(false)]
+        public bool IncludeCountryInFilter { get; set; }
+
+        [DefaultValue(false)]
+        public bool IncludeCredentialsInFilter { get; set; }
+
+        [DefaultValue(false)]
+        public bool IncludeCustomerNumberInFilter { get; set; }
+
+        [DefaultValue(false)]
+        public bool IncludeCustomInFilter { get; set; }
+
+        [DefaultValue(false)]
+        public bool IncludeDataEntryInFilter { get; set; }
+
+        [DefaultValue(false)]
+        public bool IncludeDescriptionInFilter { get; set; }
+
+        [DefaultValue(false)]
+        public bool IncludeDocumentsInFilter { get; set; }
+
+        [DefaultValue(false)]
+        public bool IncludeDomainInFilter { get; set; }
+
+        [DefaultValue(false)]
+        public bool IncludeEmailInFilter { get; set; }
+
+        [DefaultValue(false)]
+        public bool IncludeExpiredEntryInReport { get; set; }
+
+        [DefaultValue(false)]
+        public bool IncludeExpiredPassportInReport { get; set; }
+
+        [DefaultValue(false)]
+        public bool IncludeExpiredSoftwareRenewalInReport { get; set; }
+
+        [DefaultValue(false)]
+        public bool IncludeExpiredWarrantyInReport { get; set; }
+
+        [DefaultValue(false)]
+        public bool IncludeExpiringEntryInReport { get; set; }
+
+        [DefaultValue(false)]
+        public bool IncludeExpiringPassportInReport { get; set; }
+
+        [DefaultValue(false)]
+        public bool IncludeExpiringSoftwareRenewalInReport { get; set; }
+
+        [DefaultValue(false)]
+        public bool IncludeExpiringWarrantyInReport { get; set; }
+
+        [DefaultValue(false)]
+        public bool IncludeFaxInFilter { get; set; }
+
+        [DefaultValue(false)]
+        public bool IncludeGroupContentInFilter { get; set; }
+
+        [DefaultValue(false)]
+        public bool IncludeGroupInFilter { get; set; }
+
+        [DefaultValue(false)]
+        public bool IncludeHostInFilter { get; set; }
+
+        [DefaultValue(false)]
+        public bool IncludeInformationDomainInFilter { get; set; }
+
+        [DefaultValue(false)]
+        public bool IncludeInformationIPInFilter { get; set; }
+
+        [DefaultValue(false)]
+        public bool IncludeInformationNotesInFilter { get; set; }
+
+        [DefaultValue(false)]
+        public bool IncludeInformationSiteInFilter { get; set; }
+
+        [DefaultValue(false)]
+        public bool IncludeKeywordInFilter { get; set; }
+
+        [DefaultValue(false)]
         public bool IncludeOnlyFavoriteOnlyInFilter { get; set; }
+
+        [DefaultValue(false)]
+        public bool IncludePhoneInFilter { get; set; }
+
+        [DefaultValue(false)]
+        public bool IncludeSerialInFilter { get; set; }
+
+        [DefaultValue(false)]
+        public bool IncludeServiceTagInFilter { get; set; }
+
+        [DefaultValue(false)]
+        public bool IncludeSessionsInFilter { get; set; }
+
+        [DefaultValue(false)]
+        public bool IncludeSessionToolsInFilter { get; set; }
+
+        [DefaultValue(false)]
+        public bool IncludeShortcutsInFilter { get; set; }
+
+        [DefaultValue(false)]
+        public bool IncludeStateInFilter { get; set; }
+
+        [DefaultValue(false)]
+        public bool IncludeStatusMessageInReport { get; set; }
+
+        [DefaultValue(false)]
+        public bool IncludeSubConnectionsInFilter { get; set; }
+
+        [DefaultValue(false)]
+        public bool IncludeSyncInFilter { get; set; }
+
+        [DefaultValue(false)]
+        public bool IncludeTypeInFilter { get; set; }
+
+        [DefaultValue(false)]
+        public bool IncludeUrlInFilter { get; set; }
+
+        [DefaultValue(false)]
+        public bool IncludeUserNameInFilter { get; set; }
+
+        [DefaultValue(false)]
+        public bool IncludeVPNInFilter { get; set; }
+
+        [DefaultValue(false)]
+        public bool IncludeWorkPhoneInFilter { get; set; }
+
+        [DefaultValue(false)]
+        public bool IncludeZipCodeInFilter { get; set; }
+
+        public InventoryOption Inventory { get; set; } = new InventoryOption();
+
+        [DefaultValue(LastPassTwoFactorAuthenticationTrustMode.Never)]
+        public LastPassTwoFactorAuthenticationTrustMode LastPassTwoFactorTrustMode { get; set; }
+
+        [DefaultValue(LocalLogRecordType.Default)]
+        public LocalLogRecordType LocalLogRecord { get; set; }
+
+        [DefaultValue(LogConnectionType.Default)]
+        public LogConnectionType LogConnection { get; set; }
+
+        /// <summary>
+        /// How many recently used entries are kept.
+        /// </summary>
+        [DefaultValue(10)]
+        public int MRUMaxItem { get; set; } = 10;
+
+        /// <summary>
+        /// How many recent password patterns are kept.
+        /// </summary>
+        public int MRUPasswordPatternMaxItem => 10;
+
+        [DefaultValue(30)]
+        public int NotificationExpiringPassportDays { get; set; } = 30;
+
+        [DefaultValue(7)]
+        public int NotificationTodoDueDays { get; set; } = 7;
+
+        [DefaultValue(OfflineEngineType.Default)]
+        public OfflineEngineType OfflineEngineType { get; set; }
+
+        /// <summary>
+        /// The password of the offline copy, for this run only: never written to the file.
+        /// </summary>
+        [XmlIgnore]
+        public SecureString OfflinePassword { get; set; }
+
+        [DefaultValue(OfflineSecurity.CleartextPassword)]
+        public OfflineSecurity OfflineSecurity { get; set; }
+
+        public List<PasswordConfiguration> PasswordConfigurationTemplates { get; set; } = new List<PasswordConfiguration>();
+
+        [DefaultValue(PingConnectionMethod.Default)]
+        public PingConnectionMethod PingConnectionMethod { get; set; }
+
+        /// <summary>
+        /// Milliseconds to wait for a ping answer.
+        /// </summary>
+        [DefaultValue(1000)]
+        public int PingTimeout { get; set; } = 1000;
+
+        /// <summary>
+        /// Whether the user is asked to pick another credential when the private vault search of
+        /// an entry finds none.
+        /// </summary>
+        /// <summary>
+        /// The user's own personal credentials, used by the entries set to take them; null until
+        /// the user sets them.
+        /// </summary>
+        public CredentialsConnection MyPersonalCredentials { get; set; }
+
+        [DefaultValue(false)]
+        public bool PromptForCredentialsOnEmptyPrivateVaultSearchResult { get; set; }
 
         /// <summary>
         /// When the program first started for this user.
@@ -42,6 +355,30 @@ namespace Daldevel.RemoteDesktopManager.Business
         public bool LoadSubConnectionInTreeView { get; set; } = true;
 
         /// <summary>
+        /// How many days before an entry's expiration date it is reported as expiring (none below
+        /// 1).
+        /// </summary>
+        [DefaultValue(30)]
+        public int NotificationExpiringDays { get; set; } = 30;
+
+        /// <summary>
+        /// How many days before a software licence's renewal date it is reported as expiring
+        /// (none below 1).
+        /// </summary>
+        [DefaultValue(30)]
+        public int NotificationExpiringSoftwareRenewalDays { get; set; } = 30;
+
+        /// <summary>
+        /// How many days before the end of a hardware warranty it is reported as expiring (none
+        /// below 1).
+        /// </summary>
+        [DefaultValue(30)]
+        public int NotificationExpiringWarrantyDays { get; set; } = 30;
+
+        [DefaultValue(false)]
+        public bool PromptForOfflineAccess { get; set; }
+
+        /// <summary>
         /// The address of the online service.
         /// </summary>
         public string RDMOUrl { get; set; } = System.Configuration.ConfigurationManager.AppSettings["RDMOUrl"] ?? string.Empty;
@@ -52,11 +389,97 @@ namespace Daldevel.RemoteDesktopManager.Business
         [DefaultValue("")]
         public string RegistrationSerial { get; set; } = string.Empty;
 
+        /// <summary>
+        /// The remote management server used when RemoteToolsMode is CustomProxyServer.
+        /// </summary>
+        [DefaultValue("")]
+        public string RemoteToolsCustomProxyServerHost { get; set; } = string.Empty;
+
+        [DefaultValue(0)]
+        public int RemoteToolsCustomProxyServerPort { get; set; }
+
+        /// <summary>
+        /// Where remote commands run from when neither the entry nor its data source says.
+        /// </summary>
+        [DefaultValue(RemoteCommandMode.Local)]
+        public RemoteCommandMode RemoteToolsMode { get; set; } = RemoteCommandMode.Local;
+
+        /// <summary>
+        /// The size of the remote desktop of RDP entries whose size is Default; Default here is
+        /// the size of the session's tab.
+        /// </summary>
+        [DefaultValue(ScreenSize.Default)]
+        public ScreenSize RDPDisplaySize { get; set; }
+
+        [DefaultValue(RDPLogOffMacroType.Command)]
+        public RDPLogOffMacroType RDPLogOffMacroType { get; set; }
+
+        /// <summary>
+        /// How RDP entries whose sizing mode is Inherited fit their tab.
+        /// </summary>
+        [DefaultValue(RDPScreenSizingMode.Fill)]
+        public RDPScreenSizingMode RDPScreenSizingMode { get; set; } = RDPScreenSizingMode.Fill;
+
+        /// <summary>
+        /// Whether RDP entries that inherit the choice type characters as Unicode rather than as
+        /// key scan codes.
+        /// </summary>
+        [DefaultValue(DefaultBoolean.Inherited)]
+        public DefaultBoolean RDPSendInputAsUnicode { get; set; } = DefaultBoolean.Inherited;
+
+        [DefaultValue(true)]
+        public bool RibbonExpanded { get; set; } = true;
+
+        [DefaultValue("")]
+        public string RoboFormDevideId { get; set; } = string.Empty;
+
+        [DefaultValue(SecretServerVersion.Default)]
+        public SecretServerVersion SecretServerVersion { get; set; }
+
+        /// <summary>
+        /// The session tools set up by the user.
+        /// </summary>
+        public List<OptionSessionTool> SessionTools { get; set; } = new List<OptionSessionTool>();
+
+        [DefaultValue(false)]
+        public bool ShowDeprecatedDataSource { get; set; }
+
         [DefaultValue(false)]
         public bool ShowTreeViewGroupLast { get; set; }
 
+        public TerminalOption Terminal { get; set; } = new TerminalOption();
+
         [DefaultValue(false)]
         public bool UseClassicDashboardOverview { get; set; }
+
+        [DefaultValue(false)]
+        public bool UseSecretServerLegacyInterface { get; set; }
+
+        /// <summary>
+        /// The user's own $VARIABLES$, resolved in every entry and global text.
+        /// </summary>
+        public OptionVariable[] VariablesArray { get; set; } = new OptionVariable[0];
+
+        [DefaultValue(false)]
+        public bool WakeOnLanAutoCloseMessage { get; set; }
+
+        [DefaultValue(5)]
+        public int WakeOnLanAutoCloseMessageSeconds { get; set; } = 5;
+
+        /// <summary>
+        /// The session tool with this ID; null when there is none.
+        /// </summary>
+        public OptionSessionTool FindSessionTool(string id)
+        {
+            return this.SessionTools?.FirstOrDefault(t => string.Equals(t.ID, id, StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>
+        /// Whether a database data source may be used before its database is upgraded to this
+        /// program's version.
+        /// </summary>
+        [DefaultValue(false)]
+        public bool AllowNonUpgradedDataSource { get; set; }
 
         /// <summary>
         /// Whether log lines of this level are written: errors, warnings and information always,
@@ -72,6 +495,26 @@ namespace Daldevel.RemoteDesktopManager.Business
                     return true;
                 default:
                     return this.DebugLevel == level || this.DebugLevel == DebugLevel.Verbose;
+            }
+        }
+
+        /// <summary>
+        /// Whether profiler lines of this level are written: all of them at the verbose debug
+        /// level, the lighter ones (Low, Local) at the debug level, the data ones at the data
+        /// level; none otherwise.
+        /// </summary>
+        public bool IsProfilerLevel(ProfilerLevel level)
+        {
+            switch (this.DebugLevel)
+            {
+                case DebugLevel.Verbose:
+                    return true;
+                case DebugLevel.Debug:
+                    return level == ProfilerLevel.Low || level == ProfilerLevel.Local;
+                case DebugLevel.Data:
+                    return level == ProfilerLevel.Data;
+                default:
+                    return false;
             }
         }
     }

@@ -5,7 +5,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using System;
 using System.Windows.Forms;
 using Daldevel.Drawing;
-using daldevel.remotedesktopmanager;
+using Daldevel.RemoteDesktopManager;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {

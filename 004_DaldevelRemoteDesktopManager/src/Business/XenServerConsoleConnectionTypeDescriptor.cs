@@ -3,7 +3,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using System.Windows.Forms;
 using Daldevel.Drawing;
-using daldevel.remotedesktopmanager;
+using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Kernel;
 
 namespace Daldevel.RemoteDesktopManager.Business

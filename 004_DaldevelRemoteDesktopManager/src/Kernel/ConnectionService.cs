@@ -9,7 +9,7 @@ namespace Daldevel.RemoteDesktopManager.Kernel
     /// <summary>
     /// The entries of the current data source: loaded once, cached, found by group and saved.
     /// </summary>
-    public static class ConnectionService
+    public static partial class ConnectionService
     {
         private static readonly Dictionary<string, Connection> virtualGroups = new Dictionary<string, Connection>(StringComparer.OrdinalIgnoreCase);
 
@@ -17,9 +17,88 @@ namespace Daldevel.RemoteDesktopManager.Kernel
 
         public static Connection[] Connections => connections;
 
+        /// <summary>
+        /// The entries as last loaded from the data source (RefreshConnections), without asking
+        /// it again.
+        /// </summary>
+        public static Connection[] ConnectionsCache => connections;
+
         public static IConnectionDataSource DataSource => DataSourceService.DataSource;
 
+        /// <summary>
+        /// The settings of the current data source.
+        /// </summary>
+        public static DataSourceSettings DataSourceSettings => DataSourceService.DataSourceSettings;
+
         public static bool IsReady => DataSource != null;
+
+        /// <summary>
+        /// A new entry of the type. With createInstance it starts as a new entry of that type
+        /// does (with the type's default host); without, it is bare (e.g. a credential made only
+        /// to resolve a link).
+        /// </summary>
+        public static Connection CreateConnectionInstance(ConnectionType connectionType, bool createInstance = true)
+        {
+            var connection = new Connection { ConnectionType = connectionType };
+            if (createInstance)
+            {
+                var descriptor = ConnectionTypeService.Find(connectionType);
+                if (!string.IsNullOrEmpty(descriptor?.DefaultHost))
+                {
+                    connection.Host = descriptor.DefaultHost;
+                }
+            }
+
+            return connection;
+        }
+
+        /// <summary>
+        /// The domain the entry signs in with, as its type keeps it; resolving is handed to the
+        /// type descriptor (see ConnectionTypeManager.GetHostPassword).
+        /// </summary>
+        public static string ExtractDomain(Connection connection, bool resolving)
+        {
+            return connection == null ? string.Empty : ConnectionTypeService.GetHostDomain(connection, resolving);
+        }
+
+        /// <summary>
+        /// The password the entry signs in with, as its type keeps it; resolving is handed to the
+        /// type descriptor.
+        /// </summary>
+        public static string ExtractPassword(Connection connection, bool resolving)
+        {
+            return connection == null ? string.Empty : ConnectionTypeService.GetHostPassword(connection, resolving);
+        }
+
+        /// <summary>
+        /// The user name the entry signs in with, as its type keeps it.
+        /// </summary>
+        public static string ExtractUserName(Connection connection, bool resolving)
+        {
+            return connection == null ? string.Empty : ConnectionTypeService.GetHostUserName(connection, resolving);
+        }
+
+        /// <summary>
+        /// The entry above this one (see FindParent).
+        /// </summary>
+        public static Connection FindConnectionParent(Connection connection)
+        {
+            return FindParent(connection);
+        }
+
+        /// <summary>
+        /// The entries in the folder or in the folders below it; every entry for an empty folder.
+        /// </summary>
+        public static Connection[] FindConnectionsInGroup(string groupName)
+        {
+            if (string.IsNullOrEmpty(groupName))
+            {
+                return connections.ToArray();
+            }
+
+            return connections.Where(c => string.Equals(c.GroupMain, groupName, StringComparison.OrdinalIgnoreCase)
+                || c.GroupMain.StartsWith(groupName + "\\", StringComparison.OrdinalIgnoreCase)).ToArray();
+        }
 
         /// <summary>
         /// A group entry that stands for a folder that has no entry of its own.
@@ -36,6 +115,20 @@ namespace Daldevel.RemoteDesktopManager.Kernel
             };
         }
 
+        /// <summary>
+        /// The entry of the current data source with this ID; null for an empty, malformed or
+        /// unknown ID.
+        /// </summary>
+        public static Connection FindConnection(string connectionId)
+        {
+            if (string.IsNullOrEmpty(connectionId) || !Guid.TryParse(connectionId, out var id))
+            {
+                return null;
+            }
+
+            return connections.FirstOrDefault(c => c.ID == id);
+        }
+
         public static Connection FindConnectionGroup(string groupName, bool allowNull = true)
         {
             var group = connections.FirstOrDefault(c => c.ConnectionType == ConnectionType.Container && string.Equals(c.GroupMain, groupName, StringComparison.OrdinalIgnoreCase));
@@ -45,6 +138,31 @@ namespace Daldevel.RemoteDesktopManager.Kernel
             }
 
             return GetVirtualGroupConnection(groupName);
+        }
+
+        /// <summary>
+        /// The entry above this one: the entry a sub-entry belongs to, else the folder entry that
+        /// holds it; null at the root, or when its folder has no entry of its own.
+        /// </summary>
+        public static Connection FindParent(Connection connection)
+        {
+            if (connection == null)
+            {
+                return null;
+            }
+
+            if (connection.Parent != null)
+            {
+                return connection.Parent;
+            }
+
+            var folder = IsFolder(connection) ? connection.ParentGroupName : connection.GroupMain;
+            if (string.IsNullOrEmpty(folder))
+            {
+                return null;
+            }
+
+            return connections.FirstOrDefault(c => c != connection && IsFolder(c) && string.Equals(c.GroupMain, folder, StringComparison.OrdinalIgnoreCase));
         }
 
         /// <summary>
@@ -103,6 +221,53 @@ namespace Daldevel.RemoteDesktopManager.Kernel
             }
 
             return true;
+        }
+
+        private static bool IsFolder(Connection connection)
+        {
+            return connection.ConnectionType == ConnectionType.Group || connection.ConnectionType == ConnectionType.Container;
+        }
+
+        public static int ContactCount => CountOf(ConnectionType.Contact);
+
+        public static int CredentialCount => CountOf(ConnectionType.Credential);
+
+        public static int DataEntryCount => CountOf(ConnectionType.DataEntry);
+
+        public static int DocumentCount => CountOf(ConnectionType.Document);
+
+        /// <summary>
+        /// The folder entries.
+        /// </summary>
+        public static int GroupCount => connections.Count(c => c.ConnectionType == ConnectionType.Group || c.ConnectionType == ConnectionType.Container);
+
+        /// <summary>
+        /// The entries and their sub-entries.
+        /// </summary>
+        public static int ItemCount => connections.Length + SubConnectionCount;
+
+        /// <summary>
+        /// The entries that open a session: all but folders, roots, data entries, credentials,
+        /// documents, contacts and session tools.
+        /// </summary>
+        public static int SessionCount => connections.Count(c => !NonSessionTypes.Contains(c.ConnectionType));
+
+        public static int SessionScriptToolCount => CountOf(ConnectionType.SessionTool);
+
+        /// <summary>
+        /// The entries held inside other entries.
+        /// </summary>
+        public static int SubConnectionCount => connections.Sum(c => c.Children.Count);
+
+        private static readonly HashSet<ConnectionType> NonSessionTypes = new HashSet<ConnectionType>
+        {
+            ConnectionType.Group, ConnectionType.Container, ConnectionType.Root, ConnectionType.ConnectionRoot, ConnectionType.MetaSafeRoot, ConnectionType.RootCredentialGroup,
+            ConnectionType.ProtectedGroup, ConnectionType.DataEntry, ConnectionType.Credential, ConnectionType.Document, ConnectionType.Contact, ConnectionType.SessionTool
+        };
+
+        private static int CountOf(ConnectionType connectionType)
+        {
+            return connections.Count(c => c.ConnectionType == connectionType);
         }
     }
 }

@@ -32,5 +32,16 @@ namespace Daldevel.RemoteDesktopManager.Kernel
 
             throw new InvalidOperationException($"No {typeof(T).Name} is registered.");
         }
+
+        /// <summary>
+        /// The registered implementation, or null when none is (e.g. no user interface runs).
+        /// </summary>
+        public static T TryGet<T>() where T : class, IService
+        {
+            lock (services)
+            {
+                return services.TryGetValue(typeof(T), out var service) ? (T)service : null;
+            }
+        }
     }
 }

@@ -19,6 +19,11 @@ namespace Daldevel.RemoteDesktopManager.Kernel
 
         public static ViewMode ViewMode { get; set; }
 
+        /// <summary>
+        /// Whether the Control key is held down; false while no user interface is registered.
+        /// </summary>
+        public static bool ControlPressed => ServiceLocator.TryGet<IUIService>()?.ControlPressed == true;
+
         private static IUIService Service => ServiceLocator.Get<IUIService>();
 
         public static void ShowAccessDenied(SecurityResult result)
@@ -31,14 +36,108 @@ namespace Daldevel.RemoteDesktopManager.Kernel
             Service.ShowErrorMessage(message);
         }
 
+        /// <summary>
+        /// Hides the busy indication; nothing to do without a user interface.
+        /// </summary>
+        public static void HideWaitProgress()
+        {
+            ServiceLocator.TryGet<IUIService>()?.HideWaitProgress();
+        }
+
+        /// <summary>
+        /// Refreshes what the main window shows of the current data source.
+        /// </summary>
+        public static void RefreshView()
+        {
+            FrmMain?.RefreshView(false);
+        }
+
+        /// <summary>
+        /// An information message (the asterisk icon of the original message boxes).
+        /// </summary>
+        public static void ShowAsteriskMessage(string message)
+        {
+            Service.ShowMessage(message);
+        }
+
+        public static bool ShowConfirmationMessage(string message, bool defaultYes, System.Windows.Forms.MessageBoxIcon icon)
+        {
+            return Service.ShowConfirmationMessage(message, defaultYes, icon);
+        }
+
+        /// <summary>
+        /// Shows the error; with logError it is also written to the log.
+        /// </summary>
+        public static void ShowErrorMessage(string message, bool logError)
+        {
+            if (logError)
+            {
+                Managers.LogManager.LogError(message);
+            }
+
+            Service.ShowErrorMessage(message);
+        }
+
+        public static Business.Setup.ISQLiteLoginResult ShowSQLiteChangePassword(bool isNew = false)
+        {
+            return Service.ShowSQLiteChangePassword(isNew);
+        }
+
+        public static Business.Setup.ISQLiteLoginResult ShowSQLiteLogin()
+        {
+            return Service.ShowSQLiteLogin();
+        }
+
+        public static void ShowValidationMessage(string message)
+        {
+            Service.ShowValidationMessage(message);
+        }
+
+        /// <summary>
+        /// Shows that the program is busy (see IUIService.ShowWaitProgress); nothing is shown
+        /// without a user interface.
+        /// </summary>
+        public static void ShowWaitProgress(string text, int delay)
+        {
+            ServiceLocator.TryGet<IUIService>()?.ShowWaitProgress(text, delay);
+        }
+
+        /// <summary>
+        /// A question with the answers Yes (yesText), No (noText) and Cancel; owner is the
+        /// window it belongs to (the current one when null).
+        /// </summary>
+        public static System.Windows.Forms.DialogResult ShowYesNoCancelMessage(object owner, string message, string yesText, string noText)
+        {
+            return Service.ShowYesNoCancelMessage(message, yesText, noText);
+        }
+
         public static void ShowMessage(string message)
         {
             Service.ShowMessage(message);
         }
 
+        public static string ShowPassPortalTwoFactorLogin(string method)
+        {
+            return Service.ShowPassPortalTwoFactorLogin(method);
+        }
+
+        public static Connection ShowSelectCredentialsFromList(Connection[] connections, string group, bool promptFromPrivateVault, bool isPrivateVaultSearch)
+        {
+            return Service.ShowSelectCredentialsFromList(connections, group, promptFromPrivateVault, isPrivateVaultSearch);
+        }
+
         public static System.Windows.Forms.DialogResult ShowYesNoQuestionMessage(string message)
         {
             return Service.ShowYesNoQuestionMessage(message);
+        }
+
+        /// <summary>
+        /// Lets the user pick one of a remote computer's displays; the index of the row picked,
+        /// or -1.
+        /// </summary>
+        public static int ShowSelectScreenDisplay(Core.DataTable displays)
+        {
+            return Service.ShowSelectScreenDisplay(displays);
         }
 
         public static void ShowUpdateAvailable(System.Version version, string versionHistoryUrl)

@@ -7,7 +7,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
     /// <summary>
     /// The entries of the current data source (see ConnectionService).
     /// </summary>
-    public static class ConnectionManager
+    public static partial class ConnectionManager
     {
         public static Connection[] Connections => ConnectionService.Connections;
 
@@ -33,6 +33,18 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static bool RefreshConnections()
         {
             return ConnectionService.RefreshConnections();
+        }
+
+        public static DataSourceSettings DataSourceSettings => ConnectionService.DataSourceSettings;
+
+        public static Connection CreateConnectionInstance(ConnectionType connectionType)
+        {
+            return ConnectionService.CreateConnectionInstance(connectionType);
+        }
+
+        public static Connection FindConnection(string connectionId)
+        {
+            return ConnectionService.FindConnection(connectionId);
         }
     }
 }

@@ -14,6 +14,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return connection == null ? -1 : (int)connection.ConnectionType;
         }
 
+        /// <summary>
+        /// The large image of the entry: the one of its type.
+        /// </summary>
+        public static IImage GetLargeImage(Connection connection)
+        {
+            return GetLargeImage(GetImageIndex(connection));
+        }
+
         public static IImage GetLargeImage(int index)
         {
             return ImageStore.Get(((ConnectionType)index) + "Large");

@@ -11,12 +11,38 @@ namespace Daldevel.RemoteDesktopManager.Managers
     {
         private static readonly object fileLock = new object();
 
-        public static void LogDebug(string message, DebugLevel level = DebugLevel.Debug)
+        /// <summary>
+        /// Writes the line when the options ask for that debug level; with force, whatever the
+        /// level.
+        /// </summary>
+        public static void LogDebug(string message, DebugLevel level = DebugLevel.Debug, bool force = false)
         {
-            if (OptionManager.Options.IsDebugLevel(level))
+            if (force || OptionManager.Options.IsDebugLevel(level))
             {
                 Write(level.ToString(), message);
             }
+        }
+
+        /// <summary>
+        /// HandleException marks an error that the caller has dealt with (it goes on without
+        /// telling the user).
+        /// </summary>
+        public static void LogDebug(Exception exception, DebugLevel level = DebugLevel.Debug, bool HandleException = false)
+        {
+            LogDebug((HandleException ? "[Handled] " : string.Empty) + exception, level);
+        }
+
+        public static void LogDebug(Exception exception, bool force, bool HandleException)
+        {
+            LogDebug((HandleException ? "[Handled] " : string.Empty) + exception, DebugLevel.Debug, force);
+        }
+
+        /// <summary>
+        /// Writes the error at the debug level only, without passing it to the error handling.
+        /// </summary>
+        public static void LogDebugErrorWithoutErrorHandling(Exception exception)
+        {
+            LogDebug(exception.ToString(), DebugLevel.Debug);
         }
 
         public static void LogError(string message)
@@ -24,9 +50,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
             Write("Error", message);
         }
 
-        public static void LogError(Exception exception)
+        /// <summary>
+        /// Writes the error; true once it is written.
+        /// </summary>
+        public static bool LogError(Exception exception)
         {
             Write("Error", exception.ToString());
+            return true;
         }
 
         public static void LogInfo(string message)
@@ -45,6 +75,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static void LogSilentError(Exception exception, bool isDebug = false)
         {
             LogSilentError(exception.ToString(), isDebug);
+        }
+
+        /// <summary>
+        /// Writes the error that the user is not told about, without passing it to the error
+        /// handling.
+        /// </summary>
+        public static void LogSilentErrorWithoutErrorHandling(Exception exception)
+        {
+            LogSilentError(exception.ToString());
         }
 
         public static void LogToFile(string fileName, string message)

@@ -2,7 +2,7 @@ using Daldevel.RemoteDesktopManager.Kernel;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {
-    public static class OfflineManager
+    public static partial class OfflineManager
     {
         /// <summary>
         /// Whether the current data source works from its offline copy.

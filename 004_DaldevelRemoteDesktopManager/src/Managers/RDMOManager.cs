@@ -29,5 +29,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static void SendRegistrationStandard(string name)
         {
         }
+
+        /// <summary>
+        /// Sends a database's schema to the support of the online service; false while no account
+        /// is signed in, as nothing can be sent then.
+        /// </summary>
+        public static bool SendSchemaMessage(string schema, string body)
+        {
+            return false;
+        }
     }
 }

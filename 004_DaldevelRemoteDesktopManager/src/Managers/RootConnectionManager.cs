@@ -26,5 +26,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     ?? new Connection { ConnectionType = ConnectionType.ConnectionRoot, Name = DEFAULT_ROOT_NAME };
             }
         }
+
+        /// <summary>
+        /// Whether entries may be added at the top of the tree (outside any folder): when entries
+        /// may be added at all.
+        /// </summary>
+        public static bool CanAddInRoot => SecurityManager.AllowAdd;
     }
 }

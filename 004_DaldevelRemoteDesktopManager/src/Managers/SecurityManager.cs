@@ -1,3 +1,4 @@
+using System;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Kernel;
 
@@ -6,8 +7,124 @@ namespace Daldevel.RemoteDesktopManager.Managers
     /// <summary>
     /// What the current user may do with the entries of the current data source.
     /// </summary>
-    public static class SecurityManager
+    public static partial class SecurityManager
     {
+        /// <summary>
+        /// Whether passwords may be typed into other windows as keystrokes (the password
+        /// variables of the commands sent to a session): typing a password shows it, so only
+        /// when the data source allows passwords to be shown.
+        /// </summary>
+        public static bool AllowSendKeyPassword => !RevealPasswordDisabled;
+
+        /// <summary>
+        /// The name the current user is known by: the signed-in account of the system, as the
+        /// data sources of this program have no users of their own.
+        /// </summary>
+        public static string CurrentLoggedUserName => Environment.UserName;
+
+        /// <summary>
+        /// Whether the current user administers the data source: with no users of its own, the
+        /// data source is the local user's, who may see and do everything in it.
+        /// </summary>
+        public static bool IsAdministrator => true;
+
+        /// <summary>
+        /// Whether the current user may add entries; false on a read-only data source.
+        /// </summary>
+        public static bool AllowAdd => !IsDataSourceReadOnly;
+
+        /// <summary>
+        /// Whether entries may be moved by dragging them; false on a read-only data source.
+        /// </summary>
+        public static bool AllowDragAndDrop => !IsDataSourceReadOnly;
+
+        public static bool AllowDelete => !IsDataSourceReadOnly;
+
+        public static bool AllowEdit => !IsDataSourceReadOnly;
+
+        /// <summary>
+        /// Whether the user may work from the data source's offline copy: unless the user's custom
+        /// security removes it.
+        /// </summary>
+        public static bool AllowOfflineMode => CustomSecurity.OfflineMode == OfflineMode.NotSet || (CustomSecurity.OfflineMode & OfflineMode.Offline) == OfflineMode.Offline;
+
+        public static bool CanExport => IsAdministrator;
+
+        public static bool CanImport => IsAdministrator && !IsDataSourceReadOnly;
+
+        public static bool CanViewInformations => true;
+
+        /// <summary>
+        /// The key that the clear-text password column of a database data source is encrypted
+        /// with; empty when the data source keeps no such column.
+        /// </summary>
+        public static string ConnectionUnsafePassword { get; set; } = string.Empty;
+
+        /// <summary>
+        /// The current user's custom security on the current data source; nothing denied and
+        /// nothing limited when the data source has no users.
+        /// </summary>
+        public static Business.Entities.CustomSecurity CustomSecurity { get; set; } = new Business.Entities.CustomSecurity();
+
+        /// <summary>
+        /// The user's account on the system.
+        /// </summary>
+        public static string CurrentWindowsUserName => Environment.UserName;
+
+        /// <summary>
+        /// The ID of the current user's account on the current data source; null when it has no
+        /// users.
+        /// </summary>
+        public static Guid? UserInfoID { get; set; }
+
+        private static bool IsDataSourceReadOnly => DataSourceService.DataSource?.IsReadOnly == true;
+
+        /// <summary>
+        /// Whether the right is denied for entries of the group: an administrator is never
+        /// denied; anyone else is when the group is among the denied ones.
+        /// </summary>
+        public static bool IsDenied(Guid groupInfoID, bool isAdministrator, Guid[] deniedGroups)
+        {
+            if (isAdministrator || deniedGroups == null)
+            {
+                return false;
+            }
+
+            return Array.IndexOf(deniedGroups, groupInfoID) >= 0;
+        }
+
+        /// <summary>
+        /// Whether the current data source forbids showing passwords. The data sources built so
+        /// far (the XML file) have no such setting; BaseConnectionDataSource.DisableRevealPassword
+        /// is to be read here once that class is built.
+        /// </summary>
+        public static bool RevealPasswordDisabled => false;
+
+        /// <summary>
+        /// The ID of the current user in the data source's security; empty when it has none.
+        /// </summary>
+        public static string UserInfoIDValue => string.Empty;
+
+        /// <summary>
+        /// Whether the current user may see the entry's password: never when the data source
+        /// forbids it, else when the user may use the entry (administrators always). Unless
+        /// showMessage is false, a refusal by the data source is told to the user.
+        /// </summary>
+        public static bool AllowRevealPassword(Connection connection, bool showMessage = true)
+        {
+            if (RevealPasswordDisabled)
+            {
+                if (showMessage)
+                {
+                    UIService.ShowMessage(Daldevel.RemoteDesktopManager.Properties.MsgResources.YouDoNotHaveTheRightToViewThePassword);
+                }
+
+                return false;
+            }
+
+            return IsAdministrator || SecurityRoleManager.CanExecute(connection);
+        }
+
         public static SecurityResult CanEdit(Connection connection)
         {
             return new SecurityResult(!DataSourceService.DataSource.IsReadOnly);

@@ -12,6 +12,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public const string ApiKey = nameof(ApiKey);
 
+        public const string AppleKeychain = nameof(AppleKeychain);
+
+        public const string AuthAnvilPasswordServer = nameof(AuthAnvilPasswordServer);
+
         public const string AzureKeyVault = nameof(AzureKeyVault);
 
         public const string Bank = nameof(Bank);
@@ -30,6 +34,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public const string CommandLine = nameof(CommandLine);
 
+        public const string ConnectionString = nameof(ConnectionString);
+
         public const string Contact = nameof(Contact);
 
         public const string ControlUp = nameof(ControlUp);
@@ -39,6 +45,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public const string Credentials = nameof(Credentials);
 
         public const string CreditCard = nameof(CreditCard);
+
+        public const string Dashlane = nameof(Dashlane);
 
         public const string DOD = nameof(DOD);
 
@@ -92,15 +100,41 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public const string InventoryReport = nameof(InventoryReport);
 
+        public const string KeePass = nameof(KeePass);
+
+        public const string Keeper = nameof(Keeper);
+
+        public const string LastPass = nameof(LastPass);
+
         public const string Membership = nameof(Membership);
+
+        public const string OnePassword = nameof(OnePassword);
 
         public const string OpenWeb = nameof(OpenWeb);
 
         public const string Other = nameof(Other);
 
+        public const string OTP = nameof(OTP);
+
         public const string Passport = nameof(Passport);
 
+        public const string PassPortal = nameof(PassPortal);
+
+        public const string PasswordList = nameof(PasswordList);
+
+        public const string PasswordSafe = nameof(PasswordSafe);
+
+        public const string Passwordstate = nameof(Passwordstate);
+
+        public const string PasswordVaultManager = nameof(PasswordVaultManager);
+
+        public const string PleasantPasswordServer = nameof(PleasantPasswordServer);
+
+        public const string PMPro = nameof(PMPro);
+
         public const string PortForward = nameof(PortForward);
+
+        public const string PrivateKey = nameof(PrivateKey);
 
         public const string Putty = nameof(Putty);
 
@@ -118,9 +152,17 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public const string S3 = nameof(S3);
 
+        public const string SecretServer = nameof(SecretServer);
+
         public const string SFtp = nameof(SFtp);
 
         public const string SNMP = nameof(SNMP);
+
+        public const string SOLROTIA = nameof(SOLROTIA);
+
+        public const string SolroTiark = nameof(SolroTiark);
+
+        public const string SolroTiarkAim = nameof(SolroTiarkAim);
 
         public const string SQLite = nameof(SQLite);
 
@@ -148,9 +190,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public const string Sync = nameof(Sync);
 
+        public const string TeamPass = nameof(TeamPass);
+
         public const string TeamViewerConsole = nameof(TeamViewerConsole);
 
         public const string ToolsSettings = nameof(ToolsSettings);
+
+        public const string TrueKey = nameof(TrueKey);
 
         public const string UserInterfaceSettings = nameof(UserInterfaceSettings);
 
@@ -160,10 +206,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public const string WebDav = nameof(WebDav);
 
+        public const string WindowsVault = nameof(WindowsVault);
+
         public const string WindowsVirtualPC = nameof(WindowsVirtualPC);
 
         public const string XWindow = nameof(XWindow);
 
         public const string XenServer = nameof(XenServer);
+
+        public const string ZohoVault = nameof(ZohoVault);
     }
 }

@@ -77,5 +77,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 throw error;
             }
         }
+
+        /// <summary>
+        /// Runs the action on the UI thread after the delay (milliseconds), without waiting for
+        /// it; an error is logged.
+        /// </summary>
+        public static void Push(Action action, int delay)
+        {
+            System.Threading.Tasks.Task.Delay(Math.Max(0, delay)).ContinueWith(t => Invoke(action, true, true));
+        }
     }
 }

@@ -9,7 +9,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
     using Business;
     using Business.Entities;
     using Business.Options;
-    using Utils;
+    using Daldevel.Utils;
 
     /// <summary>
     /// Variable Manager
@@ -1064,7 +1064,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 // With UseCredential the work happens on a copy whose tools are cleared, so the
                 // caller's connection is not changed; the prepared values live only on that copy.
                 connection = connection.Copy();
-                connection.Tools = new ToolConnection();
+                connection.Tools = new ToolsConnection();
                 connection = Kernel.ConnectionService.Prepare(connection, true, false, false, false, true);
                 connection.Tools.PreparedDomain = connection.HostDomain;
                 connection.Tools.PreparedPassword = connection.HostPassword;

@@ -8,6 +8,30 @@ namespace Daldevel.RemoteDesktopManager.Properties
     /// </summary>
     public static class ImageResources
     {
+        /// <summary>
+        /// The SVG markup of a custom-coloured icon: the named icon in the given colour
+        /// ("#rrggbb"; the colour of the text around it when empty).
+        /// </summary>
+        public static string GetCustomSvgRaw(string svgName, string colorCode)
+        {
+            return ImageStore.GetSvgRaw(svgName, colorCode);
+        }
+
+        public static string GetCustomSvgRaw(string svgName, ImagePaletteType palette)
+        {
+            return GetSvgRaw(svgName, palette);
+        }
+
+        /// <summary>
+        /// The SVG markup of the named icon in the palette's colours: the colour of the text
+        /// around it for the context palettes, the icon's own (neutral grey) for
+        /// UseGivenPalette.
+        /// </summary>
+        public static string GetSvgRaw(string svgName, ImagePaletteType palette)
+        {
+            return ImageStore.GetSvgRaw(svgName, palette == ImagePaletteType.UseGivenPalette ? "#808080" : "currentColor");
+        }
+
         public static Image ApplicationLarge => ImageStore.Get(nameof(ApplicationLarge));
 
         public static Image BatchActionAutomaticAutofillWebLarge => ImageStore.Get(nameof(BatchActionAutomaticAutofillWebLarge));
@@ -58,11 +82,13 @@ namespace Daldevel.RemoteDesktopManager.Properties
 
         public static Image DataSourceSQLiteSmall => ImageStore.Get(nameof(DataSourceSQLiteSmall));
 
-        public static Image GetCustomSvgRaw => ImageStore.Get(nameof(GetCustomSvgRaw));
-
-        public static Image GetSvgLargeImage => ImageStore.Get(nameof(GetSvgLargeImage));
-
-        public static Image GetSvgRaw => ImageStore.Get(nameof(GetSvgRaw));
+        /// <summary>
+        /// The named icon at 32 pixels (the icon stored as svgName + "Large").
+        /// </summary>
+        public static Image GetSvgLargeImage(string svgName)
+        {
+            return ImageStore.Get(svgName + "Large");
+        }
 
         public static Image GroupFolderSmall => ImageStore.Get(nameof(GroupFolderSmall));
 

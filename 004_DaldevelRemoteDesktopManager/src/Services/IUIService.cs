@@ -9,12 +9,71 @@ namespace Daldevel.RemoteDesktopManager.Services
     {
         void ShowAccessDenied(SecurityResult result);
 
+        /// <summary>
+        /// Whether the Control key is held down.
+        /// </summary>
+        bool ControlPressed { get; }
+
+        /// <summary>
+        /// Hides what ShowWaitProgress shows.
+        /// </summary>
+        void HideWaitProgress();
+
+        /// <summary>
+        /// Asks the user to confirm; true for Yes. defaultYes makes Yes the default answer.
+        /// </summary>
+        bool ShowConfirmationMessage(string message, bool defaultYes, System.Windows.Forms.MessageBoxIcon icon);
+
         void ShowErrorMessage(string message);
 
         void ShowMessage(string message);
 
+        /// <summary>
+        /// Asks for a new password of a SQLite file, twice; isNew when the file is being made.
+        /// </summary>
+        Daldevel.RemoteDesktopManager.Business.Setup.ISQLiteLoginResult ShowSQLiteChangePassword(bool isNew);
+
+        /// <summary>
+        /// Asks for the password of a SQLite file.
+        /// </summary>
+        Daldevel.RemoteDesktopManager.Business.Setup.ISQLiteLoginResult ShowSQLiteLogin();
+
+        /// <summary>
+        /// Tells the user what is wrong with what they entered.
+        /// </summary>
+        void ShowValidationMessage(string message);
+
+        /// <summary>
+        /// Shows that the program is busy with the text, once the work has lasted delay
+        /// milliseconds, until HideWaitProgress.
+        /// </summary>
+        void ShowWaitProgress(string text, int delay);
+
+        /// <summary>
+        /// A question with three answers: Yes (named yesText), No (named noText) and Cancel.
+        /// </summary>
+        System.Windows.Forms.DialogResult ShowYesNoCancelMessage(string message, string yesText, string noText);
+
+        /// <summary>
+        /// Asks the code of the second sign-in step of a Passportal server, given by the method
+        /// named (e.g. "Sms"); null or empty when the user cancels.
+        /// </summary>
+        string ShowPassPortalTwoFactorLogin(string method);
+
+        /// <summary>
+        /// Lets the user pick the credential an entry uses among the connections (those of the
+        /// group, or of the private vault); null when the user closes the list without a choice.
+        /// </summary>
+        Connection ShowSelectCredentialsFromList(Connection[] connections, string group, bool promptFromPrivateVault, bool isPrivateVaultSearch);
+
         System.Windows.Forms.DialogResult ShowYesNoQuestionMessage(string message);
 
         void ShowUpdateAvailable(System.Version version, string versionHistoryUrl);
+
+        /// <summary>
+        /// Lets the user pick one of a remote computer's displays, listed one per row (columns
+        /// DisplayNo, IsPrimary, Height, Width); the index of the row picked, or -1.
+        /// </summary>
+        int ShowSelectScreenDisplay(Core.DataTable displays);
     }
 }

@@ -16,7 +16,7 @@ using Daldevel.Utils;
 
 namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {
-	public abstract class DatabaseConnectionDataSource : BaseConnectionDataSource, IDatabaseConnectionDataSource, IDatabaseUpdater
+	public abstract partial class DatabaseConnectionDataSource : BaseConnectionDataSource, IDatabaseConnectionDataSource, IDatabaseUpdater
 	{
 		private const string CONNECTIONCACHEID = "ConnectionCacheID";
 
@@ -594,7 +594,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 			return ExecuteScalar<T>(sql, null);
 		}
 
-		public virtual T ExecuteScalar<T>(string sql, IDbDataParameter[] parameters)
+		public virtual T ExecuteScalar<T>(string sql, params IDbDataParameter[] parameters)
 		{
 			using (DebugStopwatchManager.Create(FormatLogSQL(sql), true, ProfilerLevel.Verbose))
 			{

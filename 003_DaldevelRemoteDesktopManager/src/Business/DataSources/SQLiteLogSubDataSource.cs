@@ -767,7 +767,7 @@ WHERE [ID] = ?", pars);
             // OpenMode, SupportClose and IsEmbedded are filled only for this event type.
             IDbDataParameter[] pars = new IDbDataParameter[]
             {
-                this.DataSource.CreateParameter("@ID", info.ResultID),
+                this.DataSource.CreateParameter("@ID", new Guid(info.ResultID)),
                 this.DataSource.CreateParameter("@Username", ToDBString(SecurityManager.CurrentWindowsUserName)),
                 this.DataSource.CreateParameter("@MachineName", ToDBString(Environment.MachineName)),
                 this.DataSource.CreateParameter("@Message", ToDBString(info.Message)),

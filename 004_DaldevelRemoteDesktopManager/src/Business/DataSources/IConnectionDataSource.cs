@@ -15,6 +15,11 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         string Name { get; }
 
+        /// <summary>
+        /// The shared states of the entries (checked out, being edited).
+        /// </summary>
+        StateSubDataSource State { get; }
+
         bool DeleteConnection(Connection connection);
 
         Connection[] GetConnections();

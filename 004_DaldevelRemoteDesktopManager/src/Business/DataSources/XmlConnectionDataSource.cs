@@ -30,6 +30,11 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         public string Name { get; set; }
 
+        /// <summary>
+        /// An XML file is not shared with other users: it keeps no states.
+        /// </summary>
+        public StateSubDataSource State { get; } = new StateSubDataSource();
+
         public bool DeleteConnection(Connection connection)
         {
             var connections = this.GetConnections().ToList();

@@ -25,5 +25,24 @@ namespace Daldevel.Images
                 return image;
             }
         }
+
+        /// <summary>
+        /// The SVG markup of the named icon, drawn in the given colour (any CSS colour;
+        /// "currentColor" takes the colour of the text around it). As for the bitmaps, the art
+        /// is not shipped: every name gives the same plain rounded square outline, titled with
+        /// the name. An empty name gives an empty text.
+        /// </summary>
+        public static string GetSvgRaw(string name, string color)
+        {
+            if (string.IsNullOrEmpty(name))
+            {
+                return string.Empty;
+            }
+
+            string title = Daldevel.Utils.HtmlUtils.HtmlEncode(name);
+            string stroke = string.IsNullOrEmpty(color) ? "currentColor" : Daldevel.Utils.HtmlUtils.HtmlEncode(color);
+            return $"<svg xmlns=\"http://www.w3.org/2000/svg\" viewBox=\"0 0 32 32\" data-name=\"{title}\"><title>{title}</title>" +
+                   $"<rect x=\"4\" y=\"4\" width=\"24\" height=\"24\" rx=\"5\" fill=\"none\" stroke=\"{stroke}\" stroke-width=\"2\"/></svg>";
+        }
     }
 }

@@ -12,5 +12,13 @@ namespace Daldevel.Utils
                 action(item);
             }
         }
+
+        /// <summary>
+        /// An array that holds just the item.
+        /// </summary>
+        public static T[] ToSingleArray<T>(this T item)
+        {
+            return new[] { item };
+        }
     }
 }

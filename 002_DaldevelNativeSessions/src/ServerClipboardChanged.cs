@@ -1,0 +1,7 @@
+namespace Daldevel.NativeSessions
+{
+    /// <summary>
+    /// The remote computer's clipboard now holds the text.
+    /// </summary>
+    public delegate void ServerClipboardChanged(string text);
+}

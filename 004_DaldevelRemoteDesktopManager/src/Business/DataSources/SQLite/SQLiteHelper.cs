@@ -1,0 +1,88 @@
+using System.IO;
+using System.Security;
+using Daldevel.Utils;
+using Mono.Data.Sqlite;
+
+namespace Daldevel.RemoteDesktopManager.Business.DataSources.SQLite
+{
+    /// <summary>
+    /// Work on a SQLite file given by its connection string, outside of a data source.
+    /// </summary>
+    public static class SQLiteHelper
+    {
+        /// <summary>
+        /// Sets the file's new password (empty removes it); false when the change failed, which
+        /// is logged.
+        /// </summary>
+        public static bool ChangePassword(string connectionString, SecureString newPassword)
+        {
+            try
+            {
+                using (var connection = new SqliteConnection(connectionString))
+                {
+                    connection.Open();
+                    connection.ChangePassword(newPassword.FromSecureString());
+                    return true;
+                }
+            }
+            catch (System.Exception ex)
+            {
+                Managers.LogManager.LogError(ex);
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Whether the file named by the connection string already holds a data source database.
+        /// </summary>
+        public static bool DatabaseExists(string database, string connectionString)
+        {
+            var fileName = new SqliteConnectionStringBuilder(connectionString).DataSource;
+            if (string.IsNullOrEmpty(fileName) || !File.Exists(fileName) || new FileInfo(fileName).Length == 0)
+            {
+                return false;
+            }
+
+            using (var connection = new SqliteConnection(connectionString))
+            {
+                connection.Open();
+                using (var command = connection.CreateCommand())
+                {
+                    command.CommandText = "SELECT COUNT(*) FROM sqlite_master WHERE type = 'table' AND name = 'DatabaseInfo'";
+                    return System.Convert.ToInt32(command.ExecuteScalar()) > 0;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Runs a script (several statements) on the file.
+        /// </summary>
+        public static int ExecuteNonQuery(string connectionString, string script)
+        {
+            using (var connection = new SqliteConnection(connectionString))
+            {
+                connection.Open();
+                using (var command = connection.CreateCommand())
+                {
+                    command.CommandText = script;
+                    return command.ExecuteNonQuery();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Protects a new, empty file with the password of the connection string.
+        /// </summary>
+        public static void SetPassword(string connectionString)
+        {
+            var builder = new SqliteConnectionStringBuilder(connectionString);
+            var password = builder.Password;
+            builder.Password = null;
+            using (var connection = new SqliteConnection(builder.ConnectionString))
+            {
+                connection.Open();
+                connection.ChangePassword(password);
+            }
+        }
+    }
+}

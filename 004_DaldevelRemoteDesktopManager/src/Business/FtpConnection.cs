@@ -1,0 +1,95 @@
+using System;
+
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    /// <summary>
+    /// The FTP section of an entry (FTP, SFTP, SCP), also the server settings of an FTP data
+    /// source: host, port, credentials, the SSH tunnel the built-in client may go through and its
+    /// private key.
+    /// </summary>
+    [Serializable]
+    public class FtpConnection
+    {
+        /// <summary>
+        /// Signs in anonymously: the entry then reports no user name or password.
+        /// </summary>
+        public bool Anonymous { get; set; }
+
+        /// <summary>
+        /// The external program used in the application sub mode.
+        /// </summary>
+        public FtpApplication Application { get; set; }
+
+        /// <summary>
+        /// Whether the server's command replies are written to LogPath.
+        /// </summary>
+        public bool CommandReplyLogEnabled { get; set; }
+
+        public string FtpSshHost { get; set; }
+
+        public string FtpSshPassword { get; set; }
+
+        public int FtpSshPort { get; set; }
+
+        public string FtpSshUserName { get; set; }
+
+        public string Host { get; set; }
+
+        public string LogPath { get; set; }
+
+        public string Password { get; set; }
+
+        public int Port { get; set; }
+
+        public string PrivateKeyData { get; set; }
+
+        public string PrivateKeyFileName { get; set; }
+
+        public string PrivateKeyPassPhrase { get; set; }
+
+        public bool PrivateKeyPromptForPassPhrase { get; set; }
+
+        public PrivateKeyType PrivateKeyType { get; set; }
+
+        /// <summary>
+        /// A session saved in the external program; when set, it is opened instead of the host.
+        /// </summary>
+        public string SessionName { get; set; }
+
+        /// <summary>
+        /// Whether the built-in client reaches the server through an SSH tunnel (FtpSsh*).
+        /// </summary>
+        public bool UseFtpOverSsh { get; set; }
+
+        public string UserName { get; set; }
+
+        public FtpConnection Clone()
+        {
+            return (FtpConnection)this.MemberwiseClone();
+        }
+
+        /// <summary>
+        /// Takes the key settings; null clears them.
+        /// </summary>
+        public void SetPrivateKey(DataPrivateKey privateKey)
+        {
+            this.PrivateKeyType = privateKey?.PrivateKeyType ?? default(PrivateKeyType);
+            this.PrivateKeyData = privateKey?.PrivateKeyData;
+            this.PrivateKeyFileName = privateKey?.PrivateKeyFileName;
+            this.PrivateKeyPassPhrase = privateKey?.PrivateKeyPassPhrase;
+            this.PrivateKeyPromptForPassPhrase = privateKey?.PrivateKeyPromptForPassPhrase ?? false;
+        }
+
+        public DataPrivateKey ToPrivateKey()
+        {
+            return new DataPrivateKey
+            {
+                PrivateKeyType = this.PrivateKeyType,
+                PrivateKeyData = this.PrivateKeyData,
+                PrivateKeyFileName = this.PrivateKeyFileName,
+                PrivateKeyPassPhrase = this.PrivateKeyPassPhrase,
+                PrivateKeyPromptForPassPhrase = this.PrivateKeyPromptForPassPhrase
+            };
+        }
+    }
+}

@@ -1,0 +1,20 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    /// <summary>
+    /// The answer of a Passportal server to a list of folders.
+    /// </summary>
+    public class PassPortalFoldersResult
+    {
+        public PassPortalFolder[] Folders { get; set; }
+
+        /// <summary>
+        /// The error the server gave when Response is false.
+        /// </summary>
+        public string Message { get; set; }
+
+        /// <summary>
+        /// Whether the server did what was asked; the other values are set only then.
+        /// </summary>
+        public bool Response { get; set; }
+    }
+}

@@ -1,0 +1,19 @@
+using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Properties;
+
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    /// <summary>
+    /// A list of accounts kept in the credential entry; the account an entry uses is picked
+    /// from it at connect time.
+    /// </summary>
+    public class PasswordListResolverConnectionTypeDescriptor : CredentialResolverConnectionTypeDescriptor
+    {
+        public override CredentialCategory Category => CredentialCategory.Dynamic;
+
+        public PasswordListResolverConnectionTypeDescriptor()
+            : base(BusinessResources.CredentialResolverConnectionType_PasswordList, CredentialResolverConnectionType.PasswordList, SvgNames.PasswordList)
+        {
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Properties;
+
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    /// <summary>
+    /// A password of a Passwordstate server, picked by password list.
+    /// </summary>
+    public class PasswordstateCredentialResolverConnectionTypeDescriptor : CredentialResolverConnectionTypeDescriptor
+    {
+        public override CredentialCategory Category => CredentialCategory.PasswordManagers;
+
+        public PasswordstateCredentialResolverConnectionTypeDescriptor()
+            : base(BusinessResources.CredentialResolverConnectionType_Passwordstate, CredentialResolverConnectionType.Passwordstate, SvgNames.Passwordstate)
+        {
+        }
+    }
+}

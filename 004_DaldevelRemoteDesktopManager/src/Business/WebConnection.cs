@@ -1,0 +1,57 @@
+using System;
+using System.Linq;
+
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    /// <summary>
+    /// The section of a web entry: the credentials the page signs in with, whether the address is
+    /// always opened over HTTPS, and the other addresses that stand for the same site. The address
+    /// itself is Connection.WebBrowserUrl.
+    /// </summary>
+    [Serializable]
+    public class WebConnection
+    {
+        public string Domain { get; set; }
+
+        public EquivalentUrlItem[] EquivalentUrlItems { get; set; } = new EquivalentUrlItem[0];
+
+        /// <summary>
+        /// A host written to the entry becomes an https:// address, and an http:// address is
+        /// changed to https://.
+        /// </summary>
+        public bool ForceHttps { get; set; }
+
+        /// <summary>
+        /// The kind of one-time code the site asks for, when the entry keeps its own key.
+        /// </summary>
+        public OTPCodeSize OTPCodeSize { get; set; } = OTPCodeSize.Six;
+
+        /// <summary>
+        /// The OTP credential entry whose codes the site signs in with; it wins over OTPKey.
+        /// </summary>
+        public string OTPCredentialId { get; set; }
+
+        public OTPHashAlgorithm OTPHashAlgorithm { get; set; }
+
+        /// <summary>
+        /// The base 32 secret key the entry computes the site's one-time codes from.
+        /// </summary>
+        public string OTPKey { get; set; }
+
+        /// <summary>
+        /// Seconds each one-time code is valid.
+        /// </summary>
+        public int OTPTimeStep { get; set; } = 30;
+
+        public string Password { get; set; }
+
+        public string UserName { get; set; }
+
+        public WebConnection Clone()
+        {
+            var clone = (WebConnection)this.MemberwiseClone();
+            clone.EquivalentUrlItems = this.EquivalentUrlItems?.Select(item => item?.Clone()).ToArray();
+            return clone;
+        }
+    }
+}

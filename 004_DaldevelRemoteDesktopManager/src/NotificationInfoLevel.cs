@@ -1,0 +1,11 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    /// <summary>
+    /// How urgent a notification is: expiring soon is Medium, already expired is High.
+    /// </summary>
+    public enum NotificationInfoLevel
+    {
+        Medium,
+        High
+    }
+}

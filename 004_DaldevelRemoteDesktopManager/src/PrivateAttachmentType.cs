@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    /// <summary>
+    /// The kind of a private attachment embedded in an entry; None for an ordinary attachment.
+    /// </summary>
+    public enum PrivateAttachmentType
+    {
+        None,
+    }
+}

@@ -1,0 +1,4 @@
+// Some files of the core name ImageResources without importing Daldevel.RemoteDesktopManager.Properties
+// (e.g. DataEntryConnectionTypeDescriptor, HtmlExportManager); this alias lets every file of the
+// core reach the one class.
+global using ImageResources = Daldevel.RemoteDesktopManager.Properties.ImageResources;
