@@ -26,6 +26,8 @@ namespace Client
             Gtk.Application.Init();
             ThreadManager.SetUIThread();
             OptionManager.LoadOptions();
+            LocalizationManager.Initialize();
+            Gtk.Settings.Default.ApplicationPreferDarkTheme = OptionManager.Options.LinuxTheme == Daldevel.RemoteDesktopManager.LinuxUITheme.Dark;
 
             ServiceLocator.Register<IUIService>(new GtkUIService());
             ServiceLocator.Register<IGroupConnectionService>(new DefaultGroupConnectionService());
@@ -34,6 +36,9 @@ namespace Client
             ServiceLocator.Register<IProfileService>(new DefaultProfileService());
             ServiceLocator.Register<IRepositoryService>(new DefaultRepositoryService());
             ServiceLocator.Register<IPingService>(new DefaultPingService());
+            ServiceLocator.Register<IPortService>(new DefaultPortService());
+            ServiceLocator.Register<IEmbeddedViewService>(new GtkEmbeddedViewService());
+            ConnectionTypeManager.ConnectorFactory = new ConnectorFactory();
 
             DataSourceService.LoadDataSources();
             return new MainWindow();

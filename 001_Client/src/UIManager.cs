@@ -69,6 +69,52 @@ namespace Client
             }
         }
 
+        /// <summary>
+        /// Tells the user about an error.
+        /// </summary>
+        public static void ShowErrorMessage(string message)
+        {
+            ShowMessage(MessageType.Error, message);
+        }
+
+        /// <summary>
+        /// Tells the user something.
+        /// </summary>
+        public static void ShowMessage(string message)
+        {
+            ShowMessage(MessageType.Info, message);
+        }
+
+        /// <summary>
+        /// The password generator. With canSelect it hands back the password the user accepts,
+        /// null when they cancel; without, it only makes and copies passwords and gives null.
+        /// The configuration (kind, length, characters) is where it starts; the default one when
+        /// null.
+        /// </summary>
+        public static string ShowPasswordGenerator(bool canSelect = true, Daldevel.RemoteDesktopManager.Business.PasswordConfiguration configuration = null)
+        {
+            var window = new Client.Windows.PasswordGeneratorWindow(canSelect, configuration);
+            try
+            {
+                var response = (ResponseType)window.Run();
+                return canSelect && response == ResponseType.Ok ? window.Password : null;
+            }
+            finally
+            {
+                window.Destroy();
+            }
+        }
+
+        private static void ShowMessage(MessageType type, string message)
+        {
+            using (var dialog = new MessageDialog(GetCurrentModalWindow(), DialogFlags.Modal, type, ButtonsType.Ok, false, "{0}", message))
+            {
+                dialog.Title = Daldevel.RemoteDesktopManager.Managers.ApplicationManager.ApplicationName;
+                dialog.Run();
+                dialog.Destroy();
+            }
+        }
+
         public static void UnregisterModalWindow()
         {
             if (modalWindows.Count > 0)

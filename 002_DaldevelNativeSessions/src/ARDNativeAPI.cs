@@ -14,6 +14,7 @@ namespace Daldevel.NativeSessions
         Tight = 7,
         Ultra = 9,
         Zrle = 16,
+        ZRLE = Zrle,
 
         /// <summary>
         /// No RFB encoding number: the library keeps its own order of encodings.

@@ -244,15 +244,114 @@ namespace Client.Business
 
         public DialogResult ShowYesNoCancelMessage(string message, string yesText, string noText)
         {
-            using (var dialog = new MessageDialog(UIManager.GetCurrentModalWindow(), DialogFlags.Modal | DialogFlags.DestroyWithParent, MessageType.Question, ButtonsType.None, false, "{0}", message))
+            return this.ShowYesNoCancelMessage(null, message, yesText, noText, null, string.Empty);
+        }
+
+        /// <summary>
+        /// The three-way question dialog; closing it counts as Cancel.
+        /// </summary>
+        public DialogResult ShowYesNoCancelMessage(Daldevel.Drawing.Image image, string message, string yesText, string noText, string cancelText, string informativeText)
+        {
+            var dialog = new YesNoCancelMessageDialog(image, message, yesText, noText, cancelText, informativeText) { Title = ApplicationManager.ApplicationName };
+            try
             {
-                dialog.Title = ApplicationManager.ApplicationName;
-                dialog.AddButton(UIResources.lblCancel, ResponseType.Cancel);
-                dialog.AddButton(noText, ResponseType.No);
-                dialog.AddButton(yesText, ResponseType.Yes);
                 var response = (ResponseType)dialog.Run();
-                dialog.Destroy();
                 return response == ResponseType.Yes ? DialogResult.Yes : response == ResponseType.No ? DialogResult.No : DialogResult.Cancel;
+            }
+            finally
+            {
+                dialog.Destroy();
+            }
+        }
+
+        public bool ShowBeforeConnectionPromptMessage(ConnectionEvents connectionEvents)
+        {
+            var dialog = new BeforeConnectionPromptMessageWindow(connectionEvents);
+            try
+            {
+                return (ResponseType)dialog.Run() == ResponseType.Ok;
+            }
+            finally
+            {
+                dialog.Destroy();
+            }
+        }
+
+        public string ShowPrivateKeyPassphrase()
+        {
+            var dialog = new PrivateKeyPassphraseWindow();
+            try
+            {
+                return (ResponseType)dialog.Run() == ResponseType.Ok ? dialog.Passphrase : null;
+            }
+            finally
+            {
+                dialog.Destroy();
+            }
+        }
+
+        public string ShowAskMasterKey()
+        {
+            var dialog = new AskMasterKeyWindow();
+            try
+            {
+                return (ResponseType)dialog.Run() == ResponseType.Ok ? dialog.MasterKey : null;
+            }
+            finally
+            {
+                dialog.Destroy();
+            }
+        }
+
+        public bool ShowAzureKeyVaultMyAccountSettings()
+        {
+            var dialog = new AzureKeyVaultMyAccountSettingsWindow();
+            try
+            {
+                return (ResponseType)dialog.Run() == ResponseType.Ok;
+            }
+            finally
+            {
+                dialog.Destroy();
+            }
+        }
+
+        public int GeneratePort(int[] excludedPorts)
+        {
+            var dialog = new PortGeneratorWindow(excludedPorts);
+            try
+            {
+                return (ResponseType)dialog.Run() == ResponseType.Accept ? dialog.SelectedPort : -1;
+            }
+            finally
+            {
+                dialog.Destroy();
+            }
+        }
+
+        public EmailInfo ShowViewLogsFile(EmailInfo emailInfo, string body)
+        {
+            var dialog = new ViewLogsFileWindow(emailInfo ?? new EmailInfo(), body, null);
+            try
+            {
+                return (ResponseType)dialog.Run() == ResponseType.Accept ? dialog.EmailInfo : null;
+            }
+            finally
+            {
+                dialog.Destroy();
+            }
+        }
+
+        public void ShowSystemMessage(string message)
+        {
+            var dialog = new SystemMessageWindow(message);
+            try
+            {
+                dialog.Run();
+            }
+            finally
+            {
+                dialog.Destroy();
             }
         }
 

@@ -11,10 +11,13 @@ namespace Client.Helpers
     {
         /// <summary>
         /// The layout named like "Windows.MainWindow", from the embedded file
-        /// Windows/MainWindow.glade.
+        /// Windows/MainWindow.glade. A list store of a layout may hold objects of the program (an
+        /// enumeration value, an item) in a column of type "GtkSharpValue", the type that
+        /// GtkSharp gives managed values; it is made known before the layout is read.
         /// </summary>
         public static Builder CreateBuilder(string name)
         {
+            GLib.GType managedValue = (GLib.GType)typeof(object);
             return new Builder(typeof(BuilderHelper).Assembly, name + ".glade", null);
         }
 
@@ -49,7 +52,7 @@ namespace Client.Helpers
         /// Replaces each text under the widget that names a string resource (a label, a button,
         /// a title or a tooltip holding "lblName", say) by that resource's text.
         /// </summary>
-        public static void Translate(Widget widget)
+        public static void Translate(this Widget widget)
         {
             if (widget == null)
             {

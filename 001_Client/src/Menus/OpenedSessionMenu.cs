@@ -6,6 +6,7 @@ using Client.Helpers;
 
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
+using Action = System.Action;
 
 namespace Client.Menus
 {

@@ -1,5 +1,6 @@
 using Client.Helpers;
 using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Properties;
 using Gtk;
 using System;
 

@@ -6,19 +6,19 @@ using Client.Helpers;
 namespace Client.Windows
 {
     /// <summary>
-    /// Asks for a private key passphrase; it is loaded from the builder file and root object named
-    /// AskMasterKeyWindow.
+    /// Asks for a private key passphrase; it is loaded from its own builder file and root object
+    /// (the master key window's layout has neither its passphrase entry nor its OnOpen handler).
     /// </summary>
     public class PrivateKeyPassphraseWindow : BaseModalDialog
     {
         [Builder.Object]
         private readonly Entry txtPassphrase;
 
-        public PrivateKeyPassphraseWindow() : this(BuilderHelper.CreateBuilder("Windows.AskMasterKeyWindow"))
+        public PrivateKeyPassphraseWindow() : this(BuilderHelper.CreateBuilder("Windows.PrivateKeyPassphraseWindow"))
         {
         }
 
-        private PrivateKeyPassphraseWindow(Builder builder) : base(builder.GetRawOwnedObject("AskMasterKeyWindow"))
+        private PrivateKeyPassphraseWindow(Builder builder) : base(builder.GetRawOwnedObject("PrivateKeyPassphraseWindow"))
         {
             builder.Autoconnect(this);
             BuilderHelper.Translate(this);

@@ -15,6 +15,8 @@ namespace Daldevel.RemoteDesktopManager.Business
     [Serializable]
     public class Connection
     {
+        private ConnectionDisplayMode? displayMode;
+
         private List<Connection> children = new List<Connection>();
 
         public Connection()
@@ -39,6 +41,30 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             get { return this.children; }
             set { this.children = value ?? new List<Connection>(); }
+        }
+
+        /// <summary>
+        /// The sub-entries as the data source keeps them, inside their parent entry; reading them
+        /// back makes this entry their Parent.
+        /// </summary>
+        [XmlArray("SubConnections")]
+        [XmlArrayItem("Connection")]
+        public Connection[] SubConnections
+        {
+            get { return this.children.ToArray(); }
+            set
+            {
+                this.children = new List<Connection>(value ?? new Connection[0]);
+                foreach (var child in this.children)
+                {
+                    child.Parent = this;
+                }
+            }
+        }
+
+        public bool ShouldSerializeSubConnections()
+        {
+            return this.children.Count > 0;
         }
 
         public CitrixConnection Citrix { get; set; } = new CitrixConnection();
@@ -66,6 +92,13 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// The ID of the entry (or the fixed ID of a special choice) the credentials are taken from.
         /// </summary>
         public string CredentialConnectionID { get; set; }
+
+        /// <summary>
+        /// The full name (see NameFull) of the entry the credentials are taken from, when
+        /// CredentialConnectionID links to another entry; it finds that entry again in the
+        /// settings.
+        /// </summary>
+        public string CredentialConnectionSavedPath { get; set; }
 
         /// <summary>
         /// The folder the credential picker lists, when the credential is chosen at connect time.
@@ -163,11 +196,30 @@ namespace Daldevel.RemoteDesktopManager.Business
             set { this.EnsureCredentials().Domain = value; }
         }
 
+        /// <summary>
+        /// Where the session shows. Setting it decides OpenEmbedded (Static and Undocked open the
+        /// session inside the program); an entry that never set it reads it from OpenEmbedded.
+        /// </summary>
+        public ConnectionDisplayMode DisplayMode
+        {
+            get { return this.displayMode ?? (this.OpenEmbedded ? ConnectionDisplayMode.Static : ConnectionDisplayMode.External); }
+            set
+            {
+                this.displayMode = value;
+                this.OpenEmbedded = value == ConnectionDisplayMode.Static || value == ConnectionDisplayMode.Undocked;
+            }
+        }
+
+        /// <summary>
+        /// The monitor a session in a window of its own is shown on.
+        /// </summary>
+        public DisplayMonitor DisplayMonitor { get; set; }
+
         public DocumentConnection Document { get; set; } = new DocumentConnection();
 
         public DropBoxConnection DropBox { get; set; } = new DropBoxConnection();
 
-        public EventsConnection Events { get; set; } = new EventsConnection();
+        public ConnectionEvents Events { get; set; } = new ConnectionEvents();
 
         public FtpConnection Ftp { get; set; } = new FtpConnection();
 
@@ -330,6 +382,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         [XmlIgnore]
         public bool IsExpiredWarranty => this.MetaInformation?.Warranty != null && this.MetaInformation.Warranty.Value < DateTime.Now;
 
+        /// <summary>
+        /// Whether and through which jump entry the entry reaches its host.
+        /// </summary>
+        public JumpConnection Jump { get; set; } = new JumpConnection();
+
         public JumpCommandConnection JumpCommand { get; set; } = new JumpCommandConnection();
 
         [XmlIgnore]
@@ -341,6 +398,24 @@ namespace Daldevel.RemoteDesktopManager.Business
         public ConnectionMetaInformation MetaInformation { get; set; } = new ConnectionMetaInformation();
 
         public string Name { get; set; }
+
+        /// <summary>
+        /// The entry's full name: its folder path and its name ("Servers\Web\Build box"); a folder's
+        /// own path.
+        /// </summary>
+        [XmlIgnore]
+        public string NameFull
+        {
+            get
+            {
+                if (this.ConnectionType == ConnectionType.Group || this.ConnectionType == ConnectionType.Container)
+                {
+                    return string.IsNullOrEmpty(this.Group) ? this.Name : this.Group;
+                }
+
+                return string.IsNullOrEmpty(this.Group) ? this.Name : this.Group + "\\" + this.Name;
+            }
+        }
 
         /// <summary>
         /// The private vault entry the credentials come from (for the fixed IDs of the private
@@ -577,6 +652,17 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// </summary>
         public VPNConnection VPN { get; set; } = new VPNConnection();
 
+        /// <summary>
+        /// The broadcast address the Wake-on-LAN packet of the entry's computer is sent to; empty
+        /// for the default one.
+        /// </summary>
+        public string WakeOnLANBroadcastIPAddress { get; set; }
+
+        /// <summary>
+        /// The UDP port the Wake-on-LAN packet is sent to (7, echo, by default).
+        /// </summary>
+        public int WakeOnLANPort { get; set; } = 7;
+
         public WebConnection Web { get; set; } = new WebConnection();
 
         /// <summary>
@@ -733,6 +819,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             clone.ILO = this.ILO?.Clone();
             clone.Intel = this.Intel?.Clone();
             clone.InventoryReport = this.InventoryReport?.Clone();
+            clone.Jump = this.Jump?.Clone();
             clone.JumpCommand = this.JumpCommand?.Clone();
             clone.MetaInformation = this.MetaInformation?.Clone();
             clone.Putty = this.Putty?.Clone();

@@ -46,6 +46,20 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// Lets the user pick, in the credential's outside vault, the item an entry uses; types
         /// that cannot browse give a result without success.
         /// </summary>
+        /// <summary>
+        /// The credential type a descriptor's TypeValue stands for; null is None (the plain
+        /// user name and password).
+        /// </summary>
+        public static CredentialResolverConnectionType ToCredentialResolverConnectionType(object connectionTypeValue)
+        {
+            if (connectionTypeValue == null)
+            {
+                return CredentialResolverConnectionType.None;
+            }
+
+            return (CredentialResolverConnectionType)connectionTypeValue;
+        }
+
         public virtual CredentialDynamicParameterBrowseResult BrowseDynamicValue(Connection connection, Connection credentials, string credentialDynamicValue, string credentialDynamicDescription)
         {
             return new CredentialDynamicParameterBrowseResult(false);

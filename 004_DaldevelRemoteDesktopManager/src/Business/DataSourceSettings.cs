@@ -79,6 +79,12 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public List<PasswordConfiguration> PasswordConfigurationTemplates { get; set; } = new List<PasswordConfiguration>();
 
+        /// <summary>
+        /// How the strength of the passwords typed in the data source is measured.
+        /// </summary>
+        [DefaultValue(PasswordStrengthCalculator.Zxcvbn)]
+        public PasswordStrengthCalculator PasswordStrengthMethod { get; set; } = PasswordStrengthCalculator.Zxcvbn;
+
         public List<ConnectionPermission> Permissions { get; set; } = new List<ConnectionPermission>();
 
         [DefaultValue(PromptForOfflinePassword.Automatic)]

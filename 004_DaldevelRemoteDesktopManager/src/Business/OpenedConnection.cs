@@ -1,4 +1,6 @@
 using System;
+using System.Diagnostics;
+using System.Linq;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {
@@ -23,6 +25,37 @@ namespace Daldevel.RemoteDesktopManager.Business
         public int ProcessID { get; set; }
 
         public string ProcessName { get; set; }
+
+        /// <summary>
+        /// Ends the session: closes the tab that shows the entry, or asks the external client's
+        /// process to close its window.
+        /// </summary>
+        public void Close()
+        {
+            var connection = this.ConnectionID == Guid.Empty ? null : Managers.OpenedConnectionManager.Connections.FirstOrDefault(c => c.ID == this.ConnectionID);
+            if (Kernel.EmbeddedViewService.GetEmbeddedView(connection) is Forms.IForm form)
+            {
+                Kernel.EmbeddedViewService.Close(form);
+                return;
+            }
+
+            if (this.ProcessID <= 0)
+            {
+                return;
+            }
+
+            try
+            {
+                using (var process = Process.GetProcessById(this.ProcessID))
+                {
+                    process.CloseMainWindow();
+                }
+            }
+            catch (ArgumentException)
+            {
+                // The process has already ended.
+            }
+        }
 
         public override string ToString()
         {

@@ -32,6 +32,12 @@ namespace Daldevel.RemoteDesktopManager.Business
         [DefaultValue(false)]
         public bool AutoFocusItemOnTabSelect { get; set; }
 
+        /// <summary>
+        /// Whether selecting an entry in the tree brings its opened session's tab to the front.
+        /// </summary>
+        [DefaultValue(false)]
+        public bool AutoFocusTabOnItemSelect { get; set; }
+
         [DefaultValue(false)]
         public bool AutomaticallyOpenFileLocationAfterSessionRecording { get; set; }
 
@@ -46,6 +52,19 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         [DefaultValue("")]
         public string CheckForUpdateVersionToSkip { get; set; } = string.Empty;
+
+        /// <summary>
+        /// Whether the program asks before it closes.
+        /// </summary>
+        [DefaultValue(false)]
+        public bool ConfirmExit { get; set; }
+
+        /// <summary>
+        /// The language of the user interface (a culture name such as "en"); empty for the
+        /// system's language. It takes effect at the next start.
+        /// </summary>
+        [DefaultValue("")]
+        public string CurrentLanguage { get; set; } = string.Empty;
 
         [DefaultValue(DebugLevel.Error)]
         public DebugLevel DebugLevel { get; set; } = DebugLevel.Error;
@@ -73,6 +92,12 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         [DefaultValue(false)]
         public bool DisableAutoUpdate { get; set; }
+
+        /// <summary>
+        /// Whether entries can't be moved by dragging them in the tree.
+        /// </summary>
+        [DefaultValue(false)]
+        public bool DisableDragAndDrop { get; set; }
 
         [DefaultValue(false)]
         public bool DisableHttpLinker { get; set; }
@@ -348,8 +373,26 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// </summary>
         public DateTime InstallationDate { get; set; } = DateTime.Now;
 
+        /// <summary>
+        /// How the tree shows that an entry connects through a jump host.
+        /// </summary>
+        [DefaultValue(JumpDisplayClue.None)]
+        public JumpDisplayClue JumpDisplayClue { get; set; } = JumpDisplayClue.None;
+
         [DefaultValue(LinuxUITheme.Light)]
         public LinuxUITheme LinuxTheme { get; set; }
+
+        /// <summary>
+        /// Whether the tree lists the credential entries among the sessions.
+        /// </summary>
+        [DefaultValue(true)]
+        public bool LoadCredentialsInSessions { get; set; } = true;
+
+        /// <summary>
+        /// Whether the tree lists the session tools among the sessions.
+        /// </summary>
+        [DefaultValue(true)]
+        public bool LoadSessionToolInSessions { get; set; } = true;
 
         [DefaultValue(true)]
         public bool LoadSubConnectionInTreeView { get; set; } = true;
@@ -444,10 +487,85 @@ namespace Daldevel.RemoteDesktopManager.Business
         [DefaultValue(false)]
         public bool ShowDeprecatedDataSource { get; set; }
 
+        /// <summary>
+        /// How the tree marks the icons of shortcut entries.
+        /// </summary>
+        [DefaultValue(ShortcutOverlayMode.Show)]
+        public ShortcutOverlayMode ShortcutOverlayMode { get; set; } = ShortcutOverlayMode.Show;
+
         [DefaultValue(false)]
         public bool ShowTreeViewGroupLast { get; set; }
 
+        // The colours of the terminal sessions ("#rrggbb"): the text, the background, the cursor,
+        // and the sixteen ANSI colours, normal and bright.
+
+        [DefaultValue("#00FF00")]
+        public string SSHTerminalColorCursorBackground { get; set; } = "#00FF00";
+
+        [DefaultValue("#000000")]
+        public string SSHTerminalColorCursorForeground { get; set; } = "#000000";
+
+        [DefaultValue("#000000")]
+        public string SSHTerminalColorDefaultBackground { get; set; } = "#000000";
+
+        [DefaultValue("#BBBBBB")]
+        public string SSHTerminalColorDefaultForeground { get; set; } = "#BBBBBB";
+
+        [DefaultValue("#555555")]
+        public string SSHTerminalColorBrightBlack { get; set; } = "#555555";
+
+        [DefaultValue("#5555FF")]
+        public string SSHTerminalColorBrightBlue { get; set; } = "#5555FF";
+
+        [DefaultValue("#55FFFF")]
+        public string SSHTerminalColorBrightCyan { get; set; } = "#55FFFF";
+
+        [DefaultValue("#55FF55")]
+        public string SSHTerminalColorBrightGreen { get; set; } = "#55FF55";
+
+        [DefaultValue("#FF55FF")]
+        public string SSHTerminalColorBrightMagenta { get; set; } = "#FF55FF";
+
+        [DefaultValue("#FF5555")]
+        public string SSHTerminalColorBrightRed { get; set; } = "#FF5555";
+
+        [DefaultValue("#FFFFFF")]
+        public string SSHTerminalColorBrightWhite { get; set; } = "#FFFFFF";
+
+        [DefaultValue("#FFFF55")]
+        public string SSHTerminalColorBrightYellow { get; set; } = "#FFFF55";
+
+        [DefaultValue("#000000")]
+        public string SSHTerminalColorNormalBlack { get; set; } = "#000000";
+
+        [DefaultValue("#0000BB")]
+        public string SSHTerminalColorNormalBlue { get; set; } = "#0000BB";
+
+        [DefaultValue("#00BBBB")]
+        public string SSHTerminalColorNormalCyan { get; set; } = "#00BBBB";
+
+        [DefaultValue("#00BB00")]
+        public string SSHTerminalColorNormalGreen { get; set; } = "#00BB00";
+
+        [DefaultValue("#BB00BB")]
+        public string SSHTerminalColorNormalMagenta { get; set; } = "#BB00BB";
+
+        [DefaultValue("#BB0000")]
+        public string SSHTerminalColorNormalRed { get; set; } = "#BB0000";
+
+        [DefaultValue("#BBBBBB")]
+        public string SSHTerminalColorNormalWhite { get; set; } = "#BBBBBB";
+
+        [DefaultValue("#BBBB00")]
+        public string SSHTerminalColorNormalYellow { get; set; } = "#BBBB00";
+
         public TerminalOption Terminal { get; set; } = new TerminalOption();
+
+        /// <summary>
+        /// What the terminal sessions put on the clipboard when text is copied.
+        /// </summary>
+        [DefaultValue(TerminalCopyMode.Default)]
+        public TerminalCopyMode TerminalCopyMode { get; set; } = TerminalCopyMode.Default;
 
         [DefaultValue(false)]
         public bool UseClassicDashboardOverview { get; set; }

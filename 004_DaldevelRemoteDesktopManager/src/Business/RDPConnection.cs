@@ -9,9 +9,9 @@ namespace Daldevel.RemoteDesktopManager.Business
     public class RDPConnection
     {
         /// <summary>
-        /// Milliseconds between the sign-in and the start of AfterLoginProgram.
+        /// Milliseconds between the sign-in and the start of AfterLoginProgram (more than 0).
         /// </summary>
-        public int AfterLoginDelay { get; set; }
+        public int AfterLoginDelay { get; set; } = 2000;
 
         /// <summary>
         /// A program the session starts on the remote computer (through Run) once signed in.

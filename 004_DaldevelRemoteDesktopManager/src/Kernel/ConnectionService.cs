@@ -23,6 +23,15 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         /// </summary>
         public static Connection[] ConnectionsCache => connections;
 
+        /// <summary>
+        /// The entries that other entries may take their credentials from: the credential entries,
+        /// and the data entries that hold a login (credential, web or generic data).
+        /// </summary>
+        public static Connection[] CredentialsAndCredentialDataEntries =>
+            connections.Where(c => c.ConnectionType == ConnectionType.Credential
+                || (c.ConnectionType == ConnectionType.DataEntry
+                    && (c.DataEntry.HasType(DataEntryConnectionType.Credential) || c.DataEntry.HasType(DataEntryConnectionType.Web) || c.DataEntry.HasType(DataEntryConnectionType.Generic)))).ToArray();
+
         public static IConnectionDataSource DataSource => DataSourceService.DataSource;
 
         /// <summary>
@@ -127,6 +136,15 @@ namespace Daldevel.RemoteDesktopManager.Kernel
             }
 
             return connections.FirstOrDefault(c => c.ID == id);
+        }
+
+        /// <summary>
+        /// The folder entries (groups and folders made from a path) whose path is the given one;
+        /// more than one when the path was given twice.
+        /// </summary>
+        public static Connection[] FindConnectionGroups(string groupName)
+        {
+            return connections.Where(c => IsFolder(c) && string.Equals(c.GroupMain, groupName ?? string.Empty, StringComparison.OrdinalIgnoreCase)).ToArray();
         }
 
         public static Connection FindConnectionGroup(string groupName, bool allowNull = true)

@@ -24,6 +24,21 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         public static string ApplicationDirectory => AppDomain.CurrentDomain.BaseDirectory;
 
         /// <summary>
+        /// The folder part of a path: everything before its last separator, "\\" (as entry
+        /// folders are written) or "/"; empty when it has none.
+        /// </summary>
+        public static string GetDirectoryName(string path)
+        {
+            if (string.IsNullOrEmpty(path))
+            {
+                return string.Empty;
+            }
+
+            var index = path.LastIndexOfAny(new[] { '\\', '/' });
+            return index < 0 ? string.Empty : path.Substring(0, index);
+        }
+
+        /// <summary>
         /// The options file.
         /// </summary>
         public static string DefaultConfigurationFileName => Path.Combine(ApplicationDataDirectory, "RemoteDesktopManager.cfg");

@@ -26,6 +26,14 @@ namespace Daldevel.RemoteDesktopManager.Kernel
 
         private static IUIService Service => ServiceLocator.Get<IUIService>();
 
+        /// <summary>
+        /// Runs the action on the UI thread and waits for it; an error is logged.
+        /// </summary>
+        public static void Invoke(System.Action action)
+        {
+            Managers.ThreadManager.Invoke(action, false, true);
+        }
+
         public static void ShowAccessDenied(SecurityResult result)
         {
             Service.ShowAccessDenied(result);
@@ -143,6 +151,69 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         public static void ShowUpdateAvailable(System.Version version, string versionHistoryUrl)
         {
             Service.ShowUpdateAvailable(version, versionHistoryUrl);
+        }
+
+        /// <summary>
+        /// A question with the answers Yes, No and Cancel under the image (see
+        /// IUIService.ShowYesNoCancelMessage).
+        /// </summary>
+        public static System.Windows.Forms.DialogResult ShowYesNoCancelMessage(Daldevel.Drawing.Image image, string message, string yesText, string noText, string cancelText, string informativeText)
+        {
+            return Service.ShowYesNoCancelMessage(image, message, yesText, noText, cancelText, informativeText);
+        }
+
+        /// <summary>
+        /// The before-connection prompt of the entry's events; true when the user goes on.
+        /// </summary>
+        public static bool ShowBeforeConnectionPromptMessage(ConnectionEvents connectionEvents)
+        {
+            return Service.ShowBeforeConnectionPromptMessage(connectionEvents);
+        }
+
+        /// <summary>
+        /// The passphrase of a private key; null when the user cancels.
+        /// </summary>
+        public static string ShowPrivateKeyPassphrase()
+        {
+            return Service.ShowPrivateKeyPassphrase();
+        }
+
+        /// <summary>
+        /// The master key of a data source; null when the user cancels.
+        /// </summary>
+        public static string ShowAskMasterKey()
+        {
+            return Service.ShowAskMasterKey();
+        }
+
+        /// <summary>
+        /// The Azure Key Vault settings of the user's account; true once they are saved.
+        /// </summary>
+        public static bool ShowAzureKeyVaultMyAccountSettings()
+        {
+            return Service.ShowAzureKeyVaultMyAccountSettings();
+        }
+
+        /// <summary>
+        /// A random free port that the user picks, none of excludedPorts; -1 when none is
+        /// picked. owner is the window it belongs to (the current one when null).
+        /// </summary>
+        public static int GeneratePort(int[] excludedPorts, object owner)
+        {
+            return Service.GeneratePort(excludedPorts);
+        }
+
+        public static void ShowSystemMessage(string message)
+        {
+            Service.ShowSystemMessage(message);
+        }
+
+        /// <summary>
+        /// The sender's details and message of an e-mail to support; null when the user cancels.
+        /// </summary>
+        public static EmailInfo ShowViewLogsFile(EmailInfo emailInfo, string body)
+        {
+            return Service.ShowViewLogsFile(emailInfo, body);
         }
     }
 }

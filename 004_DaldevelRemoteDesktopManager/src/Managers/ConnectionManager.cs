@@ -1,5 +1,8 @@
+using System;
+using System.Linq;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
+using Daldevel.RemoteDesktopManager.Forms;
 using Daldevel.RemoteDesktopManager.Kernel;
 
 namespace Daldevel.RemoteDesktopManager.Managers
@@ -10,6 +13,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
     public static partial class ConnectionManager
     {
         public static Connection[] Connections => ConnectionService.Connections;
+
+        /// <summary>
+        /// The entries as last loaded (see ConnectionService.ConnectionsCache).
+        /// </summary>
+        public static Connection[] ConnectionsCache => ConnectionService.ConnectionsCache;
 
         public static IConnectionDataSource DataSource => ConnectionService.DataSource;
 
@@ -45,6 +53,26 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static Connection FindConnection(string connectionId)
         {
             return ConnectionService.FindConnection(connectionId);
+        }
+
+        /// <summary>
+        /// The entry with the ID: one of the data source, else one that is opened (a personal or
+        /// a quick-connect entry); null when there is none.
+        /// </summary>
+        public static Connection FindConnection(Guid connectionId)
+        {
+            return FindConnection(connectionId.ToString()) ?? OpenedConnectionManager.Connections.FirstOrDefault(c => c.ID == connectionId);
+        }
+
+        /// <summary>
+        /// Brings the tab that shows the entry to the front; nothing when no tab shows it.
+        /// </summary>
+        public static void FocusConnection(Connection connection)
+        {
+            if (EmbeddedViewService.GetEmbeddedView(connection) is IForm form)
+            {
+                EmbeddedViewService.Focus(form);
+            }
         }
     }
 }

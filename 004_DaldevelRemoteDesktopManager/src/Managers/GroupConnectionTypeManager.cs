@@ -11,6 +11,32 @@ namespace Daldevel.RemoteDesktopManager.Managers
     /// </summary>
     public static class GroupConnectionTypeManager
     {
+        private static readonly BaseGroupConnectionTypeDescriptor[] descriptors =
+        {
+            new GroupFolderConnectionTypeDescriptor(),
+            new GroupDomainConnectionTypeDescriptor(),
+            new GroupDatabaseConnectionTypeDescriptor()
+        };
+
+        /// <summary>
+        /// The kinds of folder, the plain folder first.
+        /// </summary>
+        public static BaseGroupConnectionTypeDescriptor[] Descriptors => (BaseGroupConnectionTypeDescriptor[])descriptors.Clone();
+
+        /// <summary>
+        /// The kind of the folder entry (a plain folder when its sub-type names no kind); null
+        /// for an entry that is no folder.
+        /// </summary>
+        public static BaseGroupConnectionTypeDescriptor Find(Connection connection)
+        {
+            if (connection == null || (connection.ConnectionType != ConnectionType.Group && connection.ConnectionType != ConnectionType.Container))
+            {
+                return null;
+            }
+
+            return descriptors.FirstOrDefault(d => d.IsOfType(connection)) ?? descriptors[0];
+        }
+
         /// <summary>
         /// The folder entries above the entry, from the root folder down to the nearest one; a
         /// folder with no entry of its own gives null at its place. A folder's own entry is not

@@ -9,6 +9,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
     /// </summary>
     public static class ImageManager
     {
+        /// <summary>
+        /// The application's own large image.
+        /// </summary>
+        public static Daldevel.Drawing.Image ApplicationLarge => Properties.ImageResources.ApplicationLarge;
+
         public static int GetImageIndex(Connection connection)
         {
             return connection == null ? -1 : (int)connection.ConnectionType;

@@ -33,6 +33,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
         }
 
+        /// <summary>
+        /// The opened entries as OpenedConnection items, by name.
+        /// </summary>
+        public static OpenedConnection[] OpenedConnections => Connections
+            .OrderBy(connection => connection.Name, System.StringComparer.CurrentCultureIgnoreCase)
+            .Select(connection => new OpenedConnection { ConnectionID = connection.ID, ConnectionType = connection.ConnectionType, Name = connection.Name })
+            .ToArray();
+
         public static bool IsOpenedEmbedded(Connection connection)
         {
             lock (opened)

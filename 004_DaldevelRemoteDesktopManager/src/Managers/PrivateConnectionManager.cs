@@ -15,6 +15,16 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static bool IsSupported => DataSourceService.PrivateDataSource != null;
 
+        /// <summary>
+        /// The entries of the private vault (see PrivateConnectionService.ConnectionsCache).
+        /// </summary>
+        public static Connection[] ConnectionsCache => PrivateConnectionService.ConnectionsCache;
+
+        /// <summary>
+        /// Whether the private vault is the data source shown.
+        /// </summary>
+        public static bool IsCurrent => PrivateConnectionService.IsCurrent;
+
         public static Connection FindConnectionGroup(string groupName, bool allowNull = true)
         {
             return null;

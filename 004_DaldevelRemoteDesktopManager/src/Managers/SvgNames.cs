@@ -64,6 +64,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public const string Document = nameof(Document);
 
+        public const string Domain = nameof(Domain);
+
         public const string DropBox = nameof(DropBox);
 
         public const string Email = nameof(Email);
@@ -188,6 +190,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public const string Splunk = nameof(Splunk);
 
+        public const string SshShell = nameof(SshShell);
+
         public const string Sync = nameof(Sync);
 
         public const string TeamPass = nameof(TeamPass);
@@ -201,6 +205,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public const string UserInterfaceSettings = nameof(UserInterfaceSettings);
 
         public const string VMwareVmrc = nameof(VMwareVmrc);
+
+        public const string VNC = nameof(VNC);
 
         public const string Web = nameof(Web);
 

@@ -90,6 +90,14 @@ namespace Daldevel.RemoteDesktopManager.Properties
             return ImageStore.Get(svgName + "Large");
         }
 
+        /// <summary>
+        /// The named image at 32 pixels (the image stored as name + "Large").
+        /// </summary>
+        public static Image GetLargeImage(string name)
+        {
+            return ImageStore.Get(name + "Large");
+        }
+
         public static Image GroupFolderSmall => ImageStore.Get(nameof(GroupFolderSmall));
 
         public static Image NavAllSmall => ImageStore.Get(nameof(NavAllSmall));

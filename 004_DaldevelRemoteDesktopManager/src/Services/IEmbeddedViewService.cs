@@ -28,6 +28,11 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         void Close(IForm childForm);
 
+        /// <summary>
+        /// Brings the tab of the view to the front.
+        /// </summary>
+        void Focus(IForm childForm);
+
         void FocusDashboard();
 
         /// <summary>

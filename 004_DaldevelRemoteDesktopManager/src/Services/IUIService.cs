@@ -75,5 +75,51 @@ namespace Daldevel.RemoteDesktopManager.Services
         /// DisplayNo, IsPrimary, Height, Width); the index of the row picked, or -1.
         /// </summary>
         int ShowSelectScreenDisplay(Core.DataTable displays);
+
+        /// <summary>
+        /// A question with three answers under the image: Yes, No and Cancel, named yesText,
+        /// noText and cancelText (their usual names where null); informativeText, when not empty,
+        /// is shown below the message.
+        /// </summary>
+        System.Windows.Forms.DialogResult ShowYesNoCancelMessage(Daldevel.Drawing.Image image, string message, string yesText, string noText, string cancelText, string informativeText);
+
+        /// <summary>
+        /// Shows the message that the entry's events ask to confirm before it connects, with a
+        /// field for its pass code; true when the user goes on with the right pass code.
+        /// </summary>
+        bool ShowBeforeConnectionPromptMessage(ConnectionEvents connectionEvents);
+
+        /// <summary>
+        /// Asks the passphrase of a private key; null when the user cancels.
+        /// </summary>
+        string ShowPrivateKeyPassphrase();
+
+        /// <summary>
+        /// Asks the master key of a data source; null when the user cancels.
+        /// </summary>
+        string ShowAskMasterKey();
+
+        /// <summary>
+        /// Lets the user edit the Azure Key Vault settings of their account in the data source;
+        /// true once they are saved.
+        /// </summary>
+        bool ShowAzureKeyVaultMyAccountSettings();
+
+        /// <summary>
+        /// Lets the user pick a random free port, none of excludedPorts; -1 when none is picked.
+        /// </summary>
+        int GeneratePort(int[] excludedPorts);
+
+        /// <summary>
+        /// Shows a message of the system (e.g. the one a data source's administrator left).
+        /// </summary>
+        void ShowSystemMessage(string message);
+
+        /// <summary>
+        /// Asks the sender's details (name, company, e-mail) and message of an e-mail to support,
+        /// starting from emailInfo, with body as the message when given; the details entered, or
+        /// null when the user cancels.
+        /// </summary>
+        EmailInfo ShowViewLogsFile(EmailInfo emailInfo, string body);
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Runtime.InteropServices;
 using Client.Helpers;
+using Client.Menus;
 using Client.Views.Controls;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Kernel;
@@ -88,6 +89,10 @@ namespace Client.Views.Navigation
             tree.Selection.Mode = Gtk.SelectionMode.Multiple;
             tree.OnSelectionChange = source => UIManager.FrmMain?.SetControlStates();
             tree.OnDoubleClick = source => ActionStateManager.OpenSessionState.Command(source);
+
+            // The tree raises it off the UI thread, once its own handler has selected the row
+            // clicked.
+            tree.OnRightClick = source => ThreadManager.Invoke(() => MenuHelper.PopupAtPointer(new SessionMenu(source), tree), true, true);
             return tree;
         }
 

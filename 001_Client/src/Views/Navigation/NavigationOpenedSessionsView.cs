@@ -1,4 +1,7 @@
+using System.Collections.Generic;
 using Client.Helpers;
+using Client.Menus;
+using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Gtk;
 
@@ -13,6 +16,8 @@ namespace Client.Views.Navigation
         [Builder.Object]
         private readonly ListBox lstSessions;
 
+        private readonly Dictionary<ListBoxRow, OpenedConnection> openedConnections = new Dictionary<ListBoxRow, OpenedConnection>();
+
         private uint refreshTimer;
 
         public NavigationOpenedSessionsView() : this(BuilderHelper.CreateBuilder("Views.Navigation.NavigationOpenedSessionsView"))
@@ -23,6 +28,8 @@ namespace Client.Views.Navigation
         {
             builder.Autoconnect(this);
             BuilderHelper.Translate(this);
+            this.lstSessions.ButtonPressEvent += this.OnSessionsButtonPressed;
+            this.lstSessions.ListRowActivated += (sender, args) => this.Focus(args.Row);
         }
 
         public bool AutoRefresh
@@ -59,12 +66,48 @@ namespace Client.Views.Navigation
                 row.Destroy();
             }
 
-            foreach (var connection in OpenedConnectionManager.Connections)
+            this.openedConnections.Clear();
+            foreach (var openedConnection in OpenedConnectionManager.OpenedConnections)
             {
-                this.lstSessions.Add(new Label(connection.Name) { Xalign = 0 });
+                var row = new ListBoxRow { Child = new Label(openedConnection.Name) { Xalign = 0 } };
+                this.openedConnections[row] = openedConnection;
+                this.lstSessions.Add(row);
             }
 
             this.lstSessions.ShowAll();
+        }
+
+        private void Focus(ListBoxRow row)
+        {
+            if (row != null && this.openedConnections.TryGetValue(row, out var openedConnection))
+            {
+                ConnectionManager.FocusConnection(ConnectionManager.FindConnection(openedConnection.ConnectionID));
+            }
+        }
+
+        /// <summary>
+        /// A right click selects the row under the pointer and opens the menu of its session
+        /// (a menu without a session below the last row).
+        /// </summary>
+        [GLib.ConnectBefore]
+        private void OnSessionsButtonPressed(object sender, ButtonPressEventArgs args)
+        {
+            if (args.Event.Type != Gdk.EventType.ButtonPress || args.Event.Button != 3)
+            {
+                return;
+            }
+
+            var row = this.lstSessions.GetRowAtY((int)args.Event.Y);
+            OpenedConnection openedConnection = null;
+            if (row != null)
+            {
+                this.lstSessions.SelectRow(row);
+                this.openedConnections.TryGetValue(row, out openedConnection);
+            }
+
+            var menu = new OpenedSessionMenu(openedConnection) { Refresh = this.RefreshOpenedSessions };
+            menu.PopupAtPointer(args.Event);
+            args.RetVal = true;
         }
     }
 }

@@ -17,6 +17,8 @@ using Daldevel.RemoteDesktopManager.Business.Interfaces;
 using System.IO;
 using Daldevel.RemoteDesktopManager.Common;
 using Daldevel.Sessions.Business.Entities;
+using DataRow = System.Data.DataRow;
+using DataTable = System.Data.DataTable;
 
 namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {

@@ -22,6 +22,8 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         public Guid ID { get; set; }
 
+        public bool IsDataSourceSettingsSupported => false;
+
         public bool IsEnterpriseDataSource => false;
 
         public bool IsOffline => false;
@@ -29,6 +31,24 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         public bool IsReadOnly { get; set; }
 
         public string Name { get; set; }
+
+        /// <summary>
+        /// Kept in the data source's definition, with the list of data sources.
+        /// </summary>
+        public DataSourceUserSettings UserSettings { get; set; } = new DataSourceUserSettings();
+
+        /// <summary>
+        /// An XML file keeps the user's settings in the data source's definition: nothing more to
+        /// write here.
+        /// </summary>
+        public void SaveUserSettings()
+        {
+        }
+
+        /// <summary>
+        /// The file has no users of its own.
+        /// </summary>
+        public SecuritySubDataSource Security { get; } = new SecuritySubDataSource();
 
         /// <summary>
         /// An XML file is not shared with other users: it keeps no states.

@@ -123,6 +123,15 @@ namespace Daldevel.Utils
         }
 
         /// <summary>
+        /// The text with each line break (CR LF, LF or CR) written as an HTML line break
+        /// ("&lt;br/&gt;"), for a message shown on a web page; empty for null.
+        /// </summary>
+        public static string ReplaceEnterForWeb(string text)
+        {
+            return string.IsNullOrEmpty(text) ? string.Empty : text.Replace("\r\n", "<br/>").Replace("\n", "<br/>").Replace("\r", "<br/>");
+        }
+
+        /// <summary>
         /// The words of the text (separated by spaces, underscores or hyphens) joined, each with
         /// a capital first letter and the rest in lower case: "google_authenticator" gives
         /// "GoogleAuthenticator". Null stays null.

@@ -15,11 +15,76 @@ namespace Daldevel.RemoteDesktopManager.Managers
     public static class ActionManager
     {
         /// <summary>
-        /// Closes the opened entry's tab.
+        /// Closes the opened entry's tab, ending its session.
         /// </summary>
         public static void CloseConnection(Connection connection)
         {
+            if (connection == null)
+            {
+                return;
+            }
+
             EmbeddedViewManager.Close(connection);
+            UIManager.FrmMain?.SetControlStates();
+        }
+
+        /// <summary>
+        /// Opens the entry through the connector its type's descriptor makes for the mode (in a
+        /// tab of the main window for the sessions this program shows itself). An entry already
+        /// opened in a tab is brought to the front instead, unless the options allow a second
+        /// session. The user is told when the entry can't be opened.
+        /// </summary>
+        public static void OpenConnection(Connection connection, OpenConnectionMode openConnectionMode)
+        {
+            if (connection == null)
+            {
+                return;
+            }
+
+            if (OpenedConnectionManager.IsOpenedEmbedded(connection) && !OptionManager.Options.AllowMultipleConnectionPerSession)
+            {
+                ConnectionManager.FocusConnection(connection);
+                return;
+            }
+
+            var descriptor = ConnectionTypeService.GetDescriptor(connection);
+            var connectorDescriptor = ConnectionTypeManager.FindConnector(connection);
+            var typeName = descriptor?.Name ?? connection.ConnectionType.ToString();
+            if (descriptor == null || connectorDescriptor == null || !descriptor.CanOpen(connection))
+            {
+                UIService.ShowErrorMessage(string.Format(MsgResources.EntriesOfTypeXCannotBeOpened, typeName));
+                return;
+            }
+
+            var connector = connectorDescriptor.CreateConnector(connection, openConnectionMode);
+            if (connector == null)
+            {
+                UIService.ShowErrorMessage(descriptor.SupportEmbedded
+                    ? string.Format(MsgResources.TheEntryXCanOnlyBeOpenedEmbedded, connection.Name)
+                    : string.Format(MsgResources.EntriesOfTypeXCannotBeOpened, typeName));
+                return;
+            }
+
+            if (connector is Client.Business.Connectors.EmbeddedSessionConnector sessionConnector)
+            {
+                sessionConnector.OpenConnectionMode = openConnectionMode;
+            }
+
+            try
+            {
+                if (connector.Connect(connection) != null)
+                {
+                    connectorDescriptor.AfterConnect(connection);
+                }
+            }
+            catch (Exception ex)
+            {
+                LogManager.LogError(ex);
+                OpenedConnectionManager.Remove(connection);
+                UIService.ShowErrorMessage(string.Format(MsgResources.AnErrorOccuredX, ex.Message));
+            }
+
+            UIManager.FrmMain?.SetControlStates();
         }
 
         /// <summary>
@@ -62,9 +127,60 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// </summary>
         public static bool QuitApplication()
         {
+            // With ConfirmExit the user may choose to stay.
+            if (OptionManager.Options.ConfirmExit && !UIService.ShowConfirmationMessage(MsgResources.AreYouSureYouWantToQuit, true, System.Windows.Forms.MessageBoxIcon.Question))
+            {
+                return false;
+            }
+
             OptionManager.SaveOptions();
-            Application.Quit();
+
+            // The sessions' update threads would keep the process alive.
+            foreach (var view in EmbeddedViewManager.SessionViews)
+            {
+                view.Close();
+            }
+
+            Gtk.Application.Quit();
             return true;
+        }
+
+        /// <summary>
+        /// Opens the preferences over the current window; they are saved when it closes with OK.
+        /// </summary>
+        public static void ShowOptions()
+        {
+            var window = new Client.Windows.PreferencesWindow { TransientFor = UIManager.GetCurrentModalWindow() };
+            window.Show();
+        }
+
+        /// <summary>
+        /// Shows the application log, newest lines in view, with the means to copy, open or clear
+        /// the file.
+        /// </summary>
+        public static void ViewLog()
+        {
+            var fileName = FileService.LogFileName;
+            var text = string.Empty;
+            try
+            {
+                text = System.IO.File.Exists(fileName) ? System.IO.File.ReadAllText(fileName) : string.Empty;
+            }
+            catch (System.IO.IOException ex)
+            {
+                UIService.ShowErrorMessage(ex.Message);
+                return;
+            }
+
+            var window = new Client.Windows.ViewLogWindow(text, fileName, true, true);
+            try
+            {
+                window.Run();
+            }
+            finally
+            {
+                window.Destroy();
+            }
         }
 
         public static void RefreshConnections()

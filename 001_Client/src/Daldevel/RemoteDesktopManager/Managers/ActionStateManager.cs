@@ -41,7 +41,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static ActionState CloneConnectionState { get; } = new ActionState { Enabled = (source, states) => states.IsEditable && states.HasSingleConnection };
 
-        public static ActionState CloseSessionState { get; } = new ActionState { Enabled = (source, states) => states.Connection != null && OpenedConnectionManager.IsOpenedEmbedded(states.Connection) };
+        public static ActionState CloseSessionState { get; } = new ActionState
+        {
+            Enabled = (source, states) => states.Connection != null && OpenedConnectionManager.IsOpenedEmbedded(states.Connection),
+            Command = source => ActionManager.CloseConnection(source?.CurrentConnection)
+        };
 
         public static ActionState DashlaneMyAccountSettingsState { get; } = new ActionState();
 
@@ -87,17 +91,25 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static ActionState MyAccountInfoState { get; } = new ActionState();
 
-        public static ActionState OpenEmbeddedState { get; } = new ActionState { Enabled = (source, states) => states.HasSingleConnection };
+        public static ActionState OpenEmbeddedState { get; } = new ActionState
+        {
+            Enabled = (source, states) => states.HasSingleConnection,
+            Command = source => ActionManager.OpenConnection(source?.CurrentConnection, OpenConnectionMode.Embedded)
+        };
 
         public static ActionState OpenedConnectionState { get; } = new ActionState { Command = source => UIManager.ViewMode = ViewMode.OpenedSession };
 
         public static ActionState OpenFullscreenState { get; } = new ActionState { Enabled = (source, states) => states.HasSingleConnection };
 
-        public static ActionState OpenSessionState { get; } = new ActionState { Enabled = (source, states) => states.Connection != null };
+        public static ActionState OpenSessionState { get; } = new ActionState
+        {
+            Enabled = (source, states) => states.Connection != null,
+            Command = source => ActionManager.OpenConnection(source?.CurrentConnection, OpenConnectionMode.Default)
+        };
 
-        public static ActionState OptionsState { get; } = new ActionState();
+        public static ActionState OptionsState { get; } = new ActionState { Command = source => ActionManager.ShowOptions() };
 
-        public static ActionState PasswordGeneratorState { get; } = new ActionState();
+        public static ActionState PasswordGeneratorState { get; } = new ActionState { Command = source => UIManager.ShowPasswordGenerator(false) };
 
         public static ActionState PersonalConnectionState { get; } = new ActionState
         {
@@ -121,6 +133,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
             Command = source => (source as ConnectionTreeView)?.BeginRename()
         };
 
-        public static ActionState ViewLogState { get; } = new ActionState();
+        public static ActionState ViewLogState { get; } = new ActionState { Command = source => ActionManager.ViewLog() };
     }
 }

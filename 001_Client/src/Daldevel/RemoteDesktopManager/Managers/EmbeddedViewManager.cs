@@ -7,10 +7,12 @@ using Client.Interfaces;
 using Client.Menus;
 using Client.Model;
 using Client.Utils;
+using Client.Views.Sessions;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Forms;
 using Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Properties;
+using Daldevel.RemoteDesktopManager.Services;
 using Gtk;
 
 namespace Daldevel.RemoteDesktopManager.Managers
@@ -26,14 +28,73 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static Notebook TabContainer { get; set; }
 
+        /// <summary>
+        /// Whether the dashboard is the current tab.
+        /// </summary>
+        public static bool IsDashboardCurrent => dashboard != null && TabContainer?.CurrentPageWidget == dashboard;
+
+        /// <summary>
+        /// The tabs that show a remote session, in the order of the tabs.
+        /// </summary>
+        public static EmbeddedSessionView[] SessionViews => TabContainer?.Children.OfType<EmbeddedSessionView>().ToArray() ?? new EmbeddedSessionView[0];
+
+        /// <summary>
+        /// Closes the tab that shows the entry; a session tab ends its session.
+        /// </summary>
         public static void Close(Connection connection)
         {
             var page = FindPage(connection);
             if (page != null)
             {
-                TabContainer.Remove(page);
-                page.Destroy();
+                Close(page);
             }
+        }
+
+        /// <summary>
+        /// Closes the tab; a session tab ends its session.
+        /// </summary>
+        public static void Close(Widget page)
+        {
+            if (page is EmbeddedSessionView view)
+            {
+                view.Close();
+                return;
+            }
+
+            TabContainer.Remove(page);
+            page.Destroy();
+        }
+
+        /// <summary>
+        /// Brings the tab to the front.
+        /// </summary>
+        public static void Focus(Widget page)
+        {
+            var index = TabContainer.PageNum(page);
+            if (index >= 0)
+            {
+                TabContainer.CurrentPage = index;
+            }
+        }
+
+        /// <summary>
+        /// Shows the session view in a new tab, named after its entry with a button that closes
+        /// it, and brings it to the front.
+        /// </summary>
+        public static void Open(EmbeddedSessionView view)
+        {
+            var label = new Box(Orientation.Horizontal, 4);
+            label.PackStart(new Label(view.Title), false, false, 0);
+            var close = new Button(Image.NewFromIconName("window-close-symbolic", IconSize.Menu)) { Relief = ReliefStyle.None, TooltipText = UIResources.lblCloseTab };
+            close.Clicked += (sender, args) => ActionManager.CloseConnection(view.Connection);
+            label.PackStart(close, false, false, 0);
+            label.ShowAll();
+
+            TabContainer.AppendPage(view, label);
+            TabContainer.SetTabReorderable(view, true);
+            view.ShowAll();
+            Focus(view);
+            (ServiceLocator.TryGet<IEmbeddedViewService>() as Client.Business.GtkEmbeddedViewService)?.StartTicking();
         }
 
         public static void CloseDashboard()

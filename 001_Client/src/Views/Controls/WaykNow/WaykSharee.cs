@@ -4,6 +4,7 @@ using Daldevel.Wayk.Native;
 using System;
 using System.Linq;
 using System.Runtime.InteropServices;
+using Newtonsoft.Json.Linq;
 using Managers = Daldevel.RemoteDesktopManager.Managers;
 
 namespace Client.Views.Controls.WaykNow

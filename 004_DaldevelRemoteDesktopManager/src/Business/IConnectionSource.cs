@@ -1,6 +1,4 @@
-using Daldevel.RemoteDesktopManager.Business;
-
-namespace Daldevel.RemoteDesktopManager.Forms
+namespace Daldevel.RemoteDesktopManager.Business
 {
     /// <summary>
     /// A control whose selection the actions work on.

@@ -1,0 +1,51 @@
+using Client.Business.Connectors;
+using Client.Views.Sessions;
+using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.Connectors;
+
+namespace Client.Business
+{
+    /// <summary>
+    /// The connectors of the entry types this client opens itself: RDP in an RDPControl, VNC
+    /// and Apple Remote Desktop in an ARDControl, each in a tab of the main window. A type
+    /// whose entries can't be opened outside the main window opens embedded; for other types,
+    /// or an external opening, there is no connector (null).
+    /// </summary>
+    public class ConnectorFactory : Core.IConnectorFactory
+    {
+        public BaseConnector ConnectorForConnectionTypeDescriptor(ConnectionTypeDescriptor descriptor, bool embedded)
+        {
+            return this.ConnectorForConnectionTypeDescriptor(descriptor, embedded, 0);
+        }
+
+        public BaseConnector ConnectorForConnectionTypeDescriptor(ConnectionTypeDescriptor descriptor, bool embedded, int variant)
+        {
+            if (descriptor == null)
+            {
+                return null;
+            }
+
+            if (!embedded && !descriptor.SupportExternal)
+            {
+                embedded = descriptor.SupportEmbedded;
+            }
+
+            if (!embedded)
+            {
+                return null;
+            }
+
+            switch (descriptor.ConnectionType)
+            {
+                case ConnectionType.RDPConfigured:
+                    return new EmbeddedSessionConnector(descriptor, (connection, mode) => new RDPEmbeddedView(connection, mode));
+                case ConnectionType.VNC:
+                case ConnectionType.AppleRemoteDesktop:
+                    return new EmbeddedSessionConnector(descriptor, (connection, mode) => new ARDEmbeddedView(connection, mode));
+                default:
+                    return null;
+            }
+        }
+    }
+}

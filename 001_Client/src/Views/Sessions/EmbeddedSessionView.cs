@@ -1,0 +1,288 @@
+using System;
+using System.Threading;
+using Client.Model;
+using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Forms;
+using Daldevel.RemoteDesktopManager.Kernel;
+using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Properties;
+using Gtk;
+
+namespace Client.Views.Sessions
+{
+    /// <summary>
+    /// A tab of the main window that shows a remote session of an entry: it connects the
+    /// session control once the control has its size (the connection itself runs on a thread of
+    /// its own), shows the session, tells the user why a connection failed, and ends the
+    /// session when the tab closes.
+    /// </summary>
+    public abstract class EmbeddedSessionView : Overlay, IFormConnectionContainer, IEmbeddedView
+    {
+        private readonly Label lblStatus;
+
+        private bool closed;
+
+        private bool connecting;
+
+        private bool connectPending;
+
+        protected EmbeddedSessionView(Connection connection, OpenConnectionMode openConnectionMode, Widget control)
+        {
+            this.Connection = connection;
+            this.OpenConnectionMode = openConnectionMode;
+            this.Control = control;
+            this.StartTime = DateTime.Now;
+
+            var scrolled = new ScrolledWindow { Hexpand = true, Vexpand = true };
+            scrolled.Add(control);
+            this.Add(scrolled);
+
+            this.lblStatus = new Label(string.Format(UIResources.lblConnectingToX, this.Title)) { Halign = Align.Center, Valign = Align.Center };
+            this.AddOverlay(this.lblStatus);
+
+            control.SizeAllocated += this.OnControlSizeAllocated;
+        }
+
+        public Connection Connection { get; }
+
+        /// <summary>
+        /// Whether the session is connected now.
+        /// </summary>
+        public bool IsConnected => this.Started && this.IsSessionRunning;
+
+        public OpenConnectionMode OpenConnectionMode { get; }
+
+        public DateTime StartTime { get; }
+
+        /// <summary>
+        /// The text of the tab: the entry's name.
+        /// </summary>
+        public string Title => this.Connection.Name;
+
+        IBaseEmbeddedView IFormConnectionContainer.EmbeddedView => this;
+
+        /// <summary>
+        /// The widget of the session.
+        /// </summary>
+        protected Widget Control { get; }
+
+        /// <summary>
+        /// Whether the session has been connected and shown.
+        /// </summary>
+        protected bool Started { get; private set; }
+
+        /// <summary>
+        /// Whether the session's connection is running.
+        /// </summary>
+        protected abstract bool IsSessionRunning { get; }
+
+        /// <summary>
+        /// Ends the session and removes the tab. A connection still being made is stopped (or
+        /// ended as soon as it is made).
+        /// </summary>
+        public void Close()
+        {
+            if (this.closed)
+            {
+                return;
+            }
+
+            this.closed = true;
+            OpenedConnectionManager.Remove(this.Connection);
+            (this.Parent as Container)?.Remove(this);
+
+            if (this.connecting)
+            {
+                this.CancelConnect();
+            }
+            else
+            {
+                if (this.Started)
+                {
+                    this.EndSession();
+                }
+
+                this.Destroy();
+            }
+
+            UIManager.FrmMain?.SetControlStates();
+        }
+
+        public virtual void ExecuteSpecialCommand(string name)
+        {
+        }
+
+        public virtual MenuItem[] GetSpecialCommands()
+        {
+            return new MenuItem[0];
+        }
+
+        /// <summary>
+        /// A picture of the remote desktop of at most the size given; null before it shows.
+        /// </summary>
+        public abstract Gdk.Pixbuf GetThumbnail(int width, int height);
+
+        /// <summary>
+        /// Checks that the session still runs; one that ended by itself closes its tab, or
+        /// connects again when it may. Called on the UI thread (EmbeddedViewService.Tick).
+        /// </summary>
+        public void Tick()
+        {
+            if (this.closed || this.connecting || !this.Started || this.IsSessionRunning)
+            {
+                return;
+            }
+
+            this.Started = false;
+            if (this.PrepareReconnect())
+            {
+                this.Connect(UIResources.lblReconnectingToX);
+                return;
+            }
+
+            var message = this.GetSessionEndedMessage();
+            this.Close();
+            if (!string.IsNullOrEmpty(message))
+            {
+                UIService.ShowErrorMessage(message);
+            }
+        }
+
+        /// <summary>
+        /// Stops a connection being made; by default it is left to end, and then ended.
+        /// </summary>
+        protected virtual void CancelConnect()
+        {
+        }
+
+        /// <summary>
+        /// Connects the session; 0 when it is connected. Runs on a thread of its own.
+        /// </summary>
+        protected abstract int ConnectSession();
+
+        /// <summary>
+        /// Connects again with the text given on the tab (a format with the entry's name).
+        /// </summary>
+        protected void Connect(string statusFormat)
+        {
+            this.lblStatus.Text = string.Format(statusFormat, this.Title);
+            this.lblStatus.Show();
+            this.connecting = true;
+
+            new Thread(() =>
+            {
+                int status;
+                try
+                {
+                    status = this.ConnectSession();
+                }
+                catch (Exception ex)
+                {
+                    LogManager.LogError(ex);
+                    status = int.MaxValue;
+                }
+
+                Application.Invoke((sender, args) => this.EndConnect(status));
+            })
+            { IsBackground = true, Name = "Connect " + this.Title }.Start();
+        }
+
+        /// <summary>
+        /// Ends the running session.
+        /// </summary>
+        protected abstract void EndSession();
+
+        /// <summary>
+        /// What the user is told when the connection failed with the status.
+        /// </summary>
+        protected abstract string GetConnectErrorMessage(int status);
+
+        /// <summary>
+        /// What the user is told when the session ended by itself; null for nothing.
+        /// </summary>
+        protected virtual string GetSessionEndedMessage()
+        {
+            return null;
+        }
+
+        /// <summary>
+        /// Gets the session ready to connect again after it ended by itself; false when it must
+        /// not.
+        /// </summary>
+        protected virtual bool PrepareReconnect()
+        {
+            return false;
+        }
+
+        /// <summary>
+        /// Shows the connected session (on the UI thread).
+        /// </summary>
+        protected abstract void StartSession();
+
+        /// <summary>
+        /// Called once the session shows, on the UI thread.
+        /// </summary>
+        protected virtual void OnStarted()
+        {
+        }
+
+        private void EndConnect(int status)
+        {
+            this.connecting = false;
+
+            if (this.closed)
+            {
+                // The tab was closed while connecting: a session made all the same is ended.
+                if (status == 0)
+                {
+                    this.StartSession();
+                    this.EndSession();
+                }
+
+                this.Destroy();
+                return;
+            }
+
+            if (status != 0)
+            {
+                var message = this.GetConnectErrorMessage(status);
+                LogManager.LogError(message);
+                this.Close();
+                UIService.ShowErrorMessage(message);
+                return;
+            }
+
+            this.StartSession();
+            this.Started = true;
+            this.lblStatus.Hide();
+            this.Control.GrabFocus();
+            this.OnStarted();
+            UIManager.FrmMain?.SetControlStates();
+        }
+
+        /// <summary>
+        /// The session connects at the size the control got in its tab, so it waits for the
+        /// first allocation.
+        /// </summary>
+        private void OnControlSizeAllocated(object sender, SizeAllocatedArgs args)
+        {
+            if (this.connectPending || this.closed || args.Allocation.Width <= 1 || args.Allocation.Height <= 1)
+            {
+                return;
+            }
+
+            this.connectPending = true;
+            this.Control.SizeAllocated -= this.OnControlSizeAllocated;
+            GLib.Idle.Add(() =>
+            {
+                if (!this.closed)
+                {
+                    this.Connect(UIResources.lblConnectingToX);
+                }
+
+                return false;
+            });
+        }
+    }
+}

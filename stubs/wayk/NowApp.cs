@@ -1,0 +1,25 @@
+// Stand-in for the Wayk protocol library (Daldevel.Wayk), which can't be had. It holds the types
+// that WaykSharee uses and no network protocol: a Wayk connection always fails, with a status
+// whose text says that the library is not part of the program.
+
+namespace Daldevel.Wayk.Net
+{
+    /// <summary>
+    /// The library's application object.
+    /// </summary>
+    public class NowApp
+    {
+        private NowApp()
+        {
+        }
+
+        public static NowApp Instance { get; } = new NowApp();
+
+        /// <summary>
+        /// The stand-in has no licence to load.
+        /// </summary>
+        public void LoadLicense()
+        {
+        }
+    }
+}

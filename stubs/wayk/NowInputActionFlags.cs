@@ -1,0 +1,15 @@
+// Stand-in for the Wayk protocol library (Daldevel.Wayk), which can't be had. It holds the types
+// that WaykSharee uses and no network protocol: a Wayk connection always fails, with a status
+// whose text says that the library is not part of the program.
+
+namespace Daldevel.Wayk.Native
+{
+    /// <summary>
+    /// Flags of an input action.
+    /// </summary>
+    [System.Flags]
+    public enum NowInputActionFlags : ushort
+    {
+        None = 0,
+    }
+}

@@ -1,0 +1,16 @@
+// Stand-in for the Wayk protocol library (Daldevel.Wayk), which can't be had. It holds the types
+// that WaykSharee uses and no network protocol: a Wayk connection always fails, with a status
+// whose text says that the library is not part of the program.
+
+namespace Daldevel.Wayk.Net
+{
+    /// <summary>
+    /// The viewer's keyboard; the stand-in sends nothing.
+    /// </summary>
+    public class NowKeyboard
+    {
+        public void Input(uint input)
+        {
+        }
+    }
+}

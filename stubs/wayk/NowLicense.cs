@@ -1,0 +1,13 @@
+// Stand-in for the Wayk protocol library (Daldevel.Wayk), which can't be had. It holds the types
+// that WaykSharee uses and no network protocol: a Wayk connection always fails, with a status
+// whose text says that the library is not part of the program.
+
+namespace Daldevel.Wayk.Net
+{
+    /// <summary>
+    /// The library's licence; the stand-in holds none.
+    /// </summary>
+    public class NowLicense
+    {
+    }
+}
