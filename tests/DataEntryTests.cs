@@ -6,6 +6,7 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Properties;
 using Xunit;
 
 namespace Tests
@@ -78,6 +79,78 @@ namespace Tests
                 Directory.Delete(folder, true);
             }
         }
+
+#if DATA_ENTRY_DESCRIPTORS
+        // These need the data entry descriptors, which join the build with
+        // Managers/CredentialTypeManager.cs: take the #if and #endif out then.
+        [Fact]
+        public void EveryDataEntryTypeIsRegisteredAndTheEntryIsNamedAfterTheTypesItHolds()
+        {
+            var expected = typeof(DataEntryConnectionTypeDescriptor).Assembly.GetTypes()
+                .Where(t => t.IsPublic && !t.IsAbstract && typeof(DataEntryConnectionTypeDescriptor).IsAssignableFrom(t))
+                .OrderBy(t => t.Name, StringComparer.Ordinal)
+                .ToArray();
+            Assert.Equal(expected, DataEntryConnectionTypeService.Descriptors.Select(d => d.GetType()).ToArray());
+
+            var entry = NewDataEntry("Wallet", DataEntryConnectionType.BankInfo, DataEntryConnectionType.CreditCard, DataEntryConnectionType.Alarm);
+            var bank = DataEntryConnectionTypeService.Find(DataEntryConnectionType.BankInfo);
+            Assert.IsType<DataEntryBankConnectionTypeDescriptor>(bank);
+            Assert.Equal("Bank", bank.NameID);
+            Assert.Equal("Data (Bank Information, Credit Card)", bank.TypeName(entry));
+            Assert.Equal(new[] { bank, DataEntryConnectionTypeService.Find(DataEntryConnectionType.CreditCard) }, DataEntryConnectionTypeService.FindAll(entry));
+        }
+
+        [Fact]
+        public void DataEntriesReadTheHostFromTheirUrlAndAnEmailAccountAnswersWithItsAddress()
+        {
+            var web = NewDataEntry("Webmail", DataEntryConnectionType.Web);
+            web.DataEntry.Url = "https://mail.example.com/login";
+            web.HostUserName = "jdoe";
+            web.HostDomain = "EXAMPLE";
+            web.HostPassword = "not kept";
+
+            Assert.IsType<DataEntryDescriptor>(ConnectionTypeManager.Find(web));
+            Assert.Equal("mail.example.com", web.Host);
+            Assert.Equal("jdoe", web.DataEntry.UserName);
+            Assert.Equal("EXAMPLE", ConnectionTypeService.GetHostDomain(web));
+            Assert.Null(web.HostPassword);
+
+            web.DataEntry.Url = "not an address";
+            Assert.Null(web.Host);
+
+            var mailbox = NewDataEntry("Mailbox", DataEntryConnectionType.EmailAccount);
+            mailbox.HostUserName = "jdoe";
+            mailbox.DataEntry.Email = "jdoe@example.com";
+            Assert.Equal("jdoe@example.com", mailbox.HostUserName);
+        }
+
+        [Fact]
+        public void OnlyTheFilledFieldsOfTheEntrysTypesAreOfferedForTheClipboardAndCopied()
+        {
+            Gtk.Application.Init();
+            var entry = NewDataEntry("Cards", DataEntryConnectionType.CreditCard, DataEntryConnectionType.BankInfo);
+            entry.DataEntry.CreditCardNumber = "4111111111111111";
+            var descriptor = ConnectionTypeManager.Find(entry);
+
+            Assert.Equal(UIResources.butCopy + " " + UIResources.butCreditCardNumber, descriptor.GetCustomClipboardText(entry, 0));
+            Assert.Null(descriptor.GetCustomClipboardText(entry, 1));
+
+            entry.DataEntry.BankAccountNumber = "12-3456";
+            Assert.Equal(SvgNames.Bank, descriptor.GetCustomClipboardSvgName(entry, 1));
+
+            descriptor.ExecuteCustomClipboard(entry, 1);
+            Assert.Equal("12-3456", ClipboardService.GetText());
+            descriptor.ExecuteCustomClipboard(entry, 0);
+            Assert.Equal("4111111111111111", ClipboardService.GetText());
+        }
+
+        private static Connection NewDataEntry(string name, params DataEntryConnectionType[] types)
+        {
+            var connection = new Connection { ConnectionType = ConnectionType.DataEntry, Name = name };
+            connection.DataEntry.ConnectionTypes.AddRange(types.Select(t => new DataEntryConnectionTypeInfo(t)));
+            return connection;
+        }
+#endif
 
         private static Connection NewCreditCard(string name, string month, string year)
         {

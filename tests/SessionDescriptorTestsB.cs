@@ -4,6 +4,7 @@ using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Connectors;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
+using Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Xunit;
 
@@ -69,6 +70,53 @@ namespace Tests
         }
 
         [Fact]
+        public void PuttyEntriesUseTheSavedSessionFieldsOnlyInThePuttySubMode()
+        {
+            var connection = new Connection { ConnectionType = ConnectionType.Putty };
+            connection.Putty.UseSession = true;
+            connection.Putty.CachedSessionHost = "saved.example.com";
+
+            Assert.Equal("saved.example.com", connection.Host);
+
+            ConnectionTypeManager.SetHostWithPort(connection, "prod.example.com:2222");
+            connection.HostPassword = "session-pw";
+            Assert.Equal("prod.example.com", connection.Putty.SessionHost);
+            Assert.Equal(2222, connection.Putty.SessionPort);
+            Assert.Equal("session-pw", connection.Putty.SessionPassword);
+
+            connection.SubMode = PuttyConnectionTypeDescriptor.SubModeSshShellIndex;
+            connection.Host = "shell.example.com";
+            connection.HostPassword = "shell-pw";
+            Assert.Equal("shell.example.com", connection.Putty.Host);
+            Assert.Equal("shell-pw", connection.Putty.Password);
+            Assert.Equal("prod.example.com", connection.Putty.SessionHost);
+            Assert.Equal("session-pw", connection.Putty.SessionPassword);
+        }
+
+        [Fact]
+        public void WebEntriesMakeTheirAddressFromTheHostWrittenToThem()
+        {
+            var connection = new Connection { ConnectionType = ConnectionType.Web };
+
+            connection.Host = "intranet:8080";
+            Assert.Equal("http://intranet:8080", connection.WebBrowserUrl);
+            Assert.Equal("intranet", connection.Host);
+            Assert.Equal(8080, connection.HostPort);
+
+            connection.Host = "bank.example.com:443";
+            Assert.Equal("https://bank.example.com", connection.WebBrowserUrl);
+            Assert.Equal(443, ConnectionTypeService.GetDefaultPort(connection));
+
+            connection.WebBrowserUrl = "https://$HOST$/admin";
+            connection.Host = "router1";
+            Assert.Equal("https://router1/admin", connection.WebBrowserUrl);
+
+            connection.Web.ForceHttps = true;
+            connection.Host = "http://plain.example.com/login";
+            Assert.Equal("https://plain.example.com/login", connection.WebBrowserUrl);
+        }
+
+        [Fact]
         public void ConnectorsFollowTheEmbeddingRulesOfTheirType()
         {
             ConnectionTypeManager.ConnectorFactory = new RecordingConnectorFactory();
@@ -85,6 +133,17 @@ namespace Tests
             var vmrc = new Connection { ConnectionType = ConnectionType.VMRC, OpenEmbedded = true };
             Assert.False(Open(vmrc, OpenConnectionMode.NewTab).Embedded);
             Assert.True(Open(vmrc, OpenConnectionMode.Default).Embedded);
+
+            // PuTTY: the sub mode picks the connector variant; the SSH tunnel always opens
+            // embedded, the native telnet follows the open mode.
+            var putty = new Connection { ConnectionType = ConnectionType.Putty, OpenEmbedded = true, SubMode = PuttyConnectionTypeDescriptor.SubModeSshTunnelIndex };
+            var tunnel = (RecordedConnector)Open(putty, OpenConnectionMode.NewTab);
+            Assert.True(tunnel.Embedded);
+            Assert.Equal(3, tunnel.Variant);
+            putty.SubMode = PuttyConnectionTypeDescriptor.SubModeTelnetIndex;
+            var telnet = (RecordedConnector)Open(putty, OpenConnectionMode.NewTab);
+            Assert.False(telnet.Embedded);
+            Assert.Equal(1, telnet.Variant);
         }
 
         private static void CheckSection<TDescriptor>(ConnectionType type, string host, string expectedHost, Func<Connection, string> sectionUserName, Func<Connection, string> sectionPassword)

@@ -11,6 +11,7 @@ using System.Text;
 using System.Threading;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Services;
@@ -65,8 +66,8 @@ namespace Tests
 </Connections>");
             try
             {
-                OptionManager.LoadOptions();
-                DataSourceService.LoadDataSources();
+                var file = Path.Combine(settings, "Daldevel", "RemoteDesktopManager", "Connections.xml");
+                Assert.True(DataSourceService.ChangeDataSource(new XmlConnectionDataSource { Name = "Ports", FileName = file }));
                 Assert.Equal(new[] { 50003, 50011 }, PortManager.GetPortsUsedByConnections());
 
                 for (var i = 0; i < 20; i++)

@@ -120,25 +120,20 @@ namespace Client.Business
         }
 
         /// <summary>
-        /// Asks for the new password twice until both agree (empty means no password), or until
-        /// the user cancels.
+        /// The SQLite file's password window: the new password twice, checked against the
+        /// characters the file allows, or no password; the user cancels, or gets the password
+        /// (empty for none).
         /// </summary>
         public Daldevel.RemoteDesktopManager.Business.Setup.ISQLiteLoginResult ShowSQLiteChangePassword(bool isNew)
         {
-            while (true)
+            var dialog = new ManagePasswordWindow { Title = isNew ? UIResources.lblNewDatabasePassword : UIResources.lblChangeDatabasePassword };
+            try
             {
-                var entries = AskPasswords(isNew ? UIResources.lblNewDatabasePassword : UIResources.lblChangeDatabasePassword, UIResources.lblPassword, UIResources.lblConfirmPassword);
-                if (entries == null)
-                {
-                    return new SQLiteLoginResult(true, null);
-                }
-
-                if (entries[0] == entries[1])
-                {
-                    return new SQLiteLoginResult(false, entries[0]);
-                }
-
-                this.ShowValidationMessage(MsgResources.ThePasswordsDoNotMatch);
+                return (ResponseType)dialog.Run() == ResponseType.Ok ? new SQLiteLoginResult(false, dialog.Password) : new SQLiteLoginResult(true, null);
+            }
+            finally
+            {
+                dialog.Destroy();
             }
         }
 

@@ -1,3 +1,4 @@
+using System.Linq;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {
@@ -36,6 +37,42 @@ namespace Daldevel.RemoteDesktopManager.Business
             }
 
             return this.IsOfType(ConnectionType.Group, connection.ConnectionType == ConnectionType.Container ? null : connection.ConnectionSubType);
+        }
+
+        /// <summary>
+        /// The prefix of the variables that name this kind's values from the entries inside it,
+        /// e.g. COMPUTER for $COMPUTER_HOST$ (VariableManager); empty when the kind offers none,
+        /// as none of the kinds here does.
+        /// </summary>
+        public virtual string VariablePrefix => string.Empty;
+
+        /// <summary>
+        /// The mode the variables' actions are run in for the folder of this kind.
+        /// </summary>
+        public virtual VariableMode VariableMode => VariableMode.Default;
+
+        /// <summary>
+        /// The nearest folder entry above the entry that is of this kind; null when there is none.
+        /// </summary>
+        public Connection FindVariableContext(Connection connection)
+        {
+            return Managers.GroupConnectionTypeManager.GetInheritedGroups(connection).Reverse().FirstOrDefault(this.IsOfType);
+        }
+
+        /// <summary>
+        /// The text replaced for a variable of this kind, e.g. $COMPUTER_HOST$ for HOST.
+        /// </summary>
+        public string GetVariableName(string name)
+        {
+            return "$" + this.VariablePrefix + "_" + name + "$";
+        }
+
+        /// <summary>
+        /// Whether the variable can stand in this kind's prefixed form.
+        /// </summary>
+        public bool IsVariableSupported(VariableDefinition variable)
+        {
+            return variable != null && variable.IsSupportedMode(this.VariableMode);
         }
     }
 }

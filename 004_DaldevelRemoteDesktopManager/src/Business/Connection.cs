@@ -234,7 +234,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// Full backslash-separated path of the folder that holds the entry; for a group, its own
         /// path.
         /// </summary>
-        public string Group { get; set; }
+        public string Group { get; set; } = string.Empty;
 
         /// <summary>
         /// The folder section: the computer a folder stands for, its connection string, ...
@@ -422,6 +422,13 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// vault choices in CredentialConnectionID).
         /// </summary>
         public string PersonalConnectionID { get; set; }
+
+        /// <summary>
+        /// The name with its $VARIABLES$ resolved against the entry (passwords left as they are),
+        /// as the name is shown.
+        /// </summary>
+        [XmlIgnore]
+        public string NameExpanded => VariableManager.ReplaceVariables(this.Name, this, 0, false);
 
         /// <summary>
         /// The name shown for the entry in lists: a sub-entry is shown under its parent
@@ -656,7 +663,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// The broadcast address the Wake-on-LAN packet of the entry's computer is sent to; empty
         /// for the default one.
         /// </summary>
-        public string WakeOnLANBroadcastIPAddress { get; set; }
+        public string WakeOnLANBroadcastIPAddress { get; set; } = string.Empty;
 
         /// <summary>
         /// The UDP port the Wake-on-LAN packet is sent to (7, echo, by default).

@@ -12,7 +12,7 @@ namespace Daldevel.RemoteDesktopManager.Business
     /// The user's options, kept in the options file.
     /// </summary>
     [Serializable]
-    public partial class Option
+    public partial class Option : IOption
     {
         [DefaultValue(false)]
         public bool AddAttachmentWithPrompt { get; set; }

@@ -70,7 +70,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// The text after which the terminal types the password, when the server asks for it in
         /// the terminal rather than through SSH.
         /// </summary>
-        public string ExpectedPasswordPrompt { get; set; }
+        public string ExpectedPasswordPrompt { get; set; } = string.Empty;
 
         /// <summary>
         /// The family of the terminal's monospace font.
@@ -159,13 +159,13 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// The X authority file with the cookie the forwarded programs present; empty for the
         /// user's usual one.
         /// </summary>
-        public string X11AuthorityFilePath { get; set; }
+        public string X11AuthorityFilePath { get; set; } = string.Empty;
 
         /// <summary>
         /// The local X display the forwarded programs draw on (e.g. "localhost:0"); empty for the
         /// one of the session.
         /// </summary>
-        public string X11DisplayLocation { get; set; }
+        public string X11DisplayLocation { get; set; } = string.Empty;
 
         public X11AuthenticationProtocol X11Protocol { get; set; } = X11AuthenticationProtocol.MitMagicCookie1;
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
+using Daldevel.RemoteDesktopManager.Managers;
 
 namespace Daldevel.RemoteDesktopManager.Kernel
 {
@@ -32,7 +33,7 @@ namespace Daldevel.RemoteDesktopManager.Kernel
                 || (c.ConnectionType == ConnectionType.DataEntry
                     && (c.DataEntry.HasType(DataEntryConnectionType.Credential) || c.DataEntry.HasType(DataEntryConnectionType.Web) || c.DataEntry.HasType(DataEntryConnectionType.Generic)))).ToArray();
 
-        public static IConnectionDataSource DataSource => DataSourceService.DataSource;
+        public static BaseConnectionDataSource DataSource => DataSourceService.DataSource;
 
         /// <summary>
         /// The settings of the current data source.
@@ -202,43 +203,52 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         }
 
         /// <summary>
-        /// Reloads the entries from the data source; false when there is none.
+        /// A working copy of the entry, ready to be opened; the stored entry is not changed. In
+        /// order: the credentials of the credential entry it links to (CredentialConnectionID,
+        /// unless connectionInfoProcessed says the caller took them already), the current user's
+        /// credential override (allowOverride, and not for a copy made for an override itself,
+        /// forOverride), then its $VARIABLES$ (processVariable). A step that fails is logged and
+        /// the copy returned as far as it got, unless throwExceptions. forTunnelOnTunnel and
+        /// credentialResolveMode are for the resolvers of special credential choices
+        /// (CredentialTypeManager), which a plain link does not go through. Null for a null entry.
         /// </summary>
-        public static bool RefreshConnections()
+        public static Connection Prepare(Connection connection, bool allowOverride = true, bool forOverride = false, bool forTunnelOnTunnel = false, bool processVariable = true, bool throwExceptions = false, bool connectionInfoProcessed = false, CredentialResolveMode credentialResolveMode = CredentialResolveMode.None)
         {
-            var dataSource = DataSource;
-            if (dataSource == null)
+            if (connection == null)
             {
-                connections = new Connection[0];
-                return false;
+                return null;
             }
 
-            connections = dataSource.GetConnections() ?? new Connection[0];
-            foreach (var connection in connections)
+            var prepared = connection.Copy();
+            try
             {
-                connection.DataSourceID = dataSource.ID;
+                if (!connectionInfoProcessed)
+                {
+                    var credential = FindConnection(prepared.CredentialConnectionID);
+                    if (credential != null && credential.ID != prepared.ID)
+                    {
+                        prepared.HostUserName = ExtractUserName(credential, true);
+                        prepared.HostDomain = ExtractDomain(credential, true);
+                        prepared.HostPassword = ExtractPassword(credential, true);
+                    }
+                }
+
+                if (allowOverride && !forOverride)
+                {
+                    ConnectionOverrideService.ApplyOverride(prepared);
+                }
+
+                if (processVariable)
+                {
+                    prepared = VariableManager.ApplyVariables(false, false, prepared) ?? prepared;
+                }
+            }
+            catch (Exception ex) when (!throwExceptions)
+            {
+                LogManager.LogError(ex);
             }
 
-            return true;
-        }
-
-        /// <summary>
-        /// Saves the entry in the data source and reloads the entries; false when the data source
-        /// refused it.
-        /// </summary>
-        public static bool SaveConnection(IConnectionDataSource dataSource, Connection connection, Connection originalConnection = null, ConnectionDataSourceDestination destination = ConnectionDataSourceDestination.Unknown, bool isBatch = false)
-        {
-            if (dataSource.SaveConnection(connection) == false)
-            {
-                return false;
-            }
-
-            if (!isBatch)
-            {
-                RefreshConnections();
-            }
-
-            return true;
+            return prepared;
         }
 
         private static bool IsFolder(Connection connection)

@@ -26,8 +26,8 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         }
 
         /// <summary>
-        /// Writes the user's settings: in the data source where it keeps them, and in the options
-        /// file, which holds the definitions of the data sources.
+        /// Writes the user's settings: in the data source where it keeps them, and with the
+        /// definitions of the data sources, which the saving of the options writes.
         /// </summary>
         public static void SaveUserSettings()
         {

@@ -15,9 +15,9 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         /// </summary>
         public static DataSourceSessionState CurrentSessionState { get; set; } = new DataSourceSessionState();
 
-        public static IConnectionDataSource DataSource { get; private set; }
+        public static BaseConnectionDataSource DataSource { get; private set; }
 
-        public static IConnectionDataSource[] DataSources { get; private set; } = new IConnectionDataSource[0];
+        public static BaseConnectionDataSource[] DataSources => System.Linq.Enumerable.ToArray(DataSourceList);
 
         /// <summary>
         /// The settings the current data source keeps for all its users; the defaults for a data
@@ -28,29 +28,6 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         /// <summary>
         /// The user's private vault of the current data source; null where it offers none.
         /// </summary>
-        public static IConnectionDataSource PrivateDataSource { get; set; }
-
-        /// <summary>
-        /// Makes the data source the current one and reads its entries.
-        /// </summary>
-        public static void ChangeDataSource(IConnectionDataSource dataSource)
-        {
-            DataSource = dataSource;
-            CurrentSessionState = new DataSourceSessionState();
-            ConnectionService.RefreshConnections();
-        }
-
-        /// <summary>
-        /// Loads the data sources; the first start gets the local data source, an XML file in the
-        /// user's settings folder.
-        /// </summary>
-        public static void LoadDataSources()
-        {
-            DataSources = new IConnectionDataSource[]
-            {
-                new XmlConnectionDataSource { Name = "Local Data Source", FileName = Path.Combine(FileService.ApplicationDataDirectory, "Connections.xml") }
-            };
-            ChangeDataSource(DataSources[0]);
-        }
+        public static BaseConnectionDataSource PrivateDataSource { get; set; }
     }
 }

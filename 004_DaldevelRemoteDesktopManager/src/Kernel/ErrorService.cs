@@ -8,14 +8,21 @@ namespace Daldevel.RemoteDesktopManager.Kernel
     /// </summary>
     public static class ErrorService
     {
-        private static IErrorService Service => ServiceLocator.Get<IErrorService>();
-
         /// <summary>
-        /// True when the error was dealt with (told to the user, or a cancellation).
+        /// True when the error was dealt with (told to the user, or a cancellation). Without a
+        /// registered error service (no user interface), the error is only logged and false is
+        /// returned.
         /// </summary>
         public static bool HandleError(Exception exception)
         {
-            return Service.HandleError(exception);
+            var service = ServiceLocator.TryGet<IErrorService>();
+            if (service == null)
+            {
+                Managers.LogManager.LogError(exception);
+                return false;
+            }
+
+            return service.HandleError(exception);
         }
     }
 }

@@ -19,7 +19,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// </summary>
         public static Connection[] ConnectionsCache => ConnectionService.ConnectionsCache;
 
-        public static IConnectionDataSource DataSource => ConnectionService.DataSource;
+        public static BaseConnectionDataSource DataSource => ConnectionService.DataSource;
 
         public static bool IsReady => ConnectionService.IsReady;
 

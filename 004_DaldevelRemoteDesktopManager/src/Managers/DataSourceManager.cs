@@ -1,21 +1,57 @@
+using System;
+using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Kernel;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {
+    /// <summary>
+    /// The current data source and its settings (see DataSourceService).
+    /// </summary>
     public static class DataSourceManager
     {
-        public static IConnectionDataSource DataSource => DataSourceService.DataSource;
+        /// <summary>
+        /// Whether the current data source keeps the earlier versions of its settings.
+        /// </summary>
+        public static bool AllowDataSourceSettingsHistory => DataSource?.AllowDataSourceSettingsHistory == true;
+
+        public static BaseConnectionDataSource DataSource => DataSourceService.DataSource;
 
         /// <summary>
-        /// The settings the current data source keeps for all its users.
+        /// The ID of the current data source; empty while there is none.
         /// </summary>
-        public static Business.DataSourceSettings DataSourceSettings => DataSourceService.DataSourceSettings;
+        public static Guid DataSourceID => DataSource?.ID ?? Guid.Empty;
+
+        public static BaseConnectionDataSource[] DataSources => DataSourceService.DataSources;
+
+        public static DataSourceSettings DataSourceSettings => DataSourceService.DataSourceSettings;
+
+        public static DataSourceUserSettings UserSettings => DataSourceService.UserSettings;
 
         /// <summary>
-        /// The user's own settings in the current data source.
+        /// The settings a data source starts with: the default security provider and a new
+        /// database identity.
         /// </summary>
-        public static Business.DataSourceUserSettings UserSettings => DataSourceService.UserSettings;
+        public static DataSourceSettings CreateNewDataSourceSettings()
+        {
+            return new DataSourceSettings
+            {
+                SecurityProviderName = DefaultSecurityProvider.ProviderName,
+                DBID = Guid.NewGuid().ToString().ToUpperInvariant()
+            };
+        }
+
+        /// <summary>
+        /// Forgets the account the user signed in with, when it is that of the data source of
+        /// the ID.
+        /// </summary>
+        public static void RemoveSessionState(string dataSourceID)
+        {
+            if (DataSource != null && string.Equals(DataSource.ID.ToString(), dataSourceID, StringComparison.OrdinalIgnoreCase))
+            {
+                DataSourceService.CurrentSessionState = new DataSourceSessionState();
+            }
+        }
 
         public static void SaveUserSettings()
         {

@@ -54,6 +54,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 serializer.Serialize(stream, Options);
             }
+
+            DataSourceService.SaveDataSources();
         }
     }
 }

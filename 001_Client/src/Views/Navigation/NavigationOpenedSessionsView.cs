@@ -106,6 +106,13 @@ namespace Client.Views.Navigation
             }
 
             var menu = new OpenedSessionMenu(openedConnection) { Refresh = this.RefreshOpenedSessions };
+
+            // A session closed from the menu leaves the list at once.
+            menu.Hidden += (o, e) => GLib.Idle.Add(() =>
+            {
+                this.RefreshOpenedSessions();
+                return false;
+            });
             menu.PopupAtPointer(args.Event);
             args.RetVal = true;
         }

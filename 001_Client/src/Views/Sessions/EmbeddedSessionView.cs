@@ -1,6 +1,7 @@
 using System;
 using System.Threading;
 using Client.Model;
+using Client.Windows;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Forms;
@@ -91,6 +92,7 @@ namespace Client.Views.Sessions
             this.closed = true;
             OpenedConnectionManager.Remove(this.Connection);
             (this.Parent as Container)?.Remove(this);
+            (UIManager.FrmMain as MainWindow)?.UpdateDisconnectedConnection(this.Connection.ID, this.Connection.GroupMain, null);
 
             if (this.connecting)
             {
@@ -258,6 +260,7 @@ namespace Client.Views.Sessions
             this.lblStatus.Hide();
             this.Control.GrabFocus();
             this.OnStarted();
+            (UIManager.FrmMain as MainWindow)?.UpdateConnectedConnection(this.Connection.ID, this.Connection.GroupMain, null);
             UIManager.FrmMain?.SetControlStates();
         }
 

@@ -5,6 +5,14 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
     /// </summary>
     public interface IConnectionDataSource
     {
+        DataSourceCategory DataSourceCategory { get; }
+
+        DataSourceCategoryDetail DataSourceCategoryDetail { get; }
+
+        DataSourceType DataSourceType { get; }
+
+        DataSourceUsage DataSourceUsage { get; }
+
         System.Guid ID { get; }
 
         /// <summary>
@@ -31,17 +39,34 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         /// </summary>
         StateSubDataSource State { get; }
 
-        bool DeleteConnection(Connection connection);
+        /// <summary>
+        /// The name of the data source kind's icon (see SvgNames).
+        /// </summary>
+        string SvgName { get; }
 
-        Connection[] GetConnections();
-
-        bool? SaveConnection(Connection connection);
+        /// <summary>
+        /// The data source kind's name as the user reads it.
+        /// </summary>
+        string TypeName { get; }
 
         /// <summary>
         /// The user's own settings in the data source (e.g. their accounts of the password
         /// managers that entries take credentials from).
         /// </summary>
         DataSourceUserSettings UserSettings { get; set; }
+
+        /// <summary>
+        /// Removes the entry; false when it was not there or could not be removed.
+        /// </summary>
+        bool DeleteConnection(Connection connection);
+
+        Connection[] GetConnections();
+
+        /// <summary>
+        /// Saves the entry: true when it replaced a stored one, false when it was added, null
+        /// when it was not saved.
+        /// </summary>
+        bool? SaveConnection(Connection connection);
 
         /// <summary>
         /// Writes UserSettings where the data source keeps them for the user; a data source that

@@ -7,13 +7,8 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
     /// being edited). The base keeps none: data sources that share states with other users
     /// give their own.
     /// </summary>
-    public class StateSubDataSource
+    public class StateSubDataSource : SubDataSource
     {
-        /// <summary>
-        /// Whether this data source keeps states; the base keeps none.
-        /// </summary>
-        public virtual bool IsSupported => false;
-
         /// <summary>
         /// The check-out of the entry with that ID (read again from the store when refresh is
         /// set); null when it is not checked out, as in a data source that keeps no states.

@@ -1,132 +1,366 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
+using System.Security;
+using System.Security.Cryptography;
+using System.Text;
 using System.Xml.Serialization;
+using Core.Graphics;
+using Daldevel.RemoteDesktopManager.Kernel;
+using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Properties;
+using Daldevel.Resources;
+using Daldevel.Utils;
 
 namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {
     /// <summary>
-    /// A data source that keeps its entries in one XML file.
+    /// A data source that keeps its entries in one XML file: a Connections element holding one
+    /// Connection element per entry. With a master key, the whole file is kept encrypted with it
+    /// (EncryptionManager.EncryptBasic); the key is either saved with the data source (encrypted)
+    /// or, with PromptForMasterKeyPassword, asked for and kept for the session only.
     /// </summary>
-    public class XmlConnectionDataSource : IConnectionDataSource
+    public class XmlConnectionDataSource : BaseConnectionDataSource
     {
         private static readonly XmlSerializer serializer = new XmlSerializer(typeof(Connection[]), new XmlRootAttribute("Connections"));
 
+        private readonly object fileLock = new object();
+
         public XmlConnectionDataSource()
         {
-            this.ID = Guid.NewGuid();
+            this.FileName = string.Empty;
+            this.SafeMasterKeyPassword = string.Empty;
         }
 
+        /// <summary>
+        /// Whether the entries are read again when the file changes.
+        /// </summary>
+        [DefaultValue(false)]
+        public bool AutoRefresh { get; set; }
+
+        /// <summary>
+        /// The master key given for this session, when it is not saved.
+        /// </summary>
+        [XmlIgnore]
+        public SecureString ConnectionMasterKey { get; set; }
+
+        public override DataSourceCategory DataSourceCategory => DataSourceCategory.Individual;
+
+        public override DataSourceCategoryDetail DataSourceCategoryDetail => DataSourceCategoryDetail.File;
+
+        public override DataSourceType DataSourceType => DataSourceType.Xml;
+
+        public override DataSourceUsage DataSourceUsage => DataSourceUsage.None;
+
+        [XmlIgnore]
+        public override bool DefaultSettingsRequired => string.IsNullOrWhiteSpace(this.FileName);
+
+        /// <summary>
+        /// The base description followed by the file, as configured.
+        /// </summary>
+        public override string Description => $"{base.Description} ({this.FileName})";
+
+        /// <summary>
+        /// The file of the entries.
+        /// </summary>
+        [DefaultValue("")]
         public string FileName { get; set; }
 
-        public Guid ID { get; set; }
+        /// <summary>
+        /// The file name with its environment variables ($HOME...) expanded.
+        /// </summary>
+        public string FileNameExpanded => Environment.ExpandEnvironmentVariables(this.FileName ?? string.Empty);
 
-        public bool IsDataSourceSettingsSupported => false;
+        public override IImage ImageLarge => SvgImage.GetLarge(this.NameID);
 
-        public bool IsEnterpriseDataSource => false;
-
-        public bool IsOffline => false;
-
-        public bool IsReadOnly { get; set; }
-
-        public string Name { get; set; }
+        public override IImage ImageSmall => SvgImage.GetSmall(this.NameID);
 
         /// <summary>
-        /// Kept in the data source's definition, with the list of data sources.
+        /// The settings common to all users are those of a file: nothing to keep apart.
         /// </summary>
-        public DataSourceUserSettings UserSettings { get; set; } = new DataSourceUserSettings();
+        public override bool IsDataSourceSettingsSupported => false;
 
         /// <summary>
-        /// An XML file keeps the user's settings in the data source's definition: nothing more to
-        /// write here.
+        /// The saved master key; stored only encrypted in SafeMasterKeyPassword, and empty stays
+        /// empty.
         /// </summary>
-        public void SaveUserSettings()
+        [XmlIgnore]
+        public string MasterKeyPassword
         {
-        }
-
-        /// <summary>
-        /// The file has no users of its own.
-        /// </summary>
-        public SecuritySubDataSource Security { get; } = new SecuritySubDataSource();
-
-        /// <summary>
-        /// An XML file is not shared with other users: it keeps no states.
-        /// </summary>
-        public StateSubDataSource State { get; } = new StateSubDataSource();
-
-        public bool DeleteConnection(Connection connection)
-        {
-            var connections = this.GetConnections().ToList();
-            var removed = connections.RemoveAll(c => c.ID == connection.ID) > 0;
-            if (removed)
+            get
             {
-                this.Write(connections);
+                return string.IsNullOrEmpty(this.SafeMasterKeyPassword) ? string.Empty : EncryptionManager.DecryptBasic(this.SafeMasterKeyPassword, Key());
             }
 
-            return removed;
-        }
-
-        /// <summary>
-        /// The entries of the file; none while the file does not exist.
-        /// </summary>
-        public Connection[] GetConnections()
-        {
-            if (!File.Exists(this.FileName))
+            set
             {
-                return new Connection[0];
-            }
-
-            using (var stream = File.OpenRead(this.FileName))
-            {
-                return (Connection[])serializer.Deserialize(stream);
+                this.SafeMasterKeyPassword = string.IsNullOrEmpty(value) ? string.Empty : EncryptionManager.EncryptBasic(value, Key());
             }
         }
 
         /// <summary>
-        /// Adds the entry, or replaces the one with its ID.
+        /// Whether the master key is asked for in each session instead of being saved.
         /// </summary>
-        public bool? SaveConnection(Connection connection)
+        [DefaultValue(false)]
+        public bool PromptForMasterKeyPassword { get; set; }
+
+        [DefaultValue("")]
+        public string SafeMasterKeyPassword { get; set; }
+
+        public override string SvgName => SvgNames.DataSource;
+
+        public override string TypeName => "XML";
+
+        /// <summary>
+        /// The master key in force: the session's when it is asked for, else the saved one.
+        /// </summary>
+        private string MasterKey => this.PromptForMasterKeyPassword ? this.ConnectionMasterKey.FromSecureString() : this.MasterKeyPassword;
+
+        public override void Assign(BaseConnectionDataSource dataSource)
         {
-            if (this.IsReadOnly)
+            base.Assign(dataSource);
+            if (dataSource is XmlConnectionDataSource xmlDataSource)
+            {
+                xmlDataSource.FileName = this.FileName;
+                xmlDataSource.SafeMasterKeyPassword = this.SafeMasterKeyPassword;
+                xmlDataSource.PromptForMasterKeyPassword = this.PromptForMasterKeyPassword;
+                xmlDataSource.ConnectionMasterKey = this.ConnectionMasterKey;
+                xmlDataSource.AutoRefresh = this.AutoRefresh;
+            }
+        }
+
+        /// <summary>
+        /// Removes the entry (every entry of its ID); false when the file holds none or the data
+        /// source is read-only.
+        /// </summary>
+        public override bool DeleteConnection(Connection connection)
+        {
+            if (connection == null || this.IsReadOnly)
             {
                 return false;
             }
 
-            var connections = this.GetConnections().ToList();
-            var index = connections.FindIndex(c => c.ID == connection.ID);
-            if (index < 0)
+            lock (this.fileLock)
             {
-                connections.Add(connection);
-            }
-            else
-            {
-                connections[index] = connection;
-            }
+                var connections = this.ReadConnections();
+                if (!DoRemove(connections, connection))
+                {
+                    return false;
+                }
 
-            this.Write(connections);
-            return true;
+                this.WriteConnections(connections);
+                return true;
+            }
         }
 
-        public override string ToString()
+        /// <summary>
+        /// The entries of the file; none while the file does not exist. Throws when the file
+        /// can't be read (a wrong master key gives CryptographicException).
+        /// </summary>
+        public override Connection[] GetConnections()
         {
-            return this.Name;
+            lock (this.fileLock)
+            {
+                return this.ReadConnections().ToArray();
+            }
         }
 
-        private void Write(List<Connection> connections)
+        public override string GetDataSourceFileName()
         {
-            var temporary = this.FileName + ".tmp";
-            using (var stream = File.Create(temporary))
+            return this.FileNameExpanded;
+        }
+
+        public override string GetErrorMessageInformation()
+        {
+            return "File name: " + this.FileNameExpanded;
+        }
+
+        /// <summary>
+        /// A file that does not decrypt with the master key gets the master key message.
+        /// </summary>
+        public override bool HandleLoadError(Exception ex)
+        {
+            if (ex is CryptographicException)
+            {
+                LogManager.LogDebug(ex);
+                UIService.ShowErrorMessage(MsgResources.TheMasterKeyIsInvalid);
+                return true;
+            }
+
+            return base.HandleLoadError(ex);
+        }
+
+        /// <summary>
+        /// Checks that the data source names a file and that its folder exists (made when
+        /// missing); the user is told what is wrong.
+        /// </summary>
+        public override bool Initialize()
+        {
+            base.Initialize();
+
+            if (string.IsNullOrWhiteSpace(this.FileName))
+            {
+                UIService.ShowValidationMessage(MsgResources.TheDataSourceFilenameIsRequired);
+                return false;
+            }
+
+            try
+            {
+                var directory = Path.GetDirectoryName(Path.GetFullPath(this.FileNameExpanded));
+                if (!string.IsNullOrEmpty(directory))
+                {
+                    Directory.CreateDirectory(directory);
+                }
+
+                return true;
+            }
+            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException || ex is ArgumentException || ex is NotSupportedException)
+            {
+                LogManager.LogError(ex);
+                UIService.ShowValidationMessage(ex.Message);
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Adds the entry, or replaces the one of its ID: true when it replaced one, false when it
+        /// was added, null when it was not saved (read-only data source, or a file that can't be
+        /// read or written, which is told to the user).
+        /// </summary>
+        public override bool? SaveConnection(Connection connection)
+        {
+            if (connection == null || this.IsReadOnly)
+            {
+                return null;
+            }
+
+            lock (this.fileLock)
+            {
+                var connections = this.ReadConnections();
+                var existed = DoRemove(connections, connection);
+                DoAdd(connections, connection);
+                this.WriteConnections(connections);
+                return existed;
+            }
+        }
+
+        /// <summary>
+        /// Saves every entry in one write of the file.
+        /// </summary>
+        public override bool SaveConnections(Connection[] connections)
+        {
+            if (connections == null || this.IsReadOnly)
+            {
+                return false;
+            }
+
+            lock (this.fileLock)
+            {
+                var list = this.ReadConnections();
+                foreach (var connection in connections)
+                {
+                    DoRemove(list, connection);
+                    DoAdd(list, connection);
+                }
+
+                this.WriteConnections(list);
+                return true;
+            }
+        }
+
+        /// <summary>
+        /// A new XML data source gets the first free name of Connections.xml, Connections1.xml...
+        /// in the default folder.
+        /// </summary>
+        public override void SetDefaultSettings()
+        {
+            base.SetDefaultSettings();
+
+            var fileName = Path.Combine(FileService.DataSourceDefaultDirectory, "Connections.xml");
+            var counter = 0;
+            while (File.Exists(fileName))
+            {
+                fileName = Path.Combine(FileService.DataSourceDefaultDirectory, $"Connections{++counter}.xml");
+            }
+
+            this.FileName = fileName;
+        }
+
+        private static string Key()
+        {
+            return "{XML-DATA-SOURCE-KEY}";
+        }
+
+        private List<Connection> ReadConnections()
+        {
+            var fileName = this.FileNameExpanded;
+            if (string.IsNullOrEmpty(fileName) || !File.Exists(fileName))
+            {
+                return new List<Connection>();
+            }
+
+            var data = File.ReadAllBytes(fileName);
+            if (data.Length == 0)
+            {
+                return new List<Connection>();
+            }
+
+            if (!IsXml(data))
+            {
+                var masterKey = this.MasterKey;
+                if (string.IsNullOrEmpty(masterKey))
+                {
+                    throw new CryptographicException("The file is encrypted and no master key is given.");
+                }
+
+                data = EncryptionManager.DecryptBasic(data, masterKey);
+            }
+
+            using (var stream = new MemoryStream(data))
+            {
+                return ((Connection[])serializer.Deserialize(stream) ?? new Connection[0]).ToList();
+            }
+        }
+
+        /// <summary>
+        /// Writes the file through a temporary file beside it, so that a failed write leaves the
+        /// old file whole.
+        /// </summary>
+        private void WriteConnections(List<Connection> connections)
+        {
+            var fileName = Path.GetFullPath(this.FileNameExpanded);
+            byte[] data;
+            using (var stream = new MemoryStream())
             {
                 serializer.Serialize(stream, connections.ToArray());
+                data = stream.ToArray();
             }
 
-            if (File.Exists(this.FileName))
+            var masterKey = this.MasterKey;
+            if (!string.IsNullOrEmpty(masterKey))
             {
-                File.Delete(this.FileName);
+                data = EncryptionManager.EncryptBasic(data, masterKey);
             }
 
-            File.Move(temporary, this.FileName);
+            var temporary = fileName + ".tmp";
+            File.WriteAllBytes(temporary, data);
+            if (File.Exists(fileName))
+            {
+                File.Delete(fileName);
+            }
+
+            File.Move(temporary, fileName);
+        }
+
+        /// <summary>
+        /// Whether the bytes start as XML does (after a possible byte-order mark and blanks).
+        /// </summary>
+        private static bool IsXml(byte[] data)
+        {
+            var start = Encoding.UTF8.GetString(data, 0, Math.Min(data.Length, 16)).TrimStart('\uFEFF', ' ', '\t', '\r', '\n');
+            return start.StartsWith("<", StringComparison.Ordinal);
         }
     }
 }

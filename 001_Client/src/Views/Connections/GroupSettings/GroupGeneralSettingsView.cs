@@ -345,7 +345,7 @@ namespace Client.Views.Connections.GroupSettings
 
             foreach (var group in folderlist)
             {
-                var iter = (cbFolderList.Model as ListStore)?.AppendValues() ?? TreeIter.Zero;
+                var iter = (cbFolderList.Model as ListStore)?.AppendValues(group) ?? TreeIter.Zero;
                 if (group == Connection.Group)
                 {
                     cbFolderList.SetActiveIter(iter);

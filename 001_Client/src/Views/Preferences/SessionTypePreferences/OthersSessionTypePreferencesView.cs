@@ -22,7 +22,7 @@ namespace Client.Views.Preferences.SessionTypePreferences
         }
 
         private OthersSessionTypePreferencesView(Builder builder)
-            : base(builder.GetObject(nameof(OthersSessionTypePreferencesView)).Handle)
+            : base(builder.GetRawOwnedObject(nameof(OthersSessionTypePreferencesView)))
         {
             builder.Autoconnect(this);
             BuilderHelper.Translate(this);

@@ -54,7 +54,7 @@ namespace Client.Views.Preferences.SessionTypePreferences
         /// are used, and it also wires OnRestoreDefaults.
         /// </summary>
         private SshShellSessionTypePreferencesView(Builder builder) 
-            : base(builder.GetObject(nameof(SshShellSessionTypePreferencesView)).Handle)
+            : base(builder.GetRawOwnedObject(nameof(SshShellSessionTypePreferencesView)))
         {
             
             builder.Autoconnect(this);

@@ -32,7 +32,7 @@ namespace Client.Views.Preferences.UserInterfacePreferences
         /// The page widget is the builder object named after this class, so that object id in the
         /// layout file must keep matching the class name.
         /// </summary>
-        private TreeViewUserInterfacePreferencesView(Builder builder) : base(builder.GetObject(nameof(TreeViewUserInterfacePreferencesView)).Handle)
+        private TreeViewUserInterfacePreferencesView(Builder builder) : base(builder.GetRawOwnedObject(nameof(TreeViewUserInterfacePreferencesView)))
         {
             // Autoconnect fills the Builder.Object fields and wires the handlers, so it must run
             // before any field below is touched.

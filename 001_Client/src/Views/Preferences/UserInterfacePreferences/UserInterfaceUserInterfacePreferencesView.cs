@@ -32,7 +32,7 @@ namespace Client.Views.Preferences.UserInterfacePreferences
         {
         }
 
-        private UserInterfaceUserInterfacePreferencesView(Builder builder) : base(builder.GetObject(nameof(UserInterfaceUserInterfacePreferencesView)).Handle)
+        private UserInterfaceUserInterfacePreferencesView(Builder builder) : base(builder.GetRawOwnedObject(nameof(UserInterfaceUserInterfacePreferencesView)))
         {
             builder.Autoconnect(this);
             BuilderHelper.Translate(this);
