@@ -64,7 +64,8 @@ namespace Tests
                 }
 
                 DataSourceService.ChangeDataSource(dataSource);
-                var notifications = NotificationManager.Refresh().Where(n => n.DescriptorID == "ExpiredCreditCard").ToArray();
+                var ids = new[] { expired, expiring, valid }.Select(c => c.ID.ToString()).ToArray();
+                var notifications = NotificationManager.Refresh().Where(n => n.DescriptorID == "ExpiredCreditCard" && ids.Contains(n.ConnectionID)).ToArray();
 
                 Assert.Equal(new[] { "Old card", "Expiring card" }, notifications.Select(n => n.SourceName).ToArray());
                 Assert.Equal(NotificationInfoLevel.High, notifications[0].Level);

@@ -10,6 +10,10 @@ namespace Daldevel.RemoteDesktopManager
 
         Sqlite,
 
+        MySQL,
+
+        SQLServer,
+
         PrivateVault,
 
         FTP,

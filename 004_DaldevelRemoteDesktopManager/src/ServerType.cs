@@ -8,5 +8,9 @@ namespace Daldevel.RemoteDesktopManager
         Unknown,
 
         SqlLite,
+
+        MySQL,
+
+        SQLServer,
     }
 }
