@@ -4,7 +4,12 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using Client.Business;
+using Client.Business.Connectors;
 using Daldevel.NativeSessions;
+using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.Utils;
 using Xunit;
@@ -12,8 +17,9 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The native sessions over the stand-in libraries: a VNC session against a TigerVNC server
-    /// that the test starts on 127.0.0.1, and an RDP session against a closed port.
+    /// The native sessions over the stand-in libraries (a VNC session against a TigerVNC server
+    /// that the test starts on 127.0.0.1, an RDP session against a closed port) and how a VNC
+    /// entry reaches its session.
     /// </summary>
     public class SessionTests
     {
@@ -64,6 +70,23 @@ namespace Tests
             };
 
             Assert.Equal(ConnectError.CONNECT_FAILED, RDPHelper.GetConnectError(session.Connect()));
+        }
+
+        [Fact]
+        public void VncEntriesKeepTheirServerInTheVncSectionAndOpenInATab()
+        {
+            var connection = new Connection { ConnectionType = ConnectionType.VNC };
+            ConnectionTypeManager.SetHost(connection, "10.0.0.5:5901");
+            ConnectionTypeManager.SetHostPassword(connection, "vncsecret");
+
+            Assert.Equal(new object[] { "10.0.0.5", 5901, "vncsecret" }, new object[] { connection.VNC.Host, connection.VNC.Port, connection.VNC.Password });
+            Assert.Equal(5901, connection.HostPort);
+
+            // The type has no external client: an external opening still gives the tab's
+            // connector, while RDP asked to open outside gets none.
+            var factory = new ConnectorFactory();
+            Assert.IsType<EmbeddedSessionConnector>(factory.ConnectorForConnectionTypeDescriptor(ConnectionTypeManager.Find(connection), false));
+            Assert.Null(factory.ConnectorForConnectionTypeDescriptor(ConnectionTypeManager.Find(ConnectionType.RDPConfigured), false));
         }
 
         private static int FreePort()
@@ -129,7 +152,6 @@ namespace Tests
                     RedirectStandardError = true,
                     RedirectStandardOutput = true,
                 });
-                this.process.ErrorDataReceived += (sender, args) => { };
                 this.process.BeginErrorReadLine();
                 this.process.BeginOutputReadLine();
 
@@ -146,12 +168,22 @@ namespace Tests
                 return new VNCConfiguration { Host = "127.0.0.1", Port = this.port, Password = password.ToSecureString(), AuthenticationType = 2, Encoding = Daldevel.NativeSessions.Encoding.Zrle };
             }
 
+            /// <summary>
+            /// Stops the server with SIGTERM, so that it removes its display's lock and socket.
+            /// </summary>
             public void Dispose()
             {
                 if (!this.process.HasExited)
                 {
-                    this.process.Kill();
-                    this.process.WaitForExit(5000);
+                    using (var kill = Process.Start(new ProcessStartInfo("kill", "-TERM " + this.process.Id) { UseShellExecute = false }))
+                    {
+                        kill.WaitForExit();
+                    }
+
+                    if (!this.process.WaitForExit(5000))
+                    {
+                        this.process.Kill();
+                    }
                 }
 
                 this.process.Dispose();

@@ -152,7 +152,20 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// </summary>
         public string OnePasswordWebDomainField { get; set; }
 
-        public string OnePasswordWebEndpoint { get; set; }
+        /// <summary>
+        /// The service domain of a hosted 1Password account (OnePasswordWebHostMode Hosted).
+        /// </summary>
+        public OnePasswordWebEndpoint OnePasswordWebEndpoint { get; set; }
+
+        /// <summary>
+        /// Whether the account is on the service's domains or on a server of its own.
+        /// </summary>
+        public OnePasswordWebHostMode OnePasswordWebHostMode { get; set; }
+
+        /// <summary>
+        /// Whether the items are read from a local keychain or from the online account.
+        /// </summary>
+        public OnePasswordModeType OnePasswordMode { get; set; }
 
         public string OnePasswordWebUrl { get; set; }
 
@@ -208,6 +221,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string PasswordSafeUuid { get; set; }
 
         public string PasswordstateAPIKey { get; set; }
+
+        /// <summary>
+        /// Which API of the Passwordstate server is called (V4_x needs PasswordstateAPIKey).
+        /// </summary>
+        public PasswordStateApiMode PasswordstateAPIMode { get; set; }
 
         public int PasswordstatePasswordID { get; set; }
 

@@ -110,6 +110,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public const string Membership = nameof(Membership);
 
+        public const string MySQL = nameof(MySQL);
+
         public const string OnePassword = nameof(OnePassword);
 
         public const string OpenWeb = nameof(OpenWeb);
@@ -167,6 +169,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public const string SolroTiarkAim = nameof(SolroTiarkAim);
 
         public const string SQLite = nameof(SQLite);
+
+        public const string SQLServer = nameof(SQLServer);
 
         public const string Safari = nameof(Safari);
 

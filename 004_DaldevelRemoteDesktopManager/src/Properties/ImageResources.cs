@@ -54,7 +54,11 @@ namespace Daldevel.RemoteDesktopManager.Properties
 
         public static Image DashboardSFtpLarge => ImageStore.Get(nameof(DashboardSFtpLarge));
 
+        public static Image DashboardMySQLLarge => ImageStore.Get(nameof(DashboardMySQLLarge));
+
         public static Image DashboardSQLiteLarge => ImageStore.Get(nameof(DashboardSQLiteLarge));
+
+        public static Image DashboardSQLServerLarge => ImageStore.Get(nameof(DashboardSQLServerLarge));
 
         public static Image DataEntryCreditCardSmall => ImageStore.Get(nameof(DataEntryCreditCardSmall));
 
@@ -76,7 +80,13 @@ namespace Daldevel.RemoteDesktopManager.Properties
 
         public static Image DataSourceSOLROTIALarge => ImageStore.Get(nameof(DataSourceSOLROTIALarge));
 
+        public static Image DataSourceMySQLLarge => ImageStore.Get(nameof(DataSourceMySQLLarge));
+
+        public static Image DataSourceMySQLSmall => ImageStore.Get(nameof(DataSourceMySQLSmall));
+
         public static Image DataSourceSQLServerLarge => ImageStore.Get(nameof(DataSourceSQLServerLarge));
+
+        public static Image DataSourceSQLServerSmall => ImageStore.Get(nameof(DataSourceSQLServerSmall));
 
         public static Image DataSourceSQLiteLarge => ImageStore.Get(nameof(DataSourceSQLiteLarge));
 

@@ -225,6 +225,38 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         }
 
         /// <summary>
+        /// A data source that asks for its master key (PromptForMasterKeyPassword) asks for it
+        /// here, before it opens, until the key opens the file: a wrong key gets the master key
+        /// message and the question again; cancelling leaves the data source closed
+        /// (UserCancelConnectionException). The key is then kept for the session.
+        /// </summary>
+        public override void Login()
+        {
+            if (this.PromptForMasterKeyPassword && this.ConnectionMasterKey.IsNullOrEmpty())
+            {
+                while (true)
+                {
+                    var masterKey = UIService.ShowAskMasterKey();
+                    if (masterKey == null)
+                    {
+                        throw new UserCancelConnectionException();
+                    }
+
+                    this.ConnectionMasterKey = masterKey.ToSecureString();
+                    if (this.IsMasterKeyValid())
+                    {
+                        break;
+                    }
+
+                    this.ConnectionMasterKey = null;
+                    UIService.ShowErrorMessage(MsgResources.TheMasterKeyIsInvalid);
+                }
+            }
+
+            base.Login();
+        }
+
+        /// <summary>
         /// Adds the entry, or replaces the one of its ID: true when it replaced one, false when it
         /// was added, null when it was not saved (read-only data source, or a file that can't be
         /// read or written, which is told to the user).
@@ -293,6 +325,27 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             return "{XML-DATA-SOURCE-KEY}";
         }
 
+        /// <summary>
+        /// Whether the master key in force opens the file; a missing or empty file takes any
+        /// key.
+        /// </summary>
+        private bool IsMasterKeyValid()
+        {
+            try
+            {
+                lock (this.fileLock)
+                {
+                    this.ReadConnections();
+                }
+
+                return true;
+            }
+            catch (CryptographicException)
+            {
+                return false;
+            }
+        }
+
         private List<Connection> ReadConnections()
         {
             var fileName = this.FileNameExpanded;
@@ -316,6 +369,12 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 }
 
                 data = EncryptionManager.DecryptBasic(data, masterKey);
+
+                // A wrong key may still decrypt to bytes that are no XML.
+                if (!IsXml(data))
+                {
+                    throw new CryptographicException("The master key does not open the file.");
+                }
             }
 
             using (var stream = new MemoryStream(data))
