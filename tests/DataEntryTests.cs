@@ -81,9 +81,6 @@ namespace Tests
             }
         }
 
-#if DATA_ENTRY_DESCRIPTORS
-        // These need the data entry descriptors, which join the build with
-        // Managers/CredentialTypeManager.cs: take the #if and #endif out then.
         [Fact]
         public void EveryDataEntryTypeIsRegisteredAndTheEntryIsNamedAfterTheTypesItHolds()
         {
@@ -151,7 +148,6 @@ namespace Tests
             connection.DataEntry.ConnectionTypes.AddRange(types.Select(t => new DataEntryConnectionTypeInfo(t)));
             return connection;
         }
-#endif
 
         private static Connection NewCreditCard(string name, string month, string year)
         {

@@ -38,6 +38,7 @@ namespace Client
             ServiceLocator.Register<IPingService>(new DefaultPingService());
             ServiceLocator.Register<IPortService>(new DefaultPortService());
             ServiceLocator.Register<IEmbeddedViewService>(new GtkEmbeddedViewService());
+            ServiceLocator.Register<IHtmlExportService>(new DefaultHtmlExportService());
             ConnectionTypeManager.ConnectorFactory = new ConnectorFactory();
 
             DataSourceService.LoadDataSources();

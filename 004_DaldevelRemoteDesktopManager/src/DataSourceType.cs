@@ -21,5 +21,10 @@ namespace Daldevel.RemoteDesktopManager
         SFTP,
 
         DaldevelOnline,
+
+        /// <summary>
+        /// A vault of the online service (RDMOConnectionDataSource).
+        /// </summary>
+        Online,
     }
 }

@@ -10,10 +10,20 @@ http://127.0.0.1:8780/update.
 
 The version served is newer than the program's own (its assemblies carry 0.0.0.0), so the check
 finds an update. More services can join ROUTES: a path and a function that answers it.
+
+The online services (sign-in service, online service web API, online drive, hub) are in
+online.py beside this file and answer under /login/, /api/, /drive/ and /hub/:
+
+    python3 stubs/webservices/server.py [--account user:password ...] [--data state.json]
 """
 import argparse
 import html
+import os
+import sys
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
+
+sys.path.insert(0, os.path.dirname(os.path.abspath(__file__)))
+import online  # noqa: E402
 
 VERSION = "2025.1.0.0"
 
@@ -46,6 +56,8 @@ class Handler(BaseHTTPRequestHandler):
     server_version = "StandInWebServices/1.0"
 
     def do_GET(self):
+        if online.handle(self):
+            return
         route = ROUTES.get(self.path.split("?", 1)[0])
         if route is None:
             self.send_error(404, "Not served by the stand-in")
@@ -61,16 +73,33 @@ class Handler(BaseHTTPRequestHandler):
     def do_HEAD(self):
         self.do_GET()
 
+    def do_POST(self):
+        if not online.handle(self):
+            self.send_error(404, "Not served by the stand-in")
+
+    def do_PUT(self):
+        self.do_POST()
+
+    def log_message(self, format, *args):
+        if os.environ.get("STANDIN_QUIET") is None:
+            super().log_message(format, *args)
+
 
 def main():
     global VERSION
     parser = argparse.ArgumentParser(description=__doc__.splitlines()[0])
     parser.add_argument("--port", type=int, default=8780)
     parser.add_argument("--version", default=VERSION, help="the version that the feed gives")
+    parser.add_argument("--account", action="append", default=[],
+                        help="an account of the online services, user:password (repeatable)")
+    parser.add_argument("--data", help="a JSON file that keeps the online services' data")
     args = parser.parse_args()
     VERSION = args.version
+    accounts = [tuple(a.split(":", 1)) for a in args.account] or [("demo@example.test", "demo-password")]
+    online.init(accounts, args.data)
     server = ThreadingHTTPServer(("127.0.0.1", args.port), Handler)
-    print(f"stand-in web services on http://127.0.0.1:{args.port} (update feed: {VERSION})", flush=True)
+    print(f"stand-in web services on http://127.0.0.1:{args.port} (update feed: {VERSION}; "
+          f"accounts: {', '.join(a[0] for a in accounts)})", flush=True)
     try:
         server.serve_forever()
     except KeyboardInterrupt:

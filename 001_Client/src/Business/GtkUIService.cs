@@ -1,10 +1,12 @@
 using System;
 using System.Windows.Forms;
+using Client.Views.Login;
 using Client.Windows;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
+using Daldevel.Utils;
 using Gtk;
 
 namespace Client.Business
@@ -12,7 +14,7 @@ namespace Client.Business
     /// <summary>
     /// The core's dialogs as GTK dialogs over the current window.
     /// </summary>
-    public class GtkUIService : IUIService
+    public partial class GtkUIService : IUIService
     {
         private Gtk.Window waitWindow;
 
@@ -87,35 +89,84 @@ namespace Client.Business
             }
         }
 
+        /// <summary>
+        /// The entry picker (SelectEntryWindow) over the credentials offered, by folder; the one
+        /// picked, or null.
+        /// </summary>
         public Connection ShowSelectCredentialsFromList(Connection[] connections, string group, bool promptFromPrivateVault, bool isPrivateVaultSearch)
         {
-            connections = connections ?? new Connection[0];
-            using (var dialog = new Dialog(UIResources.lblSelectCredential, UIManager.GetCurrentModalWindow(), DialogFlags.Modal | DialogFlags.DestroyWithParent, "_Cancel", ResponseType.Cancel, "_OK", ResponseType.Ok))
+            var window = new Client.Windows.Select.SelectEntryWindow();
+            try
             {
-                var store = new ListStore(typeof(string), typeof(int));
-                for (var i = 0; i < connections.Length; i++)
+                window.LoadConnectionList(connections ?? new Connection[0]);
+                return (ResponseType)window.Run() == ResponseType.Ok ? window.SelectedConnection : null;
+            }
+            finally
+            {
+                window.Destroy();
+            }
+        }
+
+        /// <summary>
+        /// The MySQL login window: the user name (locked unless it may change) and the password;
+        /// with credentialsOfflineWarning, a line saying that they open the offline copy.
+        /// </summary>
+        public IMySQLLoginResult ShowMySQLLogin(string userName, bool userNameChangeEnabled, string defaultDatabase, bool credentialsOfflineWarning)
+        {
+            using (var dialog = new Dialog("MySQL", UIManager.GetCurrentModalWindow(), DialogFlags.Modal | DialogFlags.DestroyWithParent, UIResources.lblCancel, ResponseType.Cancel, "_OK", ResponseType.Ok))
+            {
+                var grid = new Grid { RowSpacing = 6, ColumnSpacing = 6, BorderWidth = 6 };
+                var txtUserName = new Gtk.Entry { Text = userName ?? string.Empty, Sensitive = userNameChangeEnabled || string.IsNullOrEmpty(userName), ActivatesDefault = true, Hexpand = true };
+                var txtPassword = new Gtk.Entry { Visibility = false, ActivatesDefault = true, Hexpand = true };
+                var row = 0;
+                if (!string.IsNullOrEmpty(defaultDatabase))
                 {
-                    var folder = connections[i].GroupMain;
-                    store.AppendValues(string.IsNullOrEmpty(folder) ? connections[i].Name : folder + "\\" + connections[i].Name, i);
+                    grid.Attach(new Gtk.Label(UIResources.lblSchema) { Xalign = 0 }, 0, row, 1, 1);
+                    grid.Attach(new Gtk.Label(defaultDatabase) { Xalign = 0 }, 1, row++, 1, 1);
                 }
 
-                var list = new Gtk.TreeView(store) { HeadersVisible = false };
-                list.AppendColumn(string.Empty, new CellRendererText(), "text", 0);
-                list.RowActivated += (sender, args) => dialog.Respond(ResponseType.Ok);
-                var scroll = new ScrolledWindow { HeightRequest = 300, WidthRequest = 400 };
-                scroll.Add(list);
-                dialog.ContentArea.PackStart(scroll, true, true, 0);
+                grid.Attach(new Gtk.Label(UIResources.lblUserName) { Xalign = 0 }, 0, row, 1, 1);
+                grid.Attach(txtUserName, 1, row++, 1, 1);
+                grid.Attach(new Gtk.Label(UIResources.lblPassword) { Xalign = 0 }, 0, row, 1, 1);
+                grid.Attach(txtPassword, 1, row++, 1, 1);
+                if (credentialsOfflineWarning)
+                {
+                    grid.Attach(new Gtk.Label(UIResources.lblPromptForCredentialsOffline) { Xalign = 0, Wrap = true }, 0, row, 2, 1);
+                }
+
+                dialog.ContentArea.PackStart(grid, true, true, 0);
                 dialog.DefaultResponse = ResponseType.Ok;
                 dialog.ShowAll();
-
-                Connection selected = null;
-                if ((ResponseType)dialog.Run() == ResponseType.Ok && list.Selection.GetSelected(out var iter))
-                {
-                    selected = connections[(int)store.GetValue(iter, 1)];
-                }
-
+                (txtUserName.Sensitive && string.IsNullOrEmpty(txtUserName.Text) ? txtUserName : txtPassword).GrabFocus();
+                var ok = (ResponseType)dialog.Run() == ResponseType.Ok;
+                var result = ok ? new MySQLLoginResult(false, txtUserName.Text.Trim(), txtPassword.Text.ToSecureString()) : new MySQLLoginResult(true, null, null);
                 dialog.Destroy();
-                return selected;
+                return result;
+            }
+        }
+
+        /// <summary>
+        /// The SQL Server login window (SQLServerLoginView); closing it counts as Cancel.
+        /// </summary>
+        public ISQLServerLoginResult ShowSQLServerLogin(string userName, bool userNameEditable, string database, string domain, bool integratedSecurity, bool isOfflinePrompt, bool isUnlockMode, bool rememberCredentialsVisible)
+        {
+            var view = new SQLServerLoginView(userName, userNameEditable, database, domain, integratedSecurity, isOfflinePrompt, isUnlockMode, rememberCredentialsVisible);
+            try
+            {
+                var ok = (ResponseType)view.Run() == ResponseType.Ok;
+                return new SQLServerLoginResult
+                {
+                    Cancel = !ok,
+                    UserName = view.UserName,
+                    Password = ok ? view.Password : null,
+                    Database = view.database,
+                    Domain = view.Domain,
+                    RememberCredentials = view.RememberCredentials,
+                };
+            }
+            finally
+            {
+                view.Destroy();
             }
         }
 

@@ -66,7 +66,7 @@ namespace Client.Helpers
                     window.Title = Lookup(window.Title);
                     break;
                 case Label label:
-                    label.Text = Lookup(label.Text);
+                    label.Text = LookupLabel(label);
                     break;
                 case Button button when !string.IsNullOrEmpty(button.Label):
                     button.Label = Lookup(button.Label);
@@ -80,6 +80,31 @@ namespace Client.Helpers
                     Translate(child);
                 }
             }
+
+            // The tabs of a notebook are not among its children.
+            if (widget is Notebook notebook)
+            {
+                for (var i = 0; i < notebook.NPages; i++)
+                {
+                    Translate(notebook.GetTabLabel(notebook.GetNthPage(i)));
+                }
+            }
+        }
+
+        /// <summary>
+        /// A label made in code may show a placeholder in brackets ("[Backup]") and carry its
+        /// resource's name as its widget name ("gbBackup").
+        /// </summary>
+        private static string LookupLabel(Label label)
+        {
+            var text = label.Text;
+            var translated = Lookup(text);
+            if (translated == text && text != null && text.StartsWith("[", System.StringComparison.Ordinal) && text.EndsWith("]", System.StringComparison.Ordinal) && !string.IsNullOrEmpty(label.Name))
+            {
+                return UIResources.ResourceManager.GetString(label.Name, UIResources.Culture) ?? text;
+            }
+
+            return translated;
         }
 
         private static string Lookup(string text)

@@ -19,7 +19,7 @@ using System.Windows.Forms;
 
 namespace Daldevel.RemoteDesktopManager.RDMOProxy
 {
-    public sealed class RDMOWebApiClient : IRDMOClient
+    public sealed partial class RDMOWebApiClient : IRDMOClient
     {
         #region Properties
 

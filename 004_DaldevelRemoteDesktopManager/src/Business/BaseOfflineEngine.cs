@@ -38,6 +38,11 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public SecurityInfo SecurityInfoObject { get; set; }
 
+        /// <summary>
+        /// The user the offline copy was made for; null when it has no security info.
+        /// </summary>
+        public string OfflineUserName => this.SecurityInfoObject?.OfflineUser;
+
         public byte[] Version { get; set; } = DataSources.BaseConnectionDataSource.MinVersion;
 
         /// <summary>

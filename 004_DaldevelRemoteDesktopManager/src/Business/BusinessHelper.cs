@@ -9,6 +9,26 @@ namespace Daldevel.RemoteDesktopManager.Business
     public static class BusinessHelper
     {
         /// <summary>
+        /// Whether the process has ended; a process that can no longer be asked (it was never
+        /// started, or belongs to nobody any more) counts as ended.
+        /// </summary>
+        public static bool HasExited(System.Diagnostics.Process process)
+        {
+            try
+            {
+                return process == null || process.HasExited;
+            }
+            catch (System.InvalidOperationException)
+            {
+                return true;
+            }
+            catch (System.ComponentModel.Win32Exception)
+            {
+                return true;
+            }
+        }
+
+        /// <summary>
         /// "host" and port 22 give "host:22"; a port of 0 or less gives the host unchanged. A
         /// bare IPv6 address is put in brackets before the port is added.
         /// </summary>

@@ -477,6 +477,11 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public PuttyConnection Putty { get; set; } = new PuttyConnection();
 
+        /// <summary>
+        /// The proxy tunnel an entry of type ProxyTunnel opens.
+        /// </summary>
+        public ProxyTunnelConnection ProxyTunnel { get; set; } = new ProxyTunnelConnection();
+
         public ProxyServerConnection ProxyServer { get; set; } = new ProxyServerConnection();
 
         /// <summary>
@@ -670,6 +675,12 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// </summary>
         public int WakeOnLANPort { get; set; } = 7;
 
+        /// <summary>
+        /// Whether the entry's session is shown (False: a tunnel opened in the background for
+        /// another entry); Default shows it.
+        /// </summary>
+        public DefaultBoolean Visibility { get; set; } = DefaultBoolean.Default;
+
         public WebConnection Web { get; set; } = new WebConnection();
 
         /// <summary>
@@ -846,6 +857,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             clone.VMRC = this.VMRC?.Clone();
             clone.VNC = this.VNC?.Clone();
             clone.VPN = this.VPN?.Clone();
+            clone.ProxyTunnel = this.ProxyTunnel?.Clone();
             clone.Web = this.Web?.Clone();
             clone.WebDav = this.WebDav?.Clone();
             clone.WindowsVirtualPC = this.WindowsVirtualPC?.Clone();

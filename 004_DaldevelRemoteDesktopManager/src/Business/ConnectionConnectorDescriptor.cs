@@ -14,7 +14,7 @@ namespace Daldevel.RemoteDesktopManager.Business
     /// with RDPConnectionConnectorDescriptor, RootTypeDescriptor with RootConnectorDescriptor, ...)
     /// and gives a plain ConnectionConnectorDescriptor to a type that has no connector class.
     /// </summary>
-    public class ConnectionConnectorDescriptor : IConnectionConnectorDescriptor
+    public partial class ConnectionConnectorDescriptor : IConnectionConnectorDescriptor
     {
         /// <summary>
         /// The type descriptor of the entries this connector opens; set by ConnectionTypeManager.

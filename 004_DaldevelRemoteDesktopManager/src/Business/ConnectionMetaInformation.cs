@@ -10,6 +10,12 @@ namespace Daldevel.RemoteDesktopManager.Business
     public class ConnectionMetaInformation
     {
         /// <summary>
+        /// Whether the entry may be opened again while it is opened; Default follows the option
+        /// AllowMultipleConnectionPerSession.
+        /// </summary>
+        public DefaultBoolean AllowMultipleConnections { get; set; } = DefaultBoolean.Default;
+
+        /// <summary>
         /// The e-mail address of the account the entry signs in with.
         /// </summary>
         public string AssociatedEmail { get; set; }

@@ -63,9 +63,10 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string UserName { get; protected set; }
 
         /// <summary>
-        /// The dialogs the resolver may show, as the client registered them.
+        /// The dialogs the resolver may show (see Kernel.UIService: the resolvers reach its
+        /// static dialogs as UIService.X and its instance ones as this.UIService.X).
         /// </summary>
-        protected IUIService UIService => ServiceLocator.Get<IUIService>();
+        protected Kernel.UIService UIService { get; } = new Kernel.UIService();
 
         /// <summary>
         /// Fills UserName, Domain, Password, ... from the credential entry credConnection for the
@@ -141,6 +142,21 @@ namespace Daldevel.RemoteDesktopManager.Business
         }
 
         /// <summary>
+        /// Shows a message of the credential source, unless the resolver runs without a user
+        /// (Internal or None), where it is only logged.
+        /// </summary>
+        protected void ShowMessage(string message)
+        {
+            if (this.CredentialResolveMode == CredentialResolveMode.Internal || this.CredentialResolveMode == CredentialResolveMode.None)
+            {
+                LogManager.LogInfo(message);
+                return;
+            }
+
+            Kernel.UIService.ShowMessage(message);
+        }
+
+        /// <summary>
         /// Shows an error of the credential source, unless the resolver runs without a user
         /// (Internal or None), where it is only logged.
         /// </summary>
@@ -152,7 +168,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 return;
             }
 
-            this.UIService.ShowErrorMessage(message);
+            Kernel.UIService.ShowErrorMessage(message);
         }
     }
 }

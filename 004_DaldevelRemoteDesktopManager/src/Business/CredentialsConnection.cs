@@ -38,6 +38,12 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string AzureKeyVaultURL { get; set; }
 
         /// <summary>
+        /// The secret of the key vault the credential gives (its identifier without version);
+        /// empty to pick one at connect time.
+        /// </summary>
+        public string AzureKeyVaultSecretIdentifier { get; set; }
+
+        /// <summary>
         /// Whether the client ID, secret and vault address come from the user's own settings
         /// rather than from this credential.
         /// </summary>
@@ -56,6 +62,12 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string BitwardenCustomUrl { get; set; }
 
         public string BitwardenEmail { get; set; }
+
+        /// <summary>
+        /// The item of the Bitwarden vault the credential gives; empty to pick one at connect
+        /// time.
+        /// </summary>
+        public string BitwardenItemID { get; set; }
 
         public string BitwardenPassword { get; set; }
 
@@ -81,6 +93,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         public CredentialResolverConnectionType CredentialType { get; set; }
 
         public bool DaldevelHubAlwaysPromptWithList { get; set; }
+
+        /// <summary>
+        /// The entry of the hub vault the credential gives; empty to pick one at connect time.
+        /// </summary>
+        public string DaldevelHubEntryID { get; set; }
 
         public string DaldevelHubMasterKey { get; set; }
 
@@ -168,6 +185,27 @@ namespace Daldevel.RemoteDesktopManager.Business
         public OnePasswordModeType OnePasswordMode { get; set; }
 
         public string OnePasswordWebUrl { get; set; }
+
+        /// <summary>
+        /// The organization passphrase of a Passportal credential (asked each time when
+        /// PassPortalPromptForOrganizationPassphrase).
+        /// </summary>
+        public string PassPortalPassphrase { get; set; }
+
+        /// <summary>
+        /// The password of the Passportal user (asked each time when PromptForPassword).
+        /// </summary>
+        public string PassPortalPassword { get; set; }
+
+        /// <summary>
+        /// The address of the Passportal server.
+        /// </summary>
+        public string PassPortalUrl { get; set; }
+
+        /// <summary>
+        /// The e-mail the Passportal user signs in with.
+        /// </summary>
+        public string PassPortalUserName { get; set; }
 
         public int PassPortalPasswordClientID { get; set; }
 

@@ -43,6 +43,25 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public string PrivateKeyData { get; set; }
 
+        /// <summary>
+        /// The password of the proxy (UseProxy).
+        /// </summary>
+        public string ProxyPassword { get; set; }
+
+        /// <summary>
+        /// The port of the proxy; 0: the kind's usual port.
+        /// </summary>
+        public int ProxyPort { get; set; }
+
+        public FtpProxyType ProxyType { get; set; }
+
+        /// <summary>
+        /// The host of the proxy the built-in client goes through (UseProxy).
+        /// </summary>
+        public string ProxyUrl { get; set; }
+
+        public string ProxyUserName { get; set; }
+
         public string PrivateKeyFileName { get; set; }
 
         public string PrivateKeyPassPhrase { get; set; }
@@ -61,7 +80,17 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// </summary>
         public bool UseFtpOverSsh { get; set; }
 
+        /// <summary>
+        /// Whether the built-in client reaches the server through a proxy (Proxy*).
+        /// </summary>
+        public bool UseProxy { get; set; }
+
         public string UserName { get; set; }
+
+        /// <summary>
+        /// How much the built-in client writes to its log (CommandReplyLogEnabled).
+        /// </summary>
+        public int VerboseLevel { get; set; }
 
         public FtpConnection Clone()
         {

@@ -20,5 +20,10 @@ namespace Daldevel.RemoteDesktopManager.Business
         bool IsConnectionRootSelected { get; }
 
         bool IsGroupSelected { get; }
+
+        /// <summary>
+        /// Reads the entries again and shows them, keeping the selection.
+        /// </summary>
+        void RefreshView(bool checkOnline);
     }
 }

@@ -11,6 +11,11 @@ namespace Daldevel.RemoteDesktopManager.Business
     {
         public override CredentialCategory Category => CredentialCategory.Dynamic;
 
+        public override CredentialResolver CreateResolver(CredentialsConnection credentialsConnection)
+        {
+            return new CredentialOTPResolver(credentialsConnection);
+        }
+
         public OTPCredentialResolverConnectionTypeDescriptor()
             : base(BusinessResources.CredentialResolverConnectionType_OTPSecretKey, CredentialResolverConnectionType.OTPSecretKey, SvgNames.OTP)
         {

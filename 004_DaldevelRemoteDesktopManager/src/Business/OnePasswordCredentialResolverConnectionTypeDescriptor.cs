@@ -10,6 +10,11 @@ namespace Daldevel.RemoteDesktopManager.Business
     {
         public override CredentialCategory Category => CredentialCategory.PasswordManagers;
 
+        public override CredentialResolver CreateResolver(CredentialsConnection credentialsConnection)
+        {
+            return new CredentialOnePasswordResolver(credentialsConnection);
+        }
+
         public OnePasswordCredentialResolverConnectionTypeDescriptor()
             : base(BusinessResources.CredentialResolverConnectionType_OnePassword, CredentialResolverConnectionType.OnePassword, SvgNames.OnePassword)
         {

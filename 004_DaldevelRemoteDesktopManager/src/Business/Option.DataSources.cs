@@ -12,5 +12,12 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// </summary>
         [XmlIgnore]
         public SortableBindingList<BaseConnectionDataSource> DataSourceList => DataSourceService.DataSourceList;
+
+        /// <summary>
+        /// The same data sources as an array, the first being the one whose lock settings
+        /// (LockManager) hold for the program.
+        /// </summary>
+        [XmlIgnore]
+        public BaseConnectionDataSource[] DataSources => DataSourceService.DataSources;
     }
 }

@@ -41,6 +41,18 @@ namespace Daldevel.RemoteDesktopManager.Business
         [DefaultValue(false)]
         public bool AutomaticallyOpenFileLocationAfterSessionRecording { get; set; }
 
+        /// <summary>
+        /// Whether the program locks itself when the computer goes to sleep.
+        /// </summary>
+        [DefaultValue(false)]
+        public bool AutoLockOnStandby { get; set; }
+
+        /// <summary>
+        /// Whether the program locks itself when the user's desktop session is locked.
+        /// </summary>
+        [DefaultValue(false)]
+        public bool AutoLockOnWindowsLock { get; set; }
+
         [DefaultValue(false)]
         public bool AutoRefreshTodo { get; set; }
 

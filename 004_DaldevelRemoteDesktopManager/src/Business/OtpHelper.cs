@@ -10,10 +10,10 @@ namespace Daldevel.RemoteDesktopManager.Business
     public static class OtpHelper
     {
         /// <summary>
-        /// The code of the current time step (SHA-1, the only hash algorithm there is); throws
-        /// ArgumentException for an empty or invalid key or a time step below 1.
+        /// The code of the time step of utcTime (now when null; SHA-1, the only hash algorithm
+        /// there is); throws ArgumentException for an empty or invalid key or a time step below 1.
         /// </summary>
-        public static OtpCode Generate(string key, int timeStep, OTPHashAlgorithm hashAlgorithm, OTPCodeSize codeSize)
+        public static OtpCode Generate(string key, int timeStep, OTPHashAlgorithm hashAlgorithm, OTPCodeSize codeSize, DateTime? utcTime = null)
         {
             if (string.IsNullOrWhiteSpace(key))
             {
@@ -27,7 +27,8 @@ namespace Daldevel.RemoteDesktopManager.Business
 
             var secret = Base32Encoding.ToBytes(key.Replace(" ", string.Empty).Replace("-", string.Empty).TrimEnd('=').ToUpperInvariant());
             var totp = new Totp(secret, timeStep, OtpHashMode.Sha1, (int)codeSize);
-            return new OtpCode(totp.ComputeTotp(DateTime.UtcNow), totp.RemainingSeconds(DateTime.UtcNow));
+            var time = utcTime ?? DateTime.UtcNow;
+            return new OtpCode(totp.ComputeTotp(time), totp.RemainingSeconds(time));
         }
     }
 }

@@ -10,6 +10,11 @@ namespace Daldevel.RemoteDesktopManager.Business
     {
         public override CredentialCategory Category => CredentialCategory.PasswordManagers;
 
+        public override CredentialResolver CreateResolver(CredentialsConnection credentialsConnection)
+        {
+            return new CredentialPassPortalResolver(credentialsConnection);
+        }
+
         public PassPortalCredentialResolverConnectionTypeDescriptor()
             : base(BusinessResources.CredentialResolverConnectionType_PassPortal, CredentialResolverConnectionType.PassPortal, SvgNames.PassPortal)
         {

@@ -11,6 +11,11 @@ namespace Daldevel.RemoteDesktopManager.Business
     {
         public override CredentialCategory Category => CredentialCategory.Dynamic;
 
+        public override CredentialResolver CreateResolver(CredentialsConnection credentialsConnection)
+        {
+            return new CredentialPasswordListResolver(credentialsConnection);
+        }
+
         public PasswordListResolverConnectionTypeDescriptor()
             : base(BusinessResources.CredentialResolverConnectionType_PasswordList, CredentialResolverConnectionType.PasswordList, SvgNames.PasswordList)
         {

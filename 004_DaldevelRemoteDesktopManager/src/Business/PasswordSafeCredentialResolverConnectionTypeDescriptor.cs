@@ -10,6 +10,11 @@ namespace Daldevel.RemoteDesktopManager.Business
     {
         public override CredentialCategory Category => CredentialCategory.PasswordManagers;
 
+        public override CredentialResolver CreateResolver(CredentialsConnection credentialsConnection)
+        {
+            return new CredentialPasswordSafeResolver(credentialsConnection);
+        }
+
         public PasswordSafeCredentialResolverConnectionTypeDescriptor()
             : base(BusinessResources.CredentialResolverConnectionType_PasswordSafe, CredentialResolverConnectionType.PasswordSafe, SvgNames.PasswordSafe)
         {

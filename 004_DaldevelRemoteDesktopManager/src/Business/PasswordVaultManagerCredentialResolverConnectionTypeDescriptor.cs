@@ -10,6 +10,11 @@ namespace Daldevel.RemoteDesktopManager.Business
     {
         public override CredentialCategory Category => CredentialCategory.PasswordManagers;
 
+        public override CredentialResolver CreateResolver(CredentialsConnection credentialsConnection)
+        {
+            return new CredentialPasswordVaultManagerResolver(credentialsConnection);
+        }
+
         public PasswordVaultManagerCredentialResolverConnectionTypeDescriptor()
             : base(BusinessResources.CredentialResolverConnectionType_PasswordVaultManager, CredentialResolverConnectionType.PasswordVaultManager, SvgNames.PasswordVaultManager)
         {

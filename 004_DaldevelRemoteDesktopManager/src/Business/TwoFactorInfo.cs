@@ -19,6 +19,13 @@ namespace Daldevel.RemoteDesktopManager.Business
         [XmlIgnore]
         public bool IsAvailable => this.AuthenticationType != TwoFactorAuthenticationType.None;
 
+        /// <summary>
+        /// Whether the data source has a second factor set up, so that the program can be locked
+        /// behind it (LockManager).
+        /// </summary>
+        [XmlIgnore]
+        public bool IsConfigured => this.AuthenticationType != TwoFactorAuthenticationType.None;
+
         public TwoFactorInfo Clone()
         {
             return (TwoFactorInfo)this.MemberwiseClone();

@@ -45,7 +45,19 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public string Password { get; set; }
 
+        /// <summary>
+        /// The id of the page's password field that the autofill fills; "[Password]" lets the
+        /// autofill find the field itself (automatic autofill).
+        /// </summary>
+        public string PasswordControlId { get; set; }
+
         public string UserName { get; set; }
+
+        /// <summary>
+        /// The id of the page's user name field that the autofill fills; "[UserName]" lets the
+        /// autofill find the field itself (automatic autofill).
+        /// </summary>
+        public string UserNameControlId { get; set; }
 
         public WebConnection Clone()
         {

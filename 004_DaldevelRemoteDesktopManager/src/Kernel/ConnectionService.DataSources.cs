@@ -20,6 +20,14 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         }
 
         /// <summary>
+        /// Shows no entry: the current data source could not be opened.
+        /// </summary>
+        public static void ClearConnections()
+        {
+            connections = new Connection[0];
+        }
+
+        /// <summary>
         /// Reloads the entries from the data source; false when there is none or it could not
         /// be read (the data source told the user why, and no entry is shown).
         /// </summary>

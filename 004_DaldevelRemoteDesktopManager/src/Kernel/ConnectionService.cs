@@ -40,7 +40,18 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         /// </summary>
         public static DataSourceSettings DataSourceSettings => DataSourceService.DataSourceSettings;
 
-        public static bool IsReady => DataSource != null;
+        /// <summary>
+        /// Whether the entries of the current data source can be used: there is one, and it was
+        /// not marked as not ready (its entries failed to load); another data source is ready
+        /// again.
+        /// </summary>
+        public static bool IsReady
+        {
+            get { return DataSource != null && !ReferenceEquals(DataSource, notReadyDataSource); }
+            set { notReadyDataSource = value ? null : DataSource; }
+        }
+
+        private static object notReadyDataSource;
 
         /// <summary>
         /// A new entry of the type. With createInstance it starts as a new entry of that type
@@ -126,6 +137,14 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         }
 
         /// <summary>
+        /// The entry of the current data source with this ID; null when there is none.
+        /// </summary>
+        public static Connection FindConnection(Guid connectionId)
+        {
+            return connections.FirstOrDefault(c => c.ID == connectionId);
+        }
+
+        /// <summary>
         /// The entry of the current data source with this ID; null for an empty, malformed or
         /// unknown ID.
         /// </summary>
@@ -204,13 +223,15 @@ namespace Daldevel.RemoteDesktopManager.Kernel
 
         /// <summary>
         /// A working copy of the entry, ready to be opened; the stored entry is not changed. In
-        /// order: the credentials of the credential entry it links to (CredentialConnectionID,
-        /// unless connectionInfoProcessed says the caller took them already), the current user's
-        /// credential override (allowOverride, and not for a copy made for an override itself,
-        /// forOverride), then its $VARIABLES$ (processVariable). A step that fails is logged and
-        /// the copy returned as far as it got, unless throwExceptions. forTunnelOnTunnel and
-        /// credentialResolveMode are for the resolvers of special credential choices
-        /// (CredentialTypeManager), which a plain link does not go through. Null for a null entry.
+        /// order: the credentials it takes from elsewhere (CredentialConnectionID: a credential
+        /// entry, its parent, a password list, ...), resolved by CredentialTypeManager with
+        /// credentialResolveMode into the copy's own fields (unless connectionInfoProcessed says
+        /// the caller took them already), the current user's credential override (allowOverride,
+        /// and not for a copy made for an override itself, forOverride), then its $VARIABLES$
+        /// (processVariable). A step that fails is logged and the copy returned as far as it got,
+        /// unless throwExceptions; a user who cancels a credential prompt
+        /// (UserCancelConnectionException) always stops it. forTunnelOnTunnel is for a copy made
+        /// for a tunnel opened through another tunnel. Null for a null entry.
         /// </summary>
         public static Connection Prepare(Connection connection, bool allowOverride = true, bool forOverride = false, bool forTunnelOnTunnel = false, bool processVariable = true, bool throwExceptions = false, bool connectionInfoProcessed = false, CredentialResolveMode credentialResolveMode = CredentialResolveMode.None)
         {
@@ -222,15 +243,9 @@ namespace Daldevel.RemoteDesktopManager.Kernel
             var prepared = connection.Copy();
             try
             {
-                if (!connectionInfoProcessed)
+                if (!connectionInfoProcessed && !string.IsNullOrEmpty(prepared.CredentialConnectionID) && prepared.CredentialConnectionID != prepared.ID.ToString())
                 {
-                    var credential = FindConnection(prepared.CredentialConnectionID);
-                    if (credential != null && credential.ID != prepared.ID)
-                    {
-                        prepared.HostUserName = ExtractUserName(credential, true);
-                        prepared.HostDomain = ExtractDomain(credential, true);
-                        prepared.HostPassword = ExtractPassword(credential, true);
-                    }
+                    CredentialTypeManager.PrepareCredentials(prepared, prepared.CredentialConnectionID, CredentialRepositoryDestination.ConnectionInformation, null, credentialResolveMode);
                 }
 
                 if (allowOverride && !forOverride)
@@ -243,7 +258,7 @@ namespace Daldevel.RemoteDesktopManager.Kernel
                     prepared = VariableManager.ApplyVariables(false, false, prepared) ?? prepared;
                 }
             }
-            catch (Exception ex) when (!throwExceptions)
+            catch (Exception ex) when (!throwExceptions && !(ex is UserCancelConnectionException))
             {
                 LogManager.LogError(ex);
             }

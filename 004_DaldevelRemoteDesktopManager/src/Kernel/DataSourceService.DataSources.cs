@@ -85,7 +85,17 @@ namespace Daldevel.RemoteDesktopManager.Kernel
                 dataSource.AfterSelect();
             }
 
-            ConnectionService.RefreshConnections();
+            // A data source that could not be opened has told the user why once; it shows no
+            // entry rather than failing (and telling) again.
+            if (opened)
+            {
+                ConnectionService.RefreshConnections();
+            }
+            else
+            {
+                ConnectionService.ClearConnections();
+            }
+
             SaveDataSources();
             return opened;
         }

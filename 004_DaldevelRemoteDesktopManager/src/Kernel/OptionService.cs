@@ -11,6 +11,14 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         public static Option Options => OptionManager.Options;
 
         /// <summary>
+        /// Whether the log takes messages of the level (see Option.IsDebugLevel).
+        /// </summary>
+        public static bool IsDebugLevel(DebugLevel level)
+        {
+            return Options.IsDebugLevel(level);
+        }
+
+        /// <summary>
         /// Which display of a server with several a VNC/ARD entry shows when the entry says
         /// Default.
         /// </summary>

@@ -6,9 +6,11 @@ namespace Daldevel.RemoteDesktopManager.Kernel
 {
     /// <summary>
     /// The user interface as the core reaches it: the main window, the navigation mode, and the
-    /// dialogs of the registered IUIService.
+    /// dialogs of the registered IUIService. Not static: the credential resolvers hold one
+    /// (CredentialResolver.UIService) for the dialogs they open on themselves (see
+    /// UIService.Credentials.cs).
     /// </summary>
-    public static class UIService
+    public partial class UIService
     {
         public static IMainForm FrmMain { get; set; }
 
@@ -84,6 +86,16 @@ namespace Daldevel.RemoteDesktopManager.Kernel
             }
 
             Service.ShowErrorMessage(message);
+        }
+
+        public static IMySQLLoginResult ShowMySQLLogin(string userName, bool userNameChangeEnabled, string defaultDatabase, bool credentialsOfflineWarning)
+        {
+            return Service.ShowMySQLLogin(userName, userNameChangeEnabled, defaultDatabase, credentialsOfflineWarning);
+        }
+
+        public static ISQLServerLoginResult ShowSQLServerLogin(string userName, bool userNameEditable, string database, string domain, bool integratedSecurity, bool isOfflinePrompt, bool isUnlockMode, bool rememberCredentialsVisible)
+        {
+            return Service.ShowSQLServerLogin(userName, userNameEditable, database, domain, integratedSecurity, isOfflinePrompt, isUnlockMode, rememberCredentialsVisible);
         }
 
         public static Business.Setup.ISQLiteLoginResult ShowSQLiteChangePassword(bool isNew = false)

@@ -7,7 +7,7 @@ namespace Daldevel.RemoteDesktopManager.Kernel
     /// <summary>
     /// The ways of opening an entry's VPN and what each needs.
     /// </summary>
-    public static class VPNService
+    public static partial class VPNService
     {
         private static readonly Dictionary<string, VPNTypeDescriptor> descriptors = new Dictionary<string, VPNTypeDescriptor>(StringComparer.OrdinalIgnoreCase);
 

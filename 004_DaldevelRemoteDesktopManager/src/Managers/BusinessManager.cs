@@ -11,6 +11,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
     {
         private static readonly IHelperService DefaultHelperService = new DefaultHelperService();
 
+        /// <summary>
+        /// The state of the application (is the internet reachable...).
+        /// </summary>
+        public static DefaultApplicationService ApplicationService { get; } = new DefaultApplicationService();
+
         private static readonly IEncryptionService DefaultEncryptionService = new DefaultEncryptionService();
 
         private static readonly IProfileService DefaultProfileService = new DefaultProfileService();

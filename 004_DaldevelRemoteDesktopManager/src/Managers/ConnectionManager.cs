@@ -21,7 +21,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static BaseConnectionDataSource DataSource => ConnectionService.DataSource;
 
-        public static bool IsReady => ConnectionService.IsReady;
+        public static bool IsReady
+        {
+            get { return ConnectionService.IsReady; }
+            set { ConnectionService.IsReady = value; }
+        }
 
         public static Connection CreateVirtualGroupConnection(string groupName)
         {

@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Runtime.CompilerServices;
 using System.Threading;
 
 namespace Daldevel.RemoteDesktopManager.Managers
@@ -24,6 +25,16 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         /// <summary>
+        /// Times the caller (or the part named) at the lowest profiler level; with
+        /// writeBeginAfter, nothing is written when the part begins, only its line with the
+        /// duration when it ends.
+        /// </summary>
+        public static IDisposable Create([CallerMemberName] string name = "", bool writeBeginAfter = false)
+        {
+            return new Stopwatch(name, IsProfilingEnabled, !writeBeginAfter);
+        }
+
+        /// <summary>
         /// The message indented to the depth of the parts being timed on this thread.
         /// </summary>
         public static string IndentMessage(string message)
@@ -41,13 +52,17 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             private bool disposed;
 
-            public Stopwatch(string name, bool log)
+            public Stopwatch(string name, bool log, bool writeBegin = true)
             {
                 this.name = name;
                 this.log = log;
                 if (log)
                 {
-                    LogManager.LogDebug(IndentMessage("> " + name), DebugLevel.Debug, true);
+                    if (writeBegin)
+                    {
+                        LogManager.LogDebug(IndentMessage("> " + name), DebugLevel.Debug, true);
+                    }
+
                     depth.Value++;
                     this.watch = System.Diagnostics.Stopwatch.StartNew();
                 }

@@ -102,6 +102,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         /// <summary>
+        /// The salted hash of a password (see EncryptionUtils.HashPassword).
+        /// </summary>
+        public static string HashPassword(string password, string salt, string hashAlgorithmName)
+        {
+            return Daldevel.Utils.EncryptionUtils.HashPassword(password, salt, hashAlgorithmName);
+        }
+
+        /// <summary>
         /// A one-way hash of the text (SHA-256, as base 64).
         /// </summary>
         public static string CreateHash(string value)

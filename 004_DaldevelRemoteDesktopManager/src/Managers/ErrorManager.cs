@@ -29,5 +29,22 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             return false;
         }
+
+        /// <summary>
+        /// Whether the exception, or one it wraps, is a SQL Server error of one of the numbers
+        /// (any number when none is given).
+        /// </summary>
+        public static bool IsSQLException(Exception exception, params int[] numbers)
+        {
+            for (var current = exception; current != null; current = current.InnerException)
+            {
+                if (current is System.Data.SqlClient.SqlException sqlException && (numbers == null || numbers.Length == 0 || numbers.Contains(sqlException.Number)))
+                {
+                    return true;
+                }
+            }
+
+            return false;
+        }
     }
 }

@@ -1,3 +1,5 @@
+using System.IO;
+using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Kernel;
 
 namespace Daldevel.RemoteDesktopManager.Managers
@@ -17,5 +19,21 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static string LocalApplicationDirectory => FileService.LocalApplicationDirectory;
 
         public static string TempDirectory => FileService.TempDirectory;
+
+        /// <summary>
+        /// The program's settings folder (the options, the log, the sign-in browser's cookies).
+        /// </summary>
+        public static string ApplicationHomeDirectory => FileService.ApplicationDataDirectory;
+
+        /// <summary>
+        /// The folder of a data source's local files (the copy of an online file, its cache),
+        /// made when missing: DataSources/(its ID) in the settings folder.
+        /// </summary>
+        public static string GetDataSourceDirectory(BaseConnectionDataSource dataSource)
+        {
+            var directory = Path.Combine(FileService.ApplicationDataDirectory, "DataSources", dataSource.ID.ToString());
+            Directory.CreateDirectory(directory);
+            return directory;
+        }
     }
 }

@@ -72,9 +72,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
             Write(isDebug ? "Debug" : "Error", message);
         }
 
-        public static void LogSilentError(Exception exception, bool isDebug = false)
+        /// <summary>
+        /// Logs an error that the user is not told about; true when it is the user's own cancel
+        /// (UserCancelConnectionException), which the caller then treats as a cancel.
+        /// </summary>
+        public static bool LogSilentError(Exception exception, bool isDebug = false)
         {
             LogSilentError(exception.ToString(), isDebug);
+            return ErrorManager.IsException<Business.UserCancelConnectionException>(exception);
         }
 
         /// <summary>

@@ -71,6 +71,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         /// <summary>
+        /// The offline engine of the current data source.
+        /// </summary>
+        public static BaseOfflineEngine CurrentOfflineEngine => GetOfflineEngine(DataSourceService.DataSource);
+
+        /// <summary>
         /// What the program knows of the data source's offline copy (made on first use).
         /// </summary>
         public static BaseOfflineEngine GetOfflineEngine(BaseConnectionDataSource dataSource)

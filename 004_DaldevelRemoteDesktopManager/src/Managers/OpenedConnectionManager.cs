@@ -49,12 +49,18 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
         }
 
+        /// <summary>
+        /// The entry's session ended: it is no longer opened, and what was opened for it (its
+        /// VPN) is closed as Kernel.OpenedConnectionService.Closed says.
+        /// </summary>
         public static void Remove(Connection connection)
         {
             lock (opened)
             {
                 opened.Remove(connection);
             }
+
+            Kernel.OpenedConnectionService.Closed(connection.ID);
         }
     }
 }

@@ -17,16 +17,25 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static bool AllowSendKeyPassword => !RevealPasswordDisabled;
 
         /// <summary>
-        /// The name the current user is known by: the signed-in account of the system, as the
-        /// data sources of this program have no users of their own.
+        /// The name the current user is known by: the login of the current data source when it
+        /// has users of its own (as read by LoadSecurity), else the signed-in account of the
+        /// system.
         /// </summary>
-        public static string CurrentLoggedUserName => Environment.UserName;
+        public static string CurrentLoggedUserName => string.IsNullOrEmpty(loggedUserName) ? Environment.UserName : loggedUserName;
 
         /// <summary>
-        /// Whether the current user administers the data source: with no users of its own, the
-        /// data source is the local user's, who may see and do everything in it.
+        /// Whether the current user administers the data source: on a data source with users of
+        /// its own, as the user's account says (a login without an account administers it when
+        /// it administers the server, or when the data source has no users yet); else the data
+        /// source is the local user's, who may see and do everything in it.
         /// </summary>
-        public static bool IsAdministrator => true;
+        public static bool IsAdministrator => isAdministrator;
+
+        /// <summary>
+        /// Whether users may change their own password: unless the current user's custom security
+        /// is managed on the server.
+        /// </summary>
+        public static bool IsChangePasswordAllowed => !CustomSecurity.DisableSqlUserManagement;
 
         /// <summary>
         /// Whether the current user may add entries; false on a read-only data source.

@@ -79,6 +79,17 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         /// <summary>
+        /// Runs the function on the UI thread as Invoke does and gives its result (the default of
+        /// T when it ran asynchronously or its error was ignored).
+        /// </summary>
+        public static T InvokeAndReturn<T>(Func<T> function, bool async = false, bool ignoreErrors = false)
+        {
+            var result = default(T);
+            Invoke(() => result = function(), async, ignoreErrors);
+            return result;
+        }
+
+        /// <summary>
         /// Runs the action on the UI thread after the delay (milliseconds), without waiting for
         /// it; an error is logged.
         /// </summary>

@@ -904,6 +904,42 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         /// <summary>
+        /// Container variables in a text kept in the data source's format (an entry or section
+        /// saved as XML by SerializationManager): with escapeDataSource each variable is replaced
+        /// inside the text of the document's elements and attributes, so that a value holding
+        /// &lt; or &amp; keeps the document well formed. Text that is not XML is replaced as it is.
+        /// </summary>
+        public static string ReplaceVariables(string value, Connection connection, bool escapeDataSource)
+        {
+            if (!escapeDataSource || connection == null || string.IsNullOrEmpty(value) || !value.Contains("$"))
+            {
+                return ReplaceVariables(value, connection);
+            }
+
+            System.Xml.Linq.XDocument document;
+            try
+            {
+                document = System.Xml.Linq.XDocument.Parse(value, System.Xml.Linq.LoadOptions.PreserveWhitespace);
+            }
+            catch (System.Xml.XmlException)
+            {
+                return ReplaceVariables(value, connection);
+            }
+
+            foreach (var text in document.DescendantNodes().OfType<System.Xml.Linq.XText>().Where(t => t.Value.Contains("$")))
+            {
+                text.Value = ReplaceVariables(text.Value, connection);
+            }
+
+            foreach (var attribute in System.Xml.Linq.Extensions.Attributes(document.Descendants()).Where(a => a.Value.Contains("$")))
+            {
+                attribute.Value = ReplaceVariables(attribute.Value, connection);
+            }
+
+            return (document.Declaration != null ? document.Declaration + Environment.NewLine : string.Empty) + document.ToString(System.Xml.Linq.SaveOptions.DisableFormatting);
+        }
+
+        /// <summary>
         /// Container variables
         /// </summary>
         public static string ReplaceVariables(string value, bool isUri, bool isAddhoc, Connection connection, int nesting = 0, bool resolvePassword = true, bool resolveDynamicPort = false)

@@ -29,6 +29,19 @@ namespace Daldevel.RemoteDesktopManager.Services
         void ShowMessage(string message);
 
         /// <summary>
+        /// Asks for the login of a MySQL server (the user name editable when
+        /// userNameChangeEnabled); credentialsOfflineWarning adds that the offline copy is opened
+        /// with them.
+        /// </summary>
+        IMySQLLoginResult ShowMySQLLogin(string userName, bool userNameChangeEnabled, string defaultDatabase, bool credentialsOfflineWarning);
+
+        /// <summary>
+        /// Asks for the login of a SQL Server (the SQL Server login window): the values given
+        /// are shown and those already known are locked.
+        /// </summary>
+        ISQLServerLoginResult ShowSQLServerLogin(string userName, bool userNameEditable, string database, string domain, bool integratedSecurity, bool isOfflinePrompt, bool isUnlockMode, bool rememberCredentialsVisible);
+
+        /// <summary>
         /// Asks for a new password of a SQLite file, twice; isNew when the file is being made.
         /// </summary>
         Daldevel.RemoteDesktopManager.Business.Setup.ISQLiteLoginResult ShowSQLiteChangePassword(bool isNew);
@@ -121,5 +134,46 @@ namespace Daldevel.RemoteDesktopManager.Services
         /// null when the user cancels.
         /// </summary>
         EmailInfo ShowViewLogsFile(EmailInfo emailInfo, string body);
+
+        /// <summary>
+        /// Asks a password under the title (and image); null or empty when the user cancels.
+        /// </summary>
+        string ShowLoginPassword(string title, Daldevel.Drawing.Image image);
+
+        /// <summary>
+        /// The 1Password settings of the user's account; true once they are saved.
+        /// </summary>
+        bool ShowOnePasswordMyAccountSettings();
+
+        /// <summary>
+        /// Lets the user pick one of the texts; its index, or -1 when the user cancels.
+        /// </summary>
+        int ShowSelectListItem(string title, string[] items);
+
+        /// <summary>
+        /// Lets the user pick an item of the 1Password account's vaults.
+        /// </summary>
+        SelectOnePasswordWebEntryResult ShowSelectOnePasswordWebEntry(PasswordManagerAccess.OnePassword.Vault[] vaults);
+
+        /// <summary>
+        /// Lets the user pick a site of the credential's LastPass vault.
+        /// </summary>
+        SelectLastPassEntryResult ShowSelectLastPassEntry(CredentialsConnection credentialConnection);
+
+        /// <summary>
+        /// Runs the action while the text shows that the program is busy, and returns when it
+        /// ends; the user interface stays drawn meanwhile.
+        /// </summary>
+        void ShowWaitProgress(string text, System.Action action);
+
+        /// <summary>
+        /// A notice that shows for a moment without taking the focus (title, text and image).
+        /// </summary>
+        void ShowStatusToolTip(string title, string text, Daldevel.Drawing.Image image);
+
+        /// <summary>
+        /// Lets the user pick an entry of the vault of the opened hub.
+        /// </summary>
+        SelectDaldevelHubEntryResult ShowSelectDaldevelHubEntry(Daldevel.Hub.Interoperability.Entities.Instances.HubInstance instance, Daldevel.Hub.Interoperability.Entities.HubVault vault);
     }
 }

@@ -87,7 +87,11 @@ namespace Client.Views.Navigation
 
             var tree = new ConnectionTreeView(treeView) { ViewMode = viewMode };
             tree.Selection.Mode = Gtk.SelectionMode.Multiple;
-            tree.OnSelectionChange = source => UIManager.FrmMain?.SetControlStates();
+            tree.OnSelectionChange = source =>
+            {
+                UIManager.FrmMain?.SetControlStates();
+                EmbeddedViewManager.RefreshDashboard(UIManager.FrmMain);
+            };
             tree.OnDoubleClick = source => ActionStateManager.OpenSessionState.Command(source);
 
             // The tree raises it off the UI thread, once its own handler has selected the row

@@ -133,7 +133,7 @@ namespace Client.Windows.Select
 
         private void OnRefreshEntries(object sender, EventArgs args)
         {
-            hubEntries = Devolution.RemoteDesktopManager.Managers.DaldevelHubManager.GetEntries(this.instance, this.hubVault.ID);
+            hubEntries = Daldevel.RemoteDesktopManager.Managers.DaldevelHubManager.GetEntries(this.instance, this.hubVault.ID);
 
             // On a null or empty result the tree is left as it was, so a failed refresh keeps the
             // earlier rows.

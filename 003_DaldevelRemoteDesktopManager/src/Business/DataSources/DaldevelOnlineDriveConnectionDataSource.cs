@@ -508,7 +508,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         private static void Refresh()
         {
-            ((IConnectionSource)UIService.FrmMain).RefreshView(true);
+            UIService.FrmMain?.RefreshView(true);
         }
 
         private void SetLoginInfo(bool forcePromptLucid)

@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using Daldevel.RemoteDesktopManager.Business.DataSources.MSSQL;
+using Daldevel.RemoteDesktopManager.Business.DataSources.MySQL;
 
 namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {
@@ -207,6 +209,10 @@ CREATE TABLE AppSettings (
     Value TEXT
 );
 ";
+                case ServerType.MySQL:
+                    return MySQLScripts.Init;
+                case ServerType.SQLServer:
+                    return SQLServerScripts.Init;
                 default:
                     return string.Empty;
             }
@@ -221,6 +227,10 @@ CREATE TABLE AppSettings (
             {
                 case ServerType.SqlLite:
                     return sqliteActions;
+                case ServerType.MySQL:
+                    return MySQLScripts.Actions;
+                case ServerType.SQLServer:
+                    return SQLServerScripts.Actions;
                 default:
                     return noActions;
             }

@@ -12,9 +12,24 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
     /// </summary>
     public class LogSubDataSource : SubDataSource
     {
+        /// <summary>
+        /// Whether the log keeps the administration events (users, roles, settings).
+        /// </summary>
+        public virtual bool IsAdministrationLogSupported => false;
+
         public virtual bool IsDeleteLogSupported => false;
 
         public virtual bool IsGetOpenedConnectionsFromAllVaultsSupported => false;
+
+        /// <summary>
+        /// Whether recordings of the sessions can be kept with the log (SaveRecording).
+        /// </summary>
+        public virtual bool IsSessionRecordingSupported => false;
+
+        /// <summary>
+        /// Whether a log row keeps the ticket number the user gave when opening the entry.
+        /// </summary>
+        public virtual bool IsTicketNumberSupported => false;
 
         public virtual bool IsVersionHistoryDeleteSupported => false;
 

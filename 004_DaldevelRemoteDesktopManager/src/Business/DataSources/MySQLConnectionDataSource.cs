@@ -203,6 +203,48 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             return string.IsNullOrEmpty(connectionString) ? null : new MySqlConnection(connectionString);
         }
 
+        /// <summary>
+        /// The row version (the versioning counter, a BIGINT) from its 8 bytes, most significant
+        /// first.
+        /// </summary>
+        public override object ConvertVersionFromBytes(byte[] bytes)
+        {
+            if (bytes == null || bytes.Length != 8)
+            {
+                return 0L;
+            }
+
+            long value = 0;
+            foreach (var b in bytes)
+            {
+                value = (value << 8) | b;
+            }
+
+            return value;
+        }
+
+        /// <summary>
+        /// The row version as 8 bytes, most significant first, so that versions compare as the
+        /// SQL Server ones do; MinVersion for none.
+        /// </summary>
+        public override byte[] ConvertVersionToBytes(object value)
+        {
+            if (value == null || value == DBNull.Value)
+            {
+                return MinVersion;
+            }
+
+            var number = Convert.ToInt64(value);
+            var bytes = new byte[8];
+            for (var i = 7; i >= 0; i--)
+            {
+                bytes[i] = (byte)(number & 0xFF);
+                number >>= 8;
+            }
+
+            return bytes;
+        }
+
         public override void DisableDataSourcePassword()
         {
             base.DisableDataSourcePassword();

@@ -28,6 +28,11 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         public virtual bool IsAuthenticationTypeSupported => false;
 
+        /// <summary>
+        /// Whether the current user may change their own password here.
+        /// </summary>
+        public virtual bool IsChangePasswordAllowed => false;
+
         public virtual bool IsConnectionSecured => false;
 
         public virtual bool IsConnectionUserOverrideSupported => false;
@@ -101,9 +106,25 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         public virtual bool IsWindowsAuthenticationSupported => false;
 
         /// <summary>
+        /// What the user is told when the offline copy can't check their password (the sign-in
+        /// modes that have none to check); empty when there is nothing to tell.
+        /// </summary>
+        public virtual string OfflinePasswordValidationWarning => string.Empty;
+
+        /// <summary>
         /// The ID of the current user's account on this data source, when it has one.
         /// </summary>
         public virtual Guid? UserID => SecurityManager.UserInfoID;
+
+        /// <summary>
+        /// Changes the password of the user (the current one when null) from the old one; false
+        /// when not done, with the server's reason in message when it gave one.
+        /// </summary>
+        public virtual bool ChangePassword(UserEntity userEntity, System.Security.SecureString oldPassword, System.Security.SecureString newPassword, out string message)
+        {
+            message = null;
+            return false;
+        }
 
         /// <summary>
         /// Re-encrypts every entry with another security provider; false when not done.
@@ -139,6 +160,15 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         }
 
         public virtual bool DeleteRole(RoleEntity role)
+        {
+            return false;
+        }
+
+        /// <summary>
+        /// Deletes the user's account (and the server login that belongs to it); false when not
+        /// done.
+        /// </summary>
+        public virtual bool DeleteUser(UserEntity user)
         {
             return false;
         }
@@ -234,9 +264,26 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             return new Guid[0];
         }
 
+        /// <summary>
+        /// The stored password data of a user that signs in with the data source's own accounts;
+        /// null when there is none.
+        /// </summary>
+        public virtual UserLoginData GetUserLoginData(string userName)
+        {
+            return null;
+        }
+
         public virtual UserEntity[] GetUsers()
         {
             return new UserEntity[0];
+        }
+
+        /// <summary>
+        /// The IDs of the users that hold an active subscription.
+        /// </summary>
+        public virtual Guid[] GetUsersWithSubscription()
+        {
+            return new Guid[0];
         }
 
         public virtual string[] GetUsersLocked()
@@ -247,6 +294,14 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         public virtual bool IsRepositoryEmpty(Guid repositoryID)
         {
             return true;
+        }
+
+        /// <summary>
+        /// Sets a new password without the old one, as an administrator does; false when not done.
+        /// </summary>
+        public virtual bool ResetPassword(UserEntity user, string newPassword)
+        {
+            return false;
         }
 
         public virtual void ResetUserCache()
@@ -273,6 +328,23 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             return SaveDataRowResult.Failed;
         }
 
+        /// <summary>
+        /// Keeps the user's second sign-in step.
+        /// </summary>
+        public virtual bool SaveTwoFactorInfo(string userSecurityEntityID, TwoFactorInfo twoFactorInfo)
+        {
+            return false;
+        }
+
+        /// <summary>
+        /// Saves the user (made when new, with its server login when the kind of user has one),
+        /// or only the parts named by saveElement, and its security groups.
+        /// </summary>
+        public virtual SaveDataRowResult SaveUser(UserEntity user, bool editMode, string password, SaveUserInfoCustomData customData, Guid[] userGroupInfos, SaveUserElement saveElement)
+        {
+            return SaveDataRowResult.Failed;
+        }
+
         public virtual void SaveUserSettings()
         {
         }
@@ -281,9 +353,40 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         {
         }
 
+        /// <summary>
+        /// Marks whether the user must set up the second sign-in step again.
+        /// </summary>
+        public virtual void SetResetTwoFactor(string userID, bool resetTwoFactor)
+        {
+        }
+
         public virtual ServerUserType[] SupportedServerUserTypes()
         {
             return new ServerUserType[0];
+        }
+
+        /// <summary>
+        /// Unlocks the users of those names after too many failed sign-ins.
+        /// </summary>
+        public virtual SaveDataRowResult UnlockUsers(string[] users)
+        {
+            return SaveDataRowResult.Failed;
+        }
+
+        /// <summary>
+        /// Renames the user (and its server login); false when not done.
+        /// </summary>
+        public virtual bool UpdateUserName(UserEntity user)
+        {
+            return false;
+        }
+
+        /// <summary>
+        /// Whether the password gives the offline hash kept with the offline copy.
+        /// </summary>
+        protected bool ValidateOfflinePassword(string offlineHash, System.Security.SecureString password)
+        {
+            return AdvancedEncryptionManager.VerifyHashedPassword(offlineHash, Daldevel.Utils.StringUtils.FromSecureString(password));
         }
 
         /// <summary>
@@ -297,6 +400,24 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         public virtual bool ValidateUserName(string userName, bool integratedSecurity, bool isNew)
         {
             return !string.IsNullOrEmpty(userName);
+        }
+
+        /// <summary>
+        /// What the user window adds to a save beyond the user itself.
+        /// </summary>
+        public class SaveUserInfoCustomData
+        {
+        }
+
+        /// <summary>
+        /// For a database whose users have server logins: whether the login is made with the
+        /// user, and whether it signs in with the Windows account instead of a password.
+        /// </summary>
+        public class SaveUserInfoAdvancedCustomData : SaveUserInfoCustomData
+        {
+            public bool CreateLogin { get; set; } = true;
+
+            public bool IntegratedSecurity { get; set; }
         }
     }
 }

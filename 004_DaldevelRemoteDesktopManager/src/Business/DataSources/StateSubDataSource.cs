@@ -10,6 +10,12 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
     public class StateSubDataSource : SubDataSource
     {
         /// <summary>
+        /// Whether the sessions that the log still shows as running may be marked as closed by
+        /// hand (see LogSubDataSource.LogConnectionClosed).
+        /// </summary>
+        public virtual bool IsSupportedMarkAsClosedRunnings => false;
+
+        /// <summary>
         /// The check-out of the entry with that ID (read again from the store when refresh is
         /// set); null when it is not checked out, as in a data source that keeps no states.
         /// </summary>

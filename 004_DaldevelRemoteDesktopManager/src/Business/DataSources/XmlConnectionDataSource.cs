@@ -365,6 +365,13 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 var masterKey = this.MasterKey;
                 if (string.IsNullOrEmpty(masterKey))
                 {
+                    // A key asked for in each session that the user did not give (cancelled):
+                    // the data source stays closed without telling it again.
+                    if (this.PromptForMasterKeyPassword)
+                    {
+                        throw new UserCancelConnectionException();
+                    }
+
                     throw new CryptographicException("The file is encrypted and no master key is given.");
                 }
 

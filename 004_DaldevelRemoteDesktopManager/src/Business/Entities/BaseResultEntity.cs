@@ -10,6 +10,11 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
             this.Result = result;
         }
 
+        /// <summary>
+        /// The server's reason when the call failed (its status text, e.g. "Not Found").
+        /// </summary>
+        public string ErrorMessage { get; set; }
+
         public string Message { get; set; }
 
         public SaveResult Result { get; set; }

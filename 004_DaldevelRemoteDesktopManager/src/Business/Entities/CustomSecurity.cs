@@ -9,7 +9,25 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
     [Serializable]
     public class CustomSecurity
     {
+        /// <summary>
+        /// The Azure AD domain that external users of a SQL Azure database are federated with;
+        /// their login is "name_domain#EXT#@" that domain.
+        /// </summary>
+        public string AzureADFederation { get; set; }
+
+        /// <summary>
+        /// Whether the user is a user of the database itself (SQL Server contained database),
+        /// without a server login.
+        /// </summary>
+        public bool ContainedDatabaseUser { get; set; }
+
         public Guid[] CustomRoles { get; set; } = new Guid[0];
+
+        /// <summary>
+        /// Whether the program leaves the user's server login and rights alone (they are managed
+        /// on the server).
+        /// </summary>
+        public bool DisableSqlUserManagement { get; set; }
 
         public Guid[] DenyAdd { get; set; } = new Guid[0];
 
@@ -17,7 +35,17 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 
         public Guid[] DenyEdit { get; set; } = new Guid[0];
 
+        /// <summary>
+        /// Whether the user signs in to the server with the Windows account.
+        /// </summary>
+        public bool IntegratedSecurity { get; set; }
+
         public OfflineMode OfflineMode { get; set; } = OfflineMode.NotSet;
+
+        /// <summary>
+        /// Whether the user's login must use an encrypted link to the server.
+        /// </summary>
+        public TlsOption TlsOption { get; set; }
 
         /// <summary>
         /// The user's settings as they are stored (XML).

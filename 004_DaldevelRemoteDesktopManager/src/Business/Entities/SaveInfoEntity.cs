@@ -5,6 +5,14 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
     /// </summary>
     public class SaveInfoEntity : BaseResultEntity
     {
+        /// <summary>
+        /// For the answers read from JSON.
+        /// </summary>
+        private SaveInfoEntity()
+            : base(SaveResult.Unknown)
+        {
+        }
+
         public SaveInfoEntity(SaveResult result)
             : base(result)
         {

@@ -18,6 +18,12 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 
         public Guid ID { get; set; }
 
+        /// <summary>
+        /// Whether the user may change the password (not for users who sign in with the Windows
+        /// account); worked out when the user is read, not stored.
+        /// </summary>
+        public bool IsChangePasswordAllowed { get; set; } = true;
+
         public bool IsOwner { get; set; }
 
         public bool IsTemplate { get; set; }

@@ -14,6 +14,11 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
     {
         public string Assigned { get; set; }
 
+        /// <summary>
+        /// The stored authentication type (a ServerUserType); null when the row has none.
+        /// </summary>
+        public int? AuthenticationType { get; set; }
+
         public bool CanAdd { get; set; } = true;
 
         public bool CanDelete { get; set; } = true;
@@ -24,6 +29,11 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         /// The custom security as XML.
         /// </summary>
         public string CustomSecurity { get; set; }
+
+        /// <summary>
+        /// Whether the server login goes with the user when it is deleted; Default asks.
+        /// </summary>
+        public DefaultBoolean DeleteSQLLogin { get; set; } = DefaultBoolean.Default;
 
         public bool HasAccessLauncher { get; set; } = true;
 
@@ -99,6 +109,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
                 UserSettings = UnprotectUserInformation(id, row.GetStringField("UserSettings")),
                 UPN = row.GetStringField("UPN"),
                 ServerUserType = (ServerUserType)row.GetIntField("AuthenticationType"),
+                AuthenticationType = row.GetField("AuthenticationType") == null ? (int?)null : row.GetIntField("AuthenticationType"),
                 LoginEmail = row.GetStringField("LoginEmail"),
                 Repositories = row.GetStringField("Repositories"),
                 HasAccessRDM = row.GetBoolField("HasAccessRDM", true),
@@ -126,11 +137,12 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         }
 
         /// <summary>
-        /// The custom security read from its XML; null when the user has none.
+        /// The custom security read from its XML; an empty one (nothing denied, no role) when
+        /// the user has none stored, as the database data sources read its flags directly.
         /// </summary>
         public CustomSecurity GetCustomSecurityObject()
         {
-            return string.IsNullOrEmpty(this.CustomSecurity) ? null : SerializationManager.LoadObjectFromString<CustomSecurity>(this.CustomSecurity, false);
+            return string.IsNullOrEmpty(this.CustomSecurity) ? new CustomSecurity() : SerializationManager.LoadObjectFromString<CustomSecurity>(this.CustomSecurity, false) ?? new CustomSecurity();
         }
 
         public string GetProtectCustomSecurity()

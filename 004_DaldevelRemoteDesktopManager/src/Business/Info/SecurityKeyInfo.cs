@@ -1,4 +1,5 @@
 using System;
+using Daldevel.RemoteDesktopManager.Business.BaseClasses;
 
 namespace Daldevel.RemoteDesktopManager.Business.Info
 {
@@ -6,8 +7,13 @@ namespace Daldevel.RemoteDesktopManager.Business.Info
     /// The security key of a user's account: the second factor the user set up.
     /// </summary>
     [Serializable]
-    public class SecurityKeyInfo
+    public class SecurityKeyInfo : BaseEntity
     {
         public TwoFactorInfo TwoFactorInfo { get; set; }
+
+        /// <summary>
+        /// The ID of the account the key belongs to.
+        /// </summary>
+        public string UserInfoID { get; set; }
     }
 }

@@ -13,6 +13,37 @@ namespace Daldevel.Utils
         private const string SaltedPrefix = "Salted__";
 
         /// <summary>
+        /// A new random salt for HashPassword: 16 bytes, in base 64.
+        /// </summary>
+        public static string GenerateSalt()
+        {
+            var salt = new byte[16];
+            using (var random = RandomNumberGenerator.Create())
+            {
+                random.GetBytes(salt);
+            }
+
+            return Convert.ToBase64String(salt);
+        }
+
+        /// <summary>
+        /// The salted hash of a password, in base 64: the hash algorithm named (e.g. "SHA1",
+        /// "MD5") over the salt's bytes followed by the password in UTF-16.
+        /// </summary>
+        public static string HashPassword(string password, string salt, string hashAlgorithmName)
+        {
+            var saltBytes = string.IsNullOrEmpty(salt) ? new byte[0] : Convert.FromBase64String(salt);
+            var passwordBytes = Encoding.Unicode.GetBytes(password ?? string.Empty);
+            var data = new byte[saltBytes.Length + passwordBytes.Length];
+            Buffer.BlockCopy(saltBytes, 0, data, 0, saltBytes.Length);
+            Buffer.BlockCopy(passwordBytes, 0, data, saltBytes.Length, passwordBytes.Length);
+            using (var algorithm = HashAlgorithm.Create(string.IsNullOrEmpty(hashAlgorithmName) ? "SHA1" : hashAlgorithmName))
+            {
+                return Convert.ToBase64String(algorithm.ComputeHash(data));
+            }
+        }
+
+        /// <summary>
         /// Encrypts the text with the password the way OpenSSL's "enc -aes-256-cbc -md md5 -a"
         /// does (the format that exported pages decrypt in the browser): "Salted__", 8 random
         /// bytes of salt, then the AES-256-CBC cipher text; key and IV come from the password and

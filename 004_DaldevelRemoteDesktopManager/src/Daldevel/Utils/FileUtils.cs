@@ -20,5 +20,37 @@ namespace Daldevel.Utils
             var info = new FileInfo(fileName);
             return info.Exists ? info.Length : 0;
         }
+
+        /// <summary>
+        /// The text of the file (UTF-8, or as its byte-order mark says); empty when it does not
+        /// exist.
+        /// </summary>
+        public static string ReadAllText(string fileName)
+        {
+            return File.Exists(fileName) ? File.ReadAllText(fileName) : string.Empty;
+        }
+
+        /// <summary>
+        /// The name without the characters a file name may not hold.
+        /// </summary>
+        public static string TrimIllegalFileChars(string fileName)
+        {
+            if (string.IsNullOrEmpty(fileName))
+            {
+                return fileName;
+            }
+
+            var invalid = Path.GetInvalidFileNameChars();
+            var result = new System.Text.StringBuilder(fileName.Length);
+            foreach (var c in fileName)
+            {
+                if (System.Array.IndexOf(invalid, c) < 0)
+                {
+                    result.Append(c);
+                }
+            }
+
+            return result.ToString();
+        }
     }
 }

@@ -169,6 +169,26 @@ namespace Daldevel.Utils
         }
 
         /// <summary>
+        /// The text before the first marker (the marker itself kept unless removeMarker); the
+        /// whole text when it has no marker. E.g. "user@server" with "@" gives "user".
+        /// </summary>
+        public static string TrimAfter(string text, string marker, bool removeMarker)
+        {
+            if (string.IsNullOrEmpty(text) || string.IsNullOrEmpty(marker))
+            {
+                return text;
+            }
+
+            var index = text.IndexOf(marker, StringComparison.Ordinal);
+            if (index < 0)
+            {
+                return text;
+            }
+
+            return text.Substring(0, removeMarker ? index : index + marker.Length);
+        }
+
+        /// <summary>
         /// The value as a Guid: a Guid as it is, text parsed; anything else, or text that is not
         /// a Guid, gives Guid.Empty.
         /// </summary>
@@ -185,6 +205,14 @@ namespace Daldevel.Utils
             }
 
             return Guid.TryParse(value.ToString(), out var result) ? result : Guid.Empty;
+        }
+
+        /// <summary>
+        /// The text as a value for a text column: null gives DBNull.
+        /// </summary>
+        public static object ToDBString(this string value)
+        {
+            return value == null ? (object)DBNull.Value : value;
         }
 
         /// <summary>
@@ -222,6 +250,29 @@ namespace Daldevel.Utils
         public static string TrimDots(string text)
         {
             return text?.TrimEnd('.', '…');
+        }
+
+        /// <summary>
+        /// The text with its characters in the reverse order; null stays null.
+        /// </summary>
+        public static string Reverse(string text)
+        {
+            if (text == null)
+            {
+                return null;
+            }
+
+            var characters = text.ToCharArray();
+            System.Array.Reverse(characters);
+            return new string(characters);
+        }
+
+        /// <summary>
+        /// The text in UTF-8; empty for null.
+        /// </summary>
+        public static byte[] ToBytes(string text)
+        {
+            return System.Text.Encoding.UTF8.GetBytes(text ?? string.Empty);
         }
 
         private static SecureString CreateEmptySecureString()

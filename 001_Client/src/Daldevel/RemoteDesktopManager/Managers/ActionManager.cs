@@ -70,19 +70,33 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 sessionConnector.OpenConnectionMode = openConnectionMode;
             }
 
+            // The entry's VPN opens first, then its credentials are resolved (from a credential
+            // entry, its parent, a password list, ...) into the working copy that is opened.
+            var opening = ConnectionService.BeginOpenConnection(connection, openConnectionMode);
+            if (opening == null)
+            {
+                return;
+            }
+
+            var opened = opening.Connection;
+            Business.Connectors.Results.ConnectionResult result = null;
             try
             {
-                if (connector.Connect(connection) != null)
+                result = connector.Connect(opened);
+                if (result != null)
                 {
-                    connectorDescriptor.AfterConnect(connection);
+                    connectorDescriptor.AfterConnect(opened);
+                    ConnectionLogManager.LogOpenConnection(connection, openConnectionMode, OpenedConnectionManager.IsOpenedEmbedded(connection));
                 }
             }
             catch (Exception ex)
             {
                 LogManager.LogError(ex);
-                OpenedConnectionManager.Remove(connection);
+                OpenedConnectionManager.Remove(opened);
                 UIService.ShowErrorMessage(string.Format(MsgResources.AnErrorOccuredX, ex.Message));
             }
+
+            ConnectionService.EndOpenConnection(opening, result);
 
             UIManager.FrmMain?.SetControlStates();
         }
@@ -218,6 +232,134 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
 
             ConnectionService.RefreshConnections();
+        }
+
+        /// <summary>
+        /// The data sources: add, edit, delete and switch.
+        /// </summary>
+        public static void ShowDataSources()
+        {
+            var window = new Client.Windows.DataSourcesWindow();
+            try
+            {
+                window.Run();
+            }
+            finally
+            {
+                window.Destroy();
+            }
+        }
+
+        /// <summary>
+        /// The system settings of the current data source; the entries are read again once they
+        /// are saved.
+        /// </summary>
+        public static void ShowDataSourceSettings()
+        {
+            var dataSource = DataSourceService.DataSource;
+            if (dataSource == null)
+            {
+                return;
+            }
+
+            var window = new Client.Windows.DataSourceSettingsWindow(dataSource);
+            try
+            {
+                if ((ResponseType)window.Run() == ResponseType.Ok)
+                {
+                    RefreshConnections();
+                }
+            }
+            finally
+            {
+                window.Destroy();
+            }
+        }
+
+        /// <summary>
+        /// Writes the entries to an XML export file the user picks (the form an XML data source
+        /// reads); nothing happens when there are none or the user cancels.
+        /// </summary>
+        public static void ExportConnectionsToXml(Connection[] connections)
+        {
+            if (connections == null || connections.Length == 0)
+            {
+                return;
+            }
+
+            var fileName = AskXmlFileName(FileChooserAction.Save);
+            if (string.IsNullOrEmpty(fileName))
+            {
+                return;
+            }
+
+            try
+            {
+                ImportExportService.ExportToRDMFile(fileName, connections);
+            }
+            catch (Exception ex)
+            {
+                LogManager.LogError(ex);
+                UIService.ShowErrorMessage(ex.Message, false);
+            }
+        }
+
+        /// <summary>
+        /// Adds the entries of an XML export file the user picks to the current data source, under
+        /// the selected folder, and reads the entries again.
+        /// </summary>
+        public static void ImportConnectionsFromXml(IConnectionSource source)
+        {
+            if (!ConnectionService.IsReady)
+            {
+                return;
+            }
+
+            var fileName = AskXmlFileName(FileChooserAction.Open);
+            if (string.IsNullOrEmpty(fileName))
+            {
+                return;
+            }
+
+            try
+            {
+                ImportExportService.ImportFromRDMFile(source?.CurrentGroup, fileName);
+            }
+            catch (Exception ex)
+            {
+                LogManager.LogError(ex);
+                UIService.ShowErrorMessage(ex.Message, false);
+            }
+
+            RefreshConnections();
+        }
+
+        /// <summary>
+        /// The XML file to save to or open, asked with a file chooser; null when cancelled.
+        /// </summary>
+        private static string AskXmlFileName(FileChooserAction action)
+        {
+            var accept = action == FileChooserAction.Save ? UIResources.lblSave : UIResources.lblOpen;
+            var dialog = new FileChooserDialog(string.Empty, UIManager.GetCurrentModalWindow(), action, UIResources.lblCancel, ResponseType.Cancel, accept, ResponseType.Accept)
+            {
+                DoOverwriteConfirmation = true
+            };
+            try
+            {
+                var filter = new FileFilter { Name = "XML" };
+                filter.AddPattern("*.xml");
+                dialog.AddFilter(filter);
+                if (action == FileChooserAction.Save)
+                {
+                    dialog.CurrentName = "Connections.xml";
+                }
+
+                return (ResponseType)dialog.Run() == ResponseType.Accept ? dialog.Filename : null;
+            }
+            finally
+            {
+                dialog.Destroy();
+            }
         }
 
         public static void ShowAbout()

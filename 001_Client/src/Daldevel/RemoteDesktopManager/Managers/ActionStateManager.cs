@@ -49,9 +49,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static ActionState DashlaneMyAccountSettingsState { get; } = new ActionState();
 
-        public static ActionState DatabaseSettingsState { get; } = new ActionState { Enabled = (source, states) => states.IsDataSourceReady };
+        public static ActionState DatabaseSettingsState { get; } = new ActionState
+        {
+            Enabled = (source, states) => states.IsDataSourceReady,
+            Command = source => ActionManager.ShowDataSourceSettings()
+        };
 
-        public static ActionState DataSourcesState { get; } = new ActionState();
+        public static ActionState DataSourcesState { get; } = new ActionState { Command = source => ActionManager.ShowDataSources() };
 
         public static ActionState DeleteConnectionState { get; } = new ActionState
         {
@@ -63,18 +67,18 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static ActionState ExitState { get; } = new ActionState { Command = source => ActionManager.QuitApplication() };
 
-        public static ActionState ExportAllConnectionsState { get; } = new ActionState { Enabled = (source, states) => states.IsDataSourceReady };
+        public static ActionState ExportAllConnectionsState { get; } = new ActionState { Enabled = (source, states) => states.IsDataSourceReady, Command = source => ActionManager.ExportConnectionsToXml(ConnectionService.Connections) };
 
-        public static ActionState ExportAllConnectionsXmlState { get; } = new ActionState { Enabled = (source, states) => states.IsDataSourceReady };
+        public static ActionState ExportAllConnectionsXmlState { get; } = new ActionState { Enabled = (source, states) => states.IsDataSourceReady, Command = source => ActionManager.ExportConnectionsToXml(ConnectionService.Connections) };
 
-        public static ActionState ExportSelectionState { get; } = new ActionState { Enabled = (source, states) => states.HasSelection };
+        public static ActionState ExportSelectionState { get; } = new ActionState { Enabled = (source, states) => states.HasSelection, Command = source => ActionManager.ExportConnectionsToXml(source?.CurrentConnectionsWithGroups) };
 
-        public static ActionState ExportSelectionXmlState { get; } = new ActionState { Enabled = (source, states) => states.HasSelection };
+        public static ActionState ExportSelectionXmlState { get; } = new ActionState { Enabled = (source, states) => states.HasSelection, Command = source => ActionManager.ExportConnectionsToXml(source?.CurrentConnectionsWithGroups) };
 
         /// <summary>
         /// The ribbon's export button only opens its submenu.
         /// </summary>
-        public static ActionState ExportState { get; } = new ActionState { Enabled = (source, states) => states.IsDataSourceReady };
+        public static ActionState ExportState { get; } = new ActionState { Enabled = (source, states) => states.IsDataSourceReady, Command = source => ActionManager.ExportConnectionsToXml(ConnectionService.Connections) };
 
         public static ActionState ForumState { get; } = new ActionState { Command = source => TrackingManager.OpenUrl(ApplicationManager.Descriptor.WebSiteForum) };
 
@@ -82,12 +86,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static ActionState HomePageState { get; } = new ActionState { Command = source => TrackingManager.OpenUrl(ApplicationManager.Descriptor.WebSiteHome) };
 
-        public static ActionState ImportConnectionState { get; } = new ActionState { Enabled = (source, states) => states.IsEditable };
+        public static ActionState ImportConnectionState { get; } = new ActionState { Enabled = (source, states) => states.IsEditable, Command = source => ActionManager.ImportConnectionsFromXml(source) };
 
         /// <summary>
         /// The ribbon's import button only opens its submenu.
         /// </summary>
-        public static ActionState ImportState { get; } = new ActionState { Enabled = (source, states) => states.IsEditable };
+        public static ActionState ImportState { get; } = new ActionState { Enabled = (source, states) => states.IsEditable, Command = source => ActionManager.ImportConnectionsFromXml(source) };
 
         public static ActionState MyAccountInfoState { get; } = new ActionState();
 

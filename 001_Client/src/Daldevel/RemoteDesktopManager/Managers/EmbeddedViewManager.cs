@@ -7,6 +7,7 @@ using Client.Interfaces;
 using Client.Menus;
 using Client.Model;
 using Client.Utils;
+using Client.Views.Dashboard;
 using Client.Views.Sessions;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Forms;
@@ -23,6 +24,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
     public static class EmbeddedViewManager
     {
         private static Box dashboard;
+
+        private static readonly Dictionary<Type, BaseDashboardView> dashboardViews = new Dictionary<Type, BaseDashboardView>();
 
         private static FlowBox thumbnails;
 
@@ -102,6 +105,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
             if (dashboard == null)
             {
                 return;
+            }
+
+            foreach (var view in dashboardViews.Values)
+            {
+                dashboard.Remove(view);
             }
 
             TabContainer.Remove(dashboard);
@@ -185,13 +193,73 @@ namespace Daldevel.RemoteDesktopManager.Managers
             TabContainer.CurrentPage = TabContainer.PageNum(thumbnails.Parent);
         }
 
+        /// <summary>
+        /// Shows the dashboard of the main window's selection: the root, a folder, a credential,
+        /// a data entry or a session.
+        /// </summary>
         public static void RefreshDashboard(IMainForm form)
         {
+            // Before the main window is ready (form null) there is no selection to show.
+            if (dashboard == null || form == null)
+            {
+                return;
+            }
+
+            var source = form?.TreeSource;
+            var connection = source == null || source.IsConnectionRootSelected ? null : source.IsGroupSelected ? source.CurrentGroupConnection : source.CurrentConnection;
+            var view = GetDashboardView(GetDashboardType(connection));
+            foreach (var child in dashboard.Children.Where(c => c != view))
+            {
+                dashboard.Remove(child);
+            }
+
+            if (view.Parent == null)
+            {
+                dashboard.PackStart(view, true, true, 0);
+            }
+
+            view.SetControlState(connection);
+            if (connection != null)
+            {
+                view.LoadConnectionOverview(connection);
+            }
         }
 
         private static Widget FindPage(Connection connection)
         {
             return TabContainer.Children.FirstOrDefault(page => page is IFormConnectionContainer container && container.EmbeddedView.Connection?.ID == connection.ID);
+        }
+
+        private static Type GetDashboardType(Connection connection)
+        {
+            if (connection == null)
+            {
+                return typeof(DashboardRootView);
+            }
+
+            switch (connection.ConnectionType)
+            {
+                case ConnectionType.Container:
+                case ConnectionType.Group:
+                    return typeof(DashboardGroupView);
+                case ConnectionType.Credential:
+                    return typeof(DashboardCredentialView);
+                case ConnectionType.DataEntry:
+                    return typeof(DashboardDataEntryView);
+                default:
+                    return ApplicationManager.Descriptor.IsValidConnectionType(connection.ConnectionType) ? typeof(DashboardConnectionView) : typeof(DashboardUnsupportedConnectionView);
+            }
+        }
+
+        private static BaseDashboardView GetDashboardView(Type type)
+        {
+            if (!dashboardViews.TryGetValue(type, out var view))
+            {
+                view = (BaseDashboardView)Activator.CreateInstance(type);
+                dashboardViews.Add(type, view);
+            }
+
+            return view;
         }
 
         private static Gdk.Pixbuf Snapshot(Widget widget)

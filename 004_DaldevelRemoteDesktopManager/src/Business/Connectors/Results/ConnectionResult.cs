@@ -25,7 +25,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors.Results
         /// <summary>
         /// Whether the entry opened through the tunnel must reach its host as "localhost".
         /// </summary>
-        public bool ForceLocalhost { get; set; }
+        public DefaultBoolean ForceLocalhost { get; set; } = DefaultBoolean.Default;
 
         /// <summary>
         /// The process of an external client; null for an embedded session.

@@ -1,0 +1,18 @@
+namespace Daldevel.RemoteDesktopManager.Business.Entities
+{
+    /// <summary>
+    /// The account signed in to the online service.
+    /// </summary>
+    public class AccountInfoEntity
+    {
+        public string CompanyName { get; set; }
+
+        public string Email { get; set; }
+
+        public string FirstName { get; set; }
+
+        public string LastName { get; set; }
+
+        public string UserName { get; set; }
+    }
+}

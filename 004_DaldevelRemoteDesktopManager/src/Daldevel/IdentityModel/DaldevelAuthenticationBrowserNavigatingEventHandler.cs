@@ -1,0 +1,9 @@
+using System;
+
+namespace Daldevel.IdentityModel
+{
+    /// <summary>
+    /// The browser reached uri.
+    /// </summary>
+    public delegate void DaldevelAuthenticationBrowserNavigatingEventHandler(IDaldevelAuthenticationBrowser sender, Uri uri);
+}

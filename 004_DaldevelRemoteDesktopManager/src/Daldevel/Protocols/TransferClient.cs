@@ -1,0 +1,197 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+
+namespace Daldevel.Protocols
+{
+    /// <summary>
+    /// A client of a file transfer server. Connect signs in (and raises Connected); List, Download
+    /// and Upload each raise Completed once done, GetCompletedTransfers then giving the commands
+    /// completed since it was last asked (the one just done first). A failure is thrown to the
+    /// caller, and written to the log.
+    /// </summary>
+    public abstract class TransferClient : IDisposable
+    {
+        private readonly List<ProtocolCommand> completed = new List<ProtocolCommand>();
+        private long lastId;
+
+        public event EventHandler Completed;
+
+        public event EventHandler Connected;
+
+        public event LogEventHandler Log;
+
+        public event SshServerAuthenticationEventHandler SshServerAuthentication;
+
+        public string Host { get; set; }
+
+        /// <summary>
+        /// Whether the commands and replies are written to the log (Log).
+        /// </summary>
+        public bool IsCommandReplyLogEnabled { get; set; }
+
+        public SecretString Password { get; set; }
+
+        public int Port { get; set; }
+
+        public string ProxyHost { get; set; }
+
+        public SecretString ProxyPassword { get; set; }
+
+        public int ProxyPort { get; set; }
+
+        public ProxyType ProxyType { get; set; }
+
+        public string ProxyUser { get; set; }
+
+        /// <summary>
+        /// The text of the private key of the SSH tunnel.
+        /// </summary>
+        public string SshKeyData { get; set; }
+
+        public SecretString SshKeyPassword { get; set; }
+
+        public string SshKeyPath { get; set; }
+
+        public ConnectionState State { get; private set; }
+
+        public string User { get; set; }
+
+        public short VerboseLevel { get; set; }
+
+        public void Connect()
+        {
+            this.Run("connect to " + this.Host + ":" + this.Port, () =>
+            {
+                if (this.ProxyType == ProxyType.Ssh)
+                {
+                    throw new NotSupportedException("An SSH tunnel to the server is not available to this client.");
+                }
+
+                this.Open();
+                this.State = ConnectionState.Connected;
+            });
+            this.WriteLog(LogType.Info, "Connected to " + this.Host);
+            this.Connected?.Invoke(this, EventArgs.Empty);
+        }
+
+        public void Disconnect()
+        {
+            if (this.State != ConnectionState.Connected)
+            {
+                return;
+            }
+
+            this.State = ConnectionState.Disconnected;
+            try
+            {
+                this.Close();
+            }
+            catch (Exception ex)
+            {
+                this.WriteLog(LogType.Error, ex.Message);
+            }
+        }
+
+        public virtual void Dispose()
+        {
+            this.Disconnect();
+        }
+
+        /// <summary>
+        /// Reads the remote file into the buffer (as many bytes as it holds).
+        /// </summary>
+        public void Download(string remotePath, byte[] buffer)
+        {
+            byte[] data = null;
+            this.Run("download " + remotePath, () => data = this.ReadFile(remotePath));
+            Array.Copy(data, buffer, Math.Min(data.Length, buffer.Length));
+            this.Complete(ResultType.Download);
+        }
+
+        /// <summary>
+        /// The commands completed since the last call, the one just done first.
+        /// </summary>
+        public ProtocolCommand[] GetCompletedTransfers()
+        {
+            lock (this.completed)
+            {
+                var commands = this.completed.AsEnumerable().Reverse().ToArray();
+                this.completed.Clear();
+                return commands;
+            }
+        }
+
+        /// <summary>
+        /// Lists a folder, or the one file of the path (no item when it does not exist).
+        /// </summary>
+        public void List(string remotePath)
+        {
+            ProtocolItemInfo[] items = null;
+            this.Run("list " + remotePath, () => items = this.ListItems(remotePath));
+            this.Complete(ResultType.Get, items);
+        }
+
+        /// <summary>
+        /// Writes the bytes to the remote file, replacing it.
+        /// </summary>
+        public void Upload(byte[] data, string remotePath)
+        {
+            this.Run("upload " + remotePath, () => this.WriteFile(remotePath, data ?? new byte[0]));
+            this.Complete(ResultType.Put);
+        }
+
+        /// <summary>
+        /// Asks the user's code whether the SSH server's key is accepted; accepted when nobody
+        /// answers.
+        /// </summary>
+        protected SshServerAuthenticationResponse AskServerKey(SshServerAuthenticationCode code, string fingerprint)
+        {
+            return this.SshServerAuthentication?.Invoke(this, code, fingerprint) ?? SshServerAuthenticationResponse.Accept;
+        }
+
+        protected abstract void Close();
+
+        protected abstract ProtocolItemInfo[] ListItems(string remotePath);
+
+        protected abstract void Open();
+
+        protected abstract byte[] ReadFile(string remotePath);
+
+        protected abstract void WriteFile(string remotePath, byte[] data);
+
+        protected void WriteLog(LogType type, string message)
+        {
+            if (this.IsCommandReplyLogEnabled)
+            {
+                this.Log?.Invoke(this, type, message);
+            }
+        }
+
+        private void Complete(ResultType type, ProtocolItemInfo[] items = null)
+        {
+            lock (this.completed)
+            {
+                this.completed.Add(new ProtocolCommand(new IntPtr(Interlocked.Increment(ref this.lastId)), type, items));
+            }
+
+            this.Completed?.Invoke(this, EventArgs.Empty);
+        }
+
+        private void Run(string what, Action action)
+        {
+            this.WriteLog(LogType.Command, what);
+            try
+            {
+                action();
+            }
+            catch (Exception ex)
+            {
+                this.WriteLog(LogType.Error, ex.Message);
+                throw new IOException($"Unable to {what}: {ex.Message}", ex);
+            }
+        }
+    }
+}

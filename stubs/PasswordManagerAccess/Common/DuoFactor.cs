@@ -1,0 +1,16 @@
+// Stand-in for the PasswordManagerAccess library (LastPass, 1Password and Bitwarden clients), which
+// can't be had here. It reaches no online service: each account is a vault file on this machine
+// (Common/LocalVaultFile), opened with the account's master password.
+namespace PasswordManagerAccess.Common
+{
+    /// <summary>
+    /// How a Duo device confirms a sign-in.
+    /// </summary>
+    public enum DuoFactor
+    {
+        Push,
+        Call,
+        Passcode,
+        SendPasscodesBySms,
+    }
+}

@@ -1,0 +1,14 @@
+// Stand-in for the PasswordManagerAccess library (LastPass, 1Password and Bitwarden clients), which
+// can't be had here. It reaches no online service: each account is a vault file on this machine
+// (Common/LocalVaultFile), opened with the account's master password.
+namespace PasswordManagerAccess.LastPass
+{
+    /// <summary>
+    /// Which kind of LastPass client signs in.
+    /// </summary>
+    public enum Platform
+    {
+        Desktop,
+        Mobile,
+    }
+}

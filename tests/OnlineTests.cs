@@ -1,0 +1,195 @@
+using System;
+using System.Collections.Generic;
+using System.Configuration;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.DataSources;
+using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.RDMOProxy;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The online service, the online drive and the FTP data source, against the stand-ins that
+    /// .ci/run starts (stubs/webservices/server.py, vsftpd); each test is skipped, saying why,
+    /// when its server does not answer.
+    /// </summary>
+    public class OnlineTests : IDisposable
+    {
+        private static readonly string Url = ConfigurationManager.AppSettings["RDMOUrl"];
+        private static readonly string Account = ConfigurationManager.AppSettings["OnlineTestAccount"];
+        private static readonly string Password = ConfigurationManager.AppSettings["OnlineTestPassword"];
+
+        private readonly string settings = Path.Combine(Path.GetTempPath(), "rdm-online-tests-" + Guid.NewGuid().ToString("N"));
+
+        public OnlineTests()
+        {
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", this.settings);
+            OptionManager.Options.RDMOUrl = Url;
+            OptionManager.Options.DaldevelAccountUsername = Account;
+            OptionManager.Options.DaldevelAccountApplicationPassword = Password;
+        }
+
+        public void Dispose()
+        {
+            RDMOManager.Logout(false);
+            if (Directory.Exists(this.settings))
+            {
+                Directory.Delete(this.settings, true);
+            }
+        }
+
+        [OnlineServiceFact]
+        public void SignInWithUserNameAndPassword()
+        {
+            Assert.True(RDMOManager.Login(false, true));
+            Assert.True(RDMOManager.IsLogged);
+            Assert.Equal(Account, RDMOManager.LoggedUserName);
+        }
+
+        [OnlineServiceFact]
+        public void SignInWithWrongPasswordIsRefused()
+        {
+            OptionManager.Options.DaldevelAccountApplicationPassword = "not-the-password";
+            Assert.False(RDMOManager.Login(false, true));
+            Assert.False(RDMOManager.IsLogged);
+        }
+
+        [OnlineServiceFact]
+        public void EntriesAreSavedListedAndDeletedOnTheOnlineService()
+        {
+            // The session that the sign-in page leaves: a refresh token of the account.
+            OptionManager.Options.AddLucidRefreshToken(Account, RequestRefreshToken());
+            var vault = new RDMOConnectionDataSource { Server = Url, UserName = Account }.GetDataSources(Url, Account).First();
+            var dataSource = new RDMOConnectionDataSource { Server = Url, UserName = Account, DataSourceID = vault.DataSourceID };
+            var entry = new Connection { Name = "Online " + Guid.NewGuid().ToString("N"), ConnectionType = ConnectionType.RDPConfigured, Group = "Servers" };
+
+            Assert.True(dataSource.SaveConnection(entry));
+            var saved = dataSource.GetConnections().Single(c => c.ID == entry.ID);
+            Assert.Equal(entry.Name, saved.Name);
+            Assert.Equal("Servers", saved.Group);
+
+            Assert.True(dataSource.DeleteConnection(entry));
+            Assert.DoesNotContain(dataSource.GetConnections(), c => c.ID == entry.ID);
+        }
+
+        [OnlineServiceFact]
+        public void OnlineDriveDataSourceSavesAndOpensItsFile()
+        {
+            var fileName = "tests-" + Guid.NewGuid().ToString("N") + ".dod";
+            var writer = new DaldevelOnlineDriveConnectionDataSource { Server = Url, UserName = Account, ApplicationPassword = Password, Name = "Drive", FileName = fileName };
+            writer.Login();
+            var entry = new Connection { Name = "Drive entry", ConnectionType = ConnectionType.RDPConfigured };
+            Assert.True(writer.SaveConnection(entry));
+
+            // Another data source of the same file (its own local copy) reads it from the drive.
+            var reader = new DaldevelOnlineDriveConnectionDataSource { Server = Url, UserName = Account, ApplicationPassword = Password, Name = "Drive", FileName = fileName };
+            reader.Login();
+            Assert.Contains(reader.GetConnections(), c => c.ID == entry.ID && c.Name == "Drive entry");
+        }
+
+        [OnlineServiceFact]
+        public void LicenceOfTheAccountIsRefused()
+        {
+            Assert.True(RDMOManager.Login(false, true));
+            Assert.False(RDMOManager.ApplyUserLicense());
+            Assert.Equal(RDMOApplyLicenseResult.Refused, ((RDMOWebApiClient)RDMOManager.WebProxy).ApplyLicense("ANY-SERIAL"));
+        }
+
+        [FtpServerFact]
+        public void FtpDataSourceLoadsAndSaves()
+        {
+            var fileName = "rdm-tests/" + Guid.NewGuid().ToString("N") + ".xml";
+            var writer = CreateFtpDataSource(fileName);
+            Assert.True(writer.Initialize());
+            Assert.Empty(writer.GetConnections());
+            var entry = new Connection { Name = "FTP entry", ConnectionType = ConnectionType.RDPConfigured };
+            Assert.True(writer.SaveConnection(entry));
+
+            var reader = CreateFtpDataSource(fileName);
+            Assert.True(reader.Initialize());
+            Assert.Contains(reader.GetConnections(), c => c.ID == entry.ID && c.Name == "FTP entry");
+        }
+
+        private static FtpConnectionDataSource CreateFtpDataSource(string fileName)
+        {
+            var dataSource = new FtpConnectionDataSource { Name = "FTP", Filename = fileName };
+            dataSource.FtpConnection.Host = ConfigurationManager.AppSettings["FtpTestHost"];
+            dataSource.FtpConnection.Port = int.Parse(ConfigurationManager.AppSettings["FtpTestPort"]);
+            dataSource.FtpConnection.UserName = ConfigurationManager.AppSettings["FtpTestUser"];
+            dataSource.FtpConnection.Password = ConfigurationManager.AppSettings["FtpTestPassword"];
+            return dataSource;
+        }
+
+        private static string RequestRefreshToken()
+        {
+            using (var http = new HttpClient())
+            {
+                var form = new FormUrlEncodedContent(new Dictionary<string, string>
+                {
+                    { "grant_type", "password" },
+                    { "client_id", CloudManager.GetLoginParameters().ClientID },
+                    { "username", Account },
+                    { "password", Password }
+                });
+                var answer = http.PostAsync(ConfigurationManager.AppSettings["LoginUrl"] + "/connect/token", form).Result.Content.ReadAsStringAsync().Result;
+                return (string)JObject.Parse(answer)["refresh_token"];
+            }
+        }
+
+        /// <summary>
+        /// A fact skipped, saying why, when the stand-in web services do not answer.
+        /// </summary>
+        private sealed class OnlineServiceFactAttribute : FactAttribute
+        {
+            public OnlineServiceFactAttribute()
+            {
+                try
+                {
+                    var request = WebRequest.Create(ConfigurationManager.AppSettings["LoginUrl"] + "/.well-known/openid-configuration");
+                    request.Timeout = 3000;
+                    using (request.GetResponse())
+                    {
+                    }
+                }
+                catch (Exception)
+                {
+                    this.Skip = "The stand-in web services do not answer at " + Url + " (python3 stubs/webservices/server.py; .ci/run starts them)";
+                }
+            }
+        }
+
+        /// <summary>
+        /// A fact skipped, saying why, when no FTP server listens where the settings say.
+        /// </summary>
+        private sealed class FtpServerFactAttribute : FactAttribute
+        {
+            public FtpServerFactAttribute()
+            {
+                var host = ConfigurationManager.AppSettings["FtpTestHost"];
+                var port = int.Parse(ConfigurationManager.AppSettings["FtpTestPort"] ?? "21");
+                try
+                {
+                    using (var client = new TcpClient())
+                    {
+                        if (!client.ConnectAsync(host, port).Wait(3000))
+                        {
+                            throw new SocketException();
+                        }
+                    }
+                }
+                catch (Exception)
+                {
+                    this.Skip = $"No FTP server listens on {host}:{port} (vsftpd with the test user; .ci/run starts it)";
+                }
+            }
+        }
+    }
+}
