@@ -39,10 +39,7 @@ namespace Tests
         public void Dispose()
         {
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", this.previousConfig);
-            if (this.previousUI != null)
-            {
-                ServiceLocator.Register(this.previousUI);
-            }
+            ServiceLocator.Register(this.previousUI);
 
             DataSourceService.ChangeDataSource(this.previousDataSource);
             Directory.Delete(this.folder, true);

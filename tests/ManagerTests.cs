@@ -90,6 +90,39 @@ namespace Tests
         }
 
         [Fact]
+        public void LastPassSitesAreReadFromTheAccountsVault()
+        {
+            var previousFolder = PasswordManagerAccess.Common.LocalVaultFile.Folder;
+            PasswordManagerAccess.Common.LocalVaultFile.Folder = this.folder;
+            try
+            {
+                var site = new PasswordManagerAccess.Common.LocalVaultItem
+                {
+                    Id = "1001",
+                    Name = "Webmail",
+                    Url = "https://mail.example.com",
+                    Path = "Work",
+                    Secret = new PasswordManagerAccess.Common.LocalVaultSecret { Username = "jane", Password = "s3cret" }
+                };
+                var vaults = new[] { new PasswordManagerAccess.Common.LocalVault { Id = "v1", Name = "Personal", Items = { site } } };
+                PasswordManagerAccess.Common.LocalVaultFile.Save(PasswordManagerAccess.Common.LocalVaultFile.GetPath("lastpass", "jane@example.com"), "master password", vaults);
+
+                LastPassManager.Init(new CredentialsConnection { LastPassAccountName = "jane@example.com", LastPassPassword = "master password" }, CredentialResolveMode.None);
+
+                Assert.True(LastPassManager.IsInitialized);
+                var account = Assert.Single(LastPassManager.AccountList());
+                Assert.Equal("Webmail", account.Name);
+                Assert.Equal("jane", account.Username);
+                Assert.True(LastPassManager.TryGetItem("1001", out var found));
+                Assert.Equal("s3cret", found.Password);
+            }
+            finally
+            {
+                PasswordManagerAccess.Common.LocalVaultFile.Folder = previousFolder;
+            }
+        }
+
+        [Fact]
         public void AnExportedDataSourceIsImportedBack()
         {
             var fileName = Path.Combine(this.folder, "DataSource.rdd");

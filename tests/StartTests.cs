@@ -39,6 +39,7 @@ namespace Tests
             finally
             {
                 window.Destroy();
+                Client.UIManager.FrmMain = null;
                 Directory.Delete(settings, true);
             }
         }

@@ -18,6 +18,10 @@ namespace Client
 
         private static ViewMode viewMode;
 
+        /// <summary>
+        /// The main window while it exists: a main window that is destroyed stops being it, so
+        /// nothing refreshes a window that is gone.
+        /// </summary>
         public static ILinuxMainForm FrmMain
         {
             get => frmMain;
@@ -25,6 +29,16 @@ namespace Client
             {
                 frmMain = value;
                 UIService.FrmMain = value;
+                if (value is Widget widget)
+                {
+                    widget.Destroyed += (sender, args) =>
+                    {
+                        if (ReferenceEquals(frmMain, value))
+                        {
+                            FrmMain = null;
+                        }
+                    };
+                }
             }
         }
 

@@ -137,7 +137,7 @@ namespace Client.Business
                 dialog.ContentArea.PackStart(grid, true, true, 0);
                 dialog.DefaultResponse = ResponseType.Ok;
                 dialog.ShowAll();
-                (txtUserName.Sensitive && string.IsNullOrEmpty(txtUserName.Text) ? txtUserName : txtPassword).GrabFocus();
+                dialog.Focus = txtUserName.Sensitive && string.IsNullOrEmpty(txtUserName.Text) ? txtUserName : txtPassword;
                 var ok = (ResponseType)dialog.Run() == ResponseType.Ok;
                 var result = ok ? new MySQLLoginResult(false, txtUserName.Text.Trim(), txtPassword.Text.ToSecureString()) : new MySQLLoginResult(true, null, null);
                 dialog.Destroy();

@@ -75,7 +75,7 @@ namespace Client.Helpers
 
             if (widget is Container container)
             {
-                foreach (var child in container.Children.ToArray())
+                foreach (var child in GetTranslatableChildren(container))
                 {
                     Translate(child);
                 }
@@ -90,6 +90,42 @@ namespace Client.Helpers
                 }
             }
         }
+
+        /// <summary>
+        /// The container's children other than tree views, read from GTK without making managed
+        /// objects for the tree views: a tree view holds no text to translate, and a window may
+        /// still wrap its tree view in a class of its own (ConnectionTreeView), which must be the
+        /// only managed object of that widget.
+        /// </summary>
+        private static Widget[] GetTranslatableChildren(Container container)
+        {
+            var children = new System.Collections.Generic.List<Widget>();
+            var list = gtk_container_get_children(container.Handle);
+            var treeViewType = gtk_tree_view_get_type();
+            for (var node = list; node != System.IntPtr.Zero; node = System.Runtime.InteropServices.Marshal.ReadIntPtr(node, System.IntPtr.Size))
+            {
+                var child = System.Runtime.InteropServices.Marshal.ReadIntPtr(node);
+                if (!g_type_check_instance_is_a(child, treeViewType) && GLib.Object.GetObject(child) is Widget widget)
+                {
+                    children.Add(widget);
+                }
+            }
+
+            g_list_free(list);
+            return children.ToArray();
+        }
+
+        [System.Runtime.InteropServices.DllImport("libgtk-3.so.0")]
+        private static extern System.IntPtr gtk_container_get_children(System.IntPtr container);
+
+        [System.Runtime.InteropServices.DllImport("libgtk-3.so.0")]
+        private static extern System.IntPtr gtk_tree_view_get_type();
+
+        [System.Runtime.InteropServices.DllImport("libgobject-2.0.so.0")]
+        private static extern bool g_type_check_instance_is_a(System.IntPtr instance, System.IntPtr type);
+
+        [System.Runtime.InteropServices.DllImport("libglib-2.0.so.0")]
+        private static extern void g_list_free(System.IntPtr list);
 
         /// <summary>
         /// A label made in code may show a placeholder in brackets ("[Backup]") and carry its

@@ -1,4 +1,4 @@
-using Devolution.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.Cloud.ApiWrapper.Models;
 using Daldevel.Hub.Interoperability;
 using Daldevel.Hub.Interoperability.Common;

@@ -318,8 +318,20 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public InventoryOption Inventory { get; set; } = new InventoryOption();
 
+        /// <summary>
+        /// Whether LastPass is signed in to as its desktop program rather than as its browser
+        /// extension.
+        /// </summary>
+        [DefaultValue(false)]
+        public bool LastPassIsDesktopMode { get; set; }
+
         [DefaultValue(LastPassTwoFactorAuthenticationTrustMode.Never)]
         public LastPassTwoFactorAuthenticationTrustMode LastPassTwoFactorTrustMode { get; set; }
+
+        /// <summary>
+        /// Settings kept beside the options proper (see OptionExtension).
+        /// </summary>
+        public OptionExtension OptionExtension { get; set; } = new OptionExtension();
 
         [DefaultValue(LocalLogRecordType.Default)]
         public LocalLogRecordType LocalLogRecord { get; set; }

@@ -70,6 +70,7 @@ namespace Daldevel.RemoteDesktopManager.Kernel
             }
 
             OpenedConnectionService.Add(opening.Connection, result, opening.VpnResult);
+            ConnectionLogManager.LogOpenConnection(opening.Connection, result is EmbeddedConnectionResult ? OpenConnectionMode.Embedded : OpenConnectionMode.External, result is EmbeddedConnectionResult);
         }
 
         /// <summary>

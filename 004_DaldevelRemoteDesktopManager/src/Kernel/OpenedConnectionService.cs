@@ -118,6 +118,7 @@ namespace Daldevel.RemoteDesktopManager.Kernel
                 watchers.Remove(connectionId);
             }
 
+            ConnectionLogManager.LogCloseConnection(watcher.Connection);
             var vpnResult = watcher.VpnResult;
             if (vpnResult != null && vpnResult.Opened && vpnResult.CloseMode == VPNCloseMode.Close)
             {

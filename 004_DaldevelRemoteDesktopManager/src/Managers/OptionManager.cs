@@ -18,6 +18,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static Option Options => options ?? (options = new Option());
 
         /// <summary>
+        /// The settings kept with the options that are not the user's choices (saved with them).
+        /// </summary>
+        public static OptionExtension OptionExtension => Options.OptionExtension ?? (Options.OptionExtension = new OptionExtension());
+
+        /// <summary>
         /// Reads the options file; a missing or unreadable file gives the default options, and a
         /// missing one is written at once so that the first start is kept.
         /// </summary>

@@ -112,6 +112,10 @@ namespace Client.Views.Navigation
             }
 
             DataSourceService.ChangeDataSource(DataSourceService.DataSources[index]);
+
+            // The tree shows the new data source even when its entries could not be read, which
+            // leaves RefreshView without a reload.
+            this.RefreshRepositories(false);
             UIManager.FrmMain.RefreshView(true);
         }
     }

@@ -86,7 +86,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 if (result != null)
                 {
                     connectorDescriptor.AfterConnect(opened);
-                    ConnectionLogManager.LogOpenConnection(connection, openConnectionMode, OpenedConnectionManager.IsOpenedEmbedded(connection));
                 }
             }
             catch (Exception ex)
@@ -99,6 +98,207 @@ namespace Daldevel.RemoteDesktopManager.Managers
             ConnectionService.EndOpenConnection(opening, result);
 
             UIManager.FrmMain?.SetControlStates();
+        }
+
+        /// <summary>
+        /// New session: the user picks the session type, then fills its settings. When one
+        /// session is selected, the user first chooses between a sub-entry of it and an entry of
+        /// its own.
+        /// </summary>
+        public static void AddConnection(IConnectionSource source)
+        {
+            AddItem(source, ItemTypeEnum.Session, null);
+        }
+
+        /// <summary>
+        /// New credential entry of the credential type the user picks.
+        /// </summary>
+        public static void AddCredential(IConnectionSource source)
+        {
+            AddItem(source, ItemTypeEnum.CredentialEntry, null);
+        }
+
+        /// <summary>
+        /// New data entry of the data entry type the user picks.
+        /// </summary>
+        public static void AddDataEntry(IConnectionSource source)
+        {
+            AddItem(source, ItemTypeEnum.DataEntry, null);
+        }
+
+        /// <summary>
+        /// New entry of any kind: the user picks among the types of sessions, folders, data
+        /// entries and credentials, then fills its settings.
+        /// </summary>
+        public static void AddEntry(IConnectionSource source)
+        {
+            IConnectionTypeDescriptor descriptor;
+            var picker = new Client.Windows.AddConnectionWindow(new[] { ItemTypeEnum.Session, ItemTypeEnum.Group, ItemTypeEnum.DataEntry, ItemTypeEnum.CredentialEntry }, true);
+            try
+            {
+                if (picker.Run() != (int)ResponseType.Accept)
+                {
+                    return;
+                }
+
+                descriptor = picker.SelectedDescriptor;
+            }
+            finally
+            {
+                picker.Destroy();
+            }
+
+            var kind = ConnectionEditorManager.GetItemType(ConnectionEditorManager.CreateConnection(descriptor, null).ConnectionType);
+            AddItem(source, kind, descriptor);
+        }
+
+        /// <summary>
+        /// New folder of the kind the user picks, inside the selected folder.
+        /// </summary>
+        public static void AddGroup(IConnectionSource source)
+        {
+            AddItem(source, ItemTypeEnum.Group, null);
+        }
+
+        /// <summary>
+        /// A copy of the selected entry (with copies of its sub-entries), saved as a new entry
+        /// once the user accepts its settings.
+        /// </summary>
+        public static void CloneConnection(IConnectionSource source)
+        {
+            var connection = source?.CurrentConnection;
+            if (connection == null)
+            {
+                return;
+            }
+
+            var copy = connection.Clone(true, true);
+            NewIdentity(copy);
+            var window = ConnectionEditorManager.GetEditor(copy, ConnectionEditorManager.GetDescriptor(connection), true);
+            try
+            {
+                if (window.Run() != (int)ResponseType.Accept)
+                {
+                    return;
+                }
+            }
+            finally
+            {
+                window.Destroy();
+            }
+
+            if (ConnectionEditorManager.Save(copy, null))
+            {
+                RefreshConnections();
+            }
+        }
+
+        /// <summary>
+        /// Edits the selected entry, or the selected folder, in its settings window; the tree
+        /// reloads once it is saved.
+        /// </summary>
+        public static void EditConnection(IConnectionSource source)
+        {
+            var connection = source == null ? null : source.IsGroupSelected ? source.CurrentGroupConnection : source.CurrentConnection;
+            if (connection == null)
+            {
+                return;
+            }
+
+            if (ConnectionEditorManager.Edit(connection))
+            {
+                RefreshConnections();
+            }
+        }
+
+        /// <summary>
+        /// Edits the user's personal credentials (kept in the options) in the settings of their
+        /// credential type.
+        /// </summary>
+        public static void EditMyPersonalCredentials()
+        {
+            var entry = TemplateService.CreateMyPersonalCredentials(true);
+            var window = ConnectionEditorManager.GetEditor(entry, CredentialTypeManager.Find(entry.Credentials.CredentialType, entry.Credentials.ConnectionSubType), false, false, true);
+            try
+            {
+                if (window.Run() != (int)ResponseType.Accept)
+                {
+                    return;
+                }
+            }
+            finally
+            {
+                window.Destroy();
+            }
+
+            OptionManager.Options.MyPersonalCredentials = entry.Credentials;
+            OptionManager.SaveOptions();
+        }
+
+        /// <summary>
+        /// Picks the type of the new item (unless given), then makes the entry in the selected
+        /// folder and saves it once its settings are accepted. A new session may become a
+        /// sub-entry of the selected session.
+        /// </summary>
+        private static void AddItem(IConnectionSource source, ItemTypeEnum kind, IConnectionTypeDescriptor descriptor)
+        {
+            var group = source?.CurrentGroup ?? source?.CurrentConnection?.GroupMain ?? string.Empty;
+            Connection parent = null;
+            var selected = source?.CurrentConnection;
+            if (kind == ItemTypeEnum.Session && source != null && !source.IsGroupSelected && !source.IsConnectionRootSelected && selected != null
+                && ConnectionEditorManager.GetItemType(selected.ConnectionType) == ItemTypeEnum.Session)
+            {
+                var choice = new Client.Windows.AddEntryAsChildWindow(selected);
+                try
+                {
+                    var response = (ResponseType)choice.Run();
+                    if (response == ResponseType.Accept)
+                    {
+                        parent = selected;
+                    }
+                    else if (response != ResponseType.Reject)
+                    {
+                        return;
+                    }
+                }
+                finally
+                {
+                    choice.Destroy();
+                }
+            }
+
+            if (descriptor == null)
+            {
+                var picker = new Client.Windows.Select.TypeDescriptorSelectionWindow(kind);
+                try
+                {
+                    if (picker.Run() != (int)ResponseType.Ok)
+                    {
+                        return;
+                    }
+
+                    descriptor = picker.SelectedDescriptor;
+                }
+                finally
+                {
+                    picker.Destroy();
+                }
+            }
+
+            if (ConnectionEditorManager.AddNew(descriptor, group, parent) != null)
+            {
+                RefreshConnections();
+            }
+        }
+
+        private static void NewIdentity(Connection connection)
+        {
+            connection.ID = Guid.NewGuid();
+            foreach (var child in connection.Children)
+            {
+                child.Parent = connection;
+                NewIdentity(child);
+            }
         }
 
         /// <summary>

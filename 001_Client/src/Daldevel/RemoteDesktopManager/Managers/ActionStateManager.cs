@@ -13,15 +13,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
     {
         public static ActionState AboutState { get; } = new ActionState { Command = source => ActionManager.ShowAbout() };
 
-        public static ActionState AddConnectionState { get; } = new ActionState { Enabled = (source, states) => states.IsEditable };
+        public static ActionState AddConnectionState { get; } = new ActionState { Enabled = (source, states) => states.IsEditable, Command = source => ActionManager.AddConnection(source) };
 
-        public static ActionState AddCredentialState { get; } = new ActionState { Enabled = (source, states) => states.IsEditable };
+        public static ActionState AddCredentialState { get; } = new ActionState { Enabled = (source, states) => states.IsEditable, Command = source => ActionManager.AddCredential(source) };
 
-        public static ActionState AddDataEntryState { get; } = new ActionState { Enabled = (source, states) => states.IsEditable };
+        public static ActionState AddDataEntryState { get; } = new ActionState { Enabled = (source, states) => states.IsEditable, Command = source => ActionManager.AddDataEntry(source) };
 
-        public static ActionState AddEntryState { get; } = new ActionState { Enabled = (source, states) => states.IsEditable };
+        public static ActionState AddEntryState { get; } = new ActionState { Enabled = (source, states) => states.IsEditable, Command = source => ActionManager.AddEntry(source) };
 
-        public static ActionState AddGroupState { get; } = new ActionState { Enabled = (source, states) => states.IsEditable };
+        public static ActionState AddGroupState { get; } = new ActionState { Enabled = (source, states) => states.IsEditable, Command = source => ActionManager.AddGroup(source) };
 
         public static ActionState AllConnectionState { get; } = new ActionState { Enabled = (source, states) => states.IsDataSourceReady };
 
@@ -39,7 +39,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static ActionState ClipboardUserNameState { get; } = new ActionState { Enabled = (source, states) => states.HasSingleConnection };
 
-        public static ActionState CloneConnectionState { get; } = new ActionState { Enabled = (source, states) => states.IsEditable && states.HasSingleConnection };
+        public static ActionState CloneConnectionState { get; } = new ActionState { Enabled = (source, states) => states.IsEditable && states.HasSingleConnection, Command = source => ActionManager.CloneConnection(source) };
 
         public static ActionState CloseSessionState { get; } = new ActionState
         {
@@ -63,7 +63,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             Command = source => ActionManager.DeleteConnections(source)
         };
 
-        public static ActionState EditConnectionState { get; } = new ActionState { Enabled = (source, states) => states.IsEditable && states.HasSelection && !states.IsRootSelected };
+        public static ActionState EditConnectionState { get; } = new ActionState { Enabled = (source, states) => states.IsEditable && states.HasSelection && !states.IsRootSelected, Command = source => ActionManager.EditConnection(source) };
 
         public static ActionState ExitState { get; } = new ActionState { Command = source => ActionManager.QuitApplication() };
 
