@@ -107,9 +107,6 @@ namespace Tests
         /// </summary>
         private static void WithProgram(string connectionsXml, System.Action test)
         {
-            // A main window left by an earlier start in this process is no longer the one the
-            // program shows.
-            Client.UIManager.FrmMain = null;
             var settings = TestSettings.Create(connectionsXml);
             var main = TestSettings.StartBehindRegistration();
             try
@@ -126,7 +123,6 @@ namespace Tests
 
                 EmbeddedViewManager.CloseDashboard();
                 main.Destroy();
-                Client.UIManager.FrmMain = null;
                 Directory.Delete(settings, true);
             }
         }

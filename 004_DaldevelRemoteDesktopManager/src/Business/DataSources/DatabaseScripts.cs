@@ -7,7 +7,8 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
     /// <summary>
     /// The database schema of each database engine: the script that starts a new database and
     /// the upgrade steps that follow it (DatabaseUpdater runs them). Identifiers are declared
-    /// UNIQUEIDENTIFIER so that the SQLite driver gives them back as Guid values.
+    /// UNIQUEIDENTIFIER so that the SQLite driver gives them back as Guid values. The MySQL and
+    /// SQL Server schemas are MySQL.MySQLScripts and MSSQL.SQLServerScripts.
     /// </summary>
     public static class DatabaseScripts
     {

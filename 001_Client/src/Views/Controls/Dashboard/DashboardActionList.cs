@@ -37,6 +37,7 @@ namespace Client.Views.Controls.Dashboard
         {
             this.SelectionMode = Gtk.SelectionMode.None;
             this.MaxChildrenPerLine = 1;
+            this.Valign = Align.Start;
             foreach (var actionType in allowedActions)
             {
                 var action = actions[actionType];
