@@ -219,6 +219,8 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public DropBoxConnection DropBox { get; set; } = new DropBoxConnection();
 
+        public S3Connection S3 { get; set; } = new S3Connection();
+
         public ConnectionEvents Events { get; set; } = new ConnectionEvents();
 
         public FtpConnection Ftp { get; set; } = new FtpConnection();
@@ -825,6 +827,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             clone.DeskRoll = this.DeskRoll?.Clone();
             clone.Document = this.Document?.Clone();
             clone.DropBox = this.DropBox?.Clone();
+            clone.S3 = this.S3?.Clone();
             clone.Events = this.Events?.Clone();
             clone.Ftp = this.Ftp?.Clone();
             clone.GoogleDrive = this.GoogleDrive?.Clone();
