@@ -44,7 +44,7 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         /// The kinds of data source the file may hold: every concrete data source class of the
         /// program.
         /// </summary>
-        private static Type[] KnownDataSourceTypes => typeof(BaseConnectionDataSource).Assembly.GetTypes().Where(t => t.IsClass && !t.IsAbstract && typeof(BaseConnectionDataSource).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null).OrderBy(t => t.FullName).ToArray();
+        private static Type[] KnownDataSourceTypes => TypeDiscovery.GetCreatableTypes(typeof(BaseConnectionDataSource)).OrderBy(t => t.FullName).ToArray();
 
         private static XmlSerializer Serializer => serializer ?? (serializer = new XmlSerializer(typeof(DataSourceConfiguration), KnownDataSourceTypes));
 

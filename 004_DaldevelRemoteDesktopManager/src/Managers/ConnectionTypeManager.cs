@@ -237,18 +237,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
         }
 
-        private static IEnumerable<Type> GetCoreTypes()
-        {
-            try
-            {
-                return typeof(ConnectionTypeDescriptor).Assembly.GetTypes();
-            }
-            catch (ReflectionTypeLoadException exception)
-            {
-                return exception.Types.Where(t => t != null);
-            }
-        }
-
         /// <summary>
         /// The descriptor that reads and writes the entry's host and credentials: its type's
         /// descriptor, or one that keeps them in the default places when the type has none.
@@ -273,11 +261,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
         }
 
-        private static bool IsRegistrable(Type type, Type baseType)
-        {
-            return type.IsPublic && !type.IsAbstract && baseType.IsAssignableFrom(type) && type.GetConstructor(Type.EmptyTypes) != null;
-        }
-
         private static void EnsureLoaded()
         {
             if (descriptors != null)
@@ -292,16 +275,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     return;
                 }
 
-                var types = GetCoreTypes().ToList();
                 var connectorTypes = new Dictionary<string, Type>(StringComparer.Ordinal);
-                foreach (var type in types.Where(t => t != typeof(ConnectionConnectorDescriptor) && IsRegistrable(t, typeof(ConnectionConnectorDescriptor))))
+                foreach (var type in TypeDiscovery.GetCreatableTypes(typeof(ConnectionConnectorDescriptor)).Where(t => t != typeof(ConnectionConnectorDescriptor)))
                 {
                     connectorTypes[BaseConnectionTypeDescriptor.GetNameStem(type)] = type;
                 }
 
                 var loadedDescriptors = new List<ConnectionTypeDescriptor>();
                 var loadedConnectors = new Dictionary<ConnectionTypeDescriptor, ConnectionConnectorDescriptor>();
-                foreach (var type in types.Where(t => IsRegistrable(t, typeof(ConnectionTypeDescriptor))).OrderBy(t => t.Name, StringComparer.Ordinal))
+                foreach (var type in TypeDiscovery.GetCreatableTypes(typeof(ConnectionTypeDescriptor)).OrderBy(t => t.Name, StringComparer.Ordinal))
                 {
                     try
                     {

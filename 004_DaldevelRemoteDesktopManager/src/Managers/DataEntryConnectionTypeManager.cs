@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Daldevel.RemoteDesktopManager.Business;
 
 namespace Daldevel.RemoteDesktopManager.Managers
@@ -117,38 +116,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     return;
                 }
 
-                var loaded = new List<DataEntryConnectionTypeDescriptor>();
-                foreach (var type in GetCoreTypes().Where(IsRegistrable).OrderBy(t => t.Name, StringComparer.Ordinal))
-                {
-                    try
-                    {
-                        loaded.Add((DataEntryConnectionTypeDescriptor)Activator.CreateInstance(type));
-                    }
-                    catch (TargetInvocationException exception)
-                    {
-                        LogManager.LogError(exception.InnerException ?? exception);
-                    }
-                }
-
-                descriptors = loaded.ToArray();
+                descriptors = TypeDiscovery.CreateInstances<DataEntryConnectionTypeDescriptor>();
             }
-        }
-
-        private static IEnumerable<Type> GetCoreTypes()
-        {
-            try
-            {
-                return typeof(DataEntryConnectionTypeDescriptor).Assembly.GetTypes();
-            }
-            catch (ReflectionTypeLoadException exception)
-            {
-                return exception.Types.Where(t => t != null);
-            }
-        }
-
-        private static bool IsRegistrable(Type type)
-        {
-            return type.IsPublic && !type.IsAbstract && typeof(DataEntryConnectionTypeDescriptor).IsAssignableFrom(type) && type.GetConstructor(Type.EmptyTypes) != null;
         }
     }
 }

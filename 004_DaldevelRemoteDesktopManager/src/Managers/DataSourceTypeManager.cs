@@ -16,8 +16,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// <summary>
         /// One data source of each kind, by type name.
         /// </summary>
-        public static BaseConnectionDataSource[] DataSourceTypes => dataSourceTypes ?? (dataSourceTypes = typeof(BaseConnectionDataSource).Assembly.GetTypes()
-            .Where(t => t.IsClass && !t.IsAbstract && typeof(BaseConnectionDataSource).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null)
+        public static BaseConnectionDataSource[] DataSourceTypes => dataSourceTypes ?? (dataSourceTypes = TypeDiscovery.GetCreatableTypes(typeof(BaseConnectionDataSource))
             .Select(t => (BaseConnectionDataSource)Activator.CreateInstance(t))
             .OrderBy(d => d.TypeName, StringComparer.Ordinal)
             .ToArray());
