@@ -23,6 +23,7 @@ namespace Tests
         public ManagerTests()
         {
             Directory.CreateDirectory(this.folder);
+            ServiceLocator.Register<Daldevel.RemoteDesktopManager.Services.IImportExportService>(new Daldevel.RemoteDesktopManager.Kernel.Services.DefaultImportExportService());
         }
 
         public void Dispose()

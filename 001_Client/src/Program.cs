@@ -14,6 +14,7 @@ namespace Client
         public static void Main(string[] args)
         {
             Start().Show();
+            NotificationManager.ShowNotifications();
             Gtk.Application.Run();
         }
 
@@ -25,7 +26,8 @@ namespace Client
         {
             Gtk.Application.Init();
             ThreadManager.SetUIThread();
-            OptionManager.LoadOptions();
+            ServiceLocator.Register<IOptionService>(new DefaultOptionService());
+            ServiceLocator.Get<IOptionService>().LoadOptions();
             LocalizationManager.Initialize();
             Gtk.Settings.Default.ApplicationPreferDarkTheme = OptionManager.Options.LinuxTheme == Daldevel.RemoteDesktopManager.LinuxUITheme.Dark;
 
@@ -39,10 +41,21 @@ namespace Client
             ServiceLocator.Register<IPortService>(new DefaultPortService());
             ServiceLocator.Register<IEmbeddedViewService>(new GtkEmbeddedViewService());
             ServiceLocator.Register<IHtmlExportService>(new DefaultHtmlExportService());
+            ServiceLocator.Register<IDocumentTypeService>(new DefaultDocumentTypeService());
+            ServiceLocator.Register<ILucidService>(new GtkLucidService());
+            ServiceLocator.Register<ILocalLogService>(new DefaultLocalLogService());
+            ServiceLocator.Register<ILocalizationService>(new DefaultLocalizationService());
+            ServiceLocator.Register<IPasswordStrengthService>(new DefaultPasswordStrengthService());
+            ServiceLocator.Register<IImageService>(new DefaultImageService());
+            ServiceLocator.Register<IImportExportService>(new DefaultImportExportService());
+            ServiceLocator.Register<INameIDService>(new DefaultNameIDService());
+            ServiceLocator.Register<IPlayListService>(new DefaultPlayListService());
             ConnectionTypeManager.ConnectorFactory = new ConnectorFactory();
 
             DataSourceService.LoadDataSources();
-            return new MainWindow();
+            var window = new MainWindow();
+            ActionManager.AddWindowActions(window);
+            return window;
         }
     }
 }

@@ -92,6 +92,43 @@ namespace Client
         }
 
         /// <summary>
+        /// Tells the user about an error, in a window of that title over that parent (else the
+        /// program's name over the current window).
+        /// </summary>
+        public static void ShowErrorMessage(string message, string title, Window parent)
+        {
+            ShowMessage(MessageType.Error, message, title, parent);
+        }
+
+        /// <summary>
+        /// Tells the user that this edition does not offer what they asked for.
+        /// </summary>
+        public static void ShowFeatureNotSupported(string message)
+        {
+            ShowMessage(MessageType.Warning, message);
+        }
+
+        /// <summary>
+        /// Shows the data source's offline cache (its file, size and whether entries are cached)
+        /// and offers to clear it.
+        /// </summary>
+        public static void ShowDiagnoseMCDFOfflineCache(Daldevel.RemoteDesktopManager.Business.DataSources.BaseConnectionDataSource dataSource)
+        {
+            var text = string.Format(Daldevel.RemoteDesktopManager.Properties.UIResources.lblOfflineCacheXSizeYCachedZ, Daldevel.RemoteDesktopManager.Managers.OfflineManager.OfflineFileName(dataSource), Daldevel.RemoteDesktopManager.Managers.OfflineManager.OfflineFileSize(dataSource), Daldevel.RemoteDesktopManager.Managers.OfflineManager.HasEngine(dataSource));
+            using (var dialog = new MessageDialog(GetCurrentModalWindow(), DialogFlags.Modal, MessageType.Info, ButtonsType.None, false, "{0}", text))
+            {
+                dialog.AddButton(Daldevel.RemoteDesktopManager.Properties.UIResources.lblClearCache, ResponseType.Apply);
+                dialog.AddButton(Daldevel.RemoteDesktopManager.Properties.UIResources.lblOK, ResponseType.Ok);
+                if (dialog.Run() == (int)ResponseType.Apply)
+                {
+                    Daldevel.RemoteDesktopManager.Managers.OfflineManager.ClearCache(dataSource, null);
+                }
+
+                dialog.Destroy();
+            }
+        }
+
+        /// <summary>
         /// Tells the user something.
         /// </summary>
         public static void ShowMessage(string message)
@@ -119,11 +156,11 @@ namespace Client
             }
         }
 
-        private static void ShowMessage(MessageType type, string message)
+        private static void ShowMessage(MessageType type, string message, string title = null, Window parent = null)
         {
-            using (var dialog = new MessageDialog(GetCurrentModalWindow(), DialogFlags.Modal, type, ButtonsType.Ok, false, "{0}", message))
+            using (var dialog = new MessageDialog(parent ?? GetCurrentModalWindow(), DialogFlags.Modal, type, ButtonsType.Ok, false, "{0}", message))
             {
-                dialog.Title = Daldevel.RemoteDesktopManager.Managers.ApplicationManager.ApplicationName;
+                dialog.Title = title ?? Daldevel.RemoteDesktopManager.Managers.ApplicationManager.ApplicationName;
                 dialog.Run();
                 dialog.Destroy();
             }

@@ -9,6 +9,11 @@ namespace Daldevel.RemoteDesktopManager
         MainDataSource,
 
         /// <summary>
+        /// The data source's own entries, as a migration of their layout saves them.
+        /// </summary>
+        Data,
+
+        /// <summary>
         /// The user's private vault (the notifications list its entries under this value).
         /// </summary>
         Source,

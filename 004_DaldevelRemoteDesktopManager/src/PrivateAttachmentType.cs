@@ -6,5 +6,10 @@ namespace Daldevel.RemoteDesktopManager
     public enum PrivateAttachmentType
     {
         None,
+
+        /// <summary>
+        /// The content of a document entry (DocumentDataMode.Attachment).
+        /// </summary>
+        Document,
     }
 }

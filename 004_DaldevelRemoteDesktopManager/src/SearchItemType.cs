@@ -1,7 +1,7 @@
 namespace Daldevel.RemoteDesktopManager
 {
     /// <summary>
-    /// The field a multi-vault search criterion looks at.
+    /// The field a search criterion looks at (a multi-vault search knows the first five).
     /// </summary>
     public enum SearchItemType
     {
@@ -14,5 +14,31 @@ namespace Daldevel.RemoteDesktopManager
         Creation,
 
         Modified,
+
+        Description,
+
+        Status,
+
+        OS,
+
+        Host,
+
+        PasswordStrength,
+
+        SecurityGroup,
+
+        IsFavorite,
+
+        Username,
+
+        Domain,
+
+        CustomField,
+
+        Keyword,
+
+        ContactReference,
+
+        ServerRole,
     }
 }

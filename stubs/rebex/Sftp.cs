@@ -7,6 +7,14 @@ namespace Rebex.Net
 {
     public class Sftp : IDisposable
     {
+        /// <summary>
+        /// Raised when the server asks keyboard-interactive questions while signing in; this
+        /// stand-in opens no session, so it never asks.
+        /// </summary>
+#pragma warning disable CS0067
+        public event EventHandler<SshAuthenticationRequestEventArgs> AuthenticationRequest;
+#pragma warning restore CS0067
+
         public Proxy Proxy { get; set; } = new Proxy();
 
         public bool IsConnected => false;

@@ -3,7 +3,8 @@
 It does the work of the real ones, kept in memory (or in the JSON file given with --data):
 
 * /login: the sign-in service, an OpenID Connect provider (discovery document, key set, sign-in
-  page with user name and password, authorization code with PKCE, refresh and password grants).
+  page with user name and password, authorization code with PKCE, implicit token, refresh and
+  password grants).
   Its tokens are JSON web tokens signed RS256 with a key made at each start; the access token
   carries the account in its "usr" claim.
 * /api/<Call>: the online service's web API that RDMOWebApiClient calls through CloudWebClient:
@@ -15,9 +16,15 @@ It does the work of the real ones, kept in memory (or in the JSON file given wit
 * /drive/<file>?sig=...: the files of the online drive, at the signed address that
   GetDriveConnectionsFileUrl gives (GET with If-Modified-Since, PUT).
 * /hub/api/hub/...: a hub (vaults and entries) opened with its master key by a signed-in account.
+* /duo/auth/v2/...: Duo's authentication API for the Duo factor of a data source (DuoUrl):
+  preauth and auth (passcode) of one integration (DUO), each call signed with its secret key.
+* /solrotiark/PasswordVault/...: a SolroTiark vault server (SolroTiarkManager): sign-in of
+  vault-admin / vault-password (api/auth/<mode>/logon, or webservices/auth/logon before v10) for a
+  session token, the safes, their accounts and an account's password.
 
 The accounts are given with --account user:password (repeatable); by default one account,
-demo@example.test with the password demo-password, which has one vault.
+demo@example.test with the password demo-password, which has one vault. The online backup
+subscription of each account made at start ended 30 days before.
 """
 import base64
 import hashlib
@@ -148,7 +155,8 @@ def new_vault(name, description=""):
 
 def add_account(user, password):
     STATE["accounts"][user] = {"password": password, "vaults": {}, "drive": {}, "settings": None,
-                               "registration": None}
+                               "registration": None,
+                               "backup_expires": time.strftime("%Y-%m-%dT00:00:00", time.gmtime(time.time() - 30 * 86400))}
     vault = new_vault("Vault of " + user.split("@")[0])
     STATE["accounts"][user]["vaults"][vault["id"]] = vault
 
@@ -257,6 +265,10 @@ def redirect_with_code(handler, params, user):
                    "challenge": params.get("code_challenge"), "nonce": params.get("nonce")}
     query = {"code": code, "state": params.get("state", "")}
     target = params.get("redirect_uri", "") + ("&" if "?" in params.get("redirect_uri", "") else "?") + urllib.parse.urlencode(query)
+    if params.get("response_type") == "token":  # implicit grant: the token in the fragment
+        access = tokens_for(handler, user, params.get("client_id"))["access_token"]
+        target = params.get("redirect_uri", "") + "#" + urllib.parse.urlencode(
+            {"access_token": access, "token_type": "bearer", "state": params.get("state", "")})
     session = secrets.token_urlsafe(24)
     SESSIONS[session] = user
     handler.send_response(302)
@@ -385,7 +397,8 @@ def api_call(handler, name, args, user):
     if name == "GetDataSources":
         return ok([vault_info(v) for v in account["vaults"].values()])
     if name == "GetAccountInfo":
-        return ok({"Email": user, "UserName": user, "FirstName": user.split("@")[0], "LastName": "", "CompanyName": ""})
+        return ok({"Email": user, "UserName": user, "FirstName": user.split("@")[0], "LastName": "", "CompanyName": "",
+                   "BackupExpirationDate": account.get("backup_expires")})
     if name == "GetDataSourceInfo":
         v = need_vault()
         return ok({"ID": v["id"], "Name": v["name"], "Description": v["description"], "Owner": user,
@@ -624,7 +637,76 @@ def handle_hub(handler, path):
         return reply(handler, 404, {"message": "No such entry."})
 
 
-PREFIXES = ("/login/", "/api/", "/drive/", "/hub/")
+# ---------------------------------------------------------------- SolroTiark vault (/solrotiark)
+
+VAULT_USERS = {"vault-admin": "vault-password"}
+VAULT_ACCOUNTS = [
+    {"id": "11_1", "name": "Web server admin", "safeName": "Servers", "userName": "webadmin", "address": "web01.example.test", "password": "web-secret"},
+    {"id": "11_2", "name": "Mail server admin", "safeName": "Servers", "userName": "mailadmin", "address": "mail.example.test", "password": "mail-secret"},
+    {"id": "12_1", "name": "Reporting database", "safeName": "Databases", "userName": "report", "address": "db.example.test", "password": "db-secret"},
+]
+VAULT_TOKENS = set()
+
+
+def handle_vault(handler, path, query):
+    parts = path.strip("/").split("/")[1:]
+    if not parts or parts[0] != "PasswordVault":
+        return reply(handler, 404, {"message": "No such virtual directory."})
+    route = "/".join(parts[1:]).lower()
+    if route.endswith("/logon"):
+        body = json.loads(read_body(handler) or b"{}")
+        if VAULT_USERS.get(body.get("username")) != body.get("password"):
+            return reply(handler, 401, {"message": "The user name or the password is wrong."})
+        token = secrets.token_hex(16)
+        VAULT_TOKENS.add(token)
+        return reply(handler, 200, json.dumps(token))
+    token = handler.headers.get("Authorization") or ""
+    if token not in VAULT_TOKENS:
+        return reply(handler, 401, {"message": "Sign in first."})
+    if route.endswith("/logoff"):
+        VAULT_TOKENS.discard(token)
+        return reply(handler, 200, None)
+    accounts = {a["id"]: {k: v for k, v in a.items() if k != "password"} for a in VAULT_ACCOUNTS}
+    if route == "api/safes":
+        return reply(handler, 200, sorted({a["safeName"] for a in VAULT_ACCOUNTS}))
+    if route == "api/accounts":
+        safe, search = query.get("safe", [""])[0], query.get("search", [""])[0].lower()
+        return reply(handler, 200, [a for a in accounts.values() if a["safeName"] == safe
+                                    and (search in a["name"].lower() or search in a["userName"].lower())])
+    parts = route.split("/")
+    if len(parts) in (3, 4) and parts[:2] == ["api", "accounts"] and parts[2] in accounts:
+        if len(parts) == 3:
+            return reply(handler, 200, accounts[parts[2]])
+        if parts[3] == "password":
+            return reply(handler, 200, json.dumps(next(a["password"] for a in VAULT_ACCOUNTS if a["id"] == parts[2])))
+    return reply(handler, 404, {"message": "No such account."})
+
+
+DUO = {"ikey": "DIWJ8X6AEYOR5OMC6TQ1", "skey": "duo-secret-key", "host": "api-standin.duosecurity.test",
+       "users": {"demo@example.test": "123456"}}
+
+
+def handle_duo(handler, path):
+    params = dict(urllib.parse.parse_qsl(read_body(handler).decode("utf-8"), keep_blank_values=True))
+    query = "&".join(urllib.parse.quote(k, safe="~") + "=" + urllib.parse.quote(v, safe="~") for k, v in sorted(params.items()))
+    canon = "\n".join([handler.headers.get("X-Duo-Date", ""), handler.command, DUO["host"], path[4:], query])
+    ikey, _, sig = base64.b64decode(handler.headers.get("Authorization", "")[6:]).decode("utf-8", "replace").partition(":")
+    if ikey != DUO["ikey"]:
+        return reply(handler, 401, {"stat": "FAIL", "code": 40101, "message": "Invalid integration key"})
+    if not hmac.compare_digest(sig, hmac.new(DUO["skey"].encode(), canon.encode(), hashlib.sha1).hexdigest()):
+        return reply(handler, 401, {"stat": "FAIL", "code": 40103, "message": "Invalid signature"})
+    passcode = DUO["users"].get(params.get("username"))
+    if passcode is None:
+        return reply(handler, 200, {"stat": "OK", "response": {"result": "enroll", "status_msg": "Enroll an authentication device to proceed"}})
+    if path == "/duo/auth/v2/preauth":
+        return reply(handler, 200, {"stat": "OK", "response": {"result": "auth", "status_msg": "Account is active"}})
+    if path == "/duo/auth/v2/auth":
+        ok = params.get("factor") == "passcode" and params.get("passcode") == passcode
+        return reply(handler, 200, {"stat": "OK", "response": {"result": "allow" if ok else "deny", "status_msg": "Success. Logging you in..." if ok else "Incorrect passcode. Please try again."}})
+    return reply(handler, 404, {"stat": "FAIL", "code": 40401, "message": "Resource not found"})
+
+
+PREFIXES = ("/login/", "/api/", "/drive/", "/hub/", "/solrotiark/", "/duo/")
 
 
 def handle(handler):
@@ -639,6 +721,10 @@ def handle(handler):
         handle_api(handler, path)
     elif path.startswith("/drive/"):
         handle_drive(handler, path, query)
+    elif path.startswith("/duo/"):
+        handle_duo(handler, path)
+    elif path.startswith("/solrotiark/"):
+        handle_vault(handler, path, query)
     else:
         handle_hub(handler, path)
     return True

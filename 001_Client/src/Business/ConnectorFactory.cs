@@ -8,7 +8,8 @@ namespace Client.Business
 {
     /// <summary>
     /// The connectors of the entry types this client opens itself: RDP in an RDPControl, VNC
-    /// and Apple Remote Desktop in an ARDControl, each in a tab of the main window. A type
+    /// and Apple Remote Desktop in an ARDControl, each in a tab of the main window; a Dropbox
+    /// entry signs its account in (DropBoxConnector). A type
     /// whose entries can't be opened outside the main window opens embedded; for other types,
     /// or an external opening, there is no connector (null).
     /// </summary>
@@ -43,6 +44,8 @@ namespace Client.Business
                 case ConnectionType.VNC:
                 case ConnectionType.AppleRemoteDesktop:
                     return new EmbeddedSessionConnector(descriptor, (connection, mode) => new ARDEmbeddedView(connection, mode));
+                case ConnectionType.DropBox:
+                    return new DropBoxConnector(descriptor);
                 default:
                     return null;
             }

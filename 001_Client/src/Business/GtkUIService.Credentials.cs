@@ -17,19 +17,27 @@ namespace Client.Business
     public partial class GtkUIService
     {
         /// <summary>
-        /// A password dialog under the title (and image); null when cancelled.
+        /// A password dialog under the title; with an image, that of a vault (VaultLoginView).
+        /// Null when cancelled.
         /// </summary>
         public string ShowLoginPassword(string title, Daldevel.Drawing.Image image)
         {
+            if (image != null)
+            {
+                var vault = new Client.Views.Login.VaultLoginView(title, image);
+                try
+                {
+                    return (ResponseType)vault.Run() == ResponseType.Ok ? vault.Password : null;
+                }
+                finally
+                {
+                    vault.Destroy();
+                }
+            }
+
             using (var dialog = new Dialog(title, UIManager.GetCurrentModalWindow(), DialogFlags.Modal | DialogFlags.DestroyWithParent, UIResources.lblCancel, ResponseType.Cancel, UIResources.lblOK, ResponseType.Ok))
             {
                 var box = new Box(Orientation.Horizontal, 12) { BorderWidth = 6 };
-                var pixbuf = image?.ToPixbuf();
-                if (pixbuf != null)
-                {
-                    box.PackStart(new Gtk.Image(pixbuf), false, false, 0);
-                }
-
                 var password = new Gtk.Entry { Visibility = false, ActivatesDefault = true, Hexpand = true, WidthChars = 30 };
                 var fields = new Box(Orientation.Vertical, 6);
                 fields.PackStart(new Gtk.Label(UIResources.lblPassword) { Xalign = 0 }, false, false, 0);

@@ -108,40 +108,20 @@ namespace Client.Business
         }
 
         /// <summary>
-        /// The MySQL login window: the user name (locked unless it may change) and the password;
-        /// with credentialsOfflineWarning, a line saying that they open the offline copy.
+        /// The server login window (RDMSLoginView): the user name (locked unless it may change)
+        /// and the password; with credentialsOfflineWarning, as the offline prompt.
         /// </summary>
         public IMySQLLoginResult ShowMySQLLogin(string userName, bool userNameChangeEnabled, string defaultDatabase, bool credentialsOfflineWarning)
         {
-            using (var dialog = new Dialog("MySQL", UIManager.GetCurrentModalWindow(), DialogFlags.Modal | DialogFlags.DestroyWithParent, UIResources.lblCancel, ResponseType.Cancel, "_OK", ResponseType.Ok))
+            var view = new RDMSLoginView { Username = userName, CanChangeUser = userNameChangeEnabled || string.IsNullOrEmpty(userName), IsOfflinePrompt = credentialsOfflineWarning };
+            view.SetControlStates();
+            try
             {
-                var grid = new Grid { RowSpacing = 6, ColumnSpacing = 6, BorderWidth = 6 };
-                var txtUserName = new Gtk.Entry { Text = userName ?? string.Empty, Sensitive = userNameChangeEnabled || string.IsNullOrEmpty(userName), ActivatesDefault = true, Hexpand = true };
-                var txtPassword = new Gtk.Entry { Visibility = false, ActivatesDefault = true, Hexpand = true };
-                var row = 0;
-                if (!string.IsNullOrEmpty(defaultDatabase))
-                {
-                    grid.Attach(new Gtk.Label(UIResources.lblSchema) { Xalign = 0 }, 0, row, 1, 1);
-                    grid.Attach(new Gtk.Label(defaultDatabase) { Xalign = 0 }, 1, row++, 1, 1);
-                }
-
-                grid.Attach(new Gtk.Label(UIResources.lblUserName) { Xalign = 0 }, 0, row, 1, 1);
-                grid.Attach(txtUserName, 1, row++, 1, 1);
-                grid.Attach(new Gtk.Label(UIResources.lblPassword) { Xalign = 0 }, 0, row, 1, 1);
-                grid.Attach(txtPassword, 1, row++, 1, 1);
-                if (credentialsOfflineWarning)
-                {
-                    grid.Attach(new Gtk.Label(UIResources.lblPromptForCredentialsOffline) { Xalign = 0, Wrap = true }, 0, row, 2, 1);
-                }
-
-                dialog.ContentArea.PackStart(grid, true, true, 0);
-                dialog.DefaultResponse = ResponseType.Ok;
-                dialog.ShowAll();
-                dialog.Focus = txtUserName.Sensitive && string.IsNullOrEmpty(txtUserName.Text) ? txtUserName : txtPassword;
-                var ok = (ResponseType)dialog.Run() == ResponseType.Ok;
-                var result = ok ? new MySQLLoginResult(false, txtUserName.Text.Trim(), txtPassword.Text.ToSecureString()) : new MySQLLoginResult(true, null, null);
-                dialog.Destroy();
-                return result;
+                return (ResponseType)view.Run() == ResponseType.Ok ? new MySQLLoginResult(false, view.Username.Trim(), view.Password.ToSecureString()) : new MySQLLoginResult(true, null, null);
+            }
+            finally
+            {
+                view.Destroy();
             }
         }
 

@@ -19,7 +19,7 @@ namespace Client.Menus
     /// button's enabled state comes from ActionStateManager and is re-evaluated against the main
     /// tree selection whenever SetControlStates is called.
     /// </summary>
-    public class MainMenu : Notebook
+    public partial class MainMenu : Notebook
     {
         /// <summary>
         /// The public constructor only picks the builder definition; all widget wiring happens in
@@ -68,7 +68,11 @@ namespace Client.Menus
         [Builder.Object]
         private readonly Button mnuAddGroup;
         [Builder.Object]
+        private readonly Button mnuAdvancedSearch;
+        [Builder.Object]
         private readonly Button mnuAllConnection;
+        [Builder.Object]
+        private readonly Button mnuAttachments;
         [Builder.Object]
         private readonly Button mnuCheckVersion;
         [Builder.Object]
@@ -188,7 +192,9 @@ namespace Client.Menus
             // primary button for the same action.
             this.actionButtons.Add(new ActionButton(this.mnuAddEntry2, false) { ActionState = ActionStateManager.AddEntryState });
             this.actionButtons.Add(new ActionButton(this.mnuAddDataEntry) { ActionState = ActionStateManager.AddDataEntryState });
+            this.actionButtons.Add(new ActionButton(this.mnuAdvancedSearch) { ActionState = ActionStateManager.AdvancedSearchState });
             this.actionButtons.Add(new ActionButton(this.mnuAllConnection) { ActionState = ActionStateManager.AllConnectionState });
+            this.actionButtons.Add(new ActionButton(this.mnuAttachments) { ActionState = ActionStateManager.AttachmentsState });
             this.actionButtons.Add(new ActionButton(this.mnuDatabaseSettings) { ActionState = ActionStateManager.DatabaseSettingsState });
             this.actionButtons.Add(new ActionButton(this.mnuAddGroup) { ActionState = ActionStateManager.AddGroupState });
             this.actionButtons.Add(new ActionButton(this.mnuCheckVersion) { ActionState = ActionStateManager.CheckVersionState });

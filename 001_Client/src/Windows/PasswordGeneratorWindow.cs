@@ -104,7 +104,7 @@ namespace Client.Windows
             }
 
             this.txtPassword.Text = PasswordGenerator.Generate(configuration);
-            this.lblStrength.Text = LocalizationManager.GetEnumText(PasswordQualityHelper.GetQuality(PasswordQualityHelper.EstimatePasswordWithZxcvbnMethod(this.txtPassword.Text)));
+            this.lblStrength.Text = Daldevel.RemoteDesktopManager.Kernel.ServiceLocator.Get<Daldevel.RemoteDesktopManager.Services.IPasswordStrengthService>().GetQualityText(PasswordQualityHelper.EstimatePasswordWithZxcvbnMethod(this.txtPassword.Text));
             this.butCopy.Sensitive = this.butOk.Sensitive = true;
         }
 

@@ -26,7 +26,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
     /// Holds one shared web client and the last hub instance connected. Later imports run against
     /// whichever hub the most recent successful Connect selected.
     /// </summary>
-    public static class DaldevelHubImporterManager
+    public static partial class DaldevelHubImporterManager
     {
         private static RDMOWebApiClient hubClientImporter;
         private static HubInstance hubInstance;

@@ -762,10 +762,8 @@ namespace Daldevel.RemoteDesktopManager.RDMOProxy
                     this.webClient.OnRefreshToken -= RefreshLoginToken;
                     this.webClient.OnRefreshToken += RefreshLoginToken;
 
-                    // This needs Cloud to be set. A client built from a data source would get a
-                    // NullReferenceException here, which the catch below turns into going offline
-                    // or an Error result.
-                    if (!this.Cloud.RequiresCloudAuthentication)
+                    // A client built from a data source (no Cloud) signs in to the service.
+                    if (this.Cloud != null && !this.Cloud.RequiresCloudAuthentication)
                     {
                         IsLogged = true;
                         return null;
@@ -1421,9 +1419,6 @@ namespace Daldevel.RemoteDesktopManager.RDMOProxy
         private T RetryAction<T>(ExecuteActionDelegate<T> action, string label) where T : BaseResultEntity
         {
             Thread.Sleep(300);
-            // The message loop is pumped so the UI stays responsive, and so any login dialog the
-            // logout may lead to can run on this thread.
-            Application.DoEvents();
             this.DoLogout();
 
             using (DebugStopwatchManager.Create($"{label} (Retry)", writeBeginAfter: true))

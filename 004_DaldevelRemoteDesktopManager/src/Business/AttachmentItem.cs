@@ -20,6 +20,13 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string Description { get; set; }
 
         /// <summary>
+        /// How the attachment shows when it is viewed (AttachmentManager.View).
+        /// </summary>
+        public ConnectionDisplayMode DisplayMode { get; set; } = ConnectionDisplayMode.External;
+
+        public DocumentConnection Document { get; set; } = new DocumentConnection();
+
+        /// <summary>
         /// The name of the file the attachment was made from (kept with the attachment).
         /// </summary>
         public string Filename { get; set; }

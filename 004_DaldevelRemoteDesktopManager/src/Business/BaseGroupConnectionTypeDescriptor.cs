@@ -3,7 +3,8 @@ using System.Linq;
 namespace Daldevel.RemoteDesktopManager.Business
 {
     /// <summary>
-    /// A kind of folder (ConnectionType.Group with its kind as sub-type): what the folder stands
+    /// A kind of folder (a Container entry, as the tree shows folders, with its kind as
+    /// sub-type; older folder entries may be of type Group): what the folder stands
     /// for, and so which page its settings have. The kinds are listed by
     /// GroupConnectionTypeManager, apart from the registry of session types; the folder's host and
     /// credentials go through the group type descriptor of the registry, whatever its kind.
@@ -21,7 +22,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// </summary>
         public void Apply(Connection connection)
         {
-            connection.ConnectionType = ConnectionType.Group;
+            connection.ConnectionType = ConnectionType.Container;
             connection.ConnectionSubType = this.SubType;
         }
 
@@ -36,7 +37,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 return false;
             }
 
-            return this.IsOfType(ConnectionType.Group, connection.ConnectionType == ConnectionType.Container ? null : connection.ConnectionSubType);
+            return this.IsOfType(ConnectionType.Group, connection.ConnectionSubType);
         }
 
         /// <summary>

@@ -330,6 +330,12 @@ namespace Daldevel.RemoteDesktopManager.Business
         [XmlIgnore]
         public string HostWithPort => ConnectionTypeManager.GetHostWithPort(this);
 
+        public string GetHostDomain(bool resolving) => ConnectionTypeManager.GetHostDomain(this, resolving);
+
+        public string GetHostPassword(bool resolving) => ConnectionTypeManager.GetHostPassword(this, resolving);
+
+        public string GetHostUserName(bool resolving) => ConnectionTypeManager.GetHostUserName(this, resolving);
+
         public HpRGSConnection HpRGS { get; set; } = new HpRGSConnection();
 
         public HyperVConnection HyperV { get; set; } = new HyperVConnection();
@@ -633,6 +639,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// The credentials the entry's tools run with.
         /// </summary>
         public ToolsConnection Tools { get; set; } = new ToolsConnection();
+
+        /// <summary>
+        /// Whether an embedded session shows in a window of its own, out of the tabs.
+        /// </summary>
+        public bool Undocked { get; set; }
 
         /// <summary>
         /// When the entry was last saved; null when the data source does not say.

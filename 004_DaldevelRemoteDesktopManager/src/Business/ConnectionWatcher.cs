@@ -18,6 +18,11 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public Connection Connection { get; }
 
+        /// <summary>
+        /// The comment the user gave when opening the entry, for the connection log.
+        /// </summary>
+        public string Comment { get; set; }
+
         public ConnectionResult ConnectionResult { get; set; }
 
         /// <summary>

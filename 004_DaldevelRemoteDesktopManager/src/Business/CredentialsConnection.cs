@@ -303,6 +303,14 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public string SolroTiarkAccountID { get; set; }
 
+        public SolroTiarkApiVersion SolroTiarkApiVersion { get; set; }
+
+        public SolroTiarkAuthenticationMode SolroTiarkAuthenticationMode { get; set; }
+
+        public SolroTiarkDomainField SolroTiarkDomainField { get; set; }
+
+        public SolroTiarkDomainSearchMethod SolroTiarkDomainSearchMethod { get; set; }
+
         public string SolroTiarkAimApplicationId { get; set; }
 
         public string SolroTiarkAimFolder { get; set; }

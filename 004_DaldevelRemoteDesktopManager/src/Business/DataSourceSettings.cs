@@ -91,6 +91,16 @@ namespace Daldevel.RemoteDesktopManager.Business
         public PromptForOfflinePassword PromptForOfflinePassword { get; set; }
 
         /// <summary>
+        /// Whether opening an entry asks for a comment, written in the connection log (and
+        /// whether it may be left empty).
+        /// </summary>
+        [DefaultValue(false)]
+        public bool PromptForOpenConnectionComment { get; set; }
+
+        [DefaultValue(false)]
+        public bool OpenConnectionCommentRequired { get; set; }
+
+        /// <summary>
         /// Whether the overview of an entry shows the credentials it resolves (e.g. from a linked
         /// credential entry) rather than its own fields.
         /// </summary>

@@ -9,6 +9,8 @@ namespace Daldevel.RemoteDesktopManager.Business
     [Serializable]
     public class DocumentConnection
     {
+        public DocumentDataMode DocumentDataMode { get; set; }
+
         public string Filename { get; set; }
 
         /// <summary>

@@ -500,6 +500,14 @@ namespace Daldevel.RemoteDesktopManager.Business
         [DefaultValue("")]
         public string RoboFormDevideId { get; set; } = string.Empty;
 
+        /// <summary>
+        /// The advanced searches the user saved (AdvancedSearchManager).
+        /// </summary>
+        public List<SearchItemParameters> SavedSearchItemParametersList { get; set; } = new List<SearchItemParameters>();
+
+        [XmlIgnore]
+        public SearchItemParameters[] SavedSearchItemParametersArray => this.SavedSearchItemParametersList.ToArray();
+
         [DefaultValue(SecretServerVersion.Default)]
         public SecretServerVersion SecretServerVersion { get; set; }
 

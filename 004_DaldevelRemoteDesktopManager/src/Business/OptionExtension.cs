@@ -13,6 +13,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         public LastPassTrustDeviceToken[] LastPassTrustDeviceTokens { get; set; } = new LastPassTrustDeviceToken[0];
 
         /// <summary>
+        /// The last comments given when opening an entry (ConnectionLogOpenConnectionCommentWindow).
+        /// </summary>
+        public Extensions.MruList LastOpenPromptMru { get; set; } = new Extensions.MruList();
+
+        /// <summary>
         /// Keeps the account's token, replacing the one it had.
         /// </summary>
         public void AddLastPassTrustDeviceToken(string username, string token)

@@ -20,7 +20,7 @@ namespace Core
         public DataRow Add(params object[] values)
         {
             var row = new DataRow(this.table, values);
-            this.Add(row);
+            base.Add(row);
             return row;
         }
     }

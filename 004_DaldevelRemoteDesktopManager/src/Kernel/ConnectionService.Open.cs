@@ -26,6 +26,15 @@ namespace Daldevel.RemoteDesktopManager.Kernel
                 return null;
             }
 
+            // A data source that asks for a comment on each opening asks it first; cancelling
+            // stops the opening.
+            var settings = DataSourceService.DataSourceSettings;
+            string comment = null;
+            if (settings.PromptForOpenConnectionComment && (comment = UIService.ShowOpenConnectionComment(connection.Name, settings.OpenConnectionCommentRequired)) == null)
+            {
+                return null;
+            }
+
             var working = connection.Copy();
             VpnResult vpnResult = null;
             try
@@ -48,7 +57,7 @@ namespace Daldevel.RemoteDesktopManager.Kernel
                 return null;
             }
 
-            return new ConnectionWatcher(working, null, vpnResult);
+            return new ConnectionWatcher(working, null, vpnResult) { Comment = comment };
         }
 
         /// <summary>
@@ -70,7 +79,7 @@ namespace Daldevel.RemoteDesktopManager.Kernel
             }
 
             OpenedConnectionService.Add(opening.Connection, result, opening.VpnResult);
-            ConnectionLogManager.LogOpenConnection(opening.Connection, result is EmbeddedConnectionResult ? OpenConnectionMode.Embedded : OpenConnectionMode.External, result is EmbeddedConnectionResult);
+            ConnectionLogManager.LogOpenConnection(opening.Connection, result is EmbeddedConnectionResult ? OpenConnectionMode.Embedded : OpenConnectionMode.External, result is EmbeddedConnectionResult, opening.Comment);
         }
 
         /// <summary>

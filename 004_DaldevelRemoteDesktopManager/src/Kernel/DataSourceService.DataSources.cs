@@ -63,9 +63,9 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         }
 
         /// <summary>
-        /// Makes the data source the current one: it is opened (Initialize, Login, and its
-        /// database upgraded when needed), its settings, security provider and user security are
-        /// loaded, and its entries read. False when it could not be opened (the user was told
+        /// Makes the data source the current one: it is opened (Initialize, Login, its second
+        /// factor, and its database upgraded when needed), its settings, security provider and
+        /// user security are loaded, and its entries read. False when it could not be opened (the user was told
         /// why); it is the current one all the same, without entries.
         /// </summary>
         public static bool ChangeDataSource(BaseConnectionDataSource dataSource)
@@ -90,6 +90,10 @@ namespace Daldevel.RemoteDesktopManager.Kernel
             if (opened)
             {
                 ConnectionService.RefreshConnections();
+                if (MigrationConnectionManager.MigrateDataSource(dataSource, ConnectionService.Connections.FirstOrDefault(c => c.ConnectionType == ConnectionType.ConnectionRoot), ConnectionService.Connections))
+                {
+                    ConnectionService.RefreshConnections();
+                }
             }
             else
             {
@@ -213,6 +217,11 @@ namespace Daldevel.RemoteDesktopManager.Kernel
                 }
 
                 dataSource.Login();
+                if (!dataSource.UnlockTwoFactor())
+                {
+                    return false;
+                }
+
                 var upgrader = dataSource.Upgrader;
                 if (upgrader != null && upgrader.IsUpgradeRequired && !upgrader.Upgrade(false, null) && !OptionManager.Options.AllowNonUpgradedDataSource)
                 {

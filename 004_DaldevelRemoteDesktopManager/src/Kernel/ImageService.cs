@@ -1,11 +1,11 @@
 using Core.Graphics;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Services;
 
 namespace Daldevel.RemoteDesktopManager.Kernel
 {
     /// <summary>
-    /// The images of entries as the code reaches them; ImageManager holds them.
+    /// The images of entries as the code reaches them, from the registered IImageService.
     /// </summary>
     public static class ImageService
     {
@@ -14,7 +14,7 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         /// </summary>
         public static IImage GetSmallImage(Connection connection)
         {
-            return ImageManager.GetSmallImage(ImageManager.GetImageIndex(connection));
+            return ServiceLocator.Get<IImageService>().GetSmallImage(connection);
         }
     }
 }

@@ -1,5 +1,6 @@
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Services;
 
 namespace Daldevel.RemoteDesktopManager.Kernel
 {
@@ -43,11 +44,11 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         public static RemoteCommandMode RemoteToolsMode => Options.RemoteToolsMode;
 
         /// <summary>
-        /// Writes the options file (see OptionManager.SaveOptions).
+        /// Writes the options file, through the registered IOptionService.
         /// </summary>
         public static void SaveOptions(bool forceSave = false)
         {
-            OptionManager.SaveOptions(forceSave);
+            ServiceLocator.Get<IOptionService>().SaveOptions(forceSave);
         }
     }
 }

@@ -235,6 +235,16 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         }
 
         /// <summary>
+        /// Runs the action as ShowWaitProgress(text, action) does; the action tells the steps it
+        /// has done out of maximum through its WaitProgress. completed, if any, runs after it.
+        /// </summary>
+        public static void ShowWaitProgress(string text, int maximum, Action<WaitProgress> action, Action completed)
+        {
+            ShowWaitProgress(text, () => action(new WaitProgress(text, maximum)));
+            completed?.Invoke();
+        }
+
+        /// <summary>
         /// A warning; with logError it is also written to the log.
         /// </summary>
         public static void ShowWarningMessage(string message, bool logError = false)

@@ -93,6 +93,22 @@ namespace Daldevel.RemoteDesktopManager.Kernel
             return Service.ShowMySQLLogin(userName, userNameChangeEnabled, defaultDatabase, credentialsOfflineWarning);
         }
 
+        /// <summary>
+        /// Asks the comment of an entry being opened; null when the user cancels.
+        /// </summary>
+        public static string ShowOpenConnectionComment(string name, bool isRequired)
+        {
+            return Service.ShowOpenConnectionComment(name, isRequired);
+        }
+
+        /// <summary>
+        /// Lets the user set up the Duo factor of the data source; true once it is set.
+        /// </summary>
+        public static bool ShowDuoFactor(Business.DataSources.BaseConnectionDataSource dataSource)
+        {
+            return Service.ShowDuoFactor(dataSource);
+        }
+
         public static ISQLServerLoginResult ShowSQLServerLogin(string userName, bool userNameEditable, string database, string domain, bool integratedSecurity, bool isOfflinePrompt, bool isUnlockMode, bool rememberCredentialsVisible)
         {
             return Service.ShowSQLServerLogin(userName, userNameEditable, database, domain, integratedSecurity, isOfflinePrompt, isUnlockMode, rememberCredentialsVisible);
@@ -196,6 +212,11 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         public static string ShowAskMasterKey()
         {
             return Service.ShowAskMasterKey();
+        }
+
+        public static IPromptAuthenticationRequestResult ShowPromptAuthenticationRequest(string name, string instructions, Rebex.Net.SshAuthenticationRequestItemCollection items)
+        {
+            return Service.ShowPromptAuthenticationRequest(name, instructions, items);
         }
 
         /// <summary>

@@ -14,6 +14,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
     {
         public static Connection[] Connections => ConnectionService.Connections;
 
+        public static void OpenConnection(Connection connection)
+        {
+            ConnectionService.OpenConnection(connection, OpenConnectionMode.Default);
+        }
+
         /// <summary>
         /// The entries as last loaded (see ConnectionService.ConnectionsCache).
         /// </summary>
@@ -48,6 +53,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         public static DataSourceSettings DataSourceSettings => ConnectionService.DataSourceSettings;
+
+        public static bool SaveConnection(BaseConnectionDataSource dataSource, Connection connection, Connection originalConnection, ConnectionDataSourceDestination destination, bool isBatch = false)
+        {
+            return ConnectionService.SaveConnection(dataSource, connection, originalConnection, destination, isBatch);
+        }
 
         public static Connection CreateConnectionInstance(ConnectionType connectionType)
         {

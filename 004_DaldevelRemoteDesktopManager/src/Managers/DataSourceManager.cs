@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Kernel;
@@ -27,6 +28,24 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static DataSourceSettings DataSourceSettings => DataSourceService.DataSourceSettings;
 
         public static DataSourceUserSettings UserSettings => DataSourceService.UserSettings;
+
+        /// <summary>
+        /// The version of the layout of the current data source's entries, kept by its root entry.
+        /// </summary>
+        public static int DataVersion => RootConnectionManager.RootConnection.Root.DataVersion;
+
+        /// <summary>
+        /// Gives the data source the password templates of the options (where they were kept
+        /// before data sources had theirs) that it has none of the same name of.
+        /// </summary>
+        public static void MigratePasswordComplexity(BaseConnectionDataSource dataSource)
+        {
+            var names = dataSource.GetEditDataSourceSettings().PasswordConfigurationTemplates.Select(t => t.Name).ToList();
+            foreach (var template in OptionManager.Options.PasswordConfigurationTemplates.Where(t => !names.Contains(t.Name)))
+            {
+                dataSource.SavePasswordTemplate(template, true);
+            }
+        }
 
         /// <summary>
         /// The settings a data source starts with: the default security provider and a new

@@ -24,6 +24,19 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static BaseGroupConnectionTypeDescriptor[] Descriptors => (BaseGroupConnectionTypeDescriptor[])descriptors.Clone();
 
         /// <summary>
+        /// Stores a folder that exists only as a path (a virtual group, see
+        /// ConnectionService.GetVirtualGroupConnection) as an entry of its own, so that what is
+        /// kept against it has an entry to belong to.
+        /// </summary>
+        public static void EnsureNonVirtualGroup(Connection connection)
+        {
+            if (connection?.ConnectionType == ConnectionType.Container && ConnectionService.FindConnection(connection.ID.ToString()) == null)
+            {
+                ConnectionService.SaveConnection(ConnectionService.DataSource, connection, null, ConnectionDataSourceDestination.MainDataSource, true);
+            }
+        }
+
+        /// <summary>
         /// The kind of the folder entry (a plain folder when its sub-type names no kind); null
         /// for an entry that is no folder.
         /// </summary>

@@ -99,7 +99,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
         }
 
-        private static void Write(string level, string message)
+        internal static void Write(string level, string message)
         {
             try
             {

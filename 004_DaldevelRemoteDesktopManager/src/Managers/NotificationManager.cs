@@ -64,6 +64,22 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         /// <summary>
+        /// Lists the notifications that hold now, if any, and views the one the user picks.
+        /// </summary>
+        public static void ShowNotifications()
+        {
+            var notifications = Refresh();
+            if (notifications.Length > 0)
+            {
+                var index = Kernel.UIService.ShowSelectListItem(Properties.UIResources.lblNotifications, notifications.Select(n => n.Text).ToArray());
+                if (index >= 0)
+                {
+                    View(notifications[index]);
+                }
+            }
+        }
+
+        /// <summary>
         /// Hands the notification to the descriptor that raised it; false when none is found or it
         /// did not handle it.
         /// </summary>

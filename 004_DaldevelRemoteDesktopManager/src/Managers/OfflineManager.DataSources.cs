@@ -128,6 +128,20 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         /// <summary>
+        /// Forgets the data source's cached entries and deletes its offline copy (the file given,
+        /// else its own).
+        /// </summary>
+        public static void ClearCache(BaseConnectionDataSource dataSource, string fileName)
+        {
+            GetOfflineEngine(dataSource)?.Clear();
+            fileName = fileName ?? OfflineFileName(dataSource);
+            if (File.Exists(fileName))
+            {
+                File.Delete(fileName);
+            }
+        }
+
+        /// <summary>
         /// The file of the data source's offline copy, in the offline folder of the settings.
         /// </summary>
         public static string OfflineFileName(BaseConnectionDataSource dataSource)

@@ -51,6 +51,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         /// <summary>
+        /// Writes the option extension, which is kept in the options file.
+        /// </summary>
+        public static void SaveOptionExtension()
+        {
+            SaveOptions();
+        }
+
+        /// <summary>
         /// Writes the options file.
         /// </summary>
         public static void SaveOptions(bool forceSave = false)

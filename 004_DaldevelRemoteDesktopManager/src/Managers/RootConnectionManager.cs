@@ -32,5 +32,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// may be added at all.
         /// </summary>
         public static bool CanAddInRoot => SecurityManager.AllowAdd;
+
+        /// <summary>
+        /// Saves the root entry (with its data version) in the current data source.
+        /// </summary>
+        public static void Save(Connection root)
+        {
+            ConnectionService.SaveConnection(DataSourceService.DataSource, root, null, ConnectionDataSourceDestination.Data, true);
+        }
     }
 }

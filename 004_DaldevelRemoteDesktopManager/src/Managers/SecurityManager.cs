@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Kernel;
 
@@ -87,6 +88,24 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static Guid? UserInfoID { get; set; }
 
         private static bool IsDataSourceReadOnly => DataSourceService.DataSource?.IsReadOnly == true;
+
+        /// <summary>
+        /// The groups (roles) the user belongs to in the current data source; with includeUser
+        /// the user's own ID too, for what is given to the user directly.
+        /// </summary>
+        public static Guid[] GetUserGroupInfos(Guid userInfoID, bool includeUser)
+        {
+            var groups = DataSourceService.DataSource?.Security?.GetUserGroupInfos(userInfoID) ?? new Guid[0];
+            return includeUser ? groups.Concat(new[] { userInfoID }).ToArray() : groups;
+        }
+
+        /// <summary>
+        /// Whether an item kept for the security group (none: for everyone) is open to the groups.
+        /// </summary>
+        public static bool HasAccess(Guid? securityGroup, Guid[] groupIDs)
+        {
+            return securityGroup == null || securityGroup == Guid.Empty || Array.IndexOf(groupIDs, securityGroup.Value) >= 0;
+        }
 
         /// <summary>
         /// Whether the right is denied for entries of the group: an administrator is never

@@ -11,6 +11,21 @@ namespace Daldevel.RemoteDesktopManager.Managers
     public static class SecurityRoleManager
     {
         /// <summary>
+        /// Whether the current data source applies its users' security.
+        /// </summary>
+        public static bool IsSupported => DataSourceManager.DataSource?.IsSecuritySupported == true;
+
+        /// <summary>
+        /// Whether the current user has the right on the entry: administrators on every entry,
+        /// others on entries not locked to them (SecurityRoleOverride.Lock); the data sources
+        /// keep no rights per role beyond that.
+        /// </summary>
+        public static bool HasAccess(Connection connection, SecurityRoleRight right)
+        {
+            return connection != null && (SecurityManager.IsAdministrator || connection.Security?.RoleOverride != SecurityRoleOverride.Lock);
+        }
+
+        /// <summary>
         /// Whether the current user may open (execute) the entry; administrators may open every
         /// entry.
         /// </summary>

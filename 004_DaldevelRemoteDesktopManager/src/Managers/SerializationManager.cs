@@ -89,6 +89,23 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return xml == null ? new byte[0] : Encoding.UTF8.GetBytes(xml);
         }
 
+        public static void SaveObjectToFile(string fileName, object value)
+        {
+            File.WriteAllText(fileName, SaveObjectToString(value));
+        }
+
+        /// <summary>
+        /// The object of the type that the XML file holds; a file that is no XML form of it
+        /// throws.
+        /// </summary>
+        public static object LoadObjectFromFile(string fileName, Type type)
+        {
+            using (var reader = File.OpenText(fileName))
+            {
+                return new XmlSerializer(type).Deserialize(reader);
+            }
+        }
+
         private sealed class Utf8StringWriter : StringWriter
         {
             public override Encoding Encoding => Encoding.UTF8;

@@ -36,6 +36,18 @@ namespace Daldevel.RemoteDesktopManager.Services
         IMySQLLoginResult ShowMySQLLogin(string userName, bool userNameChangeEnabled, string defaultDatabase, bool credentialsOfflineWarning);
 
         /// <summary>
+        /// Asks the comment of an entry being opened (a required one may not be blank); null when
+        /// the user cancels.
+        /// </summary>
+        string ShowOpenConnectionComment(string name, bool isRequired);
+
+        /// <summary>
+        /// The Duo factor window: the user's Duo keys, API host and user name, checked with Duo,
+        /// are set on the data source; true once set.
+        /// </summary>
+        bool ShowDuoFactor(Business.DataSources.BaseConnectionDataSource dataSource);
+
+        /// <summary>
         /// Asks for the login of a SQL Server (the SQL Server login window): the values given
         /// are shown and those already known are locked.
         /// </summary>
@@ -175,5 +187,22 @@ namespace Daldevel.RemoteDesktopManager.Services
         /// Lets the user pick an entry of the vault of the opened hub.
         /// </summary>
         SelectDaldevelHubEntryResult ShowSelectDaldevelHubEntry(Daldevel.Hub.Interoperability.Entities.Instances.HubInstance instance, Daldevel.Hub.Interoperability.Entities.HubVault vault);
+
+        /// <summary>
+        /// Asks the questions of an SSH server's keyboard-interactive sign-in (named, with its
+        /// instructions); the answers are set on the items.
+        /// </summary>
+        IPromptAuthenticationRequestResult ShowPromptAuthenticationRequest(string name, string instructions, Rebex.Net.SshAuthenticationRequestItemCollection items);
+
+        /// <summary>
+        /// Lets the user describe the attachment made from the file; OK once it is to be saved.
+        /// </summary>
+        System.Windows.Forms.DialogResult ShowAttachment(AttachmentItem attachmentItem, bool isNew, string fileName);
+
+        /// <summary>
+        /// Lets the user pick files of the extensions ("*" for all), or a folder; null when the
+        /// user cancels.
+        /// </summary>
+        string[] ShowOpenPanel(string[] filter, bool multiSelect, bool chooseFolder);
     }
 }

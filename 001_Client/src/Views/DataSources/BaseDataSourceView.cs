@@ -23,7 +23,8 @@ namespace Client.Views.DataSources
             { typeof(XmlConnectionDataSource), (dataSource, isReadOnly) => new XmlConnectionView(dataSource, isReadOnly) },
             { typeof(SQLiteConnectionDataSource), (dataSource, isReadOnly) => new SQLiteConnectionView(dataSource, isReadOnly) },
             { typeof(MySQLConnectionDataSource), (dataSource, isReadOnly) => new MySQLConnectionView(dataSource, isReadOnly) },
-            { typeof(SQLServerConnectionDataSource), (dataSource, isReadOnly) => new SQLServerConnectionView(dataSource, isReadOnly) }
+            { typeof(SQLServerConnectionDataSource), (dataSource, isReadOnly) => new SQLServerConnectionView(dataSource, isReadOnly) },
+            { typeof(RDMOConnectionDataSource), (dataSource, isReadOnly) => new RDMOConnectionView(dataSource, isReadOnly) }
         };
 
         protected BaseDataSourceView(IntPtr raw) : base(raw)

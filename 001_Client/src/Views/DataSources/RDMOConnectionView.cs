@@ -16,6 +16,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
 using DataRow = Core.DataRow;
 using UIResources = Daldevel.RemoteDesktopManager.Properties.UIResources;
+using Kernel = Daldevel.RemoteDesktopManager.Kernel;
 
 namespace Client.Views.DataSources
 {

@@ -107,7 +107,7 @@ namespace Client.Windows.TwoFactorAuthentication
 
         private bool IsDuoInfoValid()
         {
-            return false;
+            return this.manager.IsDuoInfoValid(this.integrationKey, this.secretKey, this.apiHostname, this.duoUsername);
         }
     }
 }

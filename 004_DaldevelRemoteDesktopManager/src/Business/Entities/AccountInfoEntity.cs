@@ -5,6 +5,11 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
     /// </summary>
     public class AccountInfoEntity
     {
+        /// <summary>
+        /// When the account's online backup subscription ends; null when it has none.
+        /// </summary>
+        public System.DateTime? BackupExpirationDate { get; set; }
+
         public string CompanyName { get; set; }
 
         public string Email { get; set; }

@@ -20,7 +20,8 @@ namespace Daldevel.IdentityModel
             this.Browser = browser;
             var configured = ConfigurationManager.AppSettings[AuthoritySetting];
             this.Authority = string.IsNullOrWhiteSpace(configured) ? authority : configured.Trim();
-            this.RedirectUri = redirectUri;
+            // A redirect address under the given authority moves with it to the configured service.
+            this.RedirectUri = authority != null && redirectUri != null && redirectUri.StartsWith(authority) ? this.Authority.TrimEnd('/') + redirectUri.Substring(authority.Length) : redirectUri;
             this.ClientID = clientID;
             this.Scope = scope ?? new string[0];
         }

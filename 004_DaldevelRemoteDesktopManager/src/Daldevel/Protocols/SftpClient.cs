@@ -31,7 +31,16 @@ namespace Daldevel.Protocols
         protected override void Open()
         {
             this.sftp = new Sftp();
+            this.sftp.AuthenticationRequest += OnAuthenticationRequest;
             this.sftp.Connect(this.Host, this.Port);
+        }
+
+        /// <summary>
+        /// The server's keyboard-interactive questions, asked of the user.
+        /// </summary>
+        private static void OnAuthenticationRequest(object sender, SshAuthenticationRequestEventArgs e)
+        {
+            Daldevel.RemoteDesktopManager.Kernel.UIService.Invoke(() => e.Cancel = Daldevel.RemoteDesktopManager.Kernel.UIService.ShowPromptAuthenticationRequest(e.Name, e.Instructions, e.Items).Cancel);
         }
 
         protected override byte[] ReadFile(string remotePath)

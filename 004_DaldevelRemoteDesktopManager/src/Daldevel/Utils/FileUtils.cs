@@ -21,6 +21,11 @@ namespace Daldevel.Utils
             return info.Exists ? info.Length : 0;
         }
 
+        public static void SetFileReadOnly(string fileName, bool readOnly)
+        {
+            new FileInfo(fileName).IsReadOnly = readOnly;
+        }
+
         /// <summary>
         /// The text of the file (UTF-8, or as its byte-order mark says); empty when it does not
         /// exist.

@@ -34,6 +34,14 @@ namespace Daldevel.Utils
             return values == null ? string.Empty : string.Join(separator, values);
         }
 
+        /// <summary>
+        /// The text in double quotes (see EnsureQuote).
+        /// </summary>
+        public static string QuoteString(string text)
+        {
+            return EnsureQuote(text, false);
+        }
+
         public static string EnsureQuote(string text, bool singleQuote)
         {
             if (string.IsNullOrEmpty(text))

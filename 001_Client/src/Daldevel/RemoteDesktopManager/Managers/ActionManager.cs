@@ -306,7 +306,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// </summary>
         public static void CreateRDMOAccount()
         {
-            TrackingManager.OpenUrl(OptionManager.Options.RDMOUrl, TrackingManager.CampaignRegistration);
+            Kernel.ActionService.CreateRDMOAccount();
         }
 
         /// <summary>
@@ -477,6 +477,48 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         /// <summary>
+        /// The window's actions that menu items name by action-name (rdm.Name).
+        /// </summary>
+        public static void AddWindowActions(Widget window)
+        {
+            var hub = new GLib.SimpleAction("ExportSelectionToHub", null);
+            hub.Activated += (sender, args) => ExportConnectionsToHub(((IMainForm)UIManager.FrmMain)?.TreeSource?.CurrentConnectionsWithGroups);
+            var group = new GLib.SimpleActionGroup();
+            group.AddAction(hub);
+            window.InsertActionGroup("rdm", group);
+        }
+
+        /// <summary>
+        /// Adds the entries to a vault of a hub of the user's account, asking for the hub, its
+        /// master key and the vault; then tells which entries the hub did not take.
+        /// </summary>
+        public static void ExportConnectionsToHub(Connection[] connections)
+        {
+            if (connections == null || connections.Length == 0)
+            {
+                return;
+            }
+
+            var title = BusinessResources.CredentialResolverConnectionType_DaldevelHub;
+            var hubs = DaldevelHubManager.Login(DaldevelHubImporterManager.HubClientImporter) ? DaldevelHubImporterManager.GetPasswordHubUrls() : null;
+            if (hubs == null || hubs.Length == 0)
+            {
+                UIService.ShowErrorMessage(MsgResources.NoHubCouldBeReachedWithYourAccount);
+                return;
+            }
+
+            var index = UIService.ShowSelectListItem(title, hubs.Select(h => h.Name).ToArray());
+            var masterKey = index < 0 ? null : UIService.ShowAskMasterKey();
+            var vaults = string.IsNullOrEmpty(masterKey) || !DaldevelHubImporterManager.Connect(hubs[index].Url, masterKey) ? null : DaldevelHubImporterManager.GetVaults();
+            index = vaults == null ? -1 : UIService.ShowSelectListItem(title, vaults.Select(v => v.Name).ToArray());
+            if (index >= 0)
+            {
+                var failed = DaldevelHubImporterManager.ImportConnections(vaults[index].ID, connections, true);
+                UIService.ShowMessage(failed.Count == 0 ? MsgResources.TheEntriesWereAddedToTheHub : string.Format(MsgResources.TheseEntriesWereNotAddedToTheHubX, string.Join(", ", failed.Select(c => c.Name).Distinct())));
+            }
+        }
+
+        /// <summary>
         /// Writes the entries to an XML export file the user picks (the form an XML data source
         /// reads); nothing happens when there are none or the user cancels.
         /// </summary>
@@ -559,6 +601,93 @@ namespace Daldevel.RemoteDesktopManager.Managers
             finally
             {
                 dialog.Destroy();
+            }
+        }
+
+        /// <summary>
+        /// Asks one criterion (a field, then the text it holds, or for a date field the date since
+        /// when) and lets the user pick one of the entries found; null when none is picked, after
+        /// saying so when none matches.
+        /// </summary>
+        public static Connection AdvancedSearch()
+        {
+            var descriptors = AdvancedSearchManager.Descriptors;
+            var index = UIService.ShowSelectListItem(UIResources.mnuAdvancedSearch, descriptors.Select(d => d.SearchItemType.ToString()).ToArray());
+            var value = index < 0 ? null : AskText(UIResources.mnuAdvancedSearch, descriptors[index].SearchItemType.ToString());
+            if (value == null)
+            {
+                return null;
+            }
+
+            var data = new SearchItemData { SearchItemType = descriptors[index].SearchItemType, Value = value, EndDate = DateTime.MaxValue };
+            data.BeginDate = DateTime.TryParse(value, out var since) ? since : DateTime.MinValue;
+            var found = AdvancedSearchManager.Search(new SearchItemParameters { Data = { data } });
+            if (found.Length == 0)
+            {
+                UIService.ShowMessage(MsgResources.NoEntryMatchesTheSearch);
+                return null;
+            }
+
+            index = UIService.ShowSelectListItem(UIResources.mnuAdvancedSearch, found.Select(c => c.NameFormatted).ToArray());
+            return index < 0 ? null : found[index];
+        }
+
+        /// <summary>
+        /// The entry's attachments, after an item that adds one; a picked attachment is opened or
+        /// deleted, as the user answers, until the list is closed.
+        /// </summary>
+        public static void ShowAttachments(Connection connection)
+        {
+            while (connection != null)
+            {
+                var attachments = AttachmentManager.GetAttachments(connection);
+                var index = UIService.ShowSelectListItem(UIResources.lblAttachments, new[] { UIResources.lblAddAttachment }.Concat(attachments.Select(a => a.Title)).ToArray());
+                if (index < 0)
+                {
+                    return;
+                }
+
+                if (index == 0)
+                {
+                    if (AttachmentManager.CanAddEditDelete(connection))
+                    {
+                        AttachmentManager.AddAttachment(connection);
+                    }
+
+                    continue;
+                }
+
+                var item = attachments[index - 1];
+                var answer = UIService.ShowYesNoCancelMessage(null, item.Title, UIResources.lblOpen, UIResources.lblDelete);
+                if (answer == System.Windows.Forms.DialogResult.Yes)
+                {
+                    // Opened with xdg-open: Mono cannot shell-execute a document (SaveToFile's open).
+                    var fileName = System.IO.Path.Combine(FileService.TempDirectory, System.IO.Path.GetFileName(item.Filename));
+                    AttachmentManager.SaveToFile(item, fileName, false);
+                    TrackingManager.OpenUrl(fileName);
+                }
+                else if (answer == System.Windows.Forms.DialogResult.No && AttachmentManager.CanAddEditDelete(connection))
+                {
+                    ConnectionService.DataSource.Attachment.DeleteAttachment(item);
+                }
+            }
+        }
+
+        /// <summary>
+        /// A line of text asked under the title; null when cancelled.
+        /// </summary>
+        private static string AskText(string title, string label)
+        {
+            using (var dialog = new Dialog(title, UIManager.GetCurrentModalWindow(), DialogFlags.Modal, UIResources.lblCancel, ResponseType.Cancel, "_OK", ResponseType.Ok))
+            {
+                var entry = new Entry { ActivatesDefault = true };
+                dialog.ContentArea.PackStart(new Label(label), false, false, 6);
+                dialog.ContentArea.PackStart(entry, false, false, 6);
+                dialog.DefaultResponse = ResponseType.Ok;
+                dialog.ShowAll();
+                var text = (ResponseType)dialog.Run() == ResponseType.Ok ? entry.Text : null;
+                dialog.Destroy();
+                return text;
             }
         }
 

@@ -23,7 +23,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static ActionState AddGroupState { get; } = new ActionState { Enabled = (source, states) => states.IsEditable, Command = source => ActionManager.AddGroup(source) };
 
+        public static ActionState AdvancedSearchState { get; } = new ActionState { Enabled = (source, states) => states.IsDataSourceReady, Command = source => (source as ConnectionTreeView)?.SelectConnection(ActionManager.AdvancedSearch()) };
+
         public static ActionState AllConnectionState { get; } = new ActionState { Enabled = (source, states) => states.IsDataSourceReady };
+
+        public static ActionState AttachmentsState { get; } = new ActionState { Enabled = (source, states) => states.HasSingleConnection && AttachmentManager.IsSupported, Command = source => ActionManager.ShowAttachments(source?.CurrentConnection) };
 
         public static ActionState CheckVersionState { get; } = new ActionState { Command = source => UpdateService.CheckForUpdateAsync(false, false) };
 
@@ -78,7 +82,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// <summary>
         /// The ribbon's export button only opens its submenu.
         /// </summary>
-        public static ActionState ExportState { get; } = new ActionState { Enabled = (source, states) => states.IsDataSourceReady, Command = source => ActionManager.ExportConnectionsToXml(ConnectionService.Connections) };
+        public static ActionState ExportState { get; } = new ActionState { Enabled = (source, states) => states.IsDataSourceReady };
 
         public static ActionState ForumState { get; } = new ActionState { Command = source => TrackingManager.OpenUrl(ApplicationManager.Descriptor.WebSiteForum) };
 
@@ -91,7 +95,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// <summary>
         /// The ribbon's import button only opens its submenu.
         /// </summary>
-        public static ActionState ImportState { get; } = new ActionState { Enabled = (source, states) => states.IsEditable, Command = source => ActionManager.ImportConnectionsFromXml(source) };
+        public static ActionState ImportState { get; } = new ActionState { Enabled = (source, states) => states.IsEditable };
 
         public static ActionState MyAccountInfoState { get; } = new ActionState();
 

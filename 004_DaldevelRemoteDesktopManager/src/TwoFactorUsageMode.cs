@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    /// <summary>
+    /// What a second factor being set up protects.
+    /// </summary>
+    public enum TwoFactorUsageMode
+    {
+        DataSource
+    }
+}

@@ -1,0 +1,125 @@
+using System;
+using System.Configuration;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Client.Controls;
+using Client.Views.DataSources;
+using Client.Views.Login;
+using Client.Windows.Select;
+using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.DataSources;
+using Daldevel.RemoteDesktopManager.Kernel;
+using Daldevel.RemoteDesktopManager.Managers;
+using Gtk;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The online data source as the data sources window sets it up and the main window uses it,
+    /// against the stand-in online service (stubs/webservices).
+    /// </summary>
+    public class OnlineDataSourceViewTests
+    {
+        private const string Account = "demo@example.test";
+        private static readonly string Url = ConfigurationManager.AppSettings["RDMOUrl"];
+
+        /// <summary>
+        /// Answers the sign-in page whenever it shows: a wrong password first, the right one once
+        /// the page has refused it.
+        /// </summary>
+        private static void AnswerSignIn(Func<bool> running)
+        {
+            GLib.Timeout.Add(300, () =>
+            {
+                var dialog = Window.ListToplevels().OfType<LucidAuthenticationView>().FirstOrDefault(w => w.Visible);
+                if (dialog == null)
+                {
+                    return running();
+                }
+
+                StartTests.FindAll<WebView>(dialog).Single().EvaluateJavaScript(
+                    "(function(){var u=document.getElementById('username');if(!u||window.tried)return;window.tried=1;" +
+                    $"u.value='{Account}';document.getElementById('password').value=" +
+                    "document.body.innerText.indexOf('Invalid')<0?'wrong-password':'demo-password';document.forms[0].submit();})()");
+                return running();
+            });
+        }
+
+        private static void WithProgram(System.Action job)
+        {
+            var settings = TestSettings.Create("<Connections />");
+            var window = TestSettings.StartBehindRegistration();
+            var running = true;
+            try
+            {
+                AnswerSignIn(() => running);
+                job();
+            }
+            finally
+            {
+                running = false;
+                window.Destroy();
+                Client.UIManager.FrmMain = null;
+                Directory.Delete(settings, true);
+            }
+        }
+
+        private static T Field<T>(object view, string name)
+        {
+            return (T)view.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(view);
+        }
+
+        [Fact]
+        public void OnlineDataSourceIsSetUpWithAVaultPickedAfterSigningIn()
+        {
+            WithProgram(() =>
+            {
+                var dataSource = (RDMOConnectionDataSource)DataSourceTypeManager.CreateDataSource(BaseDataSourceView.SupportedDataSourceTypes.OfType<RDMOConnectionDataSource>().Single());
+                var view = BaseDataSourceView.Create(dataSource, false);
+                Field<Entry>(view, "txtUsername").Text = Account;
+                GLib.Timeout.Add(300, () =>
+                {
+                    var list = Window.ListToplevels().OfType<SelectFromListWindow>().FirstOrDefault(w => w.Visible);
+                    if (list == null)
+                    {
+                        return true;
+                    }
+
+                    var tree = StartTests.FindAll<TreeView>(list).Single();
+                    tree.Selection.SelectPath(new TreePath("0"));
+                    list.Respond(ResponseType.Ok);
+                    return false;
+                });
+                view.GetType().GetMethod("OnDatabaseSelect", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(view, new object[] { null, EventArgs.Empty });
+
+                Assert.True(view.Save());
+                Assert.Equal(Account, dataSource.UserName);
+                Assert.False(string.IsNullOrEmpty(dataSource.DataSourceID));
+                Assert.Equal(Url, dataSource.Server);
+            });
+        }
+
+        [Fact]
+        public void EntriesAreListedSavedAndDeletedInTheOnlineDataSource()
+        {
+            WithProgram(() =>
+            {
+                var vault = new RDMOConnectionDataSource { UserName = Account }.GetDataSources(Url, Account).First();
+                var dataSource = new RDMOConnectionDataSource { Name = "Online", UserName = Account, DataSourceID = vault.DataSourceID };
+                DataSourceService.AddDataSource(dataSource);
+                Assert.True(DataSourceService.ChangeDataSource(dataSource));
+
+                var entry = new Connection { ID = Guid.NewGuid(), Name = "Online router", ConnectionType = ConnectionType.SSH };
+                Assert.True(ConnectionService.SaveConnection(dataSource, entry));
+                Assert.Contains(ConnectionService.Connections, c => c.ID == entry.ID);
+
+                Assert.True(ConnectionService.DataSource.DeleteConnection(entry));
+                ConnectionService.RefreshConnections();
+                Assert.DoesNotContain(ConnectionService.Connections, c => c.ID == entry.ID);
+            });
+        }
+    }
+}
