@@ -100,6 +100,24 @@ namespace Tests
             });
         }
 
+        [Fact]
+        public void ANewFolderIsATreeFolderOfItsKindAndARenameKeepsItOneEntry()
+        {
+            WithProgram("<Connections />", () =>
+            {
+                var descriptor = GroupConnectionTypeManager.Descriptors.OfType<GroupDatabaseConnectionTypeDescriptor>().Single();
+                var folder = ConnectionEditorManager.CreateConnection(descriptor, string.Empty);
+                folder.Name = folder.Group = "DB servers";
+                Assert.True(ConnectionEditorManager.Save(folder, null));
+
+                ActionManager.RenameGroup("DB servers", "DB hosts", Guid.Empty);
+
+                var saved = ConnectionService.DataSource.GetConnections().Single();
+                Assert.Equal(new object[] { ConnectionType.Container, "DB hosts", "DB hosts" }, new object[] { saved.ConnectionType, saved.Name, saved.Group });
+                Assert.Same(descriptor, GroupConnectionTypeManager.Find(saved));
+            });
+        }
+
         /// <summary>
         /// Starts the program on a settings folder whose data source holds the entries, runs the
         /// test, then closes the windows (the main window's dashboard first, so a later start
