@@ -109,7 +109,7 @@ namespace Client.Windows.Select
             foreach (var pair in this.descriptors.Where(p => Matches(p.Key, search)))
             {
                 var descriptor = pair.Key;
-                var iter = this.typeStore.AppendValues(descriptor.GetSmallImage(descriptor.SubType), descriptor.Name, pair.Value, descriptor);
+                var iter = this.typeStore.AppendValues(descriptor.GetSmallImage(descriptor.SubType)?.ToPixbuf(), descriptor.Name, pair.Value, descriptor);
                 if (selected != null && toSelect == null && IsSame(descriptor, selected))
                 {
                     toSelect = iter;
