@@ -5,6 +5,7 @@ using System.Reflection;
 using Client.Views.Connections.ConnectionSettings;
 using Client.Views.Connections.ConnectionSettings.SshShellConnectionSettings;
 using Client.Windows;
+using Client.Windows.Select;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Kernel;
@@ -115,6 +116,34 @@ namespace Tests
                 var saved = ConnectionService.DataSource.GetConnections().Single();
                 Assert.Equal(new object[] { ConnectionType.Container, "DB hosts", "DB hosts" }, new object[] { saved.ConnectionType, saved.Name, saved.Group });
                 Assert.Same(descriptor, GroupConnectionTypeManager.Find(saved));
+            });
+        }
+
+        [Fact]
+        public void AnEntryWhoseCredentialIsPickedAtOpeningTakesTheOnePickedInTheEntryPicker()
+        {
+            WithProgram("<Connections><Connection><ID>55555555-5555-5555-5555-555555555555</ID><ConnectionType>Credential</ConnectionType><Name>Lab cred</Name>"
+                + "<Credentials><UserName>vncuser</UserName><Password>picked-secret</Password></Credentials></Connection>"
+                + "<Connection><ConnectionType>VNC</ConnectionType><Name>Lab VNC</Name><CredentialConnectionID>00000000-0000-0000-0000-000000000000</CredentialConnectionID></Connection></Connections>", () =>
+            {
+                ConnectionService.RefreshConnections();
+                GLib.Timeout.Add(100, () =>
+                {
+                    var picker = Window.ListToplevels().OfType<SelectEntryWindow>().FirstOrDefault(w => w.Visible);
+                    if (picker == null)
+                    {
+                        return true;
+                    }
+
+                    var tree = (Client.Views.Controls.ConnectionTreeView)picker.GetType().GetField("treeView", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(picker);
+                    tree.SelectConnection(ConnectionService.Connections.Single(c => c.Name == "Lab cred"));
+                    ClickOk(picker);
+                    return false;
+                });
+
+                var prepared = ConnectionService.Prepare(ConnectionService.Connections.Single(c => c.Name == "Lab VNC"), credentialResolveMode: CredentialResolveMode.External);
+
+                Assert.Equal(new[] { "vncuser", "picked-secret" }, new[] { prepared.HostUserName, prepared.HostPassword });
             });
         }
 

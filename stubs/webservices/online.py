@@ -179,7 +179,7 @@ def init(accounts, data_file=None):
                                      ("File server", "files-admin", "hub-secret-2")):
             entry_id = str(uuid.uuid4())
             STATE["hub"]["vaults"][vault_id]["entries"][entry_id] = {
-                "ID": entry_id, "Name": name, "EntryDefinitionKey": "Credential", "VaultID": vault_id,
+                "ID": entry_id, "Name": name, "EntryDefinitionKey": "!Credentials", "VaultID": vault_id,
                 "Credential": {"Username": user, "Password": password, "Domain": None}, "Tags": []}
 
 

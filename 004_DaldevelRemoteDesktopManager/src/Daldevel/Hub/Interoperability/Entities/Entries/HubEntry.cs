@@ -3,8 +3,8 @@ using System;
 namespace Daldevel.Hub.Interoperability.Entities.Entries
 {
     /// <summary>
-    /// An entry of a hub vault. EntryDefinitionKey names its kind (for instance "Credential" or
-    /// "Website").
+    /// An entry of a hub vault. EntryDefinitionKey names its kind (for instance "!Credentials" or
+    /// "!WebLogin").
     /// </summary>
     public class HubEntry
     {
