@@ -8,7 +8,7 @@ namespace Daldevel.RemoteDesktopManager.Business
     /// private key.
     /// </summary>
     [Serializable]
-    public class FtpConnection
+    public class FtpConnection : BasePrivateKeyConnection
     {
         /// <summary>
         /// Signs in anonymously: the entry then reports no user name or password.
@@ -41,8 +41,6 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public int Port { get; set; }
 
-        public string PrivateKeyData { get; set; }
-
         /// <summary>
         /// The password of the proxy (UseProxy).
         /// </summary>
@@ -61,14 +59,6 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string ProxyUrl { get; set; }
 
         public string ProxyUserName { get; set; }
-
-        public string PrivateKeyFileName { get; set; }
-
-        public string PrivateKeyPassPhrase { get; set; }
-
-        public bool PrivateKeyPromptForPassPhrase { get; set; }
-
-        public PrivateKeyType PrivateKeyType { get; set; }
 
         /// <summary>
         /// A session saved in the external program; when set, it is opened instead of the host.
@@ -97,28 +87,5 @@ namespace Daldevel.RemoteDesktopManager.Business
             return (FtpConnection)this.MemberwiseClone();
         }
 
-        /// <summary>
-        /// Takes the key settings; null clears them.
-        /// </summary>
-        public void SetPrivateKey(DataPrivateKey privateKey)
-        {
-            this.PrivateKeyType = privateKey?.PrivateKeyType ?? default(PrivateKeyType);
-            this.PrivateKeyData = privateKey?.PrivateKeyData;
-            this.PrivateKeyFileName = privateKey?.PrivateKeyFileName;
-            this.PrivateKeyPassPhrase = privateKey?.PrivateKeyPassPhrase;
-            this.PrivateKeyPromptForPassPhrase = privateKey?.PrivateKeyPromptForPassPhrase ?? false;
-        }
-
-        public DataPrivateKey ToPrivateKey()
-        {
-            return new DataPrivateKey
-            {
-                PrivateKeyType = this.PrivateKeyType,
-                PrivateKeyData = this.PrivateKeyData,
-                PrivateKeyFileName = this.PrivateKeyFileName,
-                PrivateKeyPassPhrase = this.PrivateKeyPassPhrase,
-                PrivateKeyPromptForPassPhrase = this.PrivateKeyPromptForPassPhrase
-            };
-        }
     }
 }

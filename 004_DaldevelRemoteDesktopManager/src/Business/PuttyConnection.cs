@@ -11,7 +11,7 @@ namespace Daldevel.RemoteDesktopManager.Business
     /// the private key; and the commands typed once the session is open.
     /// </summary>
     [Serializable]
-    public class PuttyConnection
+    public class PuttyConnection : BasePrivateKeyConnection
     {
         private string cachedSessionHost;
 
@@ -51,16 +51,6 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// The port of the host; 0 for the protocol's usual one.
         /// </summary>
         public int Port { get; set; }
-
-        public string PrivateKeyData { get; set; }
-
-        public string PrivateKeyFileName { get; set; }
-
-        public string PrivateKeyPassPhrase { get; set; }
-
-        public bool PrivateKeyPromptForPassPhrase { get; set; }
-
-        public PrivateKeyType PrivateKeyType { get; set; }
 
         /// <summary>
         /// The domain of the account that signs in to the proxy the session goes through.
@@ -126,30 +116,6 @@ namespace Daldevel.RemoteDesktopManager.Business
             var clone = (PuttyConnection)this.MemberwiseClone();
             clone.Scripting = (string[])this.Scripting?.Clone();
             return clone;
-        }
-
-        /// <summary>
-        /// Takes the key settings; null clears them.
-        /// </summary>
-        public void SetPrivateKey(DataPrivateKey privateKey)
-        {
-            this.PrivateKeyType = privateKey?.PrivateKeyType ?? default(PrivateKeyType);
-            this.PrivateKeyData = privateKey?.PrivateKeyData;
-            this.PrivateKeyFileName = privateKey?.PrivateKeyFileName;
-            this.PrivateKeyPassPhrase = privateKey?.PrivateKeyPassPhrase;
-            this.PrivateKeyPromptForPassPhrase = privateKey?.PrivateKeyPromptForPassPhrase ?? false;
-        }
-
-        public DataPrivateKey ToPrivateKey()
-        {
-            return new DataPrivateKey
-            {
-                PrivateKeyType = this.PrivateKeyType,
-                PrivateKeyData = this.PrivateKeyData,
-                PrivateKeyFileName = this.PrivateKeyFileName,
-                PrivateKeyPassPhrase = this.PrivateKeyPassPhrase,
-                PrivateKeyPromptForPassPhrase = this.PrivateKeyPromptForPassPhrase
-            };
         }
 
         /// <summary>

@@ -9,7 +9,7 @@ namespace Daldevel.RemoteDesktopManager.Business
     /// its port, the credentials, the private key and the port forwards.
     /// </summary>
     [Serializable]
-    public class TerminalConnection
+    public class TerminalConnection : BasePrivateKeyConnection
     {
         /// <summary>
         /// The commands typed in the terminal once signed in, one a line.
@@ -117,16 +117,6 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public List<TerminalPortForward> PortForwards { get; set; } = new List<TerminalPortForward>();
 
-        public string PrivateKeyData { get; set; }
-
-        public string PrivateKeyFileName { get; set; }
-
-        public string PrivateKeyPassPhrase { get; set; }
-
-        public bool PrivateKeyPromptForPassPhrase { get; set; }
-
-        public PrivateKeyType PrivateKeyType { get; set; }
-
         public string ProxyHost { get; set; }
 
         public int ProxyHostPort { get; set; }
@@ -176,28 +166,5 @@ namespace Daldevel.RemoteDesktopManager.Business
             return clone;
         }
 
-        /// <summary>
-        /// Takes the key settings; null clears them.
-        /// </summary>
-        public void SetPrivateKey(DataPrivateKey privateKey)
-        {
-            this.PrivateKeyType = privateKey?.PrivateKeyType ?? default(PrivateKeyType);
-            this.PrivateKeyData = privateKey?.PrivateKeyData;
-            this.PrivateKeyFileName = privateKey?.PrivateKeyFileName;
-            this.PrivateKeyPassPhrase = privateKey?.PrivateKeyPassPhrase;
-            this.PrivateKeyPromptForPassPhrase = privateKey?.PrivateKeyPromptForPassPhrase ?? false;
-        }
-
-        public DataPrivateKey ToPrivateKey()
-        {
-            return new DataPrivateKey
-            {
-                PrivateKeyType = this.PrivateKeyType,
-                PrivateKeyData = this.PrivateKeyData,
-                PrivateKeyFileName = this.PrivateKeyFileName,
-                PrivateKeyPassPhrase = this.PrivateKeyPassPhrase,
-                PrivateKeyPromptForPassPhrase = this.PrivateKeyPromptForPassPhrase
-            };
-        }
     }
 }

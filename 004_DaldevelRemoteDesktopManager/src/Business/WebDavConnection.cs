@@ -7,7 +7,7 @@ namespace Daldevel.RemoteDesktopManager.Business
     /// and the private key and SSH credentials used when the server is reached over SSH.
     /// </summary>
     [Serializable]
-    public class WebDavConnection
+    public class WebDavConnection : BasePrivateKeyConnection
     {
         /// <summary>
         /// Signs in anonymously: the entry then reports no user name or password.
@@ -20,16 +20,6 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public int Port { get; set; }
 
-        public string PrivateKeyData { get; set; }
-
-        public string PrivateKeyFileName { get; set; }
-
-        public string PrivateKeyPassPhrase { get; set; }
-
-        public bool PrivateKeyPromptForPassPhrase { get; set; }
-
-        public PrivateKeyType PrivateKeyType { get; set; }
-
         public string SshPassword { get; set; }
 
         public string SshUserName { get; set; }
@@ -41,28 +31,5 @@ namespace Daldevel.RemoteDesktopManager.Business
             return (WebDavConnection)this.MemberwiseClone();
         }
 
-        /// <summary>
-        /// Takes the key settings; null clears them.
-        /// </summary>
-        public void SetPrivateKey(DataPrivateKey privateKey)
-        {
-            this.PrivateKeyType = privateKey?.PrivateKeyType ?? default(PrivateKeyType);
-            this.PrivateKeyData = privateKey?.PrivateKeyData;
-            this.PrivateKeyFileName = privateKey?.PrivateKeyFileName;
-            this.PrivateKeyPassPhrase = privateKey?.PrivateKeyPassPhrase;
-            this.PrivateKeyPromptForPassPhrase = privateKey?.PrivateKeyPromptForPassPhrase ?? false;
-        }
-
-        public DataPrivateKey ToPrivateKey()
-        {
-            return new DataPrivateKey
-            {
-                PrivateKeyType = this.PrivateKeyType,
-                PrivateKeyData = this.PrivateKeyData,
-                PrivateKeyFileName = this.PrivateKeyFileName,
-                PrivateKeyPassPhrase = this.PrivateKeyPassPhrase,
-                PrivateKeyPromptForPassPhrase = this.PrivateKeyPromptForPassPhrase
-            };
-        }
     }
 }
