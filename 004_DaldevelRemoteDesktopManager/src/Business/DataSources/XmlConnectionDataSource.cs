@@ -360,7 +360,8 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 return new List<Connection>();
             }
 
-            if (!IsXml(data))
+            var encrypted = !IsXml(data);
+            if (encrypted)
             {
                 var masterKey = this.MasterKey;
                 if (string.IsNullOrEmpty(masterKey))
@@ -386,7 +387,15 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
             using (var stream = new MemoryStream(data))
             {
-                return ((Connection[])serializer.Deserialize(stream) ?? new Connection[0]).ToList();
+                try
+                {
+                    return ((Connection[])serializer.Deserialize(stream) ?? new Connection[0]).ToList();
+                }
+                catch (InvalidOperationException ex) when (encrypted)
+                {
+                    // A wrong key may also decrypt to bytes that only start like XML.
+                    throw new CryptographicException("The master key does not open the file.", ex);
+                }
             }
         }
 
