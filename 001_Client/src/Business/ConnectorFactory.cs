@@ -8,7 +8,8 @@ namespace Client.Business
 {
     /// <summary>
     /// The connectors of the entry types this client opens itself: RDP in an RDPControl, VNC
-    /// and Apple Remote Desktop in an ARDControl, each in a tab of the main window; a Dropbox
+    /// and Apple Remote Desktop in an ARDControl, the SSH shell (and the PuTTY type's native SSH
+    /// shell, its variant 2) in a terminal, each in a tab of the main window; a Dropbox
     /// entry signs its account in (DropBoxConnector). A type
     /// whose entries can't be opened outside the main window opens embedded; for other types,
     /// or an external opening, there is no connector (null).
@@ -44,6 +45,9 @@ namespace Client.Business
                 case ConnectionType.VNC:
                 case ConnectionType.AppleRemoteDesktop:
                     return new EmbeddedSessionConnector(descriptor, (connection, mode) => new ARDEmbeddedView(connection, mode));
+                case ConnectionType.SSH:
+                case ConnectionType.Putty when variant == PuttyConnectionTypeDescriptor.SubModeSshShellIndex:
+                    return new EmbeddedSessionConnector(descriptor, (connection, mode) => new SshShellEmbeddedView(connection, mode));
                 case ConnectionType.DropBox:
                     return new DropBoxConnector(descriptor);
                 default:

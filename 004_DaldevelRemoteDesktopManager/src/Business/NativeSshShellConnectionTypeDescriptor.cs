@@ -5,7 +5,8 @@ namespace Daldevel.RemoteDesktopManager.Business
 {
     /// <summary>
     /// The built-in SSH shell: a terminal on the host over SSH. Its host, port, credentials and
-    /// private key live in the entry's terminal section (Connection.Terminal).
+    /// private key live in the entry's terminal section (Connection.Terminal). It opens in a tab
+    /// only (the client's terminal).
     /// </summary>
     public class NativeSshShellConnectionTypeDescriptor : ConnectionTypeDescriptor
     {
@@ -15,6 +16,8 @@ namespace Daldevel.RemoteDesktopManager.Business
             : base(BusinessResources.ConnectionType_NativeSshShell, ConnectionType.SSH, SvgNames.SshShell)
         {
             SupportBuiltIn = true;
+            SupportEmbedded = true;
+            SupportExternal = false;
             SupportPrivateKey = true;
             SupportNoCredentialLogon = true;
             ConnectionCategory = ConnectionCategory.Remote;
