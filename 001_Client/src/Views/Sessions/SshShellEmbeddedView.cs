@@ -308,7 +308,7 @@ namespace Client.Views.Sessions
             }
 
             this.answeredLength = text.Length;
-            vte_terminal_feed_child(this.Control.Handle, (isPassphrase ? passphrase : this.passwords.Dequeue()) + "\n", (IntPtr)(-1));
+            vte_terminal_feed_child(this.Control.Handle, (isPassphrase ? passphrase : this.passwords.Count > 1 ? this.passwords.Dequeue() : this.passwords.Peek()) + "\n", (IntPtr)(-1));
         }
 
         private void Spawn()
