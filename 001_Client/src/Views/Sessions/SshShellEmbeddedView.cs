@@ -124,7 +124,6 @@ namespace Client.Views.Sessions
             {
                 kill(this.pid, 1);
             }
-
         }
 
         /// <summary>
@@ -156,6 +155,9 @@ namespace Client.Views.Sessions
                 vte_terminal_feed_child(this.Control.Handle, command + "\n", (IntPtr)(-1));
             }
         }
+
+        [DllImport("libc")]
+        private static extern int chmod(string path, int mode);
 
         [DllImport("libc")]
         private static extern int kill(int pid, int signal);
@@ -198,7 +200,8 @@ namespace Client.Views.Sessions
 
         /// <summary>
         /// The ssh command line of the entry: its port, user, key, gateway (ProxyJump), X11
-        /// forwarding and keep-alive; a single password prompt, so that a wrong password ends ssh.
+        /// forwarding (on the display and authority file named, else the client's) and
+        /// keep-alive; one try per way of signing in, so that a wrong password ends ssh.
         /// </summary>
         private List<string> GetArguments(List<string> environment)
         {
@@ -232,8 +235,7 @@ namespace Client.Views.Sessions
             if (settings.UseX11Forwarding)
             {
                 arguments.Add("-X");
-                environment.Add(string.IsNullOrEmpty(settings.X11DisplayLocation) ? null : "DISPLAY=" + settings.X11DisplayLocation);
-                environment.Add(string.IsNullOrEmpty(settings.X11AuthorityFilePath) ? null : "XAUTHORITY=" + settings.X11AuthorityFilePath);
+                environment.AddRange(new[] { "DISPLAY=" + settings.X11DisplayLocation, "XAUTHORITY=" + settings.X11AuthorityFilePath }.Where(e => !e.EndsWith("=")));
             }
 
             if (settings.KeepAliveInterval > 0)
@@ -250,9 +252,6 @@ namespace Client.Views.Sessions
             arguments.Add(string.IsNullOrEmpty(user) ? this.Connection.Host : user + "@" + this.Connection.Host);
             return arguments;
         }
-
-        [DllImport("libc")]
-        private static extern int chmod(string path, int mode);
 
         /// <summary>
         /// A key kept in the entry is written to a file of the user's alone while ssh signs in.
@@ -278,8 +277,9 @@ namespace Client.Views.Sessions
         }
 
         /// <summary>
-        /// Until ssh has signed in: types the next password (a gateway's first) when the
-        /// expected prompt ends the text, and the key's passphrase when ssh asks for it.
+        /// Until ssh has signed in: types the password when the expected prompt ends the text (the
+        /// gateway's first, then the entry's at each prompt), and the key's passphrase when ssh
+        /// asks for it.
         /// </summary>
         private void OnContentsChanged(object sender, EventArgs args)
         {
@@ -315,7 +315,6 @@ namespace Client.Views.Sessions
         {
             var environment = new List<string>();
             var arguments = this.GetArguments(environment);
-            environment.RemoveAll(e => e == null);
             environment.Add(null);
             arguments.Add(null);
             this.running = vte_terminal_spawn_sync(this.Control.Handle, 0, null, arguments.ToArray(), environment.ToArray(), 4, IntPtr.Zero, IntPtr.Zero, out this.pid, IntPtr.Zero, IntPtr.Zero);
