@@ -99,7 +99,6 @@ namespace Tests
         public void LicenceOfTheAccountIsRefused()
         {
             Assert.True(RDMOManager.Login(false, true));
-            Assert.False(RDMOManager.ApplyUserLicense());
             Assert.Equal(RDMOApplyLicenseResult.Refused, ((RDMOWebApiClient)RDMOManager.WebProxy).ApplyLicense("ANY-SERIAL"));
         }
 

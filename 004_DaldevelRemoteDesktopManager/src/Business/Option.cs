@@ -393,9 +393,10 @@ namespace Daldevel.RemoteDesktopManager.Business
         public bool PromptForCredentialsOnEmptyPrivateVaultSearchResult { get; set; }
 
         /// <summary>
-        /// When the program first started for this user.
+        /// When the program first started for this user; set only when the options file is first
+        /// written, so an options file without it has no free period left.
         /// </summary>
-        public DateTime InstallationDate { get; set; } = DateTime.Now;
+        public DateTime InstallationDate { get; set; }
 
         /// <summary>
         /// How the tree shows that an entry connects through a jump host.

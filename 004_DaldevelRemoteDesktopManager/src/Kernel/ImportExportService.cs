@@ -24,6 +24,14 @@ namespace Daldevel.RemoteDesktopManager.Kernel
             Service.ExportToRDMFile(fileName, connections, true, false, false);
         }
 
+        /// <summary>
+        /// Writes the entries to an HTML page (HtmlExportManager), without their passwords.
+        /// </summary>
+        public static void ExportConnectionToHtmlFile(string fileName, Connection[] connections)
+        {
+            Service.ExportConnectionToHtmlFile(connections, fileName, null);
+        }
+
         public static void ExportDataSource(string fileName, BaseConnectionDataSource dataSource)
         {
             Service.ExportDataSource(fileName, dataSource);

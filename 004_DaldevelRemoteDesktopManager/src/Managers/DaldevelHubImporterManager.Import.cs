@@ -21,7 +21,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// Adds the credential and data entries among the connections to the vault of the hub of
         /// the last Connect: a hub entry for each kind of data of a data entry (the second and
         /// later with a new ID), with the entries' folders as tags when addFolderAsTag. Returns
-        /// the entries that the hub did not take.
+        /// the entries that the hub did not take, and those of other kinds (folders aside), which
+        /// are not sent.
         /// </summary>
         public static List<Connection> ImportConnections(Guid vaultID, Connection[] connections, bool addFolderAsTag)
         {
@@ -43,6 +44,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
                             failed.Add(connection);
                         }
                     }
+                }
+                else if (connection.ConnectionType != ConnectionType.Credential && connection.ConnectionType != ConnectionType.Group)
+                {
+                    failed.Add(connection);
                 }
             }
 

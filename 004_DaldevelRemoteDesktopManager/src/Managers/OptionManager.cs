@@ -24,7 +24,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         /// <summary>
         /// Reads the options file; a missing or unreadable file gives the default options, and a
-        /// missing one is written at once so that the first start is kept.
+        /// missing one is written at once, dated now, so that the first start is kept.
         /// </summary>
         public static void LoadOptions()
         {
@@ -46,6 +46,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
             else
             {
+                Options.InstallationDate = DateTime.Now;
                 SaveOptions();
             }
         }

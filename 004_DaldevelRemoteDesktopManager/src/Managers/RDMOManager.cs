@@ -35,17 +35,18 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static IRDMOClient WebProxy { get; private set; }
 
         /// <summary>
-        /// Asks the online service for the licences of the signed-in account and applies the
-        /// first valid one to this program; false when no account is signed in, when the service
-        /// gives none, or when none is valid here.
+        /// Asks the online service for the licences of the account, signing it in first when none
+        /// is, and applies the first valid one to this program; false when the sign-in fails, or
+        /// when the service gives none valid here, which the user is told.
         /// </summary>
         public static bool ApplyUserLicense()
         {
-            var client = WebProxy;
-            if (client == null)
+            if (WebProxy == null && !Login(false, false))
             {
                 return false;
             }
+
+            var client = WebProxy;
 
             RDMOUserLicense[] licenses;
             try
@@ -62,6 +63,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             if (license == null)
             {
                 LogManager.LogInfo("The online service gave no licence that this program accepts.");
+                UIService.ShowMessage(MsgResources.NoLicenseWasFoundForYourAccount);
                 return false;
             }
 

@@ -10,7 +10,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
     {
         public const int FreeRegistrationDays = 30;
 
-        public static int FreeRegistrationDaysLeft => Math.Max(0, FreeRegistrationDays - (int)(DateTime.Now - OptionManager.Options.InstallationDate).TotalDays);
+        /// <summary>
+        /// None once the period is over, or when the installation date is after today (or not set).
+        /// </summary>
+        public static int FreeRegistrationDaysLeft => OptionManager.Options.InstallationDate > DateTime.Now ? 0 : Math.Max(0, FreeRegistrationDays - (int)(DateTime.Now - OptionManager.Options.InstallationDate).TotalDays);
 
         /// <summary>
         /// Only a registered enterprise licence grants the enterprise edition; a free

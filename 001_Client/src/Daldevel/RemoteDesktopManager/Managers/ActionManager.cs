@@ -520,16 +520,17 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         /// <summary>
         /// Writes the entries to an XML export file the user picks (the form an XML data source
-        /// reads); nothing happens when there are none or the user cancels.
+        /// reads), or with html to an HTML page; nothing happens when there are none or the user
+        /// cancels.
         /// </summary>
-        public static void ExportConnectionsToXml(Connection[] connections)
+        public static void ExportConnections(Connection[] connections, bool html = false)
         {
             if (connections == null || connections.Length == 0)
             {
                 return;
             }
 
-            var fileName = AskXmlFileName(FileChooserAction.Save);
+            var fileName = AskFileName(FileChooserAction.Save, html);
             if (string.IsNullOrEmpty(fileName))
             {
                 return;
@@ -537,7 +538,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             try
             {
-                ImportExportService.ExportToRDMFile(fileName, connections);
+                if (html)
+                {
+                    ImportExportService.ExportConnectionToHtmlFile(fileName, connections);
+                }
+                else
+                {
+                    ImportExportService.ExportToRDMFile(fileName, connections);
+                }
             }
             catch (Exception ex)
             {
@@ -557,7 +565,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return;
             }
 
-            var fileName = AskXmlFileName(FileChooserAction.Open);
+            var fileName = AskFileName(FileChooserAction.Open);
             if (string.IsNullOrEmpty(fileName))
             {
                 return;
@@ -577,9 +585,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         /// <summary>
-        /// The XML file to save to or open, asked with a file chooser; null when cancelled.
+        /// The XML (or HTML) file to save to or open, asked with a file chooser; null when
+        /// cancelled.
         /// </summary>
-        private static string AskXmlFileName(FileChooserAction action)
+        private static string AskFileName(FileChooserAction action, bool html = false)
         {
             var accept = action == FileChooserAction.Save ? UIResources.lblSave : UIResources.lblOpen;
             var dialog = new FileChooserDialog(string.Empty, UIManager.GetCurrentModalWindow(), action, UIResources.lblCancel, ResponseType.Cancel, accept, ResponseType.Accept)
@@ -588,12 +597,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
             };
             try
             {
-                var filter = new FileFilter { Name = "XML" };
-                filter.AddPattern("*.xml");
+                var filter = new FileFilter { Name = html ? "HTML" : "XML" };
+                filter.AddPattern(html ? "*.html" : "*.xml");
                 dialog.AddFilter(filter);
                 if (action == FileChooserAction.Save)
                 {
-                    dialog.CurrentName = "Connections.xml";
+                    dialog.CurrentName = html ? "Connections.html" : "Connections.xml";
                 }
 
                 return (ResponseType)dialog.Run() == ResponseType.Accept ? dialog.Filename : null;

@@ -71,13 +71,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static ActionState ExitState { get; } = new ActionState { Command = source => ActionManager.QuitApplication() };
 
-        public static ActionState ExportAllConnectionsState { get; } = new ActionState { Enabled = (source, states) => states.IsDataSourceReady, Command = source => ActionManager.ExportConnectionsToXml(ConnectionService.Connections) };
+        public static ActionState ExportAllConnectionsState { get; } = new ActionState { Enabled = (source, states) => states.IsDataSourceReady, Command = source => ActionManager.ExportConnections(ConnectionService.Connections, true) };
 
-        public static ActionState ExportAllConnectionsXmlState { get; } = new ActionState { Enabled = (source, states) => states.IsDataSourceReady, Command = source => ActionManager.ExportConnectionsToXml(ConnectionService.Connections) };
+        public static ActionState ExportAllConnectionsXmlState { get; } = new ActionState { Enabled = (source, states) => states.IsDataSourceReady, Command = source => ActionManager.ExportConnections(ConnectionService.Connections) };
 
-        public static ActionState ExportSelectionState { get; } = new ActionState { Enabled = (source, states) => states.HasSelection, Command = source => ActionManager.ExportConnectionsToXml(source?.CurrentConnectionsWithGroups) };
+        public static ActionState ExportSelectionState { get; } = new ActionState { Enabled = (source, states) => states.HasSelection, Command = source => ActionManager.ExportConnections(source?.CurrentConnectionsWithGroups, true) };
 
-        public static ActionState ExportSelectionXmlState { get; } = new ActionState { Enabled = (source, states) => states.HasSelection, Command = source => ActionManager.ExportConnectionsToXml(source?.CurrentConnectionsWithGroups) };
+        public static ActionState ExportSelectionXmlState { get; } = new ActionState { Enabled = (source, states) => states.HasSelection, Command = source => ActionManager.ExportConnections(source?.CurrentConnectionsWithGroups) };
 
         /// <summary>
         /// The ribbon's export button only opens its submenu.

@@ -1,0 +1,164 @@
+using System;
+using System.Collections.Generic;
+using System.Configuration;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Reflection;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
+using Client.Windows;
+using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Kernel;
+using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Services;
+using Gtk;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The ribbon's export to the hub and to HTML, and the registration window's free period and
+    /// online registration, against the stand-in web services.
+    /// </summary>
+    [Collection(nameof(SettingsCollection))]
+    public class ExportAndRegistrationTests : IDisposable
+    {
+        private readonly string previousConfig = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+
+        private readonly AnsweringUI ui = new AnsweringUI();
+
+        public void Dispose()
+        {
+            RDMOManager.Logout(false);
+            Client.UIManager.FrmMain = null;
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", this.previousConfig);
+        }
+
+        [StandInFact]
+        public void HubExportSaysWhichEntriesWereLeftOut()
+        {
+            ServiceLocator.Register<IUIService>((IUIService)this.ui.GetTransparentProxy());
+            OptionManager.Options.DaldevelAccountUsername = ConfigurationManager.AppSettings["OnlineTestAccount"];
+            OptionManager.Options.DaldevelAccountApplicationPassword = ConfigurationManager.AppSettings["OnlineTestPassword"];
+            var session = new Connection { Name = "Web server", ConnectionType = ConnectionType.RDPConfigured };
+            var credential = new Connection { Name = "Web admin", ConnectionType = ConnectionType.Credential };
+
+            ActionManager.ExportConnectionsToHub(new[] { session, credential });
+
+            Assert.Contains("ShowMessage These entries were not added to the hub: Web server", this.ui.Calls);
+        }
+
+        [Fact]
+        public void ExportAllWritesTheEntriesToAnHtmlFile()
+        {
+            var settings = TestSettings.Create("<Connections><Connection><ConnectionType>RDPConfigured</ConnectionType><Name>Build box</Name><Url>build01.example.com</Url></Connection></Connections>");
+            var window = TestSettings.StartBehindRegistration();
+            var fileName = Path.Combine(settings, "Export.html");
+            try
+            {
+                GLib.Timeout.Add(300, () =>
+                {
+                    var dialog = Window.ListToplevels().OfType<FileChooserDialog>().SingleOrDefault(d => d.Visible);
+                    if (dialog != null)
+                    {
+                        dialog.SetCurrentFolder(settings);
+                        dialog.CurrentName = "Export.html";
+                        dialog.Respond(ResponseType.Accept);
+                    }
+
+                    return dialog == null;
+                });
+                ActionStateManager.ExportAllConnectionsState.Command(window);
+
+                var html = File.ReadAllText(fileName);
+                Assert.StartsWith("<!doctype html>", html);
+                Assert.Contains("Build box", html);
+                Assert.Contains("build01.example.com", html);
+            }
+            finally
+            {
+                window.Destroy();
+                Directory.Delete(settings, true);
+            }
+        }
+
+        [StandInFact]
+        public void WithoutFreeDaysTheOnlineRegistrationSaysNoLicenceWasFound()
+        {
+            var settings = TestSettings.Create("<Connections />");
+            try
+            {
+                Application.Init();
+                foreach (var options in new[] { "<Option><InstallationDate>2099-01-01T00:00:00</InstallationDate></Option>", "<Option />" })
+                {
+                    File.WriteAllText(FileService.DefaultConfigurationFileName, options);
+                    OptionManager.LoadOptions();
+                    var expired = new RegistrationFreeOptionWindow();
+                    Assert.False(StartTests.FindAll<RadioButton>(expired).Single(b => b.Label == "Register later").Sensitive);
+                    expired.Destroy();
+                }
+
+                ServiceLocator.Register<IUIService>((IUIService)this.ui.GetTransparentProxy());
+                OptionManager.Options.DaldevelAccountUsername = ConfigurationManager.AppSettings["OnlineTestAccount"];
+                OptionManager.Options.DaldevelAccountApplicationPassword = ConfigurationManager.AppSettings["OnlineTestPassword"];
+                var window = new RegistrationFreeOptionWindow();
+                StartTests.FindAll<RadioButton>(window).Single(b => b.Label == "Register with my online account").Active = true;
+                StartTests.FindAll<Button>(window).Single(b => b.Label == "OK").Click();
+                window.Destroy();
+
+                Assert.True(RDMOManager.IsLogged);
+                Assert.Contains("ShowMessage No licence was found for your account.", this.ui.Calls);
+                Assert.True(string.IsNullOrEmpty(OptionManager.Options.RegistrationSerial));
+            }
+            finally
+            {
+                OptionManager.LoadOptions();
+                Directory.Delete(settings, true);
+            }
+        }
+
+        /// <summary>
+        /// An IUIService that records each call ("Method arg1 ...") and answers with the first
+        /// item of a list, the stand-in hub's master key, or defaults.
+        /// </summary>
+        private class AnsweringUI : RealProxy
+        {
+            public AnsweringUI() : base(typeof(IUIService))
+            {
+            }
+
+            public List<string> Calls { get; } = new List<string>();
+
+            public override IMessage Invoke(IMessage message)
+            {
+                var call = (IMethodCallMessage)message;
+                this.Calls.Add(string.Join(" ", new[] { call.MethodName }.Concat(call.InArgs.Select(a => Convert.ToString(a)))));
+                var returnType = ((MethodInfo)call.MethodBase).ReturnType;
+                var value = call.MethodName == nameof(IUIService.ShowAskMasterKey) ? "hub-master-key" : returnType != typeof(void) && returnType.IsValueType ? Activator.CreateInstance(returnType) : null;
+                return new ReturnMessage(value, null, 0, call.LogicalCallContext, call);
+            }
+        }
+
+        /// <summary>
+        /// A fact skipped, saying why, when the stand-in web services do not answer.
+        /// </summary>
+        private sealed class StandInFactAttribute : FactAttribute
+        {
+            public StandInFactAttribute()
+            {
+                try
+                {
+                    using (WebRequest.Create(ConfigurationManager.AppSettings["LoginUrl"] + "/.well-known/openid-configuration").GetResponse())
+                    {
+                    }
+                }
+                catch (WebException)
+                {
+                    this.Skip = "The stand-in web services do not answer (python3 stubs/webservices/server.py)";
+                }
+            }
+        }
+    }
+}
