@@ -330,7 +330,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             foreach (var connection in connections.Where(c => c.DataSourceID == ConnectionService.DataSource.ID || c.DataSourceID == Guid.Empty))
             {
-                ConnectionService.DataSource.DeleteConnection(connection);
+                // A sub-entry is kept inside its parent: it leaves the parent, which is saved.
+                if (connection.IsChild && connection.Parent.Children.RemoveAll(c => c.ID == connection.ID) > 0)
+                {
+                    ConnectionEditorManager.Save(connection.Parent, null);
+                }
+                else
+                {
+                    ConnectionService.DataSource.DeleteConnection(connection);
+                }
             }
 
             RefreshConnections();
