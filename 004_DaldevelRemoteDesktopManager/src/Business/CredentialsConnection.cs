@@ -132,6 +132,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         public bool LastPassAlwaysPromptForPassword { get; set; }
 
         /// <summary>
+        /// The ID of the chosen site of the LastPass vault.
+        /// </summary>
+        public string LastPassID { get; set; }
+
+        /// <summary>
         /// The name of the chosen LastPass account.
         /// </summary>
         public string LastPassName { get; set; }

@@ -4,12 +4,16 @@ using Daldevel.RemoteDesktopManager.Properties;
 namespace Daldevel.RemoteDesktopManager.Business
 {
     /// <summary>
-    /// An account of a LastPass vault. This program has no resolver for the type: it is listed,
-    /// but SupportService reports it as unsupported.
+    /// A site of a LastPass account's vault.
     /// </summary>
     public class LastPassCredentialResolverConnectionTypeDescriptor : CredentialResolverConnectionTypeDescriptor
     {
         public override CredentialCategory Category => CredentialCategory.PasswordManagers;
+
+        public override CredentialResolver CreateResolver(CredentialsConnection credentialsConnection)
+        {
+            return new CredentialLastPassResolver(credentialsConnection);
+        }
 
         public LastPassCredentialResolverConnectionTypeDescriptor()
             : base(BusinessResources.CredentialResolverConnectionType_LastPass, CredentialResolverConnectionType.LastPass, SvgNames.LastPass)
