@@ -31,7 +31,9 @@ namespace Client
             LocalizationManager.Initialize();
             Gtk.Settings.Default.ApplicationPreferDarkTheme = OptionManager.Options.LinuxTheme == Daldevel.RemoteDesktopManager.LinuxUITheme.Dark;
 
-            ServiceLocator.Register<IUIService>(new GtkUIService());
+            var ui = new GtkUIService();
+            ServiceLocator.Register<IUIService>(ui);
+            ServiceLocator.Register<IUserNotificationService>(ui);
             ServiceLocator.Register<IGroupConnectionService>(new DefaultGroupConnectionService());
             ServiceLocator.Register<IEncryptionService>(new DefaultEncryptionService());
             ServiceLocator.Register<IErrorService>(new DefaultErrorService());
@@ -50,6 +52,7 @@ namespace Client
             ServiceLocator.Register<IImportExportService>(new DefaultImportExportService());
             ServiceLocator.Register<INameIDService>(new DefaultNameIDService());
             ServiceLocator.Register<IPlayListService>(new DefaultPlayListService());
+            ServiceLocator.Register<ILastPassService>(new DefaultLastPassService());
             ConnectionTypeManager.ConnectorFactory = new ConnectorFactory();
 
             DataSourceService.LoadDataSources();

@@ -6,6 +6,7 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
+using Daldevel.RemoteDesktopManager.Services;
 using Gtk;
 
 namespace Client.Business
@@ -14,7 +15,7 @@ namespace Client.Business
     /// The dialogs of the credential resolvers and VPN openers: passwords, item pickers, waits
     /// and short notices.
     /// </summary>
-    public partial class GtkUIService
+    public partial class GtkUIService : IUserNotificationService
     {
         /// <summary>
         /// A password dialog under the title; with an image, that of a vault (VaultLoginView).
@@ -206,6 +207,11 @@ namespace Client.Business
                     return false;
                 });
             }, true, true);
+        }
+
+        void IUserNotificationService.ShowStatusToolTip(string title, string text, Core.Graphics.IImage image)
+        {
+            this.ShowStatusToolTip(title, text, image as Daldevel.Drawing.Image);
         }
 
         /// <summary>
