@@ -63,7 +63,7 @@ namespace Tests
             Assert.Contains(CredentialResolverConnectionType.DaldevelHub, types);
             Assert.IsType<CredentialOTPResolver>(CredentialTypeManager.GetResolver(new CredentialsConnection { CredentialType = CredentialResolverConnectionType.OTPSecretKey }));
             Assert.True(CredentialTypeManager.IsSupported(CredentialResolverConnectionType.PasswordList, null));
-            Assert.False(CredentialTypeManager.IsSupported(CredentialResolverConnectionType.LastPass, null));
+            Assert.False(CredentialTypeManager.IsSupported(CredentialResolverConnectionType.Dashlane, null));
         }
 
         [Fact]
