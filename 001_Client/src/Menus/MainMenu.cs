@@ -198,6 +198,7 @@ namespace Client.Menus
             this.actionButtons.Add(new ActionButton(this.mnuDatabaseSettings) { ActionState = ActionStateManager.DatabaseSettingsState });
             this.actionButtons.Add(new ActionButton(this.mnuAddGroup) { ActionState = ActionStateManager.AddGroupState });
             this.actionButtons.Add(new ActionButton(this.mnuCheckVersion) { ActionState = ActionStateManager.CheckVersionState });
+            this.actionButtons.Add(new ActionButton(this.mnuCloneConnection) { ActionState = ActionStateManager.CloneConnectionState });
             this.actionButtons.Add(new ActionButton(this.mnuOpenConnection) { ActionState = ActionStateManager.OpenSessionState });
             this.actionButtons.Add(new ActionButton(this.mnuOpenConnection2, false) { ActionState = ActionStateManager.OpenSessionState });
             this.actionButtons.Add(new ActionButton(this.mnuOpenedConnection) { ActionState = ActionStateManager.OpenedConnectionState });
@@ -235,6 +236,8 @@ namespace Client.Menus
             this.actionButtons.Add(new ActionButton(this.mnuPMProUserSettingsManager) { ActionState = ActionStateManager.PMProUserSettingsManagerState });
             this.actionButtons.Add(new ActionButton(this.mnuExit) { ActionState = ActionStateManager.ExitState });
             this.actionButtons.Add(new ActionButton(this.mnuViewLog) { ActionState = ActionStateManager.ViewLogState });
+
+            this.FillBatchEditSubmenu();
 
             // Runs last, after translation, because it rewrites the already translated label text.
             // If it ran earlier, Translate would overwrite the trimmed labels and arrows.

@@ -74,14 +74,9 @@ namespace Client.Windows
 
         private void OnOpen(object sender, EventArgs args)
         {
-            System.Diagnostics.Process process = new System.Diagnostics.Process();
-            process.StartInfo.UseShellExecute = false;
-            process.StartInfo.RedirectStandardOutput = true;
-            process.StartInfo.FileName = "xdg-open";
             // The path is wrapped in quotes and its inner quotes are escaped, so spaces in the
             // path keep it a single argument. A null name becomes an empty quoted argument.
-            process.StartInfo.Arguments = "\"" + (fileName ?? string.Empty).Replace("\"", "\\\"") + "\"";
-            process.Start();
+            TrackingManager.OpenUrl("\"" + (fileName ?? string.Empty).Replace("\"", "\\\"") + "\"");
         }
     }
 }

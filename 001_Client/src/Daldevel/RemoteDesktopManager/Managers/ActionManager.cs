@@ -691,6 +691,57 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
         }
 
+        /// <summary>
+        /// Opens the registration window over the program; what it accepts is kept in the options.
+        /// </summary>
+        public static void ShowRegistration()
+        {
+            var window = new Client.Windows.RegistrationFreeOptionWindow();
+            try
+            {
+                window.Run();
+            }
+            finally
+            {
+                window.Destroy();
+            }
+
+            OptionManager.SaveOptions();
+        }
+
+        /// <summary>
+        /// Shows the information of the online account, signing it in first when none is.
+        /// </summary>
+        public static void ShowMyAccountInfo()
+        {
+            var info = RDMOManager.IsLogged || RDMOManager.Login(false, false) ? (RDMOManager.WebProxy as RDMOProxy.RDMOWebApiClient)?.GetAccountInfo() : null;
+            if (info != null)
+            {
+                UIService.ShowMessage(string.Format(MsgResources.OnlineAccountXNameYZEmailUCompanyV, info.UserName, info.FirstName, info.LastName, info.Email, info.CompanyName));
+            }
+        }
+
+        /// <summary>
+        /// Runs the batch action on each of the entries it applies to, as one batch of changes
+        /// of the data source, then lets it tell how it went.
+        /// </summary>
+        public static void RunBatchAction(BaseBatchAction action, Connection[] connections)
+        {
+            var parameter = action.Setup(connections);
+            var results = new BatchActionResults();
+            ConnectionService.DataSource.BeginBatch();
+            try
+            {
+                results.AddRange(connections.Where(c => action.CanExecute(c, parameter)).Select(c => action.Execute(c, parameter)));
+            }
+            finally
+            {
+                ConnectionService.DataSource.EndBatch();
+            }
+
+            action.Commit(results);
+        }
+
         public static void ShowAbout()
         {
             using (var about = new AboutDialog { ProgramName = ApplicationManager.ApplicationName, Version = ApplicationManager.Version.ToString(), TransientFor = UIManager.GetCurrentModalWindow() })

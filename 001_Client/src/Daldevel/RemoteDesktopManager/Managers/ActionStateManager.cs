@@ -1,7 +1,9 @@
 using Client;
 using Client.Views.Controls;
+using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Forms;
 using Daldevel.RemoteDesktopManager.Kernel;
+using RemoteDesktopManager.AddOn;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {
@@ -25,23 +27,23 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static ActionState AdvancedSearchState { get; } = new ActionState { Enabled = (source, states) => states.IsDataSourceReady, Command = source => (source as ConnectionTreeView)?.SelectConnection(ActionManager.AdvancedSearch()) };
 
-        public static ActionState AllConnectionState { get; } = new ActionState { Enabled = (source, states) => states.IsDataSourceReady };
+        public static ActionState AllConnectionState { get; } = new ActionState { Enabled = (source, states) => states.IsDataSourceReady, Command = source => UIManager.ViewMode = ViewMode.Vault };
 
         public static ActionState AttachmentsState { get; } = new ActionState { Enabled = (source, states) => states.HasSingleConnection && AttachmentManager.IsSupported, Command = source => ActionManager.ShowAttachments(source?.CurrentConnection) };
 
         public static ActionState CheckVersionState { get; } = new ActionState { Command = source => UpdateService.CheckForUpdateAsync(false, false) };
 
-        public static ActionState ClipboardDomainState { get; } = new ActionState { Enabled = (source, states) => states.HasSingleConnection };
+        public static ActionState ClipboardDomainState { get; } = new ActionState { Enabled = (source, states) => states.HasSingleConnection, Command = source => ClipboardManager.SetText(Credentials(source).Domain) };
 
-        public static ActionState ClipboardHostState { get; } = new ActionState { Enabled = (source, states) => states.HasSingleConnection };
+        public static ActionState ClipboardHostState { get; } = new ActionState { Enabled = (source, states) => states.HasSingleConnection, Command = source => ClipboardManager.SetText(ConnectionTypeService.GetHost(source?.CurrentConnection)) };
 
-        public static ActionState ClipboardPasswordState { get; } = new ActionState { Enabled = (source, states) => states.HasSingleConnection };
+        public static ActionState ClipboardPasswordState { get; } = new ActionState { Enabled = (source, states) => states.HasSingleConnection, Command = source => ClipboardManager.SetText(Credentials(source).Password) };
 
-        public static ActionState ClipboardUrlState { get; } = new ActionState { Enabled = (source, states) => states.HasSingleConnection };
+        public static ActionState ClipboardUrlState { get; } = new ActionState { Enabled = (source, states) => states.HasSingleConnection, Command = source => ClipboardManager.SetText(ConnectionTypeService.Find(source.CurrentConnection)?.GetHostUrl(source.CurrentConnection)) };
 
-        public static ActionState ClipboardUserNameAndPasswordState { get; } = new ActionState { Enabled = (source, states) => states.HasSingleConnection };
+        public static ActionState ClipboardUserNameAndPasswordState { get; } = new ActionState { Enabled = (source, states) => states.HasSingleConnection, Command = source => ClipboardManager.SetText(Credentials(source).UserName + "\t" + Credentials(source).Password) };
 
-        public static ActionState ClipboardUserNameState { get; } = new ActionState { Enabled = (source, states) => states.HasSingleConnection };
+        public static ActionState ClipboardUserNameState { get; } = new ActionState { Enabled = (source, states) => states.HasSingleConnection, Command = source => ClipboardManager.SetText(Credentials(source).UserName) };
 
         public static ActionState CloneConnectionState { get; } = new ActionState { Enabled = (source, states) => states.IsEditable && states.HasSingleConnection, Command = source => ActionManager.CloneConnection(source) };
 
@@ -51,7 +53,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
             Command = source => ActionManager.CloseConnection(source?.CurrentConnection)
         };
 
-        public static ActionState DashlaneMyAccountSettingsState { get; } = new ActionState();
+        /// <summary>
+        /// Dashlane is a kind that the program lists as unsupported: its button stays insensitive.
+        /// </summary>
+        public static ActionState DashlaneMyAccountSettingsState { get; } = new ActionState { Enabled = (source, states) => false };
 
         public static ActionState DatabaseSettingsState { get; } = new ActionState
         {
@@ -97,7 +102,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// </summary>
         public static ActionState ImportState { get; } = new ActionState { Enabled = (source, states) => states.IsEditable };
 
-        public static ActionState MyAccountInfoState { get; } = new ActionState();
+        public static ActionState MyAccountInfoState { get; } = new ActionState { Command = source => ActionManager.ShowMyAccountInfo() };
 
         public static ActionState OpenEmbeddedState { get; } = new ActionState
         {
@@ -125,7 +130,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
             Command = source => UIManager.ViewMode = ViewMode.PersonalVault
         };
 
-        public static ActionState PMProUserSettingsManagerState { get; } = new ActionState();
+        /// <summary>
+        /// Password Manager Pro is a kind that the program lists as unsupported: its button stays
+        /// insensitive.
+        /// </summary>
+        public static ActionState PMProUserSettingsManagerState { get; } = new ActionState { Enabled = (source, states) => false };
 
         public static ActionState RefreshState { get; } = new ActionState
         {
@@ -133,7 +142,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             Command = source => ActionManager.RefreshConnections()
         };
 
-        public static ActionState RegisterVersionState { get; } = new ActionState();
+        public static ActionState RegisterVersionState { get; } = new ActionState { Command = source => ActionManager.ShowRegistration() };
 
         public static ActionState RenameConnectionState { get; } = new ActionState
         {
@@ -142,5 +151,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
         };
 
         public static ActionState ViewLogState { get; } = new ActionState { Command = source => ActionManager.ViewLog() };
+
+        /// <summary>
+        /// The credentials of the selected entry as it uses them: those of the credential entry it
+        /// links to, of its folders, or its own, each read through its type descriptor.
+        /// </summary>
+        private static CredentialInfo Credentials(IConnectionSource source)
+        {
+            return CredentialTypeManager.GetProcessedCredentials(source?.CurrentConnection) ?? new CredentialInfo();
+        }
     }
 }

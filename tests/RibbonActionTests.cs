@@ -1,0 +1,88 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Client.Menus;
+using Client.Views.Controls;
+using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.DataSources;
+using Daldevel.RemoteDesktopManager.Kernel;
+using Daldevel.RemoteDesktopManager.Managers;
+using Gtk;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The ribbon's copies and its batch edit, from the program's start.
+    /// </summary>
+    [Collection(nameof(SettingsCollection))]
+    public class RibbonActionTests
+    {
+        [Fact]
+        public void TheCopiesPutWhatTheSelectedEntryUsesOnTheClipboard()
+        {
+            var credential = new Connection { ID = Guid.NewGuid(), ConnectionType = ConnectionType.Credential, Name = "Administrator" };
+            credential.HostUserName = "root";
+            credential.HostPassword = "linked-secret";
+            var entry = new Connection { ID = Guid.NewGuid(), ConnectionType = ConnectionType.VNC, Name = "Lab desktop", CredentialConnectionID = credential.ID.ToString() };
+            ConnectionTypeManager.SetHostWithPort(entry, "lab.example.test:5901");
+            WithProgram(new[] { credential, entry }, (main, menu, file) =>
+            {
+                ((ConnectionTreeView)main.TreeSource).SelectConnection(ConnectionService.FindConnection(entry.ID));
+                Field<Button>(menu, "mnuClipboardUserNameAndPassword").Click();
+                TestSettings.RunLoop(TimeSpan.FromSeconds(0.5));
+                Assert.Equal("root\tlinked-secret", ClipboardService.GetText());
+
+                Field<Button>(menu, "mnuClipboardHost").Click();
+                TestSettings.RunLoop(TimeSpan.FromSeconds(0.5));
+                Assert.Equal("lab.example.test", ClipboardService.GetText());
+            });
+        }
+
+        [Fact]
+        public void ABatchActionOfTheBatchEditMenuChangesAndSavesTheSelectedEntries()
+        {
+            var entries = Enumerable.Range(1, 3).Select(i => new Connection { ID = Guid.NewGuid(), ConnectionType = ConnectionType.Web, Name = "Site " + i }).ToArray();
+            WithProgram(entries, (main, menu, file) =>
+            {
+                ((ConnectionTreeView)main.TreeSource).SelectConnections(entries.Select(e => ConnectionService.FindConnection(e.ID)).ToArray());
+                GLib.Timeout.Add(100, () =>
+                {
+                    var dialog = Window.ListToplevels().OfType<MessageDialog>().FirstOrDefault(w => w.Visible);
+                    dialog?.Respond(ResponseType.Ok);
+                    return dialog == null;
+                });
+                StartTests.FindAll<Button>(Field<Popover>(menu, "batchEditSubmenu")).Single(b => b.Label == "Automatic autofill web").Click();
+
+                var saved = new XmlConnectionDataSource { FileName = file }.GetConnections();
+                Assert.All(entries, e => Assert.Equal("[UserName]", saved.Single(c => c.ID == e.ID).Web.UserNameControlId));
+            });
+        }
+
+        private static void WithProgram(Connection[] connections, Action<Client.Windows.MainWindow, MainMenu, string> test)
+        {
+            var settings = TestSettings.Create("<Connections />");
+            var dataSource = new XmlConnectionDataSource { FileName = Path.Combine(settings, "Daldevel", "RemoteDesktopManager", "Connections.xml") };
+            Array.ForEach(connections, c => dataSource.SaveConnection(c));
+            var main = TestSettings.StartBehindRegistration();
+            try
+            {
+                main.Show();
+                test(main, StartTests.FindAll<MainMenu>(main).Single(), dataSource.FileName);
+            }
+            finally
+            {
+                main.Destroy();
+                Client.UIManager.FrmMain = null;
+                Directory.Delete(settings, true);
+            }
+        }
+
+        private static T Field<T>(MainMenu menu, string name)
+        {
+            return (T)typeof(MainMenu).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(menu);
+        }
+    }
+}
