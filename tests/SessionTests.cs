@@ -89,7 +89,7 @@ namespace Tests
             Assert.Null(factory.ConnectorForConnectionTypeDescriptor(ConnectionTypeManager.Find(ConnectionType.RDPConfigured), false));
         }
 
-        private static int FreePort()
+        internal static int FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
@@ -102,7 +102,7 @@ namespace Tests
         /// A fact that is skipped, saying why, when the VNC server or its password tool is not
         /// installed (Debian packages tigervnc-standalone-server and tigervnc-tools).
         /// </summary>
-        private sealed class VncServerFactAttribute : FactAttribute
+        internal sealed class VncServerFactAttribute : FactAttribute
         {
             public VncServerFactAttribute()
             {
@@ -117,7 +117,7 @@ namespace Tests
         /// A TigerVNC server of 320 x 240 on a free display, listening on 127.0.0.1 with a VNC
         /// password.
         /// </summary>
-        private sealed class VncServer : IDisposable
+        internal sealed class VncServer : IDisposable
         {
             public const string PasswordToolPath = "/usr/bin/vncpasswd";
 

@@ -1,7 +1,8 @@
 namespace Daldevel.NativeSessions
 {
     /// <summary>
-    /// What an ARD session asks the Mac for when someone is signed in there; sent as its number.
+    /// What an ARD session asks the Mac for when someone is signed in there; sent as its number,
+    /// the native library's (ARDNativeAPI.SessionSelectRequestType).
     /// </summary>
     public enum SessionSelectRequestType
     {
@@ -10,11 +11,11 @@ namespace Daldevel.NativeSessions
         /// <summary>
         /// A session of its own (virtual display).
         /// </summary>
-        RequestWithoutUser = 1,
+        RequestWithoutUser = (int)ARDNativeAPI.SessionSelectRequestType.Virtual,
 
         /// <summary>
         /// To share the signed-in user's screen.
         /// </summary>
-        RequestWithUser = 2,
+        RequestWithUser = (int)ARDNativeAPI.SessionSelectRequestType.Share,
     }
 }

@@ -13,7 +13,8 @@ namespace Daldevel.RemoteDesktopManager.Kernel
     public static partial class ConnectionService
     {
         /// <summary>
-        /// The steps before an entry's session starts, for whoever starts it: the VPN of the entry
+        /// The steps before an entry's session starts, for whoever starts it: the entry's message
+        /// before connecting is confirmed (with its pass code), then the VPN of the entry
         /// (VPN mode Enabled) is opened, asking whether to go on when it does not come up, then
         /// the working copy to open is prepared (Prepare: credentials resolved, prompts allowed).
         /// Gives the copy with the VPN opened for it (EndOpenConnection takes it back), or null
@@ -26,7 +27,12 @@ namespace Daldevel.RemoteDesktopManager.Kernel
                 return null;
             }
 
-            // A data source that asks for a comment on each opening asks it first; cancelling
+            if (!string.IsNullOrEmpty(connection.Events?.BeforeConnectionPromptMessage) && !UIService.ShowBeforeConnectionPromptMessage(connection.Events))
+            {
+                return null;
+            }
+
+            // A data source that asks for a comment on each opening asks it next; cancelling
             // stops the opening.
             var settings = DataSourceService.DataSourceSettings;
             string comment = null;

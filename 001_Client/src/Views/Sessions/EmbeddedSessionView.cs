@@ -28,6 +28,16 @@ namespace Client.Views.Sessions
 
         private bool connectPending;
 
+        /// <summary>
+        /// Whether the connection being made reconnects a session that ended by itself.
+        /// </summary>
+        private bool reconnecting;
+
+        /// <summary>
+        /// The window that shows the session over the whole screen; null while it is in its tab.
+        /// </summary>
+        private Window fullscreenWindow;
+
         protected EmbeddedSessionView(Connection connection, OpenConnectionMode openConnectionMode, Widget control)
         {
             this.Connection = connection;
@@ -90,6 +100,7 @@ namespace Client.Views.Sessions
             }
 
             this.closed = true;
+            this.LeaveFullscreen();
             OpenedConnectionManager.Remove(this.Connection);
             (this.Parent as Container)?.Remove(this);
             (UIManager.FrmMain as MainWindow)?.UpdateDisconnectedConnection(this.Connection.ID, this.Connection.GroupMain, null);
@@ -109,6 +120,51 @@ namespace Client.Views.Sessions
             }
 
             UIManager.FrmMain?.SetControlStates();
+        }
+
+        /// <summary>
+        /// Shows the session over the whole screen, in a window of its own, as its control's
+        /// display style sizes it; Ctrl+Alt+Enter or closing that window puts it back in its tab.
+        /// </summary>
+        public void ShowFullscreen()
+        {
+            if (this.fullscreenWindow != null)
+            {
+                return;
+            }
+
+            var scrolled = this.Child;
+            this.Remove(scrolled);
+            this.fullscreenWindow = new Window(this.Title) { scrolled };
+            this.fullscreenWindow.KeyPressEvent += this.OnFullscreenKeyPress;
+            this.fullscreenWindow.DeleteEvent += (sender, args) =>
+            {
+                args.RetVal = true;
+                this.LeaveFullscreen();
+            };
+            this.fullscreenWindow.SetDefaultSize(this.Screen.Width, this.Screen.Height);
+            this.fullscreenWindow.ShowAll();
+            this.fullscreenWindow.Fullscreen();
+            this.Control.GrabFocus();
+        }
+
+        /// <summary>
+        /// Puts the session shown over the whole screen back in its tab.
+        /// </summary>
+        public void LeaveFullscreen()
+        {
+            if (this.fullscreenWindow == null)
+            {
+                return;
+            }
+
+            var scrolled = this.fullscreenWindow.Child;
+            this.fullscreenWindow.Remove(scrolled);
+            this.Add(scrolled);
+            this.fullscreenWindow.Destroy();
+            this.fullscreenWindow = null;
+            EmbeddedViewManager.Focus(this);
+            this.Control.GrabFocus();
         }
 
         public virtual void ExecuteSpecialCommand(string name)
@@ -139,6 +195,7 @@ namespace Client.Views.Sessions
             this.Started = false;
             if (this.PrepareReconnect())
             {
+                this.reconnecting = true;
                 this.Connect(UIResources.lblReconnectingToX);
                 return;
             }
@@ -248,6 +305,22 @@ namespace Client.Views.Sessions
 
             if (status != 0)
             {
+                // A failed reconnect tries again a second later, while the session allows it, so
+                // that a server back within seconds is reached.
+                if (this.reconnecting && this.PrepareReconnect())
+                {
+                    GLib.Timeout.Add(1000, () =>
+                    {
+                        if (!this.closed)
+                        {
+                            this.Connect(UIResources.lblReconnectingToX);
+                        }
+
+                        return false;
+                    });
+                    return;
+                }
+
                 var message = this.GetConnectErrorMessage(status);
                 LogManager.LogError(message);
                 this.Close();
@@ -257,11 +330,23 @@ namespace Client.Views.Sessions
 
             this.StartSession();
             this.Started = true;
+            this.reconnecting = false;
             this.lblStatus.Hide();
             this.Control.GrabFocus();
             this.OnStarted();
             (UIManager.FrmMain as MainWindow)?.UpdateConnectedConnection(this.Connection.ID, this.Connection.GroupMain, null);
             UIManager.FrmMain?.SetControlStates();
+        }
+
+        [GLib.ConnectBefore]
+        private void OnFullscreenKeyPress(object sender, KeyPressEventArgs args)
+        {
+            var modifiers = Gdk.ModifierType.ControlMask | Gdk.ModifierType.Mod1Mask;
+            if ((args.Event.State & modifiers) == modifiers && (args.Event.Key == Gdk.Key.Return || args.Event.Key == Gdk.Key.KP_Enter))
+            {
+                args.RetVal = true;
+                this.LeaveFullscreen();
+            }
         }
 
         /// <summary>

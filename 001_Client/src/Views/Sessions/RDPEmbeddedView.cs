@@ -23,7 +23,8 @@ namespace Client.Views.Sessions
         private Gdk.Rectangle connectedAllocation;
 
         /// <summary>
-        /// The error the running session reported (FreeRDP's code); 0 for none.
+        /// The error the running session reported, or its last connect gave (FreeRDP's code); 0
+        /// for none.
         /// </summary>
         private volatile int sessionError;
 
@@ -66,8 +67,8 @@ namespace Client.Views.Sessions
 
         protected override int ConnectSession()
         {
-            this.sessionError = 0;
-            return this.control.Connect();
+            // A failed connect's error decides whether a reconnect tries again (PrepareReconnect).
+            return this.sessionError = this.control.Connect();
         }
 
         protected override void EndSession()

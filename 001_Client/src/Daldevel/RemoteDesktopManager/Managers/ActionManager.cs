@@ -59,7 +59,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
             var connector = connectorDescriptor.CreateConnector(connection, openConnectionMode);
             if (connector == null)
             {
-                UIService.ShowErrorMessage(descriptor.SupportEmbedded
+                // Only where the same entry opened embedded has a connector.
+                UIService.ShowErrorMessage(openConnectionMode != OpenConnectionMode.Embedded && connectorDescriptor.CreateConnector(connection, OpenConnectionMode.Embedded) != null
                     ? string.Format(MsgResources.TheEntryXCanOnlyBeOpenedEmbedded, connection.Name)
                     : string.Format(MsgResources.EntriesOfTypeXCannotBeOpened, typeName));
                 return;
@@ -98,6 +99,16 @@ namespace Daldevel.RemoteDesktopManager.Managers
             ConnectionService.EndOpenConnection(opening, result);
 
             UIManager.FrmMain?.SetControlStates();
+        }
+
+        /// <summary>
+        /// Opens the entry embedded and shows its session over the whole screen; leaving full
+        /// screen puts it back in its tab.
+        /// </summary>
+        public static void OpenConnectionFullscreen(Connection connection)
+        {
+            OpenConnection(connection, OpenConnectionMode.Embedded);
+            EmbeddedViewManager.SessionViews.LastOrDefault(view => view.Connection.ID == connection?.ID)?.ShowFullscreen();
         }
 
         /// <summary>

@@ -107,7 +107,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static ActionState OpenedConnectionState { get; } = new ActionState { Command = source => UIManager.ViewMode = ViewMode.OpenedSession };
 
-        public static ActionState OpenFullscreenState { get; } = new ActionState { Enabled = (source, states) => states.HasSingleConnection };
+        public static ActionState OpenFullscreenState { get; } = new ActionState { Enabled = (source, states) => states.HasSingleConnection, Command = source => ActionManager.OpenConnectionFullscreen(source?.CurrentConnection) };
 
         public static ActionState OpenSessionState { get; } = new ActionState
         {

@@ -29,6 +29,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         private static FlowBox thumbnails;
 
+        /// <summary>
+        /// The tab of the thumbnails: a ScrolledWindow around the FlowBox (and its Viewport).
+        /// </summary>
+        private static ScrolledWindow thumbnailPage;
+
         public static Notebook TabContainer { get; set; }
 
         /// <summary>
@@ -120,7 +125,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             if (thumbnails != null)
             {
-                TabContainer.Remove(thumbnails.Parent);
+                TabContainer.Remove(thumbnailPage);
                 thumbnails = null;
             }
         }
@@ -170,8 +175,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
             if (thumbnails == null)
             {
                 thumbnails = new FlowBox { SelectionMode = Gtk.SelectionMode.None };
-                var scrolled = new ScrolledWindow { thumbnails };
-                TabContainer.AppendPage(scrolled, new Label(UIResources.lblThumbnails));
+                thumbnailPage = new ScrolledWindow { thumbnails };
+                TabContainer.AppendPage(thumbnailPage, new Label(UIResources.lblThumbnails));
             }
 
             foreach (var child in thumbnails.Children)
@@ -189,8 +194,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 thumbnails.Add(box);
             }
 
-            thumbnails.Parent.ShowAll();
-            TabContainer.CurrentPage = TabContainer.PageNum(thumbnails.Parent);
+            thumbnailPage.ShowAll();
+            TabContainer.CurrentPage = TabContainer.PageNum(thumbnailPage);
         }
 
         /// <summary>
