@@ -189,7 +189,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 var widget = (Widget)page;
                 var box = new Box(Orientation.Vertical, 2);
-                box.PackStart(new Image(Snapshot(widget)), false, false, 0);
+                // A session's picture comes from its screen, which a tab behind others does not draw.
+                box.PackStart(new Image((page as EmbeddedSessionView)?.GetThumbnail(240, 180) ?? Snapshot(widget)), false, false, 0);
                 box.PackStart(new Label(page.EmbeddedView.Connection?.Name), false, false, 0);
                 thumbnails.Add(box);
             }
