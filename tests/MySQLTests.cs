@@ -132,7 +132,7 @@ namespace Tests
             Assert.Contains($"ShowErrorMessage Unable to connect to {host}: the user name or the password is incorrect.", this.ui.Calls);
         }
 
-        private static MySQLConnectionDataSource Create(string userName, string password)
+        internal static MySQLConnectionDataSource Create(string userName, string password)
         {
             return new MySQLConnectionDataSource
             {
@@ -160,7 +160,7 @@ namespace Tests
         /// A test that needs the MariaDB server; skipped, saying why, when the environment names
         /// none.
         /// </summary>
-        private sealed class MySQLFactAttribute : FactAttribute
+        internal sealed class MySQLFactAttribute : FactAttribute
         {
             public MySQLFactAttribute()
             {

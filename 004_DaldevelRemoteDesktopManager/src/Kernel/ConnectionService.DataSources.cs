@@ -28,13 +28,14 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         }
 
         /// <summary>
-        /// Reloads the entries from the data source; false when there is none or it could not
+        /// Reloads the entries from the data source; false when there is none, its last opening
+        /// failed or its second factor did not pass (it told the user why once), or it could not
         /// be read (the data source told the user why, and no entry is shown).
         /// </summary>
         public static bool RefreshConnections()
         {
             var dataSource = DataSource;
-            if (dataSource == null)
+            if (dataSource == null || !IsReady || dataSource.IsTwoFactorLocked)
             {
                 connections = new Connection[0];
                 return false;

@@ -65,8 +65,9 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         /// <summary>
         /// Makes the data source the current one: it is opened (Initialize, Login, its second
         /// factor, and its database upgraded when needed), its settings, security provider and
-        /// user security are loaded, and its entries read. False when it could not be opened (the user was told
-        /// why); it is the current one all the same, without entries.
+        /// user security are loaded, and its entries read; its personal vault is joined where it
+        /// offers one. False when it could not be opened (the user was told why); it is the
+        /// current one all the same, not ready and without entries.
         /// </summary>
         public static bool ChangeDataSource(BaseConnectionDataSource dataSource)
         {
@@ -78,6 +79,8 @@ namespace Daldevel.RemoteDesktopManager.Kernel
             RepositoryManager.RepositoryName = string.Empty;
 
             var opened = dataSource != null && Open(dataSource);
+            ConnectionService.IsReady = opened;
+            PrivateDataSource = opened && dataSource.Security.IsPrivateVaultDatabaseSupported ? new PrivateVaultConnectionDataSource(dataSource) : null;
             if (opened)
             {
                 SecurityProviderManager.LoadProvider(DataSourceSettings);

@@ -43,9 +43,9 @@ namespace Daldevel.RemoteDesktopManager.Kernel
                     && (c.DataEntry.HasType(DataEntryConnectionType.Credential) || c.DataEntry.HasType(DataEntryConnectionType.Web) || c.DataEntry.HasType(DataEntryConnectionType.Generic)))).ToArray();
 
         /// <summary>
-        /// Whether the private vault is the data source being shown.
+        /// Whether the private vault is the one being shown.
         /// </summary>
-        public static bool IsCurrent => DataSourceService.PrivateDataSource != null && DataSourceService.DataSource == DataSourceService.PrivateDataSource;
+        public static bool IsCurrent => DataSourceService.PrivateDataSource != null && UIService.ViewMode == ViewMode.Personal;
 
         /// <summary>
         /// Whether the current data source has a private vault.

@@ -1,3 +1,5 @@
+using System;
+using System.Linq;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Kernel;
 
@@ -25,9 +27,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// </summary>
         public static bool IsCurrent => PrivateConnectionService.IsCurrent;
 
+        /// <summary>
+        /// The personal folder entry of that path, as ConnectionManager.FindConnectionGroup finds
+        /// the vault's; unless allowNull, a virtual one where the path has no entry.
+        /// </summary>
         public static Connection FindConnectionGroup(string groupName, bool allowNull = true)
         {
-            return null;
+            var group = Connections.FirstOrDefault(c => c.ConnectionType == ConnectionType.Container && string.Equals(c.GroupMain, groupName, StringComparison.OrdinalIgnoreCase));
+            return group != null || allowNull ? group : ConnectionService.GetVirtualGroupConnection(groupName);
         }
     }
 }

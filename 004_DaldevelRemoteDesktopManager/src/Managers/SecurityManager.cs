@@ -131,7 +131,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// <summary>
         /// The ID of the current user in the data source's security; empty when it has none.
         /// </summary>
-        public static string UserInfoIDValue => string.Empty;
+        public static string UserInfoIDValue => UserInfoID?.ToString() ?? string.Empty;
 
         /// <summary>
         /// Whether the current user may see the entry's password: never when the data source

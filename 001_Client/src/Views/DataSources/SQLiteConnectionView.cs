@@ -12,7 +12,8 @@ namespace Client.Views.DataSources
 {
     /// <summary>
     /// The settings of a SQLite data source: its name, its database file (made when it does not
-    /// exist yet), the extra parameters of its connection and its backup.
+    /// exist yet), its password (asked each time, or kept; changed or removed through the
+    /// password window), the extra parameters of its connection and its backup.
     /// </summary>
     public class SQLiteConnectionView : BaseDataSourceView
     {
@@ -21,6 +22,15 @@ namespace Client.Views.DataSources
 
         [Builder.Object]
         private readonly Entry txtDatabase;
+
+        [Builder.Object]
+        private readonly Entry txtPassword;
+
+        [Builder.Object]
+        private readonly CheckButton chkAlwaysAskForPassword;
+
+        [Builder.Object]
+        private readonly Button butChangePassword;
 
         [Builder.Object]
         private readonly TextView txtAdvancedParameters;
@@ -61,6 +71,8 @@ namespace Client.Views.DataSources
             this.txtName.Text = this.dataSource.Name ?? string.Empty;
             this.txtDatabase.Text = this.dataSource.Database ?? string.Empty;
             this.txtAdvancedParameters.Buffer.Text = this.dataSource.AdvancedParameters;
+            this.butChangePassword.Sensitive = !isReadOnly && File.Exists(this.dataSource.DatabasePathExpanded);
+            this.LoadPassword();
         }
 
         /// <summary>
@@ -72,6 +84,14 @@ namespace Client.Views.DataSources
             this.dataSource.Name = this.txtName.Text.Trim();
             this.dataSource.Database = this.txtDatabase.Text.Trim();
             this.dataSource.AdvancedParameters = this.txtAdvancedParameters.Buffer.Text;
+            this.dataSource.AlwaysAskForPassword = this.chkAlwaysAskForPassword.Active;
+            this.dataSource.Password = this.dataSource.AlwaysAskForPassword ? string.Empty : this.txtPassword.Text;
+
+            // A new file is made with the password (typed, or asked as it is made); an existing
+            // one keeps what the data source found or the password window set, unless one is typed.
+            var typed = !string.IsNullOrEmpty(this.dataSource.Password);
+            this.dataSource.RequiresPassword = File.Exists(this.dataSource.DatabasePathExpanded) ? this.dataSource.RequiresPassword || typed : this.dataSource.AlwaysAskForPassword || typed;
+            this.dataSource.ResetCredentialCache();
 
             if (string.IsNullOrWhiteSpace(this.dataSource.Name))
             {
@@ -92,6 +112,21 @@ namespace Client.Views.DataSources
             }
 
             return true;
+        }
+
+        private void LoadPassword()
+        {
+            this.txtPassword.Text = this.dataSource.Password;
+            this.chkAlwaysAskForPassword.Active = this.dataSource.AlwaysAskForPassword;
+        }
+
+        /// <summary>
+        /// Sets, changes or removes the file's password in the password window.
+        /// </summary>
+        private void OnChangePassword(object sender, EventArgs args)
+        {
+            SQLiteConnectionDataSource.ManagePassword(this.dataSource);
+            this.LoadPassword();
         }
 
         /// <summary>

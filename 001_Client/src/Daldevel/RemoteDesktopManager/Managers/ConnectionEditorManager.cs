@@ -203,13 +203,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         /// <summary>
-        /// Saves the edited entry in the current data source. A sub-entry is kept inside its
-        /// parent: it takes the place of the original among the parent's sub-entries (or joins
-        /// them), and the parent is saved.
+        /// Saves the edited entry in the current data source, or in its personal vault while
+        /// that is shown. A sub-entry is kept inside its parent: it takes the place of the
+        /// original among the parent's sub-entries (or joins them), and the parent is saved.
         /// </summary>
         public static bool Save(Connection connection, Connection original)
         {
-            var dataSource = ConnectionService.DataSource;
+            var dataSource = PrivateConnectionService.IsCurrent ? DataSourceService.PrivateDataSource : ConnectionService.DataSource;
             if (dataSource == null)
             {
                 return false;

@@ -18,12 +18,8 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources.SQLite
         {
             try
             {
-                using (var connection = new SqliteConnection(connectionString))
-                {
-                    connection.Open();
-                    connection.ChangePassword(newPassword.FromSecureString());
-                    return true;
-                }
+                Rewrite(connectionString, newPassword.FromSecureString());
+                return true;
             }
             catch (System.Exception ex)
             {
@@ -78,11 +74,32 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources.SQLite
             var builder = new SqliteConnectionStringBuilder(connectionString);
             var password = builder.Password;
             builder.Password = null;
-            using (var connection = new SqliteConnection(builder.ConnectionString))
+            Rewrite(builder.ConnectionString, password);
+        }
+
+        /// <summary>
+        /// Writes the file anew under the password (none when empty): SQLCipher's rekey can
+        /// neither protect a file that has no password nor remove one, its export can.
+        /// </summary>
+        private static void Rewrite(string connectionString, string password)
+        {
+            var fileName = new SqliteConnectionStringBuilder(connectionString).DataSource;
+            var copy = fileName + ".rekey";
+            File.Delete(copy);
+            using (var connection = new SqliteConnection(connectionString))
             {
                 connection.Open();
-                connection.ChangePassword(password);
+                using (var command = connection.CreateCommand())
+                {
+                    command.CommandText = "ATTACH DATABASE @file AS rekeyed KEY @key; SELECT sqlcipher_export('rekeyed'); DETACH DATABASE rekeyed;";
+                    command.Parameters.AddWithValue("@file", copy);
+                    command.Parameters.AddWithValue("@key", password ?? string.Empty);
+                    command.ExecuteNonQuery();
+                }
             }
+
+            File.Delete(fileName);
+            File.Move(copy, fileName);
         }
     }
 }

@@ -1,0 +1,145 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
+using Client.Business;
+using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.DataSources;
+using Daldevel.RemoteDesktopManager.Forms;
+using Daldevel.RemoteDesktopManager.Kernel;
+using Daldevel.RemoteDesktopManager.Kernel.Services;
+using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Properties;
+using Daldevel.RemoteDesktopManager.Services;
+using OtpNet;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// What the current data source shows as it is opened: nothing behind a failed second
+    /// factor, its personal vault, a SQLite file's password.
+    /// </summary>
+    public class DataSourceStateTests : IDisposable
+    {
+        private readonly IUIService previousUI = ServiceLocator.TryGet<IUIService>();
+        private readonly BaseConnectionDataSource previousDataSource = DataSourceService.DataSource;
+        private readonly string settings = TestSettings.Create("<Connections />");
+        private readonly Answering ui = new Answering(typeof(IUIService));
+
+        public DataSourceStateTests()
+        {
+            ServiceLocator.Register((IUIService)this.ui.GetTransparentProxy());
+            ServiceLocator.Register<ILocalizationService>(new DefaultLocalizationService());
+        }
+
+        public void Dispose()
+        {
+            UIService.ViewMode = ViewMode.Vault;
+            DataSourceService.ChangeDataSource(this.previousDataSource);
+            ServiceLocator.Register(this.previousUI);
+            Directory.Delete(this.settings, true);
+        }
+
+        [Fact]
+        public void AFailedSecondFactorShowsNoEntries()
+        {
+            var fileName = Path.Combine(this.settings, "Locked.xml");
+            new XmlConnectionDataSource { FileName = fileName }.SaveConnection(new Connection { ID = Guid.NewGuid(), Name = "Firewall" });
+            var key = Base32Encoding.ToString(KeyGeneration.GenerateRandomKey(20));
+            var dataSource = new XmlConnectionDataSource { FileName = fileName, GoogleAuthenticator = key, TwoFactorInfo = new TwoFactorInfo { AuthenticationType = TwoFactorAuthenticationType.GoogleAuth } };
+
+            this.ui.Answers.Enqueue("wrong");
+            Assert.False(DataSourceService.ChangeDataSource(dataSource));
+            Assert.True(dataSource.IsTwoFactorLocked);
+            Assert.False(ConnectionManager.RefreshConnections());
+            Assert.Empty(ConnectionService.Connections);
+
+            this.ui.Answers.Enqueue(new Totp(Base32Encoding.ToBytes(key)).ComputeTotp());
+            Assert.True(DataSourceService.ChangeDataSource(dataSource));
+            Assert.True(ConnectionManager.RefreshConnections());
+            Assert.Equal("Firewall", ConnectionService.Connections.Single().Name);
+        }
+
+        [MySQLTests.MySQLFact]
+        public void AnEntrySavedInThePersonalVaultIsReadBackFromIt()
+        {
+            var folder = new Connection { ID = Guid.NewGuid(), Name = "Mine " + Guid.NewGuid().ToString("N"), ConnectionType = ConnectionType.Container };
+            folder.Group = folder.Name;
+            Assert.True(DataSourceService.ChangeDataSource(MySQLTests.Create(Environment.GetEnvironmentVariable("RDM_MYSQL_USER"), Environment.GetEnvironmentVariable("RDM_MYSQL_PASSWORD"))));
+            Assert.True(PrivateConnectionManager.IsSupported);
+            UIService.ViewMode = ViewMode.Personal;
+            Assert.True(ConnectionEditorManager.Save(folder, null));
+
+            Assert.True(DataSourceService.ChangeDataSource(MySQLTests.Create(Environment.GetEnvironmentVariable("RDM_MYSQL_USER"), Environment.GetEnvironmentVariable("RDM_MYSQL_PASSWORD"))));
+            Assert.Equal(folder.ID, PrivateConnectionManager.FindConnectionGroup(folder.Name).ID);
+            Assert.DoesNotContain(ConnectionService.Connections, c => c.ID == folder.ID);
+            Assert.True(DataSourceService.PrivateDataSource.DeleteConnection(folder));
+        }
+
+        [Fact]
+        public void ASQLiteFileIsGivenAPasswordAskedForThenChangedAndRemoved()
+        {
+            var database = Path.Combine(this.settings, "Protected.db");
+            var dataSource = new SQLiteConnectionDataSource { Database = database, RequiresPassword = true, Password = "first-pass" };
+            Assert.True(DataSourceService.ChangeDataSource(dataSource));
+            ConnectionService.SaveConnection(dataSource, new Connection { ID = Guid.NewGuid(), Name = "Router", ConnectionType = ConnectionType.SSH });
+            Assert.DoesNotContain("SQLite format 3", File.ReadAllText(database));
+
+            var reopened = new SQLiteConnectionDataSource { Database = database };
+            new[] { "wrong", "first-pass", "second-pass", string.Empty }.ToList().ForEach(this.ui.Answers.Enqueue);
+            Assert.True(DataSourceService.ChangeDataSource(reopened));
+            Assert.Equal("Router", ConnectionService.Connections.Single().Name);
+            Assert.Single(this.ui.Calls, c => c.StartsWith("ShowErrorMessage " + MsgResources.TheDatabasePasswordIsInvalid));
+
+            UIService.FrmMain = (IMainForm)new Answering(typeof(IMainForm)).GetTransparentProxy();
+            SQLiteConnectionDataSource.ManagePassword(reopened);
+            Assert.True(DataSourceService.ChangeDataSource(new SQLiteConnectionDataSource { Database = database, RequiresPassword = true, Password = "second-pass" }));
+            Assert.Equal("Router", ConnectionService.Connections.Single().Name);
+
+            SQLiteConnectionDataSource.ManagePassword(reopened);
+            UIService.FrmMain = null;
+            DataSourceService.RemoveDataSource(reopened);
+            Assert.StartsWith("SQLite format 3", File.ReadAllText(database));
+            Assert.True(DataSourceService.ChangeDataSource(new SQLiteConnectionDataSource { Database = database }));
+            Assert.Equal("Router", ConnectionService.Connections.Single().Name);
+        }
+
+        /// <summary>
+        /// Records each call ("Method arg1 arg2") and gives the typed answers from its queue to
+        /// the code and password questions; defaults elsewhere.
+        /// </summary>
+        private class Answering : RealProxy
+        {
+            public Answering(Type type) : base(type)
+            {
+            }
+
+            public Queue<string> Answers { get; } = new Queue<string>();
+
+            public List<string> Calls { get; } = new List<string>();
+
+            public override IMessage Invoke(IMessage message)
+            {
+                var call = (IMethodCallMessage)message;
+                this.Calls.Add(string.Join(" ", new[] { call.MethodName }.Concat(call.InArgs.Select(a => Convert.ToString(a)))));
+                var returnType = ((MethodInfo)call.MethodBase).ReturnType;
+                object value = returnType != typeof(void) && returnType.IsValueType ? Activator.CreateInstance(returnType) : null;
+                if (call.MethodName == nameof(IUIService.ShowPassPortalTwoFactorLogin))
+                {
+                    value = this.Answers.Dequeue();
+                }
+                else if (call.MethodName == nameof(IUIService.ShowSQLiteLogin) || call.MethodName == nameof(IUIService.ShowSQLiteChangePassword))
+                {
+                    value = new SQLiteLoginResult(false, this.Answers.Dequeue());
+                }
+
+                return new ReturnMessage(value, null, 0, call.LogicalCallContext, call);
+            }
+        }
+    }
+}
