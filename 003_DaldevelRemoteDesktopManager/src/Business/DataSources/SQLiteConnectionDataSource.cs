@@ -136,6 +136,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
 		public SQLiteConnectionDataSource()
         {
+            SQLiteHelper.LoadCodec();
             SilentUpdate = true;
 			CommandTimeout = 60;
 			OfflineMode = RemoteDesktopManager.OfflineMode.None;

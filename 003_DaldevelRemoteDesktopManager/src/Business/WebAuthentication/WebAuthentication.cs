@@ -298,6 +298,7 @@ namespace Daldevel.RemoteDesktopManager.Business.WebAuthentication
                 string connectionString = this.BuildConnectionString();
                 if (string.IsNullOrEmpty(connectionString))
                     return cookieContainer;
+                Daldevel.RemoteDesktopManager.Business.DataSources.SQLite.SQLiteHelper.LoadCodec();
                 using (SqliteConnection connection = new SqliteConnection(connectionString))
                 {
                     connection.Open();

@@ -1,4 +1,6 @@
+using System;
 using System.IO;
+using System.Runtime.InteropServices;
 using System.Security;
 using Daldevel.Utils;
 using Mono.Data.Sqlite;
@@ -10,6 +12,21 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources.SQLite
     /// </summary>
     public static class SQLiteHelper
     {
+        private static IntPtr codec;
+
+        /// <summary>
+        /// Opens SQLCipher, Mono.Data.Sqlite's "sqlite3" (Mono.Data.Sqlite.dll.config), bound to
+        /// its own functions (RTLD_NOW | RTLD_DEEPBIND): where the system's SQLite is already
+        /// loaded (WebKitGTK brings it), its functions would stand in for SQLCipher's and crash it.
+        /// </summary>
+        public static void LoadCodec()
+        {
+            if (codec == IntPtr.Zero && Environment.OSVersion.Platform == PlatformID.Unix)
+            {
+                codec = dlopen("libsqlcipher.so.0", 2 | 8);
+            }
+        }
+
         /// <summary>
         /// Sets the file's new password (empty removes it); false when the change failed, which
         /// is logged.
@@ -101,5 +118,8 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources.SQLite
             File.Delete(fileName);
             File.Move(copy, fileName);
         }
+
+        [DllImport("libdl.so.2")]
+        private static extern IntPtr dlopen(string fileName, int mode);
     }
 }
