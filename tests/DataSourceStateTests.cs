@@ -63,6 +63,10 @@ namespace Tests
             Assert.True(DataSourceService.ChangeDataSource(dataSource));
             Assert.True(ConnectionManager.RefreshConnections());
             Assert.Equal("Firewall", ConnectionService.Connections.Single().Name);
+
+            this.ui.Answers.Enqueue("wrong");
+            Assert.False(DataSourceService.ChangeDataSource(dataSource));
+            Assert.False(ConnectionManager.RefreshConnections());
         }
 
         [MySQLTests.MySQLFact]

@@ -220,7 +220,7 @@ namespace Daldevel.RemoteDesktopManager.Kernel
                 }
 
                 dataSource.Login();
-                if (!dataSource.UnlockTwoFactor())
+                if (!dataSource.UnlockTwoFactor(true))
                 {
                     return false;
                 }
