@@ -1,4 +1,6 @@
+using System;
 using System.IO;
+using System.Runtime.InteropServices;
 using System.Security;
 using Daldevel.Utils;
 using Mono.Data.Sqlite;
@@ -10,6 +12,21 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources.SQLite
     /// </summary>
     public static class SQLiteHelper
     {
+        private static IntPtr codec;
+
+        /// <summary>
+        /// Opens SQLCipher, Mono.Data.Sqlite's "sqlite3" (Mono.Data.Sqlite.dll.config), bound to
+        /// its own functions (RTLD_NOW | RTLD_DEEPBIND): where the system's SQLite is already
+        /// loaded (WebKitGTK brings it), its functions would stand in for SQLCipher's and crash it.
+        /// </summary>
+        public static void LoadCodec()
+        {
+            if (codec == IntPtr.Zero && Environment.OSVersion.Platform == PlatformID.Unix)
+            {
+                codec = dlopen("libsqlcipher.so.0", 2 | 8);
+            }
+        }
+
         /// <summary>
         /// Sets the file's new password (empty removes it); false when the change failed, which
         /// is logged.
@@ -18,12 +35,8 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources.SQLite
         {
             try
             {
-                using (var connection = new SqliteConnection(connectionString))
-                {
-                    connection.Open();
-                    connection.ChangePassword(newPassword.FromSecureString());
-                    return true;
-                }
+                Rewrite(connectionString, newPassword.FromSecureString());
+                return true;
             }
             catch (System.Exception ex)
             {
@@ -78,11 +91,35 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources.SQLite
             var builder = new SqliteConnectionStringBuilder(connectionString);
             var password = builder.Password;
             builder.Password = null;
-            using (var connection = new SqliteConnection(builder.ConnectionString))
+            Rewrite(builder.ConnectionString, password);
+        }
+
+        /// <summary>
+        /// Writes the file anew under the password (none when empty): SQLCipher's rekey can
+        /// neither protect a file that has no password nor remove one, its export can.
+        /// </summary>
+        private static void Rewrite(string connectionString, string password)
+        {
+            var fileName = new SqliteConnectionStringBuilder(connectionString).DataSource;
+            var copy = fileName + ".rekey";
+            File.Delete(copy);
+            using (var connection = new SqliteConnection(connectionString))
             {
                 connection.Open();
-                connection.ChangePassword(password);
+                using (var command = connection.CreateCommand())
+                {
+                    command.CommandText = "ATTACH DATABASE @file AS rekeyed KEY @key; SELECT sqlcipher_export('rekeyed'); DETACH DATABASE rekeyed;";
+                    command.Parameters.AddWithValue("@file", copy);
+                    command.Parameters.AddWithValue("@key", password ?? string.Empty);
+                    command.ExecuteNonQuery();
+                }
             }
+
+            File.Delete(fileName);
+            File.Move(copy, fileName);
         }
+
+        [DllImport("libdl.so.2")]
+        private static extern IntPtr dlopen(string fileName, int mode);
     }
 }
