@@ -146,12 +146,15 @@ namespace Client.Views.Connections.ConnectionSettings
 
             CredentialSourceMode mode = this.GetCurrentCredentialSourceMode();
             Connection.CredentialConnectionID = this.GetCredentialID(mode);
+            // The prompt choice reaches the session (RDPControl asks for the credentials).
+            Connection.PromptCredentials = mode == CredentialSourceMode.PasswordManagement;
             if (mode == CredentialSourceMode.SessionEntry)
             {
                 if (this.cbCredentials.GetActiveIter(out TreeIter data))
                 {
                     var credential = this.cbCredentials.Model.GetValue(data, 1) as Connection;
                     Connection.CredentialConnectionSavedPath = credential?.NameFull ?? string.Empty;
+                    Connection.CredentialConnectionID = credential?.ID.ToString() ?? Connection.CredentialConnectionID;
                 }
             }
 
@@ -317,8 +320,9 @@ namespace Client.Views.Connections.ConnectionSettings
                 case CredentialSourceMode.Windows:
                     return "88E4BE76-4C5B-4694-AA9C-D53B7E0FE0DC";
                     
-                // SessionEntry stores Guid.Empty rather than the linked entry's id; the link is
-                // kept by name in CredentialConnectionSavedPath instead.
+                // Guid.Empty asks for an entry at opening; Save replaces it with the ID of the
+                // entry chosen in the list, whose full name is also kept in
+                // CredentialConnectionSavedPath to reselect it.
                 case CredentialSourceMode.SessionEntry:
                     return Guid.Empty.ToString();
 

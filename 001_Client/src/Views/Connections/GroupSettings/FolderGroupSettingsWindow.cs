@@ -26,6 +26,7 @@ namespace Client.Views.Connections.GroupSettings
         [Builder.Object] private readonly Gtk.Image imgBtnPasswordGen;
 
         private Connection conn;
+        private string[] loaded;
 
         public FolderGroupSettingsWindow(Connection connection) : this(connection, BuilderHelper.CreateBuilder("Views.Connections.GroupSettings.FolderGroupSettingsWindow"))
         {
@@ -45,10 +46,12 @@ namespace Client.Views.Connections.GroupSettings
 
         public bool Save()
         {
-            conn.HostDomain = txtDomain.Text;
-            conn.HostUserName = txtUsername.Text;
-            // The password is saved exactly as typed, and an empty entry clears the stored value.
-            conn.HostPassword = txtPassword.Text;
+            // Only the fields changed on this page are written, so what the General page's embedded
+            // credentials editor wrote meanwhile is kept. A changed password is saved exactly as
+            // typed, and an emptied entry clears the stored value.
+            if (txtDomain.Text != loaded[0]) conn.HostDomain = txtDomain.Text;
+            if (txtUsername.Text != loaded[1]) conn.HostUserName = txtUsername.Text;
+            if (txtPassword.Text != loaded[2]) conn.HostPassword = txtPassword.Text;
             return true;
         }
 
@@ -57,6 +60,7 @@ namespace Client.Views.Connections.GroupSettings
             txtUsername.Text = connection.HostUserName;
             txtPassword.Text = connection.HostPassword;
             txtDomain.Text = connection.HostDomain;
+            loaded = new[] { txtDomain.Text, txtUsername.Text, txtPassword.Text };
         }
 
         private void ShowPasswordGenerator(object sender, EventArgs args)
