@@ -1,0 +1,227 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Client.Views.Connections.ConnectionSettings;
+using Client.Views.Connections.CredentialSettings;
+using Client.Views.Connections.GroupSettings;
+using Client.Views.Controls.Sessions;
+using Client.Windows;
+using Client.Windows.Select;
+using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Kernel;
+using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Properties;
+using Gtk;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The RDP and VNC pages and the credentials of the General pages, from the program's start:
+    /// what the windows save is what the entry is opened with.
+    /// </summary>
+    [Collection(nameof(SettingsCollection))]
+    public class EntryCredentialPageTests
+    {
+        private const string LinkedCredentialXml = "<Connection><ID>66666666-6666-6666-6666-666666666666</ID><ConnectionType>Credential</ConnectionType><Name>Cred-Admin</Name>"
+            + "<Credentials><UserName>admin</UserName><Password>linked-secret</Password></Credentials></Connection>";
+
+        [Fact]
+        public void RdpAndVncEntriesKeepTheHostAndUserOfTheirPageAndAnEmptyHostIsRefused()
+        {
+            WithProgram("<Connections />", () =>
+            {
+                string message = null;
+                var vnc = Edit<VNCConnectionTypeDescriptor>("Lab VNC", window =>
+                {
+                    Answer<MessageDialog>(dialog => { message = dialog.Text; dialog.Respond(ResponseType.Ok); });
+                    Assert.Equal(ResponseType.None, ClickOk(window));
+                    SetFields(Find<VNCConnectionSettingsView>(window), "txtHost", "127.0.0.1", "txtVncPassword", "vnc-secret", "txtUsername", "vncuser");
+                    Field<SpinButton>(Find<VNCConnectionSettingsView>(window), "spinPort").Value = 5901;
+                });
+                var rdp = Edit<RDPConnectionTypeDescriptor>("Lab RDP", window =>
+                    SetFields(Find<RDPConnectionSettingsView>(window), "txtHost", "127.0.0.1", "txtUsername", "rdpuser", "txtDomain", "LAB", "txtPassword", "rdp-secret"));
+
+                Assert.Equal(MsgResources.TheHostIsRequired, message);
+                ConnectionService.RefreshConnections();
+                var savedVnc = ConnectionService.FindConnection(vnc.ID);
+                var savedRdp = ConnectionService.FindConnection(rdp.ID);
+                Assert.Equal(new object[] { "127.0.0.1", 5901, "vnc-secret", "vncuser" }, new object[] { savedVnc.VNC.Host, savedVnc.VNC.Port, savedVnc.VNC.Password, savedVnc.VNC.MsUser });
+                Assert.Equal(new object[] { "127.0.0.1", "rdpuser", "LAB", "rdp-secret" }, new object[] { savedRdp.Host, savedRdp.RDP.UserName, savedRdp.RDP.Domain, savedRdp.RDP.Password });
+            });
+        }
+
+        [Fact]
+        public void AFolderKeepsTheCredentialsWrittenByItsEmbeddedEditor()
+        {
+            WithProgram("<Connections />", () =>
+            {
+                var descriptor = GroupConnectionTypeManager.Descriptors.OfType<GroupFolderConnectionTypeDescriptor>().Single();
+                var folder = ConnectionEditorManager.CreateConnection(descriptor, string.Empty);
+                var window = ConnectionEditorManager.GetEditor(folder, descriptor, true);
+                var general = Find<GroupGeneralSettingsView>(window);
+                SetFields(general, "txtName", "Servers");
+                Choose(general, CredentialSourceMode.SessionCredentials);
+                Answer<TypeDescriptorSelectionWindow>(picker => ClickOk(picker));
+                Answer<BaseConnectionSettingsWindow>(editor =>
+                {
+                    SetFields(Find<UsernamePasswordCredentialSettingsView>(editor), "txtUserName", "folder-admin", "txtDomain", "LAB", "txtPassword", "folder-secret");
+                    ClickOk(editor);
+                });
+                Field<Button>(general, "butCredentialSettings").Click();
+
+                Assert.Equal(ResponseType.Accept, ClickOk(window));
+                Assert.True(ConnectionEditorManager.Save(folder, null));
+
+                var saved = ConnectionService.DataSource.GetConnections().Single();
+                Assert.Equal(new[] { "folder-admin", "LAB", "folder-secret" }, new[] { saved.HostUserName, saved.HostDomain, saved.HostPassword });
+            });
+        }
+
+        [Fact]
+        public void AnRdpEntryToldToPromptOnConnectionShowsTheRdpCredentialsPrompt()
+        {
+            WithProgram("<Connections><Connection><ID>77777777-7777-7777-7777-777777777777</ID><ConnectionType>RDPConfigured</ConnectionType><Name>Lab RDP</Name><Url>127.0.0.1</Url></Connection></Connections>", () =>
+            {
+                var entry = EditGeneral("Lab RDP", CredentialSourceMode.PasswordManagement);
+                var prompted = false;
+                Answer<RDPCredentialsPromptWindow>(prompt => { prompted = true; prompt.OnCancel(null, EventArgs.Empty); });
+
+                var control = new RDPControl();
+                control.Setup(ConnectionService.Prepare(entry, credentialResolveMode: CredentialResolveMode.External), OpenConnectionMode.Embedded);
+
+                Assert.Equal(-1, control.Connect());
+                Assert.True(prompted);
+            });
+        }
+
+        [Fact]
+        public void ALinkedCredentialChosenOnTheGeneralPageOpensWithNoPicker()
+        {
+            WithProgram("<Connections>" + LinkedCredentialXml + "<Connection><ID>88888888-8888-8888-8888-888888888888</ID><ConnectionType>VNC</ConnectionType><Name>Lab VNC</Name><VNC><Host>127.0.0.1</Host></VNC></Connection></Connections>", () =>
+            {
+                var entry = EditGeneral("Lab VNC", CredentialSourceMode.SessionEntry);
+                var picked = false;
+                Answer<SelectEntryWindow>(picker => { picked = true; picker.Respond(ResponseType.Cancel); });
+
+                var prepared = ConnectionService.Prepare(entry, credentialResolveMode: CredentialResolveMode.External);
+
+                Assert.False(picked);
+                Assert.Equal(new[] { "admin", "linked-secret" }, new[] { prepared.HostUserName, prepared.HostPassword });
+            });
+        }
+
+        /// <summary>
+        /// A new entry of the type, named and then set up in its settings window, saved.
+        /// </summary>
+        private static Connection Edit<T>(string name, Action<ConnectionSettingsWindow> fill) where T : IConnectionTypeDescriptor
+        {
+            var descriptor = ConnectionTypeManager.Descriptors.OfType<T>().Single();
+            var connection = ConnectionEditorManager.CreateConnection(descriptor, string.Empty);
+            var window = (ConnectionSettingsWindow)ConnectionEditorManager.GetEditor(connection, descriptor, true);
+            SetFields(Find<ConnectionGeneralSettingsView>(window), "txtName", name);
+            fill(window);
+            Assert.Equal(ResponseType.Accept, ClickOk(window));
+            Assert.True(ConnectionEditorManager.Save(connection, null));
+            return connection;
+        }
+
+        /// <summary>
+        /// The stored entry, its General page's credentials set to the mode and saved.
+        /// </summary>
+        private static Connection EditGeneral(string name, CredentialSourceMode mode)
+        {
+            ConnectionService.RefreshConnections();
+            var entry = ConnectionService.Connections.Single(c => c.Name == name);
+            var window = ConnectionEditorManager.GetEditor(entry, ConnectionTypeManager.Find(entry), false);
+            Choose(Find<ConnectionGeneralSettingsView>(window), mode);
+            Assert.Equal(ResponseType.Accept, ClickOk(window));
+            Assert.True(ConnectionEditorManager.Save(entry, null));
+            ConnectionService.RefreshConnections();
+            return ConnectionService.Connections.Single(c => c.Name == name);
+        }
+
+        private static void Choose(Widget general, CredentialSourceMode mode)
+        {
+            var combo = Field<ComboBox>(general, "cbCredentialSource");
+            combo.Model.Foreach((model, path, iter) =>
+            {
+                var found = Convert.ToInt32(model.GetValue(iter, 1)) == (int)mode;
+                if (found)
+                {
+                    combo.SetActiveIter(iter);
+                }
+
+                return found;
+            });
+        }
+
+        /// <summary>
+        /// Runs the answer once on the first visible window of the kind, from the main loop.
+        /// </summary>
+        private static void Answer<T>(Action<T> answer) where T : Window
+        {
+            GLib.Timeout.Add(100, () =>
+            {
+                var window = Window.ListToplevels().OfType<T>().FirstOrDefault(w => w.Visible);
+                if (window == null)
+                {
+                    return true;
+                }
+
+                answer(window);
+                return false;
+            });
+        }
+
+        private static void WithProgram(string connectionsXml, System.Action test)
+        {
+            var settings = TestSettings.Create(connectionsXml);
+            var main = TestSettings.StartBehindRegistration();
+            try
+            {
+                main.Show();
+                test();
+            }
+            finally
+            {
+                foreach (var window in Window.ListToplevels().OfType<BaseConnectionSettingsWindow>())
+                {
+                    window.Destroy();
+                }
+
+                EmbeddedViewManager.CloseDashboard();
+                main.Destroy();
+                Directory.Delete(settings, true);
+            }
+        }
+
+        private static T Find<T>(Widget widget) where T : Widget
+        {
+            return StartTests.FindAll<T>(widget).Single();
+        }
+
+        private static T Field<T>(object view, string field)
+        {
+            return (T)view.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view);
+        }
+
+        private static void SetFields(Widget view, params string[] fieldsAndTexts)
+        {
+            for (var i = 0; i < fieldsAndTexts.Length; i += 2)
+            {
+                Field<Entry>(view, fieldsAndTexts[i]).Text = fieldsAndTexts[i + 1];
+            }
+        }
+
+        private static ResponseType ClickOk(Dialog window)
+        {
+            var response = ResponseType.None;
+            window.Response += (sender, args) => response = args.ResponseId;
+            StartTests.FindAll<Button>(window).Single(b => b.Label == "OK").Click();
+            return response;
+        }
+    }
+}
