@@ -130,6 +130,7 @@ namespace Client.Views.Connections.GroupSettings
                 // The path is stored by full name so LoadCredentials can reselect the same entry
                 // later.
                 Connection.CredentialConnectionSavedPath = conn?.NameFull ?? string.Empty;
+                Connection.CredentialConnectionID = conn?.ID.ToString() ?? Connection.CredentialConnectionID;
             }
             return true;
         }
@@ -259,8 +260,9 @@ namespace Client.Views.Connections.GroupSettings
                 case CredentialSourceMode.PrivateEntrySelection:
                     return "245A4245-48E7-4DF5-9C4C-11861D8E1F81";
                 case CredentialSourceMode.EntrySelection:
-                    // Entry selection has no fixed ID and is stored as the all-zero GUID string;
-                    // the chosen entry is kept through CredentialConnectionSavedPath.
+                    // The all-zero GUID asks for an entry at opening; Save replaces it with the ID
+                    // of the entry chosen in the list (its full name also kept in
+                    // CredentialConnectionSavedPath to reselect it).
                     return new Guid().ToString();
                 case CredentialSourceMode.Prompt:
                     return "B87B29D9-9239-4D7B-86D8-9B53DCD3BA9F";
