@@ -33,7 +33,7 @@ namespace Daldevel.Protocols
         protected override void Open()
         {
             this.ftp = new Ftp();
-            if (this.ProxyType != ProxyType.None && !string.IsNullOrEmpty(this.ProxyHost))
+            if (this.ProxyType != ProxyType.None && this.ProxyType != ProxyType.Ssh && !string.IsNullOrEmpty(this.ProxyHost))
             {
                 this.ftp.Proxy = new Proxy
                 {
@@ -45,7 +45,7 @@ namespace Daldevel.Protocols
                 };
             }
 
-            this.ftp.Connect(this.Host, this.Port);
+            this.ftp.Connect(this.ServerHost, this.ServerPort);
             this.ftp.Login(this.User, this.Password?.Reveal());
         }
 

@@ -10,15 +10,16 @@ namespace Daldevel.Protocols
         /// </summary>
         Get,
 
-        /// <summary>
-        /// A file read into the caller's buffer.
-        /// </summary>
-        Download,
-
         Put,
 
         CreateDirectory,
 
         DeleteFile,
+
+        /// <summary>
+        /// A file read into the caller's buffer: reported as DeleteFile, which the FTP and SFTP
+        /// data sources read as the end of a read.
+        /// </summary>
+        Download = DeleteFile,
     }
 }

@@ -1,15 +1,16 @@
-using System;
-using Rebex.Net;
+using System.IO;
+using System.Linq;
+using Ssh = Renci.SshNet;
 
 namespace Daldevel.Protocols
 {
     /// <summary>
-    /// An SFTP client (over Rebex.Net's Sftp). With the stand-in of Rebex.Net no SFTP session can
-    /// be opened: Connect throws, saying so.
+    /// An SFTP client (over SSH.NET): signs in with the private key, the password or the server's
+    /// keyboard-interactive questions, the server's key going to AskServerKey.
     /// </summary>
     public class SftpClient : TransferClient
     {
-        private Sftp sftp;
+        private Ssh.SftpClient sftp;
 
         public SftpClient()
         {
@@ -25,32 +26,47 @@ namespace Daldevel.Protocols
 
         protected override ProtocolItemInfo[] ListItems(string remotePath)
         {
-            throw new InvalidOperationException("No SFTP session is open.");
+            if (!this.sftp.Exists(remotePath))
+            {
+                return new ProtocolItemInfo[0];
+            }
+
+            var item = this.sftp.Get(remotePath);
+            var items = item.IsDirectory ? this.sftp.ListDirectory(remotePath).Where(i => i.Name != "." && i.Name != "..") : new[] { item };
+            return items.Select(i => new ProtocolItemInfo { Name = i.Name, Size = i.Length, IsFile = i.IsRegularFile, Modified = i.LastWriteTime }).ToArray();
         }
 
         protected override void Open()
         {
-            this.sftp = new Sftp();
-            this.sftp.AuthenticationRequest += OnAuthenticationRequest;
-            this.sftp.Connect(this.Host, this.Port);
-        }
-
-        /// <summary>
-        /// The server's keyboard-interactive questions, asked of the user.
-        /// </summary>
-        private static void OnAuthenticationRequest(object sender, SshAuthenticationRequestEventArgs e)
-        {
-            Daldevel.RemoteDesktopManager.Kernel.UIService.Invoke(() => e.Cancel = Daldevel.RemoteDesktopManager.Kernel.UIService.ShowPromptAuthenticationRequest(e.Name, e.Instructions, e.Items).Cancel);
+            this.sftp = new Ssh.SftpClient(this.CreateSshConnectionInfo(this.ServerHost, this.ServerPort, this.User, this.Password));
+            this.CheckServerKey(this.sftp);
+            this.sftp.Connect();
         }
 
         protected override byte[] ReadFile(string remotePath)
         {
-            throw new InvalidOperationException("No SFTP session is open.");
+            return this.sftp.ReadAllBytes(remotePath);
         }
 
+        /// <summary>
+        /// Writes the file, replacing it; its missing folders are made.
+        /// </summary>
         protected override void WriteFile(string remotePath, byte[] data)
         {
-            throw new InvalidOperationException("No SFTP session is open.");
+            var parts = remotePath.Split('/');
+            for (var i = 1; i < parts.Length; i++)
+            {
+                var folder = string.Join("/", parts, 0, i);
+                if (folder.Length > 0 && !this.sftp.Exists(folder))
+                {
+                    this.sftp.CreateDirectory(folder);
+                }
+            }
+
+            using (var stream = new MemoryStream(data))
+            {
+                this.sftp.UploadFile(stream, remotePath, true);
+            }
         }
     }
 }

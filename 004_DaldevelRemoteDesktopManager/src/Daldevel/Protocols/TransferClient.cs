@@ -2,7 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Threading;
+using Daldevel.RemoteDesktopManager.Kernel;
+using Rebex.Net;
+using Ssh = Renci.SshNet;
 
 namespace Daldevel.Protocols
 {
@@ -16,6 +20,7 @@ namespace Daldevel.Protocols
     {
         private readonly List<ProtocolCommand> completed = new List<ProtocolCommand>();
         private long lastId;
+        private Ssh.SshClient tunnel;
 
         public event EventHandler Completed;
 
@@ -57,6 +62,16 @@ namespace Daldevel.Protocols
 
         public ConnectionState State { get; private set; }
 
+        /// <summary>
+        /// Where Open connects: the server, or the local end of the SSH tunnel (ProxyType Ssh
+        /// with a ProxyHost), a port forwarded to the server.
+        /// </summary>
+        protected string ServerHost => this.TunnelPort == 0 ? this.Host : "127.0.0.1";
+
+        protected int ServerPort => this.TunnelPort == 0 ? this.Port : this.TunnelPort;
+
+        private int TunnelPort { get; set; }
+
         public string User { get; set; }
 
         public short VerboseLevel { get; set; }
@@ -65,12 +80,20 @@ namespace Daldevel.Protocols
         {
             this.Run("connect to " + this.Host + ":" + this.Port, () =>
             {
-                if (this.ProxyType == ProxyType.Ssh)
+                try
                 {
-                    throw new NotSupportedException("An SSH tunnel to the server is not available to this client.");
-                }
+                    if (this.ProxyType == ProxyType.Ssh && !string.IsNullOrEmpty(this.ProxyHost))
+                    {
+                        this.OpenTunnel();
+                    }
 
-                this.Open();
+                    this.Open();
+                }
+                catch (Exception)
+                {
+                    this.CloseTunnel();
+                    throw;
+                }
                 this.State = ConnectionState.Connected;
             });
             this.WriteLog(LogType.Info, "Connected to " + this.Host);
@@ -93,6 +116,8 @@ namespace Daldevel.Protocols
             {
                 this.WriteLog(LogType.Error, ex.Message);
             }
+
+            this.CloseTunnel();
         }
 
         public virtual void Dispose()
@@ -154,6 +179,43 @@ namespace Daldevel.Protocols
 
         protected abstract void Close();
 
+        /// <summary>
+        /// The SSH sign-in to the server as the user: with the private key (SshKeyData, else
+        /// SshKeyPath, with SshKeyPassword), the password, then the server's keyboard-interactive
+        /// questions, asked of the user.
+        /// </summary>
+        protected Ssh.ConnectionInfo CreateSshConnectionInfo(string host, int port, string user, SecretString password)
+        {
+            var methods = new List<Ssh.AuthenticationMethod>();
+            var passphrase = this.SshKeyPassword == null || this.SshKeyPassword.IsEmpty ? null : this.SshKeyPassword.Reveal();
+            if (!string.IsNullOrEmpty(this.SshKeyData))
+            {
+                methods.Add(new Ssh.PrivateKeyAuthenticationMethod(user, new Ssh.PrivateKeyFile(new MemoryStream(Encoding.UTF8.GetBytes(this.SshKeyData)), passphrase)));
+            }
+            else if (!string.IsNullOrEmpty(this.SshKeyPath))
+            {
+                methods.Add(new Ssh.PrivateKeyAuthenticationMethod(user, new Ssh.PrivateKeyFile(this.SshKeyPath, passphrase)));
+            }
+
+            if (password != null && !password.IsEmpty)
+            {
+                methods.Add(new Ssh.PasswordAuthenticationMethod(user, password.Reveal()));
+            }
+
+            var questions = new Ssh.KeyboardInteractiveAuthenticationMethod(user);
+            questions.AuthenticationPrompt += OnAuthenticationPrompt;
+            methods.Add(questions);
+            return new Ssh.ConnectionInfo(host, port, user, methods.ToArray());
+        }
+
+        /// <summary>
+        /// Has the SSH client ask AskServerKey about the server's key.
+        /// </summary>
+        protected void CheckServerKey(Ssh.BaseClient client)
+        {
+            client.HostKeyReceived += (sender, e) => e.CanTrust = this.AskServerKey(SshServerAuthenticationCode.UnknownKey, e.FingerPrintSHA256) != SshServerAuthenticationResponse.Reject;
+        }
+
         protected abstract ProtocolItemInfo[] ListItems(string remotePath);
 
         protected abstract void Open();
@@ -168,6 +230,45 @@ namespace Daldevel.Protocols
             {
                 this.Log?.Invoke(this, type, message);
             }
+        }
+
+        /// <summary>
+        /// The server's keyboard-interactive questions, asked of the user; a cancel ends the
+        /// sign-in.
+        /// </summary>
+        private static void OnAuthenticationPrompt(object sender, Renci.SshNet.Common.AuthenticationPromptEventArgs e)
+        {
+            var items = new SshAuthenticationRequestItemCollection();
+            items.AddRange(e.Prompts.Select(p => new SshAuthenticationRequestItem(p.Request, !p.IsEchoed)));
+            var cancel = true;
+            UIService.Invoke(() => cancel = UIService.ShowPromptAuthenticationRequest(e.Username, e.Instruction, items).Cancel);
+            if (cancel)
+            {
+                throw new OperationCanceledException("The sign-in was cancelled.");
+            }
+
+            for (var i = 0; i < items.Count; i++)
+            {
+                e.Prompts[i].Response = items[i].Response;
+            }
+        }
+
+        private void CloseTunnel()
+        {
+            this.tunnel?.Dispose();
+            this.tunnel = null;
+            this.TunnelPort = 0;
+        }
+
+        private void OpenTunnel()
+        {
+            this.tunnel = new Ssh.SshClient(this.CreateSshConnectionInfo(this.ProxyHost, this.ProxyPort, this.ProxyUser, this.ProxyPassword));
+            this.CheckServerKey(this.tunnel);
+            this.tunnel.Connect();
+            var forward = new Ssh.ForwardedPortLocal("127.0.0.1", 0, this.Host, (uint)this.Port);
+            this.tunnel.AddForwardedPort(forward);
+            forward.Start();
+            this.TunnelPort = (int)forward.BoundPort;
         }
 
         private void Complete(ResultType type, ProtocolItemInfo[] items = null)
