@@ -24,7 +24,10 @@ namespace Client.Views.DataSources
             { typeof(SQLiteConnectionDataSource), (dataSource, isReadOnly) => new SQLiteConnectionView(dataSource, isReadOnly) },
             { typeof(MySQLConnectionDataSource), (dataSource, isReadOnly) => new MySQLConnectionView(dataSource, isReadOnly) },
             { typeof(SQLServerConnectionDataSource), (dataSource, isReadOnly) => new SQLServerConnectionView(dataSource, isReadOnly) },
-            { typeof(RDMOConnectionDataSource), (dataSource, isReadOnly) => new RDMOConnectionView(dataSource, isReadOnly) }
+            { typeof(RDMOConnectionDataSource), (dataSource, isReadOnly) => new RDMOConnectionView(dataSource, isReadOnly) },
+            { typeof(FtpConnectionDataSource), (dataSource, isReadOnly) => new FtpConnectionView(dataSource, isReadOnly) },
+            { typeof(SFTPConnectionDataSource), (dataSource, isReadOnly) => new FtpConnectionView(dataSource, isReadOnly) },
+            { typeof(DaldevelOnlineDriveConnectionDataSource), (dataSource, isReadOnly) => new DaldevelOnlineDriveConnectionView(dataSource, isReadOnly) }
         };
 
         protected BaseDataSourceView(IntPtr raw) : base(raw)
