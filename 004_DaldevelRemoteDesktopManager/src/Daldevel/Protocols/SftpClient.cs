@@ -39,8 +39,7 @@ namespace Daldevel.Protocols
         protected override void Open()
         {
             this.sftp = new Ssh.SftpClient(this.CreateSshConnectionInfo(this.ServerHost, this.ServerPort, this.User, this.Password));
-            this.CheckServerKey(this.sftp);
-            this.sftp.Connect();
+            this.ConnectSsh(this.sftp);
         }
 
         protected override byte[] ReadFile(string remotePath)

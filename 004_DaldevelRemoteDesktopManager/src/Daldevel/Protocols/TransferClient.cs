@@ -209,11 +209,14 @@ namespace Daldevel.Protocols
         }
 
         /// <summary>
-        /// Has the SSH client ask AskServerKey about the server's key.
+        /// Connects the SSH client, its server's key going to AskServerKey. From the UI thread it
+        /// connects on a worker while the windows go on, so that the keyboard-interactive
+        /// questions can be asked there.
         /// </summary>
-        protected void CheckServerKey(Ssh.BaseClient client)
+        protected void ConnectSsh(Ssh.BaseClient client)
         {
             client.HostKeyReceived += (sender, e) => e.CanTrust = this.AskServerKey(SshServerAuthenticationCode.UnknownKey, e.FingerPrintSHA256) != SshServerAuthenticationResponse.Reject;
+            UIService.ShowWaitProgress("Connecting to " + client.ConnectionInfo.Host, client.Connect);
         }
 
         protected abstract ProtocolItemInfo[] ListItems(string remotePath);
@@ -234,14 +237,24 @@ namespace Daldevel.Protocols
 
         /// <summary>
         /// The server's keyboard-interactive questions, asked of the user; a cancel ends the
-        /// sign-in.
+        /// sign-in. A round without questions (the server's last one) is answered as it is. The
+        /// busy window of the connection, which would take the input, goes first.
         /// </summary>
         private static void OnAuthenticationPrompt(object sender, Renci.SshNet.Common.AuthenticationPromptEventArgs e)
         {
+            if (e.Prompts.Count == 0)
+            {
+                return;
+            }
+
             var items = new SshAuthenticationRequestItemCollection();
             items.AddRange(e.Prompts.Select(p => new SshAuthenticationRequestItem(p.Request, !p.IsEchoed)));
             var cancel = true;
-            UIService.Invoke(() => cancel = UIService.ShowPromptAuthenticationRequest(e.Username, e.Instruction, items).Cancel);
+            UIService.Invoke(() =>
+            {
+                UIService.HideWaitProgress();
+                cancel = UIService.ShowPromptAuthenticationRequest(e.Username, e.Instruction, items).Cancel;
+            });
             if (cancel)
             {
                 throw new OperationCanceledException("The sign-in was cancelled.");
@@ -263,8 +276,7 @@ namespace Daldevel.Protocols
         private void OpenTunnel()
         {
             this.tunnel = new Ssh.SshClient(this.CreateSshConnectionInfo(this.ProxyHost, this.ProxyPort, this.ProxyUser, this.ProxyPassword));
-            this.CheckServerKey(this.tunnel);
-            this.tunnel.Connect();
+            this.ConnectSsh(this.tunnel);
             var forward = new Ssh.ForwardedPortLocal("127.0.0.1", 0, this.Host, (uint)this.Port);
             this.tunnel.AddForwardedPort(forward);
             forward.Start();
