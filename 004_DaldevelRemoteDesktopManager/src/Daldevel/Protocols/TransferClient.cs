@@ -64,7 +64,8 @@ namespace Daldevel.Protocols
 
         /// <summary>
         /// Where Open connects: the server, or the local end of the SSH tunnel (ProxyType Ssh
-        /// with a ProxyHost), a port forwarded to the server.
+        /// with a ProxyHost), a port forwarded to the server (FTP's passive data connections go
+        /// to the address that the server names).
         /// </summary>
         protected string ServerHost => this.TunnelPort == 0 ? this.Host : "127.0.0.1";
 
