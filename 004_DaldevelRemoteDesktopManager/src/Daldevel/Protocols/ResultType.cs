@@ -15,11 +15,5 @@ namespace Daldevel.Protocols
         CreateDirectory,
 
         DeleteFile,
-
-        /// <summary>
-        /// A file read into the caller's buffer: reported as DeleteFile, which the FTP and SFTP
-        /// data sources read as the end of a read.
-        /// </summary>
-        Download = DeleteFile,
     }
 }

@@ -134,7 +134,8 @@ namespace Daldevel.Protocols
             byte[] data = null;
             this.Run("download " + remotePath, () => data = this.ReadFile(remotePath));
             Array.Copy(data, buffer, Math.Min(data.Length, buffer.Length));
-            this.Complete(ResultType.Download);
+            // The FTP and SFTP data sources read DeleteFile as the end of a read.
+            this.Complete(ResultType.DeleteFile);
         }
 
         /// <summary>
