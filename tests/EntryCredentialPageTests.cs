@@ -31,18 +31,18 @@ namespace Tests
         [Fact]
         public void RdpAndVncEntriesKeepTheHostAndUserOfTheirPageAndAnEmptyHostIsRefused()
         {
-            WithProgram("<Connections />", () =>
+            EntryWindowTests.WithProgram("<Connections />", () =>
             {
                 string message = null;
                 var vnc = Edit<VNCConnectionTypeDescriptor>("Lab VNC", window =>
                 {
                     Answer<MessageDialog>(dialog => { message = dialog.Text; dialog.Respond(ResponseType.Ok); });
-                    Assert.Equal(ResponseType.None, ClickOk(window));
-                    SetFields(Find<VNCConnectionSettingsView>(window), "txtHost", "127.0.0.1", "txtVncPassword", "vnc-secret", "txtUsername", "vncuser");
-                    Field<SpinButton>(Find<VNCConnectionSettingsView>(window), "spinPort").Value = 5901;
+                    Assert.Equal(ResponseType.None, EntryWindowTests.ClickOk(window));
+                    SetFields(EntryWindowTests.Find<VNCConnectionSettingsView>(window), "txtHost", "127.0.0.1", "txtVncPassword", "vnc-secret", "txtUsername", "vncuser");
+                    Field<SpinButton>(EntryWindowTests.Find<VNCConnectionSettingsView>(window), "spinPort").Value = 5901;
                 });
                 var rdp = Edit<RDPConnectionTypeDescriptor>("Lab RDP", window =>
-                    SetFields(Find<RDPConnectionSettingsView>(window), "txtHost", "127.0.0.1", "txtUsername", "rdpuser", "txtDomain", "LAB", "txtPassword", "rdp-secret"));
+                    SetFields(EntryWindowTests.Find<RDPConnectionSettingsView>(window), "txtHost", "127.0.0.1", "txtUsername", "rdpuser", "txtDomain", "LAB", "txtPassword", "rdp-secret"));
 
                 Assert.Equal(MsgResources.TheHostIsRequired, message);
                 ConnectionService.RefreshConnections();
@@ -56,23 +56,23 @@ namespace Tests
         [Fact]
         public void AFolderKeepsTheCredentialsWrittenByItsEmbeddedEditor()
         {
-            WithProgram("<Connections />", () =>
+            EntryWindowTests.WithProgram("<Connections />", () =>
             {
                 var descriptor = GroupConnectionTypeManager.Descriptors.OfType<GroupFolderConnectionTypeDescriptor>().Single();
                 var folder = ConnectionEditorManager.CreateConnection(descriptor, string.Empty);
                 var window = ConnectionEditorManager.GetEditor(folder, descriptor, true);
-                var general = Find<GroupGeneralSettingsView>(window);
+                var general = EntryWindowTests.Find<GroupGeneralSettingsView>(window);
                 SetFields(general, "txtName", "Servers");
                 Choose(general, CredentialSourceMode.SessionCredentials);
-                Answer<TypeDescriptorSelectionWindow>(picker => ClickOk(picker));
+                Answer<TypeDescriptorSelectionWindow>(picker => EntryWindowTests.ClickOk(picker));
                 Answer<BaseConnectionSettingsWindow>(editor =>
                 {
-                    SetFields(Find<UsernamePasswordCredentialSettingsView>(editor), "txtUserName", "folder-admin", "txtDomain", "LAB", "txtPassword", "folder-secret");
-                    ClickOk(editor);
+                    SetFields(EntryWindowTests.Find<UsernamePasswordCredentialSettingsView>(editor), "txtUserName", "folder-admin", "txtDomain", "LAB", "txtPassword", "folder-secret");
+                    EntryWindowTests.ClickOk(editor);
                 });
                 Field<Button>(general, "butCredentialSettings").Click();
 
-                Assert.Equal(ResponseType.Accept, ClickOk(window));
+                Assert.Equal(ResponseType.Accept, EntryWindowTests.ClickOk(window));
                 Assert.True(ConnectionEditorManager.Save(folder, null));
 
                 var saved = ConnectionService.DataSource.GetConnections().Single();
@@ -83,7 +83,7 @@ namespace Tests
         [Fact]
         public void AnRdpEntryToldToPromptOnConnectionShowsTheRdpCredentialsPrompt()
         {
-            WithProgram("<Connections><Connection><ID>77777777-7777-7777-7777-777777777777</ID><ConnectionType>RDPConfigured</ConnectionType><Name>Lab RDP</Name><Url>127.0.0.1</Url></Connection></Connections>", () =>
+            EntryWindowTests.WithProgram("<Connections><Connection><ID>77777777-7777-7777-7777-777777777777</ID><ConnectionType>RDPConfigured</ConnectionType><Name>Lab RDP</Name><Url>127.0.0.1</Url></Connection></Connections>", () =>
             {
                 var entry = EditGeneral("Lab RDP", CredentialSourceMode.PasswordManagement);
                 var prompted = false;
@@ -100,7 +100,7 @@ namespace Tests
         [Fact]
         public void ALinkedCredentialChosenOnTheGeneralPageOpensWithNoPicker()
         {
-            WithProgram("<Connections>" + LinkedCredentialXml + "<Connection><ID>88888888-8888-8888-8888-888888888888</ID><ConnectionType>VNC</ConnectionType><Name>Lab VNC</Name><VNC><Host>127.0.0.1</Host></VNC></Connection></Connections>", () =>
+            EntryWindowTests.WithProgram("<Connections>" + LinkedCredentialXml + "<Connection><ID>88888888-8888-8888-8888-888888888888</ID><ConnectionType>VNC</ConnectionType><Name>Lab VNC</Name><VNC><Host>127.0.0.1</Host></VNC></Connection></Connections>", () =>
             {
                 var entry = EditGeneral("Lab VNC", CredentialSourceMode.SessionEntry);
                 var picked = false;
@@ -121,9 +121,9 @@ namespace Tests
             var descriptor = ConnectionTypeManager.Descriptors.OfType<T>().Single();
             var connection = ConnectionEditorManager.CreateConnection(descriptor, string.Empty);
             var window = (ConnectionSettingsWindow)ConnectionEditorManager.GetEditor(connection, descriptor, true);
-            SetFields(Find<ConnectionGeneralSettingsView>(window), "txtName", name);
+            SetFields(EntryWindowTests.Find<ConnectionGeneralSettingsView>(window), "txtName", name);
             fill(window);
-            Assert.Equal(ResponseType.Accept, ClickOk(window));
+            Assert.Equal(ResponseType.Accept, EntryWindowTests.ClickOk(window));
             Assert.True(ConnectionEditorManager.Save(connection, null));
             return connection;
         }
@@ -136,8 +136,8 @@ namespace Tests
             ConnectionService.RefreshConnections();
             var entry = ConnectionService.Connections.Single(c => c.Name == name);
             var window = ConnectionEditorManager.GetEditor(entry, ConnectionTypeManager.Find(entry), false);
-            Choose(Find<ConnectionGeneralSettingsView>(window), mode);
-            Assert.Equal(ResponseType.Accept, ClickOk(window));
+            Choose(EntryWindowTests.Find<ConnectionGeneralSettingsView>(window), mode);
+            Assert.Equal(ResponseType.Accept, EntryWindowTests.ClickOk(window));
             Assert.True(ConnectionEditorManager.Save(entry, null));
             ConnectionService.RefreshConnections();
             return ConnectionService.Connections.Single(c => c.Name == name);
@@ -176,33 +176,6 @@ namespace Tests
             });
         }
 
-        private static void WithProgram(string connectionsXml, System.Action test)
-        {
-            var settings = TestSettings.Create(connectionsXml);
-            var main = TestSettings.StartBehindRegistration();
-            try
-            {
-                main.Show();
-                test();
-            }
-            finally
-            {
-                foreach (var window in Window.ListToplevels().OfType<BaseConnectionSettingsWindow>())
-                {
-                    window.Destroy();
-                }
-
-                EmbeddedViewManager.CloseDashboard();
-                main.Destroy();
-                Directory.Delete(settings, true);
-            }
-        }
-
-        private static T Find<T>(Widget widget) where T : Widget
-        {
-            return StartTests.FindAll<T>(widget).Single();
-        }
-
         private static T Field<T>(object view, string field)
         {
             return (T)view.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view);
@@ -214,14 +187,6 @@ namespace Tests
             {
                 Field<Entry>(view, fieldsAndTexts[i]).Text = fieldsAndTexts[i + 1];
             }
-        }
-
-        private static ResponseType ClickOk(Dialog window)
-        {
-            var response = ResponseType.None;
-            window.Response += (sender, args) => response = args.ResponseId;
-            StartTests.FindAll<Button>(window).Single(b => b.Label == "OK").Click();
-            return response;
         }
     }
 }

@@ -152,7 +152,7 @@ namespace Tests
         /// test, then closes the windows (the main window's dashboard first, so a later start
         /// makes its own) and removes the folder.
         /// </summary>
-        private static void WithProgram(string connectionsXml, System.Action test)
+        internal static void WithProgram(string connectionsXml, System.Action test)
         {
             var settings = TestSettings.Create(connectionsXml);
             var main = TestSettings.StartBehindRegistration();
@@ -174,7 +174,7 @@ namespace Tests
             }
         }
 
-        private static T Find<T>(Widget widget) where T : Widget
+        internal static T Find<T>(Widget widget) where T : Widget
         {
             return StartTests.FindAll<T>(widget).Single();
         }
@@ -187,7 +187,7 @@ namespace Tests
         /// <summary>
         /// Clicks the window's OK button; the response it sent (None when it stayed open).
         /// </summary>
-        private static ResponseType ClickOk(Dialog window)
+        internal static ResponseType ClickOk(Dialog window)
         {
             var response = ResponseType.None;
             window.Response += (sender, args) => response = args.ResponseId;
