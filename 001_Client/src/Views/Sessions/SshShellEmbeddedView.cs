@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading;
+using Client.Utils;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
@@ -95,9 +96,24 @@ namespace Client.Views.Sessions
         /// </summary>
         public string Text => GLib.Marshaller.PtrToStringGFree(vte_terminal_get_text(this.Control.Handle, IntPtr.Zero, IntPtr.Zero, IntPtr.Zero)) ?? string.Empty;
 
+        /// <summary>
+        /// The terminal drawn into a picture of at most the size given, also while its tab is
+        /// behind another.
+        /// </summary>
         public override Gdk.Pixbuf GetThumbnail(int width, int height)
         {
-            return null;
+            var scale = Math.Min((double)width / Math.Max(this.Control.AllocatedWidth, 1), (double)height / Math.Max(this.Control.AllocatedHeight, 1));
+            using (var surface = new Cairo.ImageSurface(Cairo.Format.Rgb24, Math.Max((int)(this.Control.AllocatedWidth * scale), 1), Math.Max((int)(this.Control.AllocatedHeight * scale), 1)))
+            {
+                using (var context = new Cairo.Context(surface))
+                {
+                    context.Scale(scale, scale);
+                    g_signal_emit_by_name(this.Control.Handle, "draw", context.Handle, out _);
+                }
+
+                surface.Flush();
+                return surface.ToPixbuf(0, 0, surface.Width, surface.Height);
+            }
         }
 
         protected override void CancelConnect()
@@ -162,6 +178,9 @@ namespace Client.Views.Sessions
         [DllImport("libc")]
         private static extern int kill(int pid, int signal);
 
+        [DllImport("libgobject-2.0.so.0")]
+        private static extern void g_signal_emit_by_name(IntPtr instance, string signal, IntPtr cairo, out bool handled);
+
         [DllImport(Vte)]
         private static extern void vte_terminal_feed_child(IntPtr terminal, string text, IntPtr length);
 
@@ -199,7 +218,8 @@ namespace Client.Views.Sessions
         private static extern bool vte_terminal_spawn_sync(IntPtr terminal, int ptyFlags, string workingDirectory, string[] argv, string[] envv, int spawnFlags, IntPtr childSetup, IntPtr childSetupData, out int childPid, IntPtr cancellable, IntPtr error);
 
         /// <summary>
-        /// The ssh command line of the entry: its port, user, key, gateway (ProxyJump), X11
+        /// The ssh command line of the entry: its port, user, key, gateway (ProxyJump), proxy
+        /// (ProxyCommand through netcat-openbsd's nc, which takes a user for HTTP alone), X11
         /// forwarding (on the display and authority file named, else the client's) and
         /// keep-alive; one try per way of signing in, so that a wrong password ends ssh.
         /// </summary>
@@ -230,6 +250,13 @@ namespace Client.Views.Sessions
                 {
                     this.passwords.Enqueue(settings.GatewayPassword);
                 }
+            }
+
+            if (settings.ProxyMode == ProxyMode.Proxy)
+            {
+                var type = settings.ProxyType == TelnetTerminalProxyType.Http ? "connect" : settings.ProxyType == TelnetTerminalProxyType.Socks4 ? "4" : "5";
+                var proxyUser = settings.ProxyType == TelnetTerminalProxyType.Http && !string.IsNullOrEmpty(settings.ProxyUsername) ? $" -P '{settings.ProxyUsername}'" : string.Empty;
+                arguments.AddRange(new[] { "-o", $"ProxyCommand=nc -X {type} -x {settings.ProxyHost}:{settings.ProxyHostPort}{proxyUser} %h %p" });
             }
 
             if (settings.UseX11Forwarding)
@@ -271,15 +298,15 @@ namespace Client.Views.Sessions
             this.DeleteKeyFile();
             if (!this.loggedIn)
             {
-                this.status = args.Args.Length > 0 && (int)args.Args[0] != 0 ? (int)args.Args[0] : -1;
+                this.status = args.Args.Length > 0 && (int)args.Args[0] >> 8 != 0 ? (int)args.Args[0] >> 8 : -1;
                 this.connectDone.Set();
             }
         }
 
         /// <summary>
         /// Until ssh has signed in: types the password when the expected prompt ends the text (the
-        /// gateway's first, then the entry's at each prompt), and the key's passphrase when ssh
-        /// asks for it.
+        /// gateway's first, then the entry's at each prompt), the key's passphrase when ssh asks
+        /// for it, and the proxy's password when nc asks for it.
         /// </summary>
         private void OnContentsChanged(object sender, EventArgs args)
         {
@@ -301,14 +328,14 @@ namespace Client.Views.Sessions
             var prompt = string.IsNullOrWhiteSpace(this.Connection.Terminal.ExpectedPasswordPrompt) ? "password:" : this.Connection.Terminal.ExpectedPasswordPrompt.Trim();
             var lastLine = text.Split('\n').Last();
             var passphrase = ConnectionTypeManager.Find(this.Connection)?.GetPrivateKey(this.Connection)?.PrivateKeyPassPhrase;
-            var isPassphrase = lastLine.StartsWith("Enter passphrase for key") && !string.IsNullOrEmpty(passphrase);
-            if (text.Length == this.answeredLength || (!isPassphrase && (this.passwords.Count == 0 || !text.EndsWith(prompt, StringComparison.OrdinalIgnoreCase))))
+            var secret = lastLine.StartsWith("Enter passphrase for key") ? passphrase : lastLine.StartsWith("Proxy password for ") ? this.Connection.Terminal.ProxyPassword : null;
+            if (text.Length == this.answeredLength || (string.IsNullOrEmpty(secret) && (this.passwords.Count == 0 || !text.EndsWith(prompt, StringComparison.OrdinalIgnoreCase))))
             {
                 return;
             }
 
             this.answeredLength = text.Length;
-            vte_terminal_feed_child(this.Control.Handle, (isPassphrase ? passphrase : this.passwords.Count > 1 ? this.passwords.Dequeue() : this.passwords.Peek()) + "\n", (IntPtr)(-1));
+            vte_terminal_feed_child(this.Control.Handle, (string.IsNullOrEmpty(secret) ? this.passwords.Count > 1 ? this.passwords.Dequeue() : this.passwords.Peek() : secret) + "\n", (IntPtr)(-1));
         }
 
         private void Spawn()
