@@ -2,6 +2,8 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using Client.Views.Sessions;
 using Daldevel.RemoteDesktopManager;
@@ -47,6 +49,39 @@ namespace Tests
             {
                 main.Destroy();
                 Directory.Delete(settings, true);
+            }
+        }
+
+        [SshFact]
+        public void AnSshShellWithItsProxyPageSetGoesThroughThatSocks5Proxy()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            var log = Path.GetTempFileName();
+            var sshPort = Environment.GetEnvironmentVariable("RDM_SSH_PORT");
+            var proxy = Process.Start("ssh", $"-v -E {log} -N -D 127.0.0.1:{port} -o BatchMode=yes -p {sshPort} -i {Environment.GetEnvironmentVariable("RDM_SSH_KEY")} rdmftp@127.0.0.1");
+            var settings = TestSettings.Create("<Connections><Connection><ConnectionType>SSH</ConnectionType><Name>Proxied</Name><Terminal><Host>127.0.0.1</Host><HostPort>" + sshPort
+                + "</HostPort><Username>rdmftp</Username><Password>rdmftp-password</Password><ProxyMode>Proxy</ProxyMode><ProxyType>Socks5</ProxyType><ProxyHost>127.0.0.1</ProxyHost><ProxyHostPort>"
+                + port + "</ProxyHostPort><AfterLoginCommands>echo proxied-$((6*7))</AfterLoginCommands></Terminal></Connection></Connections>");
+            var main = TestSettings.StartBehindRegistration();
+            try
+            {
+                main.Show();
+                Assert.True(RunUntil(() => File.ReadAllText(log).Contains("Local forwarding listening")), File.ReadAllText(log));
+                ActionManager.OpenConnection(ConnectionService.Connections.Single(), OpenConnectionMode.Default);
+                var view = (SshShellEmbeddedView)EmbeddedViewManager.SessionViews.Single();
+                Assert.True(RunUntil(() => view.Text.Contains("proxied-42")), view.Text);
+                Assert.Contains("dynamic-tcpip", File.ReadAllText(log));
+                view.Close();
+            }
+            finally
+            {
+                proxy.Kill();
+                main.Destroy();
+                Directory.Delete(settings, true);
+                File.Delete(log);
             }
         }
 
