@@ -23,6 +23,13 @@ namespace Rebex.Net
         /// </summary>
         public Proxy Proxy { get; set; } = new Proxy();
 
+        /// <summary>
+        /// Where the control connection goes instead of through the SOCKS5 proxy (a port
+        /// forwarded to the server), none: through it. SSH.NET's SOCKS5 end can pass on what the
+        /// server says first (the FTP greeting) ahead of its own reply.
+        /// </summary>
+        public DnsEndPoint ControlEndPoint { get; set; }
+
         public bool IsConnected => this.client?.IsConnected == true;
 
         public bool IsAuthenticated { get; private set; }
@@ -173,7 +180,7 @@ namespace Rebex.Net
                     client = new FtpClientSocks4aProxy(profile);
                     break;
                 case ProxyType.Socks5:
-                    client = new FtpClientSocks5Proxy(profile);
+                    client = this.ControlEndPoint == null ? new FtpClientSocks5Proxy(profile) : new ForwardedControlClient(profile, this.ControlEndPoint);
                     break;
                 default:
                     client = new FtpClientHttp11Proxy(profile);
@@ -211,6 +218,24 @@ namespace Rebex.Net
             catch (Exception ex) when (ex is FluentFTP.Exceptions.FtpException || ex is IOException || ex is System.Net.Sockets.SocketException || ex is TimeoutException || ex is AggregateException)
             {
                 throw new FtpException(ex.GetBaseException().Message, ex);
+            }
+        }
+
+        /// <summary>
+        /// FluentFTP's SOCKS5 client with the control connection made straight to an end point.
+        /// </summary>
+        private sealed class ForwardedControlClient : FtpClientSocks5Proxy
+        {
+            private readonly DnsEndPoint control;
+
+            public ForwardedControlClient(FtpProxyProfile profile, DnsEndPoint control) : base(profile)
+            {
+                this.control = control;
+            }
+
+            protected override void Connect(FtpSocketStream stream)
+            {
+                stream.Connect(this.control.Host, this.control.Port, this.Config.InternetProtocolVersions);
             }
         }
     }

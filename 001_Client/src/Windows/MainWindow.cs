@@ -433,7 +433,14 @@ namespace Client.Windows
             {
                 // Each branch first creates and shows the view through its OnNav helper, then
                 // loads it. The load calls dereference fields that are null until that helper has
-                // run once.
+                // run once. The personal vault goes away with a data source that has none, and
+                // the view with it.
+                if (UIManager.ViewMode == ViewMode.PersonalVault && !PrivateConnectionManager.IsSupported)
+                {
+                    UIManager.ViewMode = ViewMode.Vault;
+                    return;
+                }
+
                 switch (UIManager.ViewMode)
                 {
                     case ViewMode.Vault:

@@ -122,11 +122,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         /// <summary>
-        /// Whether the current data source forbids showing passwords. The data sources built so
-        /// far (the XML file) have no such setting; BaseConnectionDataSource.DisableRevealPassword
-        /// is to be read here once that class is built.
+        /// Whether the current data source forbids showing passwords (its "Disable reveal
+        /// password").
         /// </summary>
-        public static bool RevealPasswordDisabled => false;
+        public static bool RevealPasswordDisabled => DataSourceService.DataSource?.DisableRevealPassword == true;
 
         /// <summary>
         /// The ID of the current user in the data source's security; empty when it has none.

@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Net;
 using Rebex.Net;
 
 namespace Daldevel.Protocols
@@ -33,7 +34,12 @@ namespace Daldevel.Protocols
         protected override void Open()
         {
             this.ftp = new Ftp();
-            if (this.ProxyType != ProxyType.None && this.ProxyType != ProxyType.Ssh && !string.IsNullOrEmpty(this.ProxyHost))
+            if (this.TunnelSocksPort != 0)
+            {
+                this.ftp.Proxy = new Proxy { Host = "127.0.0.1", Port = this.TunnelSocksPort, ProxyType = Rebex.Net.ProxyType.Socks5 };
+                this.ftp.ControlEndPoint = new DnsEndPoint(this.ServerHost, this.ServerPort);
+            }
+            else if (this.ProxyType != ProxyType.None && this.ProxyType != ProxyType.Ssh && !string.IsNullOrEmpty(this.ProxyHost))
             {
                 this.ftp.Proxy = new Proxy
                 {
@@ -45,7 +51,7 @@ namespace Daldevel.Protocols
                 };
             }
 
-            this.ftp.Connect(this.ServerHost, this.ServerPort);
+            this.ftp.Connect(this.Host, this.Port);
             this.ftp.Login(this.User, this.Password?.Reveal());
         }
 

@@ -64,12 +64,17 @@ namespace Daldevel.Protocols
 
         /// <summary>
         /// Where Open connects: the server, or the local end of the SSH tunnel (ProxyType Ssh
-        /// with a ProxyHost), a port forwarded to the server (FTP's passive data connections go
-        /// to the address that the server names).
+        /// with a ProxyHost), a port forwarded to the server.
         /// </summary>
         protected string ServerHost => this.TunnelPort == 0 ? this.Host : "127.0.0.1";
 
         protected int ServerPort => this.TunnelPort == 0 ? this.Port : this.TunnelPort;
+
+        /// <summary>
+        /// The local SOCKS5 port of the SSH tunnel, 0 without one: its connections (FTP's passive
+        /// data connections) go through the SSH connection too.
+        /// </summary>
+        protected int TunnelSocksPort { get; private set; }
 
         private int TunnelPort { get; set; }
 
@@ -273,6 +278,7 @@ namespace Daldevel.Protocols
             this.tunnel?.Dispose();
             this.tunnel = null;
             this.TunnelPort = 0;
+            this.TunnelSocksPort = 0;
         }
 
         private void OpenTunnel()
@@ -283,6 +289,10 @@ namespace Daldevel.Protocols
             this.tunnel.AddForwardedPort(forward);
             forward.Start();
             this.TunnelPort = (int)forward.BoundPort;
+            var socks = new Ssh.ForwardedPortDynamic("127.0.0.1", 0);
+            this.tunnel.AddForwardedPort(socks);
+            socks.Start();
+            this.TunnelSocksPort = (int)socks.BoundPort;
         }
 
         private void Complete(ResultType type, ProtocolItemInfo[] items = null)

@@ -37,11 +37,31 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static ActionState ClipboardHostState { get; } = new ActionState { Enabled = (source, states) => states.HasSingleConnection, Command = source => ClipboardManager.SetText(ConnectionTypeService.GetHost(source?.CurrentConnection)) };
 
-        public static ActionState ClipboardPasswordState { get; } = new ActionState { Enabled = (source, states) => states.HasSingleConnection, Command = source => ClipboardManager.SetText(Credentials(source).Password) };
+        public static ActionState ClipboardPasswordState { get; } = new ActionState
+        {
+            Enabled = (source, states) => states.HasSingleConnection,
+            Command = source =>
+            {
+                if (SecurityManager.AllowRevealPassword(source.CurrentConnection))
+                {
+                    ClipboardManager.SetText(Credentials(source).Password);
+                }
+            }
+        };
 
         public static ActionState ClipboardUrlState { get; } = new ActionState { Enabled = (source, states) => states.HasSingleConnection, Command = source => ClipboardManager.SetText(ConnectionTypeService.Find(source.CurrentConnection)?.GetHostUrl(source.CurrentConnection)) };
 
-        public static ActionState ClipboardUserNameAndPasswordState { get; } = new ActionState { Enabled = (source, states) => states.HasSingleConnection, Command = source => ClipboardManager.SetText(Credentials(source).UserName + "\t" + Credentials(source).Password) };
+        public static ActionState ClipboardUserNameAndPasswordState { get; } = new ActionState
+        {
+            Enabled = (source, states) => states.HasSingleConnection,
+            Command = source =>
+            {
+                if (SecurityManager.AllowRevealPassword(source.CurrentConnection))
+                {
+                    ClipboardManager.SetText(Credentials(source).UserName + "\t" + Credentials(source).Password);
+                }
+            }
+        };
 
         public static ActionState ClipboardUserNameState { get; } = new ActionState { Enabled = (source, states) => states.HasSingleConnection, Command = source => ClipboardManager.SetText(Credentials(source).UserName) };
 
