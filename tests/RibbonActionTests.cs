@@ -42,6 +42,31 @@ namespace Tests
         }
 
         [Fact]
+        public void DisableRevealPasswordKeepsThePasswordOffTheClipboard()
+        {
+            var entry = new Connection { ID = Guid.NewGuid(), ConnectionType = ConnectionType.VNC, Name = "Lab desktop" };
+            entry.HostPassword = "hidden-secret";
+            WithProgram(new[] { entry }, (main, menu, file) =>
+            {
+                DataSourceService.DataSource.DisableRevealPassword = true;
+                ClipboardManager.SetText("before");
+                ((ConnectionTreeView)main.TreeSource).SelectConnection(ConnectionService.FindConnection(entry.ID));
+                string message = null;
+                GLib.Timeout.Add(100, () =>
+                {
+                    var dialog = Window.ListToplevels().OfType<MessageDialog>().FirstOrDefault(w => w.Visible);
+                    message = dialog?.Text;
+                    dialog?.Respond(ResponseType.Ok);
+                    return dialog == null;
+                });
+                Field<Button>(menu, "mnuClipboardPassword").Click();
+                TestSettings.RunLoop(TimeSpan.FromSeconds(0.5));
+                Assert.Equal(Daldevel.RemoteDesktopManager.Properties.MsgResources.YouDoNotHaveTheRightToViewThePassword, message);
+                Assert.Equal("before", ClipboardService.GetText());
+            });
+        }
+
+        [Fact]
         public void ABatchActionOfTheBatchEditMenuChangesAndSavesTheSelectedEntries()
         {
             var entries = Enumerable.Range(1, 3).Select(i => new Connection { ID = Guid.NewGuid(), ConnectionType = ConnectionType.Web, Name = "Site " + i }).ToArray();
