@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Threading;
 using Client.Windows.Select;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Kernel;
@@ -216,8 +215,8 @@ namespace Client.Business
 
         /// <summary>
         /// Runs the action on a worker thread while the busy window shows and the main loop keeps
-        /// the windows drawn; an error of the action is raised here. Off the main thread the
-        /// action just runs.
+        /// the windows drawn and serves the worker (other threads' work for the UI thread waits);
+        /// an error of the action is raised here. Off the main thread the action just runs.
         /// </summary>
         public void ShowWaitProgress(string text, System.Action action)
         {
@@ -228,7 +227,8 @@ namespace Client.Business
             }
 
             Exception error = null;
-            var worker = new Thread(() =>
+            this.ShowWaitProgress(text, 300);
+            var worker = ThreadManager.StartWait(() =>
             {
                 try
                 {
@@ -238,10 +238,7 @@ namespace Client.Business
                 {
                     error = exception;
                 }
-            }) { IsBackground = true, Name = "WaitProgress" };
-
-            this.ShowWaitProgress(text, 300);
-            worker.Start();
+            });
 
             // The timer wakes the main loop while nothing else happens, so the end of the worker
             // is seen.
@@ -255,6 +252,7 @@ namespace Client.Business
             }
             finally
             {
+                ThreadManager.EndWait();
                 GLib.Source.Remove(wake);
                 this.HideWaitProgress();
             }

@@ -244,13 +244,19 @@ namespace Client.Business
 
         /// <summary>
         /// Shows a small busy window with the text once delay milliseconds have passed on the
-        /// main loop without HideWaitProgress.
+        /// main loop without HideWaitProgress, and no message waits for an answer (it would be
+        /// under the busy window).
         /// </summary>
         public void ShowWaitProgress(string text, int delay)
         {
             this.HideWaitProgress();
             this.waitTimer = GLib.Timeout.Add((uint)Math.Max(0, delay), () =>
             {
+                if (Gtk.Grab.Current is Gtk.Window message && message != UIManager.GetCurrentModalWindow())
+                {
+                    return true;
+                }
+
                 this.waitTimer = 0;
                 var bar = new Gtk.ProgressBar { PulseStep = 0.1 };
                 var box = new Gtk.Box(Gtk.Orientation.Vertical, 6) { BorderWidth = 12 };

@@ -8,7 +8,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
     /// </summary>
     public static class ThreadManager
     {
+        private static readonly ManualResetEventSlim noWait = new ManualResetEventSlim(true);
+
+        private static readonly AsyncLocal<object> waitOfThread = new AsyncLocal<object>();
+
         private static Thread uiThread;
+
+        private static object wait;
 
         public static bool IsUIThread => uiThread == null || Thread.CurrentThread == uiThread;
 
@@ -45,6 +51,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return;
             }
 
+            if (wait != null && waitOfThread.Value != wait)
+            {
+                noWait.Wait();
+            }
+
             if (async)
             {
                 Gtk.Application.Invoke((sender, args) => run());
@@ -76,6 +87,30 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 throw error;
             }
+        }
+
+        /// <summary>
+        /// Starts a worker that runs the action while the UI thread waits for it. Until EndWait,
+        /// work sent to the UI thread by other threads waits; the worker's, and that of the
+        /// threads it starts, is done.
+        /// </summary>
+        public static Thread StartWait(Action action)
+        {
+            var marker = wait = new object();
+            noWait.Reset();
+            var worker = new Thread(() =>
+            {
+                waitOfThread.Value = marker;
+                action();
+            }) { IsBackground = true, Name = "WaitProgress" };
+            worker.Start();
+            return worker;
+        }
+
+        public static void EndWait()
+        {
+            wait = null;
+            noWait.Set();
         }
 
         /// <summary>
