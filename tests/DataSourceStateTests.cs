@@ -117,7 +117,7 @@ namespace Tests
         /// Records each call ("Method arg1 arg2") and gives the typed answers from its queue to
         /// the code and password questions; defaults elsewhere.
         /// </summary>
-        private class Answering : RealProxy
+        internal class Answering : RealProxy
         {
             public Answering(Type type) : base(type)
             {

@@ -9,8 +9,10 @@ using System.Net.Sockets;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
+using Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.RDMOProxy;
+using Daldevel.RemoteDesktopManager.Services;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -78,6 +80,39 @@ namespace Tests
 
             Assert.True(dataSource.DeleteConnection(entry));
             Assert.DoesNotContain(dataSource.GetConnections(), c => c.ID == entry.ID);
+        }
+
+        [OnlineServiceFact]
+        public void AFolderSavedAfterDuoShowsAfterTheQuietSignInAgain()
+        {
+            OptionManager.Options.AddLucidRefreshToken(Account, RequestRefreshToken());
+            var vault = new RDMOConnectionDataSource { Server = Url, UserName = Account }.GetDataSources(Url, Account).First();
+            var dataSource = new RDMOConnectionDataSource { Server = Url, UserName = Account, DataSourceID = vault.DataSourceID, TwoFactorInfo = new TwoFactorInfo { AuthenticationType = TwoFactorAuthenticationType.Duo } };
+            (dataSource.DuoIntegrationKey, dataSource.DuoSecretKey, dataSource.DuoApiHostname, dataSource.DuoUsername) = ("DIWJ8X6AEYOR5OMC6TQ1", "duo-secret-key", "api-standin.duosecurity.test", Account);
+            var previousUI = ServiceLocator.TryGet<IUIService>();
+            var previousDataSource = DataSourceService.DataSource;
+            var ui = new DataSourceStateTests.Answering(typeof(IUIService));
+            ServiceLocator.Register((IUIService)ui.GetTransparentProxy());
+            try
+            {
+                ui.Answers.Enqueue("000000");
+                Assert.False(DataSourceService.ChangeDataSource(dataSource));
+                ui.Answers.Enqueue("123456");
+                Assert.True(DataSourceService.ChangeDataSource(dataSource));
+
+                // The account's sign-in leaves the service's session without the vault: the
+                // vault's next call is refused, and its client signs out and in again quietly.
+                Assert.True(RDMOManager.Login(false, true));
+                var folder = new Connection { Name = "After Duo", ConnectionType = ConnectionType.Group };
+                Assert.True(dataSource.SaveConnection(folder));
+                Assert.True(ConnectionManager.RefreshConnections());
+                Assert.Contains(ConnectionService.Connections, c => c.ID == folder.ID);
+            }
+            finally
+            {
+                DataSourceService.ChangeDataSource(previousDataSource);
+                ServiceLocator.Register(previousUI);
+            }
         }
 
         [OnlineServiceFact]

@@ -35,7 +35,7 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         public static bool RefreshConnections()
         {
             var dataSource = DataSource;
-            if (dataSource == null || !IsReady || dataSource.IsTwoFactorLocked)
+            if (dataSource == null || !IsReady)
             {
                 connections = new Connection[0];
                 return false;
