@@ -107,6 +107,7 @@ namespace Tests
                 Assert.True(dataSource.SaveConnection(folder));
                 Assert.True(ConnectionManager.RefreshConnections());
                 Assert.Contains(ConnectionService.Connections, c => c.ID == folder.ID);
+                dataSource.DeleteConnection(folder);
             }
             finally
             {
