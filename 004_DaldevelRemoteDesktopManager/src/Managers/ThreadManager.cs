@@ -28,8 +28,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         /// <summary>
         /// Runs the action on the UI thread: at once when called there, else queued to the main
-        /// loop, waiting for it unless it is asynchronous. An error is logged when it is to be
-        /// ignored, else handed back to the caller.
+        /// loop, waiting for it unless it is asynchronous (and first for the end of a wait of the
+        /// UI thread that the calling thread is not part of, see StartWait). An error is logged
+        /// when it is to be ignored, else handed back to the caller.
         /// </summary>
         public static void Invoke(Action action, bool async = false, bool ignoreErrors = false)
         {
@@ -107,6 +108,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return worker;
         }
 
+        /// <summary>
+        /// Ends the wait that StartWait began: the work that other threads held back goes on.
+        /// </summary>
         public static void EndWait()
         {
             wait = null;
