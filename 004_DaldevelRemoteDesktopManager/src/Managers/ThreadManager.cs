@@ -8,7 +8,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
     /// </summary>
     public static class ThreadManager
     {
+        private static readonly ManualResetEventSlim noWait = new ManualResetEventSlim(true);
+
+        private static readonly AsyncLocal<object> waitOfThread = new AsyncLocal<object>();
+
         private static Thread uiThread;
+
+        private static object wait;
 
         public static bool IsUIThread => uiThread == null || Thread.CurrentThread == uiThread;
 
@@ -22,8 +28,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         /// <summary>
         /// Runs the action on the UI thread: at once when called there, else queued to the main
-        /// loop, waiting for it unless it is asynchronous. An error is logged when it is to be
-        /// ignored, else handed back to the caller.
+        /// loop, waiting for it unless it is asynchronous (and first for the end of a wait of the
+        /// UI thread that the calling thread is not part of, see StartWait). An error is logged
+        /// when it is to be ignored, else handed back to the caller.
         /// </summary>
         public static void Invoke(Action action, bool async = false, bool ignoreErrors = false)
         {
@@ -43,6 +50,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 run();
                 return;
+            }
+
+            if (wait != null && waitOfThread.Value != wait)
+            {
+                noWait.Wait();
             }
 
             if (async)
@@ -76,6 +88,33 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 throw error;
             }
+        }
+
+        /// <summary>
+        /// Starts a worker that runs the action while the UI thread waits for it. Until EndWait,
+        /// work sent to the UI thread by other threads waits; the worker's, and that of the
+        /// threads it starts, is done.
+        /// </summary>
+        public static Thread StartWait(Action action)
+        {
+            var marker = wait = new object();
+            noWait.Reset();
+            var worker = new Thread(() =>
+            {
+                waitOfThread.Value = marker;
+                action();
+            }) { IsBackground = true, Name = "WaitProgress" };
+            worker.Start();
+            return worker;
+        }
+
+        /// <summary>
+        /// Ends the wait that StartWait began: the work that other threads held back goes on.
+        /// </summary>
+        public static void EndWait()
+        {
+            wait = null;
+            noWait.Set();
         }
 
         /// <summary>
