@@ -36,8 +36,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         /// <summary>
         /// Asks the online service for the licences of the account, signing it in first when none
-        /// is, and applies the first valid one to this program; false when the sign-in fails, or
-        /// when the service gives none valid here, which the user is told.
+        /// is, and applies the first valid one to this program; false when the sign-in fails, when
+        /// the service fails, or when it gives none valid here, which the user is told.
         /// </summary>
         public static bool ApplyUserLicense()
         {
@@ -56,6 +56,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             catch (Exception ex)
             {
                 LogManager.LogSilentError(ex);
+                UIService.ShowErrorMessage(string.Format(MsgResources.AnErrorOccuredX, ex.Message));
                 return false;
             }
 

@@ -738,15 +738,31 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         /// <summary>
-        /// Shows the information of the online account, signing it in first when none is.
+        /// Shows the information of the online account, signing it in first when none is; an
+        /// error when the online service gives none.
         /// </summary>
         public static void ShowMyAccountInfo()
         {
-            var info = RDMOManager.IsLogged || RDMOManager.Login(false, false) ? (RDMOManager.WebProxy as RDMOProxy.RDMOWebApiClient)?.GetAccountInfo() : null;
-            if (info != null)
+            if (!RDMOManager.IsLogged && !RDMOManager.Login(false, false))
             {
-                UIService.ShowMessage(string.Format(MsgResources.OnlineAccountXNameYZEmailUCompanyV, info.UserName, info.FirstName, info.LastName, info.Email, info.CompanyName));
+                return;
             }
+
+            try
+            {
+                var info = (RDMOManager.WebProxy as RDMOProxy.RDMOWebApiClient)?.GetAccountInfo();
+                if (info != null)
+                {
+                    UIService.ShowMessage(string.Format(MsgResources.OnlineAccountXNameYZEmailUCompanyV, info.UserName, info.FirstName, info.LastName, info.Email, info.CompanyName));
+                    return;
+                }
+            }
+            catch (Exception ex)
+            {
+                LogManager.LogSilentError(ex);
+            }
+
+            UIService.ShowErrorMessage(MsgResources.NoInformationOnYourAccountCameFromTheOnlineService);
         }
 
         /// <summary>
