@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
@@ -32,10 +30,31 @@ namespace Tests
 
         private readonly IUIService previousUI = ServiceLocator.TryGet<IUIService>();
 
-        private readonly RecordingUI ui = new RecordingUI();
+        private readonly MySQLTests.RecordingUI ui = new MySQLTests.RecordingUI();
+
+        private readonly List<string[]> lists = new List<string[]>();
+
+        private Func<string[], int> pick = items => -1;
 
         public CredentialResolverTests()
         {
+            // The user interface of the tests picks in a list what pick says and runs what it is
+            // asked to wait for; every other dialog is cancelled.
+            this.ui.Answer = call =>
+            {
+                if (call.MethodName == nameof(IUIService.ShowSelectListItem))
+                {
+                    this.lists.Add((string[])call.Args[1]);
+                    return this.pick((string[])call.Args[1]);
+                }
+
+                if (call.MethodName == nameof(IUIService.ShowWaitProgress) && call.Args.Last() is Action action)
+                {
+                    action();
+                }
+
+                return null;
+            };
             Directory.CreateDirectory(this.folder);
             ServiceLocator.Register((IUIService)this.ui.GetTransparentProxy());
         }
@@ -111,11 +130,11 @@ namespace Tests
             };
             var entry = new Connection { ID = Guid.NewGuid(), ConnectionType = ConnectionType.VNC, Name = "Lab server", CredentialConnectionID = credential.ID.ToString() };
             this.Use(credential, entry);
-            this.ui.Pick = items => Array.FindIndex(items, i => i.StartsWith("bob"));
+            this.pick = items => Array.FindIndex(items, i => i.StartsWith("bob"));
 
             var prepared = ConnectionService.Prepare(ConnectionService.FindConnection(entry.ID), credentialResolveMode: CredentialResolveMode.External);
 
-            Assert.Equal(new[] { "alice", "bob (Lab)" }, this.ui.Lists.Single());
+            Assert.Equal(new[] { "alice", "bob (Lab)" }, this.lists.Single());
             Assert.Equal("bob", prepared.HostUserName);
             Assert.Equal("LAB", prepared.HostDomain);
             Assert.Equal("b-secret", prepared.HostPassword);
@@ -163,7 +182,7 @@ namespace Tests
 
             credential.Credentials.OnePasswordUuid = "item-deleted";
             Assert.Null(CredentialTypeManager.ResolveCredentials(credential, entry, CredentialRepositoryDestination.ConnectionInformation, CredentialResolveMode.External));
-            Assert.Equal(new[] { MsgResources.UnableToLoadOnePasswordEntryHasItBeenDeleted }, this.ui.Messages);
+            Assert.Equal(new[] { "ShowMessage " + MsgResources.UnableToLoadOnePasswordEntryHasItBeenDeleted }, this.ui.Calls.Where(c => c.Contains("Message ")));
         }
 
         [Fact]
@@ -223,52 +242,6 @@ namespace Tests
             }
 
             Assert.True(DataSourceService.ChangeDataSource(dataSource));
-        }
-
-        /// <summary>
-        /// The user interface of the tests: it records the messages and lists shown, and picks
-        /// in a list what Pick says; every other dialog is cancelled.
-        /// </summary>
-        private class RecordingUI : RealProxy
-        {
-            public RecordingUI()
-                : base(typeof(IUIService))
-            {
-            }
-
-            public List<string[]> Lists { get; } = new List<string[]>();
-
-            public List<string> Messages { get; } = new List<string>();
-
-            public Func<string[], int> Pick { get; set; } = items => -1;
-
-            public override IMessage Invoke(IMessage message)
-            {
-                var call = (IMethodCallMessage)message;
-                object result = null;
-                switch (call.MethodName)
-                {
-                    case nameof(IUIService.ShowMessage):
-                    case nameof(IUIService.ShowErrorMessage):
-                    case nameof(IUIService.ShowValidationMessage):
-                        this.Messages.Add((string)call.Args[0]);
-                        break;
-                    case nameof(IUIService.ShowSelectListItem):
-                        var items = (string[])call.Args[1];
-                        this.Lists.Add(items);
-                        result = this.Pick(items);
-                        break;
-                    case nameof(IUIService.ShowWaitProgress) when call.ArgCount == 2 && call.Args[1] is Action action:
-                        action();
-                        break;
-                    default:
-                        var returnType = ((System.Reflection.MethodInfo)call.MethodBase).ReturnType;
-                        result = returnType.IsValueType && returnType != typeof(void) ? Activator.CreateInstance(returnType) : null;
-                        break;
-                }
-
-                return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
-            }
         }
     }
 }

@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
 using Client.Business;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
@@ -29,10 +26,13 @@ namespace Tests
         private readonly IUIService previousUI = ServiceLocator.TryGet<IUIService>();
         private readonly BaseConnectionDataSource previousDataSource = DataSourceService.DataSource;
         private readonly string settings = TestSettings.Create("<Connections />");
-        private readonly Answering ui = new Answering(typeof(IUIService));
+        private readonly Queue<string> answers = new Queue<string>();
+        private readonly MySQLTests.RecordingUI ui = new MySQLTests.RecordingUI();
 
         public DataSourceStateTests()
         {
+            this.ui.Answer = call => call.MethodName == nameof(IUIService.ShowPassPortalTwoFactorLogin) ? this.answers.Dequeue()
+                : call.MethodName == nameof(IUIService.ShowSQLiteLogin) || call.MethodName == nameof(IUIService.ShowSQLiteChangePassword) ? new SQLiteLoginResult(false, this.answers.Dequeue()) : (object)null;
             ServiceLocator.Register((IUIService)this.ui.GetTransparentProxy());
             ServiceLocator.Register<ILocalizationService>(new DefaultLocalizationService());
         }
@@ -53,18 +53,18 @@ namespace Tests
             var key = Base32Encoding.ToString(KeyGeneration.GenerateRandomKey(20));
             var dataSource = new XmlConnectionDataSource { FileName = fileName, GoogleAuthenticator = key, TwoFactorInfo = new TwoFactorInfo { AuthenticationType = TwoFactorAuthenticationType.GoogleAuth } };
 
-            this.ui.Answers.Enqueue("wrong");
+            this.answers.Enqueue("wrong");
             Assert.False(DataSourceService.ChangeDataSource(dataSource));
             Assert.True(dataSource.IsTwoFactorLocked);
             Assert.False(ConnectionManager.RefreshConnections());
             Assert.Empty(ConnectionService.Connections);
 
-            this.ui.Answers.Enqueue(new Totp(Base32Encoding.ToBytes(key)).ComputeTotp());
+            this.answers.Enqueue(new Totp(Base32Encoding.ToBytes(key)).ComputeTotp());
             Assert.True(DataSourceService.ChangeDataSource(dataSource));
             Assert.True(ConnectionManager.RefreshConnections());
             Assert.Equal("Firewall", ConnectionService.Connections.Single().Name);
 
-            this.ui.Answers.Enqueue("wrong");
+            this.answers.Enqueue("wrong");
             Assert.False(DataSourceService.ChangeDataSource(dataSource));
             Assert.False(ConnectionManager.RefreshConnections());
         }
@@ -95,12 +95,12 @@ namespace Tests
             Assert.DoesNotContain("SQLite format 3", File.ReadAllText(database));
 
             var reopened = new SQLiteConnectionDataSource { Database = database };
-            new[] { "wrong", "first-pass", "second-pass", string.Empty }.ToList().ForEach(this.ui.Answers.Enqueue);
+            new[] { "wrong", "first-pass", "second-pass", string.Empty }.ToList().ForEach(this.answers.Enqueue);
             Assert.True(DataSourceService.ChangeDataSource(reopened));
             Assert.Equal("Router", ConnectionService.Connections.Single().Name);
             Assert.Single(this.ui.Calls, c => c.StartsWith("ShowErrorMessage " + MsgResources.TheDatabasePasswordIsInvalid));
 
-            UIService.FrmMain = (IMainForm)new Answering(typeof(IMainForm)).GetTransparentProxy();
+            UIService.FrmMain = (IMainForm)new MySQLTests.RecordingUI(typeof(IMainForm)).GetTransparentProxy();
             SQLiteConnectionDataSource.ManagePassword(reopened);
             Assert.True(DataSourceService.ChangeDataSource(new SQLiteConnectionDataSource { Database = database, RequiresPassword = true, Password = "second-pass" }));
             Assert.Equal("Router", ConnectionService.Connections.Single().Name);
@@ -111,39 +111,6 @@ namespace Tests
             Assert.StartsWith("SQLite format 3", File.ReadAllText(database));
             Assert.True(DataSourceService.ChangeDataSource(new SQLiteConnectionDataSource { Database = database }));
             Assert.Equal("Router", ConnectionService.Connections.Single().Name);
-        }
-
-        /// <summary>
-        /// Records each call ("Method arg1 arg2") and gives the typed answers from its queue to
-        /// the code and password questions; defaults elsewhere.
-        /// </summary>
-        private class Answering : RealProxy
-        {
-            public Answering(Type type) : base(type)
-            {
-            }
-
-            public Queue<string> Answers { get; } = new Queue<string>();
-
-            public List<string> Calls { get; } = new List<string>();
-
-            public override IMessage Invoke(IMessage message)
-            {
-                var call = (IMethodCallMessage)message;
-                this.Calls.Add(string.Join(" ", new[] { call.MethodName }.Concat(call.InArgs.Select(a => Convert.ToString(a)))));
-                var returnType = ((MethodInfo)call.MethodBase).ReturnType;
-                object value = returnType != typeof(void) && returnType.IsValueType ? Activator.CreateInstance(returnType) : null;
-                if (call.MethodName == nameof(IUIService.ShowPassPortalTwoFactorLogin))
-                {
-                    value = this.Answers.Dequeue();
-                }
-                else if (call.MethodName == nameof(IUIService.ShowSQLiteLogin) || call.MethodName == nameof(IUIService.ShowSQLiteChangePassword))
-                {
-                    value = new SQLiteLoginResult(false, this.Answers.Dequeue());
-                }
-
-                return new ReturnMessage(value, null, 0, call.LogicalCallContext, call);
-            }
         }
     }
 }

@@ -1,17 +1,14 @@
 using System;
-using System.Collections.Generic;
 using System.Configuration;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Reflection;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
 using Client.Windows;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Properties;
+using Daldevel.RemoteDesktopManager.RDMOProxy;
 using Daldevel.RemoteDesktopManager.Services;
 using Gtk;
 using Xunit;
@@ -27,7 +24,7 @@ namespace Tests
     {
         private readonly string previousConfig = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
 
-        private readonly AnsweringUI ui = new AnsweringUI();
+        private readonly MySQLTests.RecordingUI ui = new MySQLTests.RecordingUI { Answer = call => call.MethodName == nameof(IUIService.ShowAskMasterKey) ? "hub-master-key" : null };
 
         public void Dispose()
         {
@@ -36,7 +33,7 @@ namespace Tests
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", this.previousConfig);
         }
 
-        [StandInFact]
+        [OnlineTests.OnlineServiceFact]
         public void HubExportSaysWhichEntriesWereLeftOut()
         {
             ServiceLocator.Register<IUIService>((IUIService)this.ui.GetTransparentProxy());
@@ -84,7 +81,7 @@ namespace Tests
             }
         }
 
-        [StandInFact]
+        [OnlineTests.OnlineServiceFact]
         public void WithoutFreeDaysTheOnlineRegistrationSaysNoLicenceWasFound()
         {
             var settings = TestSettings.Create("<Connections />");
@@ -103,10 +100,7 @@ namespace Tests
                 ServiceLocator.Register<IUIService>((IUIService)this.ui.GetTransparentProxy());
                 OptionManager.Options.DaldevelAccountUsername = ConfigurationManager.AppSettings["OnlineTestAccount"];
                 OptionManager.Options.DaldevelAccountApplicationPassword = ConfigurationManager.AppSettings["OnlineTestPassword"];
-                var window = new RegistrationFreeOptionWindow();
-                StartTests.FindAll<RadioButton>(window).Single(b => b.Label == "Register with my online account").Active = true;
-                StartTests.FindAll<Button>(window).Single(b => b.Label == "OK").Click();
-                window.Destroy();
+                RegisterOnline();
 
                 Assert.True(RDMOManager.IsLogged);
                 Assert.Contains("ShowMessage No licence was found for your account.", this.ui.Calls);
@@ -119,46 +113,44 @@ namespace Tests
             }
         }
 
-        /// <summary>
-        /// An IUIService that records each call ("Method arg1 ...") and answers with the first
-        /// item of a list, the stand-in hub's master key, or defaults.
-        /// </summary>
-        private class AnsweringUI : RealProxy
+        [OnlineTests.OnlineServiceFact]
+        public void ACallFailingAfterSignInIsToldByMyAccountInfoAndTheOnlineRegistration()
         {
-            public AnsweringUI() : base(typeof(IUIService))
+            var settings = TestSettings.Create("<Connections />");
+            try
             {
+                Application.Init();
+                ServiceLocator.Register<IUIService>((IUIService)this.ui.GetTransparentProxy());
+                OptionManager.Options.DaldevelAccountUsername = ConfigurationManager.AppSettings["OnlineTestAccount"];
+                OptionManager.Options.DaldevelAccountApplicationPassword = ConfigurationManager.AppSettings["OnlineTestPassword"];
+                Assert.True(RDMOManager.Login(false, true));
+
+                // The user closed the sign-in page of an expired session: the client's calls fail.
+                ((RDMOWebApiClient)RDMOManager.WebProxy).UserCanceled = true;
+                ActionManager.ShowMyAccountInfo();
+                RegisterOnline();
+
+                Assert.Collection(
+                    this.ui.Calls.Where(c => c.StartsWith("ShowErrorMessage")),
+                    c => Assert.Equal("ShowErrorMessage " + MsgResources.NoInformationOnYourAccountCameFromTheOnlineService, c),
+                    c => Assert.StartsWith("ShowErrorMessage " + string.Format(MsgResources.AnErrorOccuredX, string.Empty), c));
+                Assert.True(string.IsNullOrEmpty(OptionManager.Options.RegistrationSerial));
             }
-
-            public List<string> Calls { get; } = new List<string>();
-
-            public override IMessage Invoke(IMessage message)
+            finally
             {
-                var call = (IMethodCallMessage)message;
-                this.Calls.Add(string.Join(" ", new[] { call.MethodName }.Concat(call.InArgs.Select(a => Convert.ToString(a)))));
-                var returnType = ((MethodInfo)call.MethodBase).ReturnType;
-                var value = call.MethodName == nameof(IUIService.ShowAskMasterKey) ? "hub-master-key" : returnType != typeof(void) && returnType.IsValueType ? Activator.CreateInstance(returnType) : null;
-                return new ReturnMessage(value, null, 0, call.LogicalCallContext, call);
+                Directory.Delete(settings, true);
             }
         }
 
         /// <summary>
-        /// A fact skipped, saying why, when the stand-in web services do not answer.
+        /// Clicks OK in the registration window with the online account chosen.
         /// </summary>
-        private sealed class StandInFactAttribute : FactAttribute
+        private static void RegisterOnline()
         {
-            public StandInFactAttribute()
-            {
-                try
-                {
-                    using (WebRequest.Create(ConfigurationManager.AppSettings["LoginUrl"] + "/.well-known/openid-configuration").GetResponse())
-                    {
-                    }
-                }
-                catch (WebException)
-                {
-                    this.Skip = "The stand-in web services do not answer (python3 stubs/webservices/server.py)";
-                }
-            }
+            var window = new RegistrationFreeOptionWindow();
+            StartTests.FindAll<RadioButton>(window).Single(b => b.Label == "Register with my online account").Active = true;
+            StartTests.FindAll<Button>(window).Single(b => b.Label == "OK").Click();
+            window.Destroy();
         }
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Configuration;
 using System.IO;
 using System.Linq;
-using System.Net;
 using Daldevel.Hub.Interoperability;
 using Daldevel.Hub.Interoperability.Entities.Authentication;
 using Daldevel.Hub.Interoperability.Manager;
@@ -62,7 +61,7 @@ namespace Tests
             }
         }
 
-        [HubFact]
+        [OnlineTests.OnlineServiceFact]
         public void CredentialsAreAddedToAVaultOfTheHubWithTheirFolderAsTag()
         {
             OptionManager.Options.DaldevelAccountUsername = ConfigurationManager.AppSettings["OnlineTestAccount"];
@@ -82,26 +81,6 @@ namespace Tests
             Assert.Equal("!Credentials", entry.EntryDefinitionKey);
             Assert.Equal("backup-secret", entry.Credential.Password);
             Assert.Equal(new[] { "Servers" }, entry.Tags);
-        }
-
-        /// <summary>
-        /// A fact skipped, saying why, when the stand-in web services do not answer.
-        /// </summary>
-        private sealed class HubFactAttribute : FactAttribute
-        {
-            public HubFactAttribute()
-            {
-                try
-                {
-                    using (WebRequest.Create(ConfigurationManager.AppSettings["LoginUrl"] + "/.well-known/openid-configuration").GetResponse())
-                    {
-                    }
-                }
-                catch (WebException)
-                {
-                    this.Skip = "The stand-in web services do not answer (python3 stubs/webservices/server.py)";
-                }
-            }
         }
     }
 }

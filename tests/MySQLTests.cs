@@ -173,15 +173,18 @@ namespace Tests
         }
 
         /// <summary>
-        /// An IUIService that records each call ("Method arg1 arg2") and answers with defaults.
+        /// An IUIService (or the interface given) that records each call ("Method arg1 arg2") and
+        /// answers with what Answer gives, else with defaults.
         /// </summary>
-        private class RecordingUI : RealProxy
+        internal class RecordingUI : RealProxy
         {
-            public RecordingUI() : base(typeof(IUIService))
+            public RecordingUI(Type type = null) : base(type ?? typeof(IUIService))
             {
             }
 
             public List<string> Calls { get; } = new List<string>();
+
+            public Func<IMethodCallMessage, object> Answer { get; set; } = call => null;
 
             public override IMessage Invoke(IMessage message)
             {
@@ -192,7 +195,7 @@ namespace Tests
                 }
 
                 var returnType = ((MethodInfo)call.MethodBase).ReturnType;
-                var value = returnType != typeof(void) && returnType.IsValueType ? Activator.CreateInstance(returnType) : null;
+                var value = this.Answer(call) ?? (returnType != typeof(void) && returnType.IsValueType ? Activator.CreateInstance(returnType) : null);
                 return new ReturnMessage(value, null, 0, call.LogicalCallContext, call);
             }
         }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Client.Windows;
 using Daldevel.RemoteDesktopManager;
@@ -80,8 +79,6 @@ namespace Tests
         /// </summary>
         private static void WithProgram(string connectionsXml, Action<MainWindow, List<string>> test)
         {
-            var settings = TestSettings.Create(connectionsXml);
-            var main = TestSettings.StartBehindRegistration();
             var messages = new List<string>();
             var answering = GLib.Timeout.Add(50, () =>
             {
@@ -96,17 +93,16 @@ namespace Tests
             });
             try
             {
-                main.Show();
-                ConnectionService.RefreshConnections();
-                ActionManager.RefreshConnections();
-                test(main, messages);
+                EntryWindowTests.WithProgram(connectionsXml, () =>
+                {
+                    ConnectionService.RefreshConnections();
+                    ActionManager.RefreshConnections();
+                    test((MainWindow)Client.UIManager.FrmMain, messages);
+                });
             }
             finally
             {
                 GLib.Source.Remove(answering);
-                EmbeddedViewManager.CloseDashboard();
-                main.Destroy();
-                Directory.Delete(settings, true);
             }
         }
     }

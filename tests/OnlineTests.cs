@@ -105,16 +105,7 @@ namespace Tests
         [FtpServerFact]
         public void FtpDataSourceLoadsAndSaves()
         {
-            var fileName = "rdm-tests/" + Guid.NewGuid().ToString("N") + ".xml";
-            var writer = CreateFtpDataSource(fileName);
-            Assert.True(writer.Initialize());
-            Assert.Empty(writer.GetConnections());
-            var entry = new Connection { Name = "FTP entry", ConnectionType = ConnectionType.RDPConfigured };
-            Assert.True(writer.SaveConnection(entry));
-
-            var reader = CreateFtpDataSource(fileName);
-            Assert.True(reader.Initialize());
-            Assert.Contains(reader.GetConnections(), c => c.ID == entry.ID && c.Name == "FTP entry");
+            SftpDataSourceTests.SavesAndReadsBack(CreateFtpDataSource);
         }
 
         private static FtpConnectionDataSource CreateFtpDataSource(string fileName)
@@ -146,7 +137,7 @@ namespace Tests
         /// <summary>
         /// A fact skipped, saying why, when the stand-in web services do not answer.
         /// </summary>
-        private sealed class OnlineServiceFactAttribute : FactAttribute
+        internal sealed class OnlineServiceFactAttribute : FactAttribute
         {
             public OnlineServiceFactAttribute()
             {

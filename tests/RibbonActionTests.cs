@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using Client.Menus;
@@ -61,23 +60,20 @@ namespace Tests
             });
         }
 
+        /// <summary>
+        /// Runs the test in the program started on a data source that holds the entries, with
+        /// its main window, ribbon and data source file.
+        /// </summary>
         private static void WithProgram(Connection[] connections, Action<Client.Windows.MainWindow, MainMenu, string> test)
         {
-            var settings = TestSettings.Create("<Connections />");
-            var dataSource = new XmlConnectionDataSource { FileName = Path.Combine(settings, "Daldevel", "RemoteDesktopManager", "Connections.xml") };
-            Array.ForEach(connections, c => dataSource.SaveConnection(c));
-            var main = TestSettings.StartBehindRegistration();
-            try
+            EntryWindowTests.WithProgram("<Connections />", () =>
             {
-                main.Show();
-                test(main, StartTests.FindAll<MainMenu>(main).Single(), dataSource.FileName);
-            }
-            finally
-            {
-                main.Destroy();
-                Client.UIManager.FrmMain = null;
-                Directory.Delete(settings, true);
-            }
+                var main = (Client.Windows.MainWindow)Client.UIManager.FrmMain;
+                Array.ForEach(connections, c => ConnectionService.DataSource.SaveConnection(c));
+                ConnectionService.RefreshConnections();
+                ActionManager.RefreshConnections();
+                test(main, StartTests.FindAll<MainMenu>(main).Single(), ((XmlConnectionDataSource)ConnectionService.DataSource).FileName);
+            });
         }
 
         private static T Field<T>(MainMenu menu, string name)

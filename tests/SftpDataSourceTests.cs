@@ -20,15 +20,9 @@ namespace Tests
         private static readonly int SshPort = int.Parse(Environment.GetEnvironmentVariable("RDM_SSH_PORT") ?? "0");
 
         [SshFact]
-        public void SftpDataSourceSignsInWithThePassword()
+        public void SftpDataSourceWritesWithThePasswordWhatItReadsWithThePrivateKey()
         {
-            SavesAndReadsBack(fileName => CreateSftpDataSource(fileName, null));
-        }
-
-        [SshFact]
-        public void SftpDataSourceSignsInWithThePrivateKey()
-        {
-            SavesAndReadsBack(fileName => CreateSftpDataSource(fileName, Environment.GetEnvironmentVariable("RDM_SSH_KEY")));
+            SavesAndReadsBack(fileName => CreateSftpDataSource(fileName, null), fileName => CreateSftpDataSource(fileName, Environment.GetEnvironmentVariable("RDM_SSH_KEY")));
         }
 
         [SshFact]
@@ -51,22 +45,22 @@ namespace Tests
         }
 
         /// <summary>
-        /// An entry saved by one data source is read by another of the same file, each read
-        /// with no wait on the server.
+        /// An entry saved by one data source is read by another of the same file (made by
+        /// createReader when given), each read with no wait on the server.
         /// </summary>
-        private static void SavesAndReadsBack(Func<string, BaseConnectionDataSource> create)
+        internal static void SavesAndReadsBack(Func<string, BaseConnectionDataSource> create, Func<string, BaseConnectionDataSource> createReader = null)
         {
             var fileName = "rdm-tests/" + Guid.NewGuid().ToString("N") + ".xml";
             var writer = create(fileName);
             Assert.True(writer.Initialize());
             Assert.Empty(writer.GetConnections());
-            var entry = new Connection { Name = "SSH entry", ConnectionType = ConnectionType.RDPConfigured };
+            var entry = new Connection { Name = "Saved entry", ConnectionType = ConnectionType.RDPConfigured };
             Assert.True(writer.SaveConnection(entry));
 
-            var reader = create(fileName);
+            var reader = (createReader ?? create)(fileName);
             Assert.True(reader.Initialize());
             var watch = Stopwatch.StartNew();
-            Assert.Contains(reader.GetConnections(), c => c.ID == entry.ID && c.Name == "SSH entry");
+            Assert.Contains(reader.GetConnections(), c => c.ID == entry.ID && c.Name == "Saved entry");
             Assert.True(watch.ElapsedMilliseconds < 4000, "The read waited " + watch.ElapsedMilliseconds + " ms");
         }
 
@@ -89,7 +83,7 @@ namespace Tests
         /// <summary>
         /// A fact skipped, saying why, when RDM_SSH_PORT and RDM_SSH_KEY are not set.
         /// </summary>
-        private sealed class SshFactAttribute : FactAttribute
+        internal sealed class SshFactAttribute : FactAttribute
         {
             public SshFactAttribute()
             {

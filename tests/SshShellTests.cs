@@ -18,7 +18,7 @@ namespace Tests
     [Collection(nameof(SettingsCollection))]
     public class SshShellTests
     {
-        [SshFact]
+        [SftpDataSourceTests.SshFact]
         public void AnSshShellSignsInWithItsPasswordOrKeyShowsTheCommandsOutputAndClosingEndsIt()
         {
             var shell = "<Connection><ConnectionType>SSH</ConnectionType><Name>{0}</Name><Terminal><Host>127.0.0.1</Host><HostPort>" + Environment.GetEnvironmentVariable("RDM_SSH_PORT")
@@ -62,20 +62,6 @@ namespace Tests
             }
 
             return condition();
-        }
-
-        /// <summary>
-        /// A test that needs the sshd; skipped, saying why, when the environment names none.
-        /// </summary>
-        private sealed class SshFactAttribute : FactAttribute
-        {
-            public SshFactAttribute()
-            {
-                if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("RDM_SSH_PORT")) || string.IsNullOrEmpty(Environment.GetEnvironmentVariable("RDM_SSH_KEY")))
-                {
-                    this.Skip = "No SSH server to test against: set RDM_SSH_PORT and RDM_SSH_KEY (.ci/run does, for the sshd it starts).";
-                }
-            }
         }
     }
 }

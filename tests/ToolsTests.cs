@@ -1,12 +1,8 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
 using System.Text;
 using System.Threading;
 using Daldevel.RemoteDesktopManager;
@@ -167,35 +163,10 @@ namespace Tests
         {
             public string[] Run()
             {
-                var ui = new RecordingUI();
+                var ui = new MySQLTests.RecordingUI();
                 ServiceLocator.Register<IUIService>((IUIService)ui.GetTransparentProxy());
                 UpdateService.CheckForUpdateAsync(false, false).Wait();
                 return ui.Calls.ToArray();
-            }
-        }
-
-        /// <summary>
-        /// An IUIService that records each call ("Method arg1 arg2") and answers with defaults.
-        /// </summary>
-        private class RecordingUI : RealProxy
-        {
-            public RecordingUI() : base(typeof(IUIService))
-            {
-            }
-
-            public List<string> Calls { get; } = new List<string>();
-
-            public override IMessage Invoke(IMessage message)
-            {
-                var call = (IMethodCallMessage)message;
-                lock (this.Calls)
-                {
-                    this.Calls.Add(string.Join(" ", new[] { call.MethodName }.Concat(call.InArgs.Select(a => Convert.ToString(a)))));
-                }
-
-                var returnType = ((MethodInfo)call.MethodBase).ReturnType;
-                var value = returnType != typeof(void) && returnType.IsValueType ? Activator.CreateInstance(returnType) : null;
-                return new ReturnMessage(value, null, 0, call.LogicalCallContext, call);
             }
         }
     }

@@ -2,7 +2,6 @@ using System;
 using System.Configuration;
 using System.IO;
 using System.Linq;
-using System.Net;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
@@ -39,7 +38,7 @@ namespace Tests
             Directory.Delete(this.folder, true);
         }
 
-        [StandInFact]
+        [OnlineTests.OnlineServiceFact]
         public void AnEntryTakesTheAccountOfItsVaultCredential()
         {
             var credential = new Connection { ID = Guid.NewGuid(), ConnectionType = ConnectionType.Credential, Name = "Vault" };
@@ -60,7 +59,7 @@ namespace Tests
             Assert.Equal(new[] { "webadmin", "web01.example.test", "web-secret" }, new[] { prepared.HostUserName, prepared.HostDomain, prepared.HostPassword });
         }
 
-        [StandInFact]
+        [OnlineTests.OnlineServiceFact]
         public void TheAccountsExpiredOnlineBackupSubscriptionIsNotified()
         {
             OptionManager.Options.RDMOUrl = Url;
@@ -71,25 +70,6 @@ namespace Tests
 
             Assert.Equal(NotificationInfoLevel.High, notification.Level);
             Assert.IsType<NotificationExpiredOnlineBackupDescriptor>(NotificationManager.Find(notification.DescriptorID));
-        }
-
-        private sealed class StandInFactAttribute : FactAttribute
-        {
-            public StandInFactAttribute()
-            {
-                try
-                {
-                    var request = WebRequest.Create(Url + "/update/version.txt");
-                    request.Timeout = 3000;
-                    using (request.GetResponse())
-                    {
-                    }
-                }
-                catch (Exception)
-                {
-                    this.Skip = "The stand-in web services do not answer at " + Url + " (python3 stubs/webservices/server.py)";
-                }
-            }
         }
     }
 }
