@@ -1,6 +1,5 @@
 using System;
 using System.Configuration;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using Client.Controls;
@@ -50,21 +49,19 @@ namespace Tests
 
         private static void WithProgram(System.Action job)
         {
-            var settings = TestSettings.Create("<Connections />");
-            var window = TestSettings.StartBehindRegistration();
             var running = true;
-            try
+            EntryWindowTests.WithProgram("<Connections />", () =>
             {
                 AnswerSignIn(() => running);
-                job();
-            }
-            finally
-            {
-                running = false;
-                window.Destroy();
-                Client.UIManager.FrmMain = null;
-                Directory.Delete(settings, true);
-            }
+                try
+                {
+                    job();
+                }
+                finally
+                {
+                    running = false;
+                }
+            });
         }
 
         private static T Field<T>(object view, string name)

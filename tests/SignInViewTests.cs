@@ -1,6 +1,5 @@
 using System;
 using System.Configuration;
-using System.IO;
 using System.Linq;
 using Client.Business.Connectors;
 using Client.Controls;
@@ -47,26 +46,10 @@ namespace Tests
             });
         }
 
-        private static void WithProgram(System.Action job)
-        {
-            var settings = TestSettings.Create("<Connections />");
-            var window = TestSettings.StartBehindRegistration();
-            try
-            {
-                job();
-            }
-            finally
-            {
-                window.Destroy();
-                Client.UIManager.FrmMain = null;
-                Directory.Delete(settings, true);
-            }
-        }
-
         [Fact]
         public void OnlineAccountSignsInThroughTheSignInWindow()
         {
-            WithProgram(() =>
+            EntryWindowTests.WithProgram("<Connections />", () =>
             {
                 SignInWhenShown<LucidAuthenticationView>();
                 var credentials = new WebAuthentication(CloudManager.CreateAuthenticationContext()).Authenticate(Account);
@@ -78,7 +61,7 @@ namespace Tests
         [Fact]
         public void OpeningADropboxEntrySignsItsAccountIn()
         {
-            WithProgram(() =>
+            EntryWindowTests.WithProgram("<Connections />", () =>
             {
                 var entry = new Connection { Name = "Files", ConnectionType = ConnectionType.DropBox };
                 var connector = (DropBoxConnector)ConnectionTypeManager.ConnectorFactory.ConnectorForConnectionTypeDescriptor(ConnectionTypeManager.GetDescriptor(entry), true);
