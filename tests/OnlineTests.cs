@@ -91,13 +91,12 @@ namespace Tests
             (dataSource.DuoIntegrationKey, dataSource.DuoSecretKey, dataSource.DuoApiHostname, dataSource.DuoUsername) = ("DIWJ8X6AEYOR5OMC6TQ1", "duo-secret-key", "api-standin.duosecurity.test", Account);
             var previousUI = ServiceLocator.TryGet<IUIService>();
             var previousDataSource = DataSourceService.DataSource;
-            var ui = new DataSourceStateTests.Answering(typeof(IUIService));
+            var passcodes = new Queue<string>(new[] { "000000", "123456" });
+            var ui = new MySQLTests.RecordingUI { Answer = call => call.MethodName == nameof(IUIService.ShowPassPortalTwoFactorLogin) ? passcodes.Dequeue() : null };
             ServiceLocator.Register((IUIService)ui.GetTransparentProxy());
             try
             {
-                ui.Answers.Enqueue("000000");
                 Assert.False(DataSourceService.ChangeDataSource(dataSource));
-                ui.Answers.Enqueue("123456");
                 Assert.True(DataSourceService.ChangeDataSource(dataSource));
 
                 // The account's sign-in leaves the service's session without the vault: the
@@ -141,16 +140,7 @@ namespace Tests
         [FtpServerFact]
         public void FtpDataSourceLoadsAndSaves()
         {
-            var fileName = "rdm-tests/" + Guid.NewGuid().ToString("N") + ".xml";
-            var writer = CreateFtpDataSource(fileName);
-            Assert.True(writer.Initialize());
-            Assert.Empty(writer.GetConnections());
-            var entry = new Connection { Name = "FTP entry", ConnectionType = ConnectionType.RDPConfigured };
-            Assert.True(writer.SaveConnection(entry));
-
-            var reader = CreateFtpDataSource(fileName);
-            Assert.True(reader.Initialize());
-            Assert.Contains(reader.GetConnections(), c => c.ID == entry.ID && c.Name == "FTP entry");
+            SftpDataSourceTests.SavesAndReadsBack(CreateFtpDataSource);
         }
 
         private static FtpConnectionDataSource CreateFtpDataSource(string fileName)
@@ -182,7 +172,7 @@ namespace Tests
         /// <summary>
         /// A fact skipped, saying why, when the stand-in web services do not answer.
         /// </summary>
-        private sealed class OnlineServiceFactAttribute : FactAttribute
+        internal sealed class OnlineServiceFactAttribute : FactAttribute
         {
             public OnlineServiceFactAttribute()
             {
