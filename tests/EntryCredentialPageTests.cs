@@ -118,7 +118,7 @@ namespace Tests
         /// </summary>
         private static Connection Edit<T>(string name, Action<ConnectionSettingsWindow> fill) where T : IConnectionTypeDescriptor
         {
-            var descriptor = ConnectionTypeManager.Descriptors.OfType<T>().Single();
+            var descriptor = ConnectionTypeManager.Descriptors.OfType<T>().Single(d => d.GetType() == typeof(T));
             var connection = ConnectionEditorManager.CreateConnection(descriptor, string.Empty);
             var window = (ConnectionSettingsWindow)ConnectionEditorManager.GetEditor(connection, descriptor, true);
             SetFields(EntryWindowTests.Find<ConnectionGeneralSettingsView>(window), "txtName", name);

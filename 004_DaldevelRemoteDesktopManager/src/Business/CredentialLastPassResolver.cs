@@ -17,9 +17,21 @@ namespace Daldevel.RemoteDesktopManager.Business
         public override bool Execute(Connection credConnection, Connection owner, CredentialRepositoryDestination destination)
         {
             var credential = this.credentialsConnection ?? credConnection.Credentials;
-            if (this.CredentialResolveMode != CredentialResolveMode.External && (credential.LastPassAlwaysPromptForPassword || string.IsNullOrEmpty(credential.LastPassPassword)))
+            if (credential.LastPassAlwaysPromptForPassword || string.IsNullOrEmpty(credential.LastPassPassword))
             {
-                return false;
+                if (this.CredentialResolveMode != CredentialResolveMode.External)
+                {
+                    return false;
+                }
+
+                // The master password is asked here, so that a cancel stops the opening.
+                var login = UIService.ShowLastPassLogin(credential.LastPassAccountName);
+                if (login.Canceled)
+                {
+                    throw new UserCancelConnectionException();
+                }
+
+                credential = new CredentialsConnection { LastPassAccountName = credential.LastPassAccountName, LastPassPassword = login.Passphrase, LastPassID = credential.LastPassID };
             }
 
             // A vault that can't be opened has been told to the user by LastPassManager.

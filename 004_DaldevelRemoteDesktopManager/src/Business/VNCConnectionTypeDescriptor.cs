@@ -13,7 +13,15 @@ namespace Daldevel.RemoteDesktopManager.Business
         public const int DefaultPort = 5900;
 
         public VNCConnectionTypeDescriptor()
-            : base(BusinessResources.ConnectionType_VNC, ConnectionType.VNC, SvgNames.VNC)
+            : this(BusinessResources.ConnectionType_VNC, ConnectionType.VNC)
+        {
+        }
+
+        /// <summary>
+        /// A type whose entries keep their server and sign-in as VNC entries do.
+        /// </summary>
+        protected VNCConnectionTypeDescriptor(string name, ConnectionType connectionType)
+            : base(name, connectionType, SvgNames.VNC)
         {
             SupportEmbedded = true;
             SupportExternal = false;

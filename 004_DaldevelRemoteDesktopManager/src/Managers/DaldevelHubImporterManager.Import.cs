@@ -45,7 +45,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                         }
                     }
                 }
-                else if (connection.ConnectionType != ConnectionType.Credential && connection.ConnectionType != ConnectionType.Group)
+                else if (connection.ConnectionType != ConnectionType.Credential && connection.ConnectionType != ConnectionType.Group && connection.ConnectionType != ConnectionType.Container)
                 {
                     failed.Add(connection);
                 }

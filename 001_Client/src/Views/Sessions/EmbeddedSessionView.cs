@@ -253,7 +253,8 @@ namespace Client.Views.Sessions
         protected abstract void EndSession();
 
         /// <summary>
-        /// What the user is told when the connection failed with the status.
+        /// What the user is told when the connection failed with the status; null when the user
+        /// cancelled it, and the tab closes quietly.
         /// </summary>
         protected abstract string GetConnectErrorMessage(int status);
 
@@ -322,9 +323,13 @@ namespace Client.Views.Sessions
                 }
 
                 var message = this.GetConnectErrorMessage(status);
-                LogManager.LogError(message);
                 this.Close();
-                UIService.ShowErrorMessage(message);
+                if (message != null)
+                {
+                    LogManager.LogError(message);
+                    UIService.ShowErrorMessage(message);
+                }
+
                 return;
             }
 

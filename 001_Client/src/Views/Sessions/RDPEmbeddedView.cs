@@ -78,6 +78,12 @@ namespace Client.Views.Sessions
 
         protected override string GetConnectErrorMessage(int status)
         {
+            // -1: the credentials prompt was cancelled (RDPControl.Connect).
+            if (status == -1)
+            {
+                return null;
+            }
+
             var host = this.Connection.HostWithPort;
             switch (RDPHelper.GetConnectError(status))
             {

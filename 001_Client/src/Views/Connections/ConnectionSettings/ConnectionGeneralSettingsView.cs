@@ -392,6 +392,7 @@ namespace Client.Views.Connections.ConnectionSettings
             store?.Clear();
 
             var credentials = mode == CredentialSourceMode.SessionEntry ? UIHelper.GetAvailableCredentials() : UIHelper.GetAvailablePersonalCredentials();
+            bool linked = credentials.Any(c => c.ID.ToString() == this.Connection.CredentialConnectionID);
             bool first = true;
             foreach (Connection cred in credentials)
             {
@@ -400,9 +401,8 @@ namespace Client.Views.Connections.ConnectionSettings
                 TreeIter credITter = store?.AppendValues(new object[] { cred.NameFull, cred }) ?? TreeIter.Zero;
 
                 // The first credential is selected by default, and a later one replaces it when
-                // its full name matches the saved path, so the saved entry wins whenever it is in
-                // the list.
-                if (first || cred.NameFull == this.Connection.CredentialConnectionSavedPath)
+                // its ID is the linked one, or, where no ID matches, its full name the saved path.
+                if (first || (linked ? cred.ID.ToString() == this.Connection.CredentialConnectionID : cred.NameFull == this.Connection.CredentialConnectionSavedPath))
                 {
                     this.cbCredentials.SetActiveIter(credITter);
                 }

@@ -322,15 +322,16 @@ namespace Client.Views.Connections.GroupSettings
             store?.Clear();
 
             var connections = mode == CredentialSourceMode.EntrySelection ? UIHelper.GetAvailableCredentials() : UIHelper.GetAvailablePersonalCredentials();
+            var linked = connections.Any(c => c.ID.ToString() == Connection.CredentialConnectionID);
             var first = true;
             foreach (var connection in connections)
             {
                 // With no list store the rows are not appended and TreeIter.Zero is used in place
                 // of an iter.
                 var iter = store?.AppendValues(connection.NameFull, connection) ?? TreeIter.Zero;
-                // The first entry is selected at first, then replaced by the entry whose full name
-                // matches the saved path.
-                if (first || connection.NameFull == Connection.CredentialConnectionSavedPath)
+                // The first entry is selected at first, then replaced by the entry whose ID is the
+                // linked one, or, where no ID matches, whose full name matches the saved path.
+                if (first || (linked ? connection.ID.ToString() == Connection.CredentialConnectionID : connection.NameFull == Connection.CredentialConnectionSavedPath))
                 {
                     cbCredentials.SetActiveIter(iter);
                 }
