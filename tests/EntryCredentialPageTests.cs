@@ -113,6 +113,33 @@ namespace Tests
             });
         }
 
+        [Fact]
+        public void AnEntryEditedAfterItsLinkedCredentialWasRenamedKeepsThatCredential()
+        {
+            EntryWindowTests.WithProgram("<Connections><Connection><ID>99999999-9999-9999-9999-999999999999</ID><ConnectionType>Credential</ConnectionType><Name>A-Other</Name><Credentials><UserName>other</UserName></Credentials></Connection>" + LinkedCredentialXml
+                + "<Connection><ID>88888888-8888-8888-8888-888888888888</ID><ConnectionType>VNC</ConnectionType><Name>Lab VNC</Name><VNC><Host>127.0.0.1</Host></VNC><CredentialConnectionID>66666666-6666-6666-6666-666666666666</CredentialConnectionID><CredentialConnectionSavedPath>Cred-Link</CredentialConnectionSavedPath></Connection></Connections>", () =>
+            {
+                var entry = EditGeneral("Lab VNC", CredentialSourceMode.SessionEntry);
+
+                Assert.Equal("admin", ConnectionService.Prepare(entry, credentialResolveMode: CredentialResolveMode.External).HostUserName);
+            });
+        }
+
+        [Fact]
+        public void AnArdEntryIsMadeOnTheVncPageAndOpensInATab()
+        {
+            EntryWindowTests.WithProgram("<Connections />", () =>
+            {
+                var ard = Edit<AppleRemoteDesktopConnectionTypeDescriptor>("Lab Mac", window =>
+                    SetFields(EntryWindowTests.Find<VNCConnectionSettingsView>(window), "txtHost", "127.0.0.1", "txtVncPassword", "ard-secret"));
+
+                ConnectionService.RefreshConnections();
+                var saved = ConnectionService.FindConnection(ard.ID);
+                Assert.Equal(new object[] { ConnectionType.AppleRemoteDesktop, "127.0.0.1", "ard-secret" }, new object[] { saved.ConnectionType, saved.VNC.Host, saved.VNC.Password });
+                Assert.IsType<Client.Business.Connectors.EmbeddedSessionConnector>(ConnectionTypeManager.FindConnector(saved).CreateConnector(saved, OpenConnectionMode.Default));
+            });
+        }
+
         /// <summary>
         /// A new entry of the type, named and then set up in its settings window, saved.
         /// </summary>
@@ -161,7 +188,7 @@ namespace Tests
         /// <summary>
         /// Runs the answer once on the first visible window of the kind, from the main loop.
         /// </summary>
-        private static void Answer<T>(Action<T> answer) where T : Window
+        internal static void Answer<T>(Action<T> answer) where T : Window
         {
             GLib.Timeout.Add(100, () =>
             {

@@ -59,6 +59,25 @@ namespace Tests
         }
 
         [Fact]
+        public void ACancelledLastPassMasterPasswordStopsTheOpeningAndTheRightOneGivesTheSite()
+        {
+            WithProgram("<Connections><Connection><ID>88888888-8888-8888-8888-888888888888</ID><ConnectionType>Credential</ConnectionType><Name>LastPass</Name>"
+                + "<Credentials><CredentialType>LastPass</CredentialType><LastPassAccountName>jane@example.com</LastPassAccountName><LastPassAlwaysPromptForPassword>true</LastPassAlwaysPromptForPassword><LastPassID>1001</LastPassID></Credentials></Connection>"
+                + "<Connection><ConnectionType>VNC</ConnectionType><Name>Lab VNC</Name><CredentialConnectionID>88888888-8888-8888-8888-888888888888</CredentialConnectionID></Connection></Connections>", (main, messages) =>
+            {
+                var site = new LocalVaultItem { Id = "1001", Name = "Lab", Secret = new LocalVaultSecret { Username = "vncuser", Password = "site-secret" } };
+                LocalVaultFile.Save(LocalVaultFile.GetPath("lastpass", "jane@example.com"), "master password", new[] { new LocalVault { Id = "v1", Name = "Personal", Items = { site } } });
+                var entry = ConnectionService.Connections.Single(c => c.Name == "Lab VNC");
+
+                EntryCredentialPageTests.Answer<Dialog>(dialog => dialog.Respond(ResponseType.Cancel));
+                Assert.Throws<UserCancelConnectionException>(() => ConnectionService.Prepare(entry, credentialResolveMode: CredentialResolveMode.External));
+
+                EntryCredentialPageTests.Answer<Dialog>(dialog => { StartTests.FindAll<Entry>(dialog).Single().Text = "master password"; dialog.Respond(ResponseType.Ok); });
+                Assert.Equal("site-secret", ConnectionService.Prepare(entry, credentialResolveMode: CredentialResolveMode.External).HostPassword);
+            });
+        }
+
+        [Fact]
         public void CopyingADataEntrysCustomValueShowsTheNotice()
         {
             WithProgram("<Connections />", (main, messages) =>
