@@ -110,7 +110,7 @@ namespace Tests
         /// <summary>
         /// Acts on the window of that kind once it shows.
         /// </summary>
-        private static void Answer<T>(Action<T> act, Func<T, bool> match = null) where T : Window
+        internal static void Answer<T>(Action<T> act, Func<T, bool> match = null) where T : Window
         {
             GLib.Timeout.Add(100, () =>
             {

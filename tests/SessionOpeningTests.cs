@@ -81,32 +81,43 @@ namespace Tests
         }
 
         [ShadowServerFact]
-        public void AnRdpTabReconnectsToAServerBackWithinSeconds()
+        public void AnRdpTabReconnectsToAServerBackWithinSecondsWhileAnotherTabsMessageIsOpen()
         {
             var port = SessionTests.FreePort();
             var settings = TestSettings.Create("<Connections />");
             var main = TestSettings.StartBehindRegistration();
             var server = StartShadowServer(port);
+            var other = new Connection { Name = "Other", ConnectionType = ConnectionType.RDPConfigured, Url = "127.0.0.1:" + port };
             var entry = new Connection { Name = "Shadow", ConnectionType = ConnectionType.RDPConfigured, Url = "127.0.0.1:" + port, AutoReconnection = true };
-            entry.RDP.UserName = "rdm";
-            entry.RDP.Password = "secret";
+            entry.RDP.UserName = other.RDP.UserName = "rdm";
+            entry.RDP.Password = other.RDP.Password = "secret";
             try
             {
                 main.Show();
+                ActionManager.OpenConnection(other, OpenConnectionMode.Embedded);
                 ActionManager.OpenConnection(entry, OpenConnectionMode.Embedded);
-                var view = EmbeddedViewManager.SessionViews.Single();
-                Assert.True(WaitFor(() => view.IsConnected), "the first connection was not made");
+                var view = EmbeddedViewManager.SessionViews.Last();
+                Assert.True(WaitFor(() => view.IsConnected && EmbeddedViewManager.SessionViews.First().IsConnected), "the first connections were not made");
 
+                // The other tab's message about its ended session stays open while the server is
+                // away and back: this tab reconnects behind it.
+                var reconnectedBehindMessage = false;
+                LoginPromptTests.Answer<MessageDialog>(dialog =>
+                {
+                    var ended = WaitFor(() => !view.IsConnected);
+                    TestSettings.RunLoop(TimeSpan.FromSeconds(1.5));
+                    server = StartShadowServer(port);
+                    reconnectedBehindMessage = ended && WaitFor(() => view.IsConnected);
+                    dialog.Respond(ResponseType.Ok);
+                });
                 Stop(server);
-                Assert.True(WaitFor(() => !view.IsConnected), "the session did not end with its server");
-                TestSettings.RunLoop(TimeSpan.FromSeconds(1.5));
-                server = StartShadowServer(port);
 
-                Assert.True(WaitFor(() => view.IsConnected), "the tab did not reconnect");
+                Assert.True(WaitFor(() => reconnectedBehindMessage), "the tab did not reconnect while the other tab's message was open");
                 Assert.Same(view, EmbeddedViewManager.SessionViews.Single());
             }
             finally
             {
+                ActionManager.CloseConnection(other);
                 ActionManager.CloseConnection(entry);
                 Stop(server);
                 EmbeddedViewManager.CloseDashboard();

@@ -204,7 +204,8 @@ namespace Client.Views.Sessions
             this.Close();
             if (!string.IsNullOrEmpty(message))
             {
-                UIService.ShowErrorMessage(message);
+                // After the tick: a modal message inside it would hold the other tabs' ticks.
+                Application.Invoke((sender, args) => UIService.ShowErrorMessage(message));
             }
         }
 
