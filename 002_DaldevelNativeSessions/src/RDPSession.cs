@@ -3,6 +3,7 @@ using Core;
 using Gdk;
 using Key = Gdk.Key;
 using Daldevel.RemoteDesktopManager.Kernel;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Threading;
@@ -196,7 +197,7 @@ namespace Daldevel.NativeSessions
                 return int.MaxValue;
             }
 
-            SessionsByInstance.Add(Instance, this); //Adds this object to the cache when it get a callback from the instance
+            SessionsByInstance[Instance] = this; //Adds this object to the cache when it get a callback from the instance
             ErrorCallback = OnErrorCallback;
             NativeRDP.SetOnError(Instance, ErrorCallback);
 
@@ -276,7 +277,7 @@ namespace Daldevel.NativeSessions
             {
                 var err = GetLastError();
 
-                SessionsByInstance.Remove(Instance);
+                SessionsByInstance.TryRemove(Instance, out _);
                 NativeRDP.FreeInstance(Instance);
 
                 return err != 0 ? err : int.MaxValue;
@@ -408,9 +409,9 @@ namespace Daldevel.NativeSessions
         }
 
         /// <summary>
-        /// Cache of instance and this class
+        /// Cache of instance and this class, used from the threads of all sessions
         /// </summary>
-        private static readonly Dictionary<IntPtr, RDPSession> SessionsByInstance = new Dictionary<IntPtr, RDPSession>();
+        private static readonly ConcurrentDictionary<IntPtr, RDPSession> SessionsByInstance = new ConcurrentDictionary<IntPtr, RDPSession>();
 
         /// <summary>
         /// Native callback for certificate verification
@@ -696,11 +697,14 @@ namespace Daldevel.NativeSessions
             }
 
 
-            if (SessionsByInstance.ContainsKey(Instance))
-                SessionsByInstance.Remove(Instance);
+            SessionsByInstance.TryRemove(Instance, out _);
 
             
-            SessionInstance.MemoryBuffer?.Dispose();
+            // Under the buffer's lock: the renderer may be drawing from it on the UI thread.
+            var buffer = SessionInstance.MemoryBuffer;
+            if (buffer != null)
+                lock (buffer.Lock)
+                    buffer.Dispose();
             OnDisconnectionCompleted?.Invoke();
         }
     }
