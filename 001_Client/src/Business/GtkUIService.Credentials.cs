@@ -35,22 +35,7 @@ namespace Client.Business
                 }
             }
 
-            using (var dialog = new Dialog(title, UIManager.GetCurrentModalWindow(), DialogFlags.Modal | DialogFlags.DestroyWithParent, UIResources.lblCancel, ResponseType.Cancel, UIResources.lblOK, ResponseType.Ok))
-            {
-                var box = new Box(Orientation.Horizontal, 12) { BorderWidth = 6 };
-                var password = new Gtk.Entry { Visibility = false, ActivatesDefault = true, Hexpand = true, WidthChars = 30 };
-                var fields = new Box(Orientation.Vertical, 6);
-                fields.PackStart(new Gtk.Label(UIResources.lblPassword) { Xalign = 0 }, false, false, 0);
-                fields.PackStart(password, false, false, 0);
-                box.PackStart(fields, true, true, 0);
-                dialog.ContentArea.PackStart(box, true, true, 0);
-                dialog.DefaultResponse = ResponseType.Ok;
-                dialog.ShowAll();
-
-                var result = (ResponseType)dialog.Run() == ResponseType.Ok ? password.Text : null;
-                dialog.Destroy();
-                return result;
-            }
+            return AskPassword(title);
         }
 
         /// <summary>

@@ -215,8 +215,8 @@ namespace Client.Business
 
         public Daldevel.RemoteDesktopManager.Business.Setup.ISQLiteLoginResult ShowSQLiteLogin()
         {
-            var entries = AskPasswords(UIResources.lblDatabasePassword, UIResources.lblPassword);
-            return entries == null ? new SQLiteLoginResult(true, null) : new SQLiteLoginResult(false, entries[0]);
+            var password = AskPassword(UIResources.lblDatabasePassword);
+            return password == null ? new SQLiteLoginResult(true, null) : new SQLiteLoginResult(false, password);
         }
 
         public void ShowUpdateAvailable(Version version, string versionHistoryUrl)
@@ -388,27 +388,18 @@ namespace Client.Business
         }
 
         /// <summary>
-        /// A dialog of password entries, one per label; their texts, or null when cancelled.
+        /// The password prompt (LoginPasswordView) under the title; null when cancelled.
         /// </summary>
-        private static string[] AskPasswords(string title, params string[] labels)
+        private static string AskPassword(string title)
         {
-            using (var dialog = new Dialog(title, UIManager.GetCurrentModalWindow(), DialogFlags.Modal | DialogFlags.DestroyWithParent, UIResources.lblCancel, ResponseType.Cancel, "_OK", ResponseType.Ok))
+            var prompt = new Client.Views.Login.LoginPasswordView(title, null);
+            try
             {
-                var grid = new Grid { RowSpacing = 6, ColumnSpacing = 6, BorderWidth = 6 };
-                var entries = new Gtk.Entry[labels.Length];
-                for (var i = 0; i < labels.Length; i++)
-                {
-                    entries[i] = new Gtk.Entry { Visibility = false, ActivatesDefault = true, Hexpand = true };
-                    grid.Attach(new Gtk.Label(labels[i]) { Xalign = 0 }, 0, i, 1, 1);
-                    grid.Attach(entries[i], 1, i, 1, 1);
-                }
-
-                dialog.ContentArea.PackStart(grid, true, true, 0);
-                dialog.DefaultResponse = ResponseType.Ok;
-                dialog.ShowAll();
-                var result = (ResponseType)dialog.Run() == ResponseType.Ok ? Array.ConvertAll(entries, e => e.Text) : null;
-                dialog.Destroy();
-                return result;
+                return (ResponseType)prompt.Run() == ResponseType.Ok ? prompt.Password : null;
+            }
+            finally
+            {
+                prompt.Destroy();
             }
         }
 
