@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Client.Views.Login;
 using Client.Windows;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
@@ -68,10 +69,10 @@ namespace Tests
                 LocalVaultFile.Save(LocalVaultFile.GetPath("lastpass", "jane@example.com"), "master password", new[] { new LocalVault { Id = "v1", Name = "Personal", Items = { site } } });
                 var entry = ConnectionService.Connections.Single(c => c.Name == "Lab VNC");
 
-                EntryCredentialPageTests.Answer<Dialog>(dialog => dialog.Respond(ResponseType.Cancel));
+                EntryCredentialPageTests.Answer<LoginPasswordView>(prompt => prompt.Respond(ResponseType.Cancel));
                 Assert.Throws<UserCancelConnectionException>(() => ConnectionService.Prepare(entry, credentialResolveMode: CredentialResolveMode.External));
 
-                EntryCredentialPageTests.Answer<Dialog>(dialog => { StartTests.FindAll<Entry>(dialog).Single().Text = "master password"; dialog.Respond(ResponseType.Ok); });
+                EntryCredentialPageTests.Answer<LoginPasswordView>(prompt => { StartTests.FindAll<Entry>(prompt).Single().Text = "master password"; EntryWindowTests.ClickOk(prompt); });
                 Assert.Equal("site-secret", ConnectionService.Prepare(entry, credentialResolveMode: CredentialResolveMode.External).HostPassword);
             });
         }
