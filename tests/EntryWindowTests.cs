@@ -179,7 +179,7 @@ namespace Tests
             return StartTests.FindAll<T>(widget).Single();
         }
 
-        private static void SetText(Widget view, string field, string text)
+        internal static void SetText(Widget view, string field, string text)
         {
             ((Entry)view.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view)).Text = text;
         }

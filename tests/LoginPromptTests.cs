@@ -124,7 +124,7 @@ namespace Tests
             });
         }
 
-        private static void Press(Widget dialog, string label)
+        internal static void Press(Widget dialog, string label)
         {
             StartTests.FindAll<Button>(dialog).Single(b => b.Label == label).Click();
         }

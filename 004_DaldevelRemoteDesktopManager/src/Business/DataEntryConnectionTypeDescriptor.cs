@@ -124,9 +124,9 @@ namespace Daldevel.RemoteDesktopManager.Business
 			if (CredentialTypeManager.Find(connection.Credentials.CredentialType, connection.Credentials.ConnectionSubType).Category == CredentialCategory.ReferenceToOtherEntry)
 				return credentialInfo; // type NONE
 
-			credentialInfo.UserName = ConnectionTypeService.GetHostUserName(connection, false);
-			credentialInfo.Domain = ConnectionTypeService.GetHostDomain(connection, false);
-			credentialInfo.Password = ConnectionTypeService.GetHostPassword(connection, false);
+			credentialInfo.UserName = userName ?? ConnectionTypeService.GetHostUserName(connection, false);
+			credentialInfo.Domain = domain ?? ConnectionTypeService.GetHostDomain(connection, false);
+			credentialInfo.Password = password ?? ConnectionTypeService.GetHostPassword(connection, false);
 
 			return credentialInfo;
 		}

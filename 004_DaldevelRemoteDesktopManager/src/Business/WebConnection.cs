@@ -11,7 +11,17 @@ namespace Daldevel.RemoteDesktopManager.Business
     [Serializable]
     public class WebConnection
     {
+        /// <summary>
+        /// More fields of the page that the autofill fills, each with its text.
+        /// </summary>
+        public WebCustomAutoFillHtmlItem[] CustomControlItems { get; set; } = new WebCustomAutoFillHtmlItem[0];
+
         public string Domain { get; set; }
+
+        /// <summary>
+        /// The id of the page's domain field that the autofill fills.
+        /// </summary>
+        public string DomainControlId { get; set; }
 
         public EquivalentUrlItem[] EquivalentUrlItems { get; set; } = new EquivalentUrlItem[0];
 
@@ -22,9 +32,19 @@ namespace Daldevel.RemoteDesktopManager.Business
         public bool ForceHttps { get; set; }
 
         /// <summary>
+        /// The id of the page's form that the autofill fills.
+        /// </summary>
+        public string FormId { get; set; }
+
+        /// <summary>
         /// The kind of one-time code the site asks for, when the entry keeps its own key.
         /// </summary>
         public OTPCodeSize OTPCodeSize { get; set; } = OTPCodeSize.Six;
+
+        /// <summary>
+        /// The id of the page's one-time code field that the autofill fills.
+        /// </summary>
+        public string OTPControlId { get; set; }
 
         /// <summary>
         /// The OTP credential entry whose codes the site signs in with; it wins over OTPKey.
@@ -51,6 +71,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// </summary>
         public string PasswordControlId { get; set; }
 
+        /// <summary>
+        /// The id of the page's button that the autofill clicks to sign in.
+        /// </summary>
+        public string SubmitControlId { get; set; }
+
         public string UserName { get; set; }
 
         /// <summary>
@@ -62,6 +87,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         public WebConnection Clone()
         {
             var clone = (WebConnection)this.MemberwiseClone();
+            clone.CustomControlItems = this.CustomControlItems?.Select(item => item?.Clone()).ToArray();
             clone.EquivalentUrlItems = this.EquivalentUrlItems?.Select(item => item?.Clone()).ToArray();
             return clone;
         }
