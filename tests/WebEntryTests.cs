@@ -34,6 +34,8 @@ namespace Tests
                     EntryWindowTests.ClickOk(w);
                 });
                 LoginPromptTests.Press(page, "Security questions...");
+                System.GC.Collect();
+                System.GC.WaitForPendingFinalizers();
                 EntryCredentialPageTests.Answer<WebDataEntryAdvancedSettingsWindow>(w =>
                 {
                     w.Username = "login";

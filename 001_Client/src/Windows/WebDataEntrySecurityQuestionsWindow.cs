@@ -42,11 +42,11 @@ namespace Client.Windows
 
             // Each button toggles visibility of the matching answer entry. The objects are not
             // stored, so the bound widgets keep them alive.
-            new PasswordVisibiltyButton(builder.GetObject("butView1").Handle, txtAnswer1);
-            new PasswordVisibiltyButton(builder.GetObject("butView2").Handle, txtAnswer2);
-            new PasswordVisibiltyButton(builder.GetObject("butView3").Handle, txtAnswer3);
-            new PasswordVisibiltyButton(builder.GetObject("butView4").Handle, txtAnswer4);
-            new PasswordVisibiltyButton(builder.GetObject("butView5").Handle, txtAnswer5);
+            new PasswordVisibiltyButton(builder.GetRawOwnedObject("butView1"), txtAnswer1);
+            new PasswordVisibiltyButton(builder.GetRawOwnedObject("butView2"), txtAnswer2);
+            new PasswordVisibiltyButton(builder.GetRawOwnedObject("butView3"), txtAnswer3);
+            new PasswordVisibiltyButton(builder.GetRawOwnedObject("butView4"), txtAnswer4);
+            new PasswordVisibiltyButton(builder.GetRawOwnedObject("butView5"), txtAnswer5);
             // The connection must have a non-null DataEntry, since every field below reads from
             // it.
             this.connection = connection;
