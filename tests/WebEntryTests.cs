@@ -50,13 +50,21 @@ namespace Tests
                 });
                 LoginPromptTests.Press(page, "Auto-fill settings...");
 
+                EntryCredentialPageTests.Answer<EquivalentUrlsWindow>(w =>
+                {
+                    LoginPromptTests.Press(w, "Add");
+                    StartTests.FindAll<Entry>(w).Single().Text = "https://shop.example.test";
+                    EntryWindowTests.ClickOk(w);
+                });
+                LoginPromptTests.Press(page, "Equivalent URLs");
+
                 Assert.Equal(ResponseType.Accept, EntryWindowTests.ClickOk(window));
                 Assert.True(ConnectionEditorManager.Save(connection, null));
 
                 var saved = ConnectionService.DataSource.GetConnections().Single();
                 var entry = saved.DataEntry;
-                Assert.Equal(new[] { "http://127.0.0.1:8000/login", "shopper", "shop-secret", "First pet?", "Rex", "login", "BuiltIn" },
-                    new[] { entry.Url, entry.WebUserName, entry.WebPassword, entry.SecurityQuestion1, entry.SecurityAnswer1, saved.Web.UserNameControlId, saved.ConnectionSubType });
+                Assert.Equal(new[] { "http://127.0.0.1:8000/login", "shopper", "shop-secret", "First pet?", "Rex", "login", "BuiltIn", "https://shop.example.test" },
+                    new[] { entry.Url, entry.WebUserName, entry.WebPassword, entry.SecurityQuestion1, entry.SecurityAnswer1, saved.Web.UserNameControlId, saved.ConnectionSubType, entry.EquivalentUrlItems.Single().Url });
                 var html = HtmlExportManager.Export(new List<Connection> { saved }, saved.Name, new HtmlExportParameters());
                 Assert.Contains("http://127.0.0.1:8000/login", html);
                 Assert.Contains("shopper", html);

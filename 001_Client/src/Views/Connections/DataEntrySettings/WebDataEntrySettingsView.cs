@@ -10,8 +10,8 @@ namespace Client.Views.Connections.DataEntrySettings
 {
     /// <summary>
     /// The page of a web data entry: its address, the user, domain and password it signs in
-    /// with, and the windows of its security questions and of its auto-fill settings, which
-    /// write to the entry on their OK. The auto-fill browser is kept as the entry's sub-type.
+    /// with, and the windows of its security questions, of its auto-fill settings and of its
+    /// equivalent addresses, which write to the entry on their OK. The auto-fill browser is kept as the entry's sub-type.
     /// </summary>
     [EditorForTypeDescriptor(typeof(DataEntryWebConnectionTypeDescriptor))]
     public class WebDataEntrySettingsView : Grid, ISettingPage
@@ -53,6 +53,22 @@ namespace Client.Views.Connections.DataEntrySettings
             try
             {
                 window.Run();
+            }
+            finally
+            {
+                window.Destroy();
+            }
+        }
+
+        private void OnEquivalentUrls(object sender, EventArgs args)
+        {
+            var window = new EquivalentUrlsWindow(this.connection.DataEntry.EquivalentUrlItems ?? new EquivalentUrlItem[0]);
+            try
+            {
+                if ((ResponseType)window.Run() == ResponseType.Ok)
+                {
+                    this.connection.DataEntry.EquivalentUrlItems = window.EquivalentUrlItems;
+                }
             }
             finally
             {
