@@ -55,8 +55,8 @@ namespace Tests
 
             var dataSource = DataSourceTypeManager.CreateDataSource(BaseDataSourceView.SupportedDataSourceTypes.Single(d => d.GetType() == kind));
             var view = BaseDataSourceView.Create(dataSource, false);
-            Field<Entry>(view, "txtName").Text = "Team " + kind.Name;
-            Field<Entry>(view, fileEntry).Text = Path.Combine(this.folder, fileName);
+            EntryCredentialPageTests.Field<Entry>(view, "txtName").Text = "Team " + kind.Name;
+            EntryCredentialPageTests.Field<Entry>(view, fileEntry).Text = Path.Combine(this.folder, fileName);
             Assert.True(view.Save());
             DataSourceService.AddDataSource(dataSource);
 
@@ -85,11 +85,6 @@ namespace Tests
             ui.Answers.Enqueue("right key");
             Assert.True(DataSourceService.ChangeDataSource(new XmlConnectionDataSource { Name = "Locked", FileName = fileName, PromptForMasterKeyPassword = true }));
             Assert.Equal("Firewall", ConnectionService.Connections.Single().Name);
-        }
-
-        private static T Field<T>(object view, string name)
-        {
-            return (T)view.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(view);
         }
 
         /// <summary>

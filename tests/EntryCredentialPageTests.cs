@@ -36,7 +36,7 @@ namespace Tests
                 string message = null;
                 var vnc = Edit<VNCConnectionTypeDescriptor>("Lab VNC", window =>
                 {
-                    Answer<MessageDialog>(dialog => { message = dialog.Text; dialog.Respond(ResponseType.Ok); });
+                    LoginPromptTests.Answer<MessageDialog>(dialog => { message = dialog.Text; dialog.Respond(ResponseType.Ok); });
                     Assert.Equal(ResponseType.None, EntryWindowTests.ClickOk(window));
                     SetFields(EntryWindowTests.Find<VNCConnectionSettingsView>(window), "txtHost", "127.0.0.1", "txtVncPassword", "vnc-secret", "txtUsername", "vncuser");
                     Field<SpinButton>(EntryWindowTests.Find<VNCConnectionSettingsView>(window), "spinPort").Value = 5901;
@@ -64,8 +64,8 @@ namespace Tests
                 var general = EntryWindowTests.Find<GroupGeneralSettingsView>(window);
                 SetFields(general, "txtName", "Servers");
                 Choose(general, CredentialSourceMode.SessionCredentials);
-                Answer<TypeDescriptorSelectionWindow>(picker => EntryWindowTests.ClickOk(picker));
-                Answer<BaseConnectionSettingsWindow>(editor =>
+                LoginPromptTests.Answer<TypeDescriptorSelectionWindow>(picker => EntryWindowTests.ClickOk(picker));
+                LoginPromptTests.Answer<BaseConnectionSettingsWindow>(editor =>
                 {
                     SetFields(EntryWindowTests.Find<UsernamePasswordCredentialSettingsView>(editor), "txtUserName", "folder-admin", "txtDomain", "LAB", "txtPassword", "folder-secret");
                     EntryWindowTests.ClickOk(editor);
@@ -87,7 +87,7 @@ namespace Tests
             {
                 var entry = EditGeneral("Lab RDP", CredentialSourceMode.PasswordManagement);
                 var prompted = false;
-                Answer<RDPCredentialsPromptWindow>(prompt => { prompted = true; prompt.OnCancel(null, EventArgs.Empty); });
+                LoginPromptTests.Answer<RDPCredentialsPromptWindow>(prompt => { prompted = true; prompt.OnCancel(null, EventArgs.Empty); });
 
                 var control = new RDPControl();
                 control.Setup(ConnectionService.Prepare(entry, credentialResolveMode: CredentialResolveMode.External), OpenConnectionMode.Embedded);
@@ -104,7 +104,7 @@ namespace Tests
             {
                 var entry = EditGeneral("Lab VNC", CredentialSourceMode.SessionEntry);
                 var picked = false;
-                Answer<SelectEntryWindow>(picker => { picked = true; picker.Respond(ResponseType.Cancel); });
+                LoginPromptTests.Answer<SelectEntryWindow>(picker => { picked = true; picker.Respond(ResponseType.Cancel); });
 
                 var prepared = ConnectionService.Prepare(entry, credentialResolveMode: CredentialResolveMode.External);
 
@@ -125,19 +125,28 @@ namespace Tests
             });
         }
 
-        [Fact]
+        [SessionTests.VncServerFact]
         public void AnArdEntryIsMadeOnTheVncPageAndOpensInATab()
         {
-            EntryWindowTests.WithProgram("<Connections />", () =>
+            using (var server = new SessionTests.VncServer("ard-secret"))
             {
-                var ard = Edit<AppleRemoteDesktopConnectionTypeDescriptor>("Lab Mac", window =>
-                    SetFields(EntryWindowTests.Find<VNCConnectionSettingsView>(window), "txtHost", "127.0.0.1", "txtVncPassword", "ard-secret"));
+                EntryWindowTests.WithProgram("<Connections />", () =>
+                {
+                    var ard = Edit<AppleRemoteDesktopConnectionTypeDescriptor>("Lab Mac", window =>
+                    {
+                        SetFields(EntryWindowTests.Find<VNCConnectionSettingsView>(window), "txtHost", "127.0.0.1", "txtVncPassword", "ard-secret");
+                        Field<SpinButton>(EntryWindowTests.Find<VNCConnectionSettingsView>(window), "spinPort").Value = server.Configuration("ard-secret").Port;
+                    });
 
-                ConnectionService.RefreshConnections();
-                var saved = ConnectionService.FindConnection(ard.ID);
-                Assert.Equal(new object[] { ConnectionType.AppleRemoteDesktop, "127.0.0.1", "ard-secret" }, new object[] { saved.ConnectionType, saved.VNC.Host, saved.VNC.Password });
-                Assert.IsType<Client.Business.Connectors.EmbeddedSessionConnector>(ConnectionTypeManager.FindConnector(saved).CreateConnector(saved, OpenConnectionMode.Default));
-            });
+                    ConnectionService.RefreshConnections();
+                    var saved = ConnectionService.FindConnection(ard.ID);
+                    Assert.Equal(new object[] { ConnectionType.AppleRemoteDesktop, "127.0.0.1", "ard-secret" }, new object[] { saved.ConnectionType, saved.VNC.Host, saved.VNC.Password });
+                    ActionManager.OpenConnection(saved, OpenConnectionMode.Default);
+                    var view = EmbeddedViewManager.SessionViews.Single();
+                    Assert.True(SessionOpeningTests.WaitFor(() => view.IsConnected), "the tab did not connect");
+                    view.Close();
+                });
+            }
         }
 
         /// <summary>
@@ -185,30 +194,12 @@ namespace Tests
             });
         }
 
-        /// <summary>
-        /// Runs the answer once on the first visible window of the kind, from the main loop.
-        /// </summary>
-        internal static void Answer<T>(Action<T> answer) where T : Window
-        {
-            GLib.Timeout.Add(100, () =>
-            {
-                var window = Window.ListToplevels().OfType<T>().FirstOrDefault(w => w.Visible);
-                if (window == null)
-                {
-                    return true;
-                }
-
-                answer(window);
-                return false;
-            });
-        }
-
-        private static T Field<T>(object view, string field)
+        internal static T Field<T>(object view, string field)
         {
             return (T)view.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view);
         }
 
-        private static void SetFields(Widget view, params string[] fieldsAndTexts)
+        internal static void SetFields(Widget view, params string[] fieldsAndTexts)
         {
             for (var i = 0; i < fieldsAndTexts.Length; i += 2)
             {

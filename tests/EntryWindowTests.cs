@@ -31,8 +31,8 @@ namespace Tests
                 var descriptor = ConnectionTypeManager.Descriptors.OfType<NativeSshShellConnectionTypeDescriptor>().Single();
                 var connection = ConnectionEditorManager.CreateConnection(descriptor, string.Empty);
                 var window = ConnectionEditorManager.GetEditor(connection, descriptor, true);
-                SetText(Find<ConnectionGeneralSettingsView>(window), "txtName", "Build shell");
-                SetText(Find<SshShellConnectionSettingsGeneralView>(window), "txtHost", "10.0.0.5");
+                EntryCredentialPageTests.SetFields(Find<ConnectionGeneralSettingsView>(window), "txtName", "Build shell");
+                EntryCredentialPageTests.SetFields(Find<SshShellConnectionSettingsGeneralView>(window), "txtHost", "10.0.0.5");
 
                 Assert.Equal(ResponseType.Accept, ClickOk(window));
                 Assert.True(ConnectionEditorManager.Save(connection, null));
@@ -86,7 +86,7 @@ namespace Tests
                         return true;
                     }
 
-                    SetText(Find<ConnectionGeneralSettingsView>(window), "txtName", "Child shell");
+                    EntryCredentialPageTests.SetFields(Find<ConnectionGeneralSettingsView>(window), "txtName", "Child shell");
                     ClickOk(window);
                     return false;
                 });
@@ -177,11 +177,6 @@ namespace Tests
         internal static T Find<T>(Widget widget) where T : Widget
         {
             return StartTests.FindAll<T>(widget).Single();
-        }
-
-        private static void SetText(Widget view, string field, string text)
-        {
-            ((Entry)view.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view)).Text = text;
         }
 
         /// <summary>

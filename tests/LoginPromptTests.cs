@@ -1,8 +1,6 @@
 using System;
-using System.Configuration;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Reflection;
 using Client.Business;
 using Client.Views.Login;
@@ -84,7 +82,7 @@ namespace Tests
             Assert.Equal("Patching", OptionManager.OptionExtension.LastOpenPromptMru.First);
         }
 
-        [DuoFact]
+        [OnlineTests.OnlineServiceFact]
         public void DuoIsSetUpThenTakesThePasscode()
         {
             var dataSource = new XmlConnectionDataSource();
@@ -124,34 +122,9 @@ namespace Tests
             });
         }
 
-        private static void Press(Widget dialog, string label)
+        internal static void Press(Widget dialog, string label)
         {
             StartTests.FindAll<Button>(dialog).Single(b => b.Label == label).Click();
-        }
-
-        /// <summary>
-        /// A fact skipped when the stand-in does not answer Duo's calls (stubs/webservices).
-        /// </summary>
-        private sealed class DuoFactAttribute : FactAttribute
-        {
-            public DuoFactAttribute()
-            {
-                try
-                {
-                    var request = WebRequest.Create(ConfigurationManager.AppSettings["DuoUrl"] + "/auth/v2/preauth");
-                    request.Method = "POST";
-                    request.ContentLength = 0;
-                    request.Timeout = 3000;
-                    request.GetResponse().Dispose();
-                }
-                catch (WebException ex) when ((ex.Response as HttpWebResponse)?.StatusCode == HttpStatusCode.Unauthorized)
-                {
-                }
-                catch (Exception)
-                {
-                    this.Skip = "The stand-in web services do not answer Duo's calls (python3 stubs/webservices/server.py)";
-                }
-            }
         }
     }
 }

@@ -22,19 +22,19 @@ namespace Tests
         {
             var password = new LoginPasswordView("Key file", null);
             Type(password, false, "secret-1");
-            Press(password, "OK");
+            LoginPromptTests.Press(password, "OK");
             Assert.Equal("secret-1", password.Password);
 
             var both = new LoginUsernamePasswordView("Account", null);
             Type(both, true, "someone");
             Type(both, false, "secret-2");
-            Press(both, "OK");
+            LoginPromptTests.Press(both, "OK");
             Assert.Equal("someone", both.Username);
             Assert.Equal("secret-2", both.Password);
 
             var share = new PromptSharePasswordView();
             Type(share, false, "secret-3");
-            Press(share, "Cancel");
+            LoginPromptTests.Press(share, "Cancel");
             Assert.Equal(string.Empty, share.Passphrase);
 
             var zoho = new ZohoLoginWindow();
@@ -44,11 +44,6 @@ namespace Tests
             {
                 window.Destroy();
             }
-        }
-
-        private static void Press(Widget dialog, string label)
-        {
-            StartTests.FindAll<Button>(dialog).Single(b => b.Label == label).Click();
         }
 
         /// <summary>

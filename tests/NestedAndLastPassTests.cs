@@ -68,10 +68,10 @@ namespace Tests
                 LocalVaultFile.Save(LocalVaultFile.GetPath("lastpass", "jane@example.com"), "master password", new[] { new LocalVault { Id = "v1", Name = "Personal", Items = { site } } });
                 var entry = ConnectionService.Connections.Single(c => c.Name == "Lab VNC");
 
-                EntryCredentialPageTests.Answer<Dialog>(dialog => dialog.Respond(ResponseType.Cancel));
+                LoginPromptTests.Answer<Dialog>(dialog => dialog.Respond(ResponseType.Cancel));
                 Assert.Throws<UserCancelConnectionException>(() => ConnectionService.Prepare(entry, credentialResolveMode: CredentialResolveMode.External));
 
-                EntryCredentialPageTests.Answer<Dialog>(dialog => { StartTests.FindAll<Entry>(dialog).Single().Text = "master password"; dialog.Respond(ResponseType.Ok); });
+                LoginPromptTests.Answer<Dialog>(dialog => { StartTests.FindAll<Entry>(dialog).Single().Text = "master password"; dialog.Respond(ResponseType.Ok); });
                 Assert.Equal("site-secret", ConnectionService.Prepare(entry, credentialResolveMode: CredentialResolveMode.External).HostPassword);
             });
         }

@@ -2,7 +2,6 @@ using System;
 using System.Configuration;
 using System.Linq;
 using System.Reflection;
-using Client.Controls;
 using Client.Views.DataSources;
 using Client.Views.Login;
 using Client.Windows.Select;
@@ -25,34 +24,12 @@ namespace Tests
         private const string Account = "demo@example.test";
         private static readonly string Url = ConfigurationManager.AppSettings["RDMOUrl"];
 
-        /// <summary>
-        /// Answers the sign-in page whenever it shows: a wrong password first, the right one once
-        /// the page has refused it.
-        /// </summary>
-        private static void AnswerSignIn(Func<bool> running)
-        {
-            GLib.Timeout.Add(300, () =>
-            {
-                var dialog = Window.ListToplevels().OfType<LucidAuthenticationView>().FirstOrDefault(w => w.Visible);
-                if (dialog == null)
-                {
-                    return running();
-                }
-
-                StartTests.FindAll<WebView>(dialog).Single().EvaluateJavaScript(
-                    "(function(){var u=document.getElementById('username');if(!u||window.tried)return;window.tried=1;" +
-                    $"u.value='{Account}';document.getElementById('password').value=" +
-                    "document.body.innerText.indexOf('Invalid')<0?'wrong-password':'demo-password';document.forms[0].submit();})()");
-                return running();
-            });
-        }
-
         private static void WithProgram(System.Action job)
         {
             var running = true;
             EntryWindowTests.WithProgram("<Connections />", () =>
             {
-                AnswerSignIn(() => running);
+                SignInViewTests.SignInWhenShown<LucidAuthenticationView>(() => running);
                 try
                 {
                     job();
@@ -64,11 +41,6 @@ namespace Tests
             });
         }
 
-        private static T Field<T>(object view, string name)
-        {
-            return (T)view.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(view);
-        }
-
         [Fact]
         public void OnlineDataSourceIsSetUpWithAVaultPickedAfterSigningIn()
         {
@@ -76,7 +48,7 @@ namespace Tests
             {
                 var dataSource = (RDMOConnectionDataSource)DataSourceTypeManager.CreateDataSource(BaseDataSourceView.SupportedDataSourceTypes.OfType<RDMOConnectionDataSource>().Single());
                 var view = BaseDataSourceView.Create(dataSource, false);
-                Field<Entry>(view, "txtUsername").Text = Account;
+                EntryCredentialPageTests.Field<Entry>(view, "txtUsername").Text = Account;
                 GLib.Timeout.Add(300, () =>
                 {
                     var list = Window.ListToplevels().OfType<SelectFromListWindow>().FirstOrDefault(w => w.Visible);

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using Client.Menus;
@@ -24,14 +23,12 @@ namespace Tests
         [Fact]
         public void TheSelectionSavedAsAPlayListIsOfferedByThePlayListMenu()
         {
-            var settings = TestSettings.Create($@"<Connections>
+            EntryWindowTests.WithProgram($@"<Connections>
   <Connection><ID>{Web01}</ID><ConnectionType>RDPConfigured</ConnectionType><Name>Web01</Name></Connection>
   <Connection><ID>{Lab}</ID><ConnectionType>VNC</ConnectionType><Name>Lab desktop</Name></Connection>
-</Connections>");
-            var main = TestSettings.StartBehindRegistration();
-            try
+</Connections>", () =>
             {
-                main.Show();
+                var main = (MainWindow)Client.UIManager.FrmMain;
                 var tree = (TreeView)main.TreeSource;
                 tree.ExpandAll();
                 tree.Selection.SelectAll();
@@ -58,13 +55,7 @@ namespace Tests
                 var saved = ServiceLocator.Get<IPlayListService>().GetPlayLists().Single();
                 Assert.Contains(new Guid(Web01), saved.ConnectionIDs);
                 Assert.Contains(new Guid(Lab), saved.ConnectionIDs);
-            }
-            finally
-            {
-                main.Destroy();
-                Client.UIManager.FrmMain = null;
-                Directory.Delete(settings, true);
-            }
+            });
         }
 
         [Fact]

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using Client.Menus;
 using Client.Views.Controls;
 using Daldevel.RemoteDesktopManager;
@@ -30,11 +29,11 @@ namespace Tests
             WithProgram(new[] { credential, entry }, (main, menu, file) =>
             {
                 ((ConnectionTreeView)main.TreeSource).SelectConnection(ConnectionService.FindConnection(entry.ID));
-                Field<Button>(menu, "mnuClipboardUserNameAndPassword").Click();
+                EntryCredentialPageTests.Field<Button>(menu, "mnuClipboardUserNameAndPassword").Click();
                 TestSettings.RunLoop(TimeSpan.FromSeconds(0.5));
                 Assert.Equal("root\tlinked-secret", ClipboardService.GetText());
 
-                Field<Button>(menu, "mnuClipboardHost").Click();
+                EntryCredentialPageTests.Field<Button>(menu, "mnuClipboardHost").Click();
                 TestSettings.RunLoop(TimeSpan.FromSeconds(0.5));
                 Assert.Equal("lab.example.test", ClipboardService.GetText());
             });
@@ -58,7 +57,7 @@ namespace Tests
                     dialog?.Respond(ResponseType.Ok);
                     return dialog == null;
                 });
-                Field<Button>(menu, "mnuClipboardPassword").Click();
+                EntryCredentialPageTests.Field<Button>(menu, "mnuClipboardPassword").Click();
                 TestSettings.RunLoop(TimeSpan.FromSeconds(0.5));
                 Assert.Equal(Daldevel.RemoteDesktopManager.Properties.MsgResources.YouDoNotHaveTheRightToViewThePassword, message);
                 Assert.Equal("before", ClipboardService.GetText());
@@ -78,7 +77,7 @@ namespace Tests
                     dialog?.Respond(ResponseType.Ok);
                     return dialog == null;
                 });
-                StartTests.FindAll<Button>(Field<Popover>(menu, "batchEditSubmenu")).Single(b => b.Label == "Automatic autofill web").Click();
+                StartTests.FindAll<Button>(EntryCredentialPageTests.Field<Popover>(menu, "batchEditSubmenu")).Single(b => b.Label == "Automatic autofill web").Click();
 
                 var saved = new XmlConnectionDataSource { FileName = file }.GetConnections();
                 Assert.All(entries, e => Assert.Equal("[UserName]", saved.Single(c => c.ID == e.ID).Web.UserNameControlId));
@@ -99,11 +98,6 @@ namespace Tests
                 ActionManager.RefreshConnections();
                 test(main, StartTests.FindAll<MainMenu>(main).Single(), ((XmlConnectionDataSource)ConnectionService.DataSource).FileName);
             });
-        }
-
-        private static T Field<T>(MainMenu menu, string name)
-        {
-            return (T)typeof(MainMenu).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(menu);
         }
     }
 }

@@ -42,18 +42,18 @@ namespace Tests
         {
             var entry = new Connection { Name = "Prod", ConnectionType = ConnectionType.VNC, Events = { BeforeConnectionPromptMessage = "Production: type the code", BeforeConnectionPassCode = "4711" } };
             var wrongCodeRefused = false;
-            Answer(window =>
+            LoginPromptTests.Answer<BeforeConnectionPromptMessageWindow>(window =>
             {
                 StartTests.FindAll<Entry>(window).Single().Text = "1234";
-                Press(window, "OK");
+                LoginPromptTests.Press(window, "OK");
                 wrongCodeRefused = window.Visible;
                 StartTests.FindAll<Entry>(window).Single().Text = "4711";
-                Press(window, "OK");
+                LoginPromptTests.Press(window, "OK");
             });
             Assert.NotNull(ConnectionService.BeginOpenConnection(entry, OpenConnectionMode.Embedded));
             Assert.True(wrongCodeRefused);
 
-            Answer(window => Press(window, "Cancel"));
+            LoginPromptTests.Answer<BeforeConnectionPromptMessageWindow>(window => LoginPromptTests.Press(window, "Cancel"));
             Assert.Null(ConnectionService.BeginOpenConnection(entry, OpenConnectionMode.Embedded));
         }
 
@@ -127,26 +127,10 @@ namespace Tests
             }
         }
 
-        private static void Answer(Action<BeforeConnectionPromptMessageWindow> act)
-        {
-            GLib.Timeout.Add(100, () =>
-            {
-                var window = Window.ListToplevels().OfType<BeforeConnectionPromptMessageWindow>().FirstOrDefault(w => w.Visible);
-                if (window != null)
-                {
-                    act(window);
-                }
-
-                return window == null;
-            });
-        }
-
-        private static void Press(Widget dialog, string label)
-        {
-            StartTests.FindAll<Button>(dialog).Single(b => b.Label == label).Click();
-        }
-
-        private static bool WaitFor(Func<bool> condition)
+        /// <summary>
+        /// Runs the main loop until the condition holds (at most 30 seconds); whether it does.
+        /// </summary>
+        internal static bool WaitFor(Func<bool> condition)
         {
             var watch = Stopwatch.StartNew();
             while (!condition() && watch.Elapsed < TimeSpan.FromSeconds(30))

@@ -24,9 +24,10 @@ namespace Tests
 
         /// <summary>
         /// Fills the sign-in page in the web view of the open T dialog: a wrong password first,
-        /// the right one once the page says it was refused.
+        /// the right one once the page says it was refused; while running holds, when given, else
+        /// until the dialog has closed.
         /// </summary>
-        private static void SignInWhenShown<T>() where T : Window
+        internal static void SignInWhenShown<T>(Func<bool> running = null) where T : Window
         {
             var seen = false;
             GLib.Timeout.Add(300, () =>
@@ -34,7 +35,7 @@ namespace Tests
                 var dialog = Window.ListToplevels().OfType<T>().FirstOrDefault(w => w.Visible);
                 if (dialog == null)
                 {
-                    return !seen;
+                    return running?.Invoke() ?? !seen;
                 }
 
                 seen = true;
@@ -42,7 +43,7 @@ namespace Tests
                     "(function(){var u=document.getElementById('username');if(!u||window.tried)return;window.tried=1;" +
                     $"u.value='{Account}';document.getElementById('password').value=" +
                     "document.body.innerText.indexOf('Invalid')<0?'wrong-password':'demo-password';document.forms[0].submit();})()");
-                return true;
+                return running?.Invoke() ?? true;
             });
         }
 

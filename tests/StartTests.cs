@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Threading;
 using Client;
@@ -18,16 +17,13 @@ namespace Tests
         [Fact]
         public void StartShowsTheVaultAndTheSearchFiltersIt()
         {
-            var settings = TestSettings.Create(@"<Connections>
+            EntryWindowTests.WithProgram(@"<Connections>
   <Connection><ConnectionType>Container</ConnectionType><Group>Servers</Group><Name>Servers</Name></Connection>
   <Connection><ConnectionType>Putty</ConnectionType><Group>Servers\Linux</Group><Name>Build box</Name></Connection>
   <Connection><ConnectionType>VNC</ConnectionType><Name>Lab desktop</Name></Connection>
-</Connections>");
-
-            var window = TestSettings.StartBehindRegistration();
-            try
+</Connections>", () =>
             {
-                window.Show();
+                var window = (MainWindow)Client.UIManager.FrmMain;
                 Assert.Equal(new[] { "Local Data Source", "Servers", "Lab desktop" }, VisibleRows(window.TreeSource as TreeView, false));
 
                 var search = FindAll<SearchEntry>(window).Single();
@@ -35,13 +31,7 @@ namespace Tests
                 TestSettings.RunLoop(TimeSpan.FromSeconds(1.5));
 
                 Assert.Equal(new[] { "Local Data Source", "Servers", "Linux", "Build box" }, VisibleRows(window.TreeSource as TreeView, true));
-            }
-            finally
-            {
-                window.Destroy();
-                Client.UIManager.FrmMain = null;
-                Directory.Delete(settings, true);
-            }
+            });
         }
 
         internal static T[] FindAll<T>(Widget widget) where T : Widget

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using Daldevel.RemoteDesktopManager;
@@ -88,7 +87,7 @@ namespace Tests
         [Fact]
         public void UpdateCheckFindsTheNewerVersionOnTheStandIn()
         {
-            var port = FreePort();
+            var port = SessionTests.FreePort();
             using (var listener = new HttpListener())
             {
                 listener.Prefixes.Add($"http://127.0.0.1:{port}/");
@@ -119,15 +118,6 @@ namespace Tests
         private static T[] EnumValues<T>()
         {
             return Enum.GetValues(typeof(T)).Cast<T>().ToArray();
-        }
-
-        private static int FreePort()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
         }
 
         /// <summary>
