@@ -7,6 +7,7 @@ using Client.Views.Sessions;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
+using Gtk;
 using Xunit;
 
 namespace Tests
@@ -43,7 +44,7 @@ namespace Tests
         }
 
         [SftpDataSourceTests.SshFact]
-        public void AnSshShellWithItsProxyPageSetGoesThroughThatSocks5Proxy()
+        public void AnSshShellWithItsProxyPageSetGoesThroughThatSocks5ProxyAndGivesTheProxyUserToNcAlone()
         {
             var port = SessionTests.FreePort();
             var log = Path.GetTempFileName();
@@ -54,7 +55,7 @@ namespace Tests
             try
             {
                 EntryWindowTests.WithProgram("<Connections>" + string.Format(shell, "Proxied", "<ProxyType>Socks5</ProxyType>", port)
-                    + "</Connections>", () =>
+                    + string.Format(shell, "Http", $"<ProxyType>Http</ProxyType><ProxyUsername>u$(touch {log}-made)</ProxyUsername>", SessionTests.FreePort()) + "</Connections>", () =>
                 {
                     Assert.True(SessionOpeningTests.WaitFor(() => File.ReadAllText(log).Contains("Local forwarding listening")), File.ReadAllText(log));
                     ActionManager.OpenConnection(ConnectionService.Connections.Single(c => c.Name == "Proxied"), OpenConnectionMode.Default);
@@ -62,12 +63,19 @@ namespace Tests
                     Assert.True(SessionOpeningTests.WaitFor(() => view.Text.Contains("proxied-42")), view.Text);
                     Assert.Contains("dynamic-tcpip", File.ReadAllText(log));
                     view.Close();
+
+                    string message = null;
+                    LoginPromptTests.Answer<MessageDialog>(dialog => { message = dialog.Text; dialog.Respond(ResponseType.Ok); });
+                    ActionManager.OpenConnection(ConnectionService.Connections.Single(c => c.Name == "Http"), OpenConnectionMode.Default);
+                    Assert.True(SessionOpeningTests.WaitFor(() => message != null));
+                    Assert.False(File.Exists(log + "-made"));
                 });
             }
             finally
             {
                 proxy.Kill();
                 File.Delete(log);
+                File.Delete(log + "-made");
             }
         }
     }

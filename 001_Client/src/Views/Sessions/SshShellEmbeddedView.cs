@@ -255,8 +255,9 @@ namespace Client.Views.Sessions
             if (settings.ProxyMode == ProxyMode.Proxy)
             {
                 var type = settings.ProxyType == TelnetTerminalProxyType.Http ? "connect" : settings.ProxyType == TelnetTerminalProxyType.Socks4 ? "4" : "5";
-                var proxyUser = settings.ProxyType == TelnetTerminalProxyType.Http && !string.IsNullOrEmpty(settings.ProxyUsername) ? $" -P {settings.ProxyUsername}" : string.Empty;
-                arguments.AddRange(new[] { "-o", $"ProxyCommand=nc -X {type} -x {settings.ProxyHost}:{settings.ProxyHostPort}{proxyUser} %h %p" });
+                string Quoted(string value) => "'" + value?.Replace("'", "'\\''").Replace("%", "%%") + "'";
+                var proxyUser = settings.ProxyType == TelnetTerminalProxyType.Http && !string.IsNullOrEmpty(settings.ProxyUsername) ? $" -P {Quoted(settings.ProxyUsername)}" : string.Empty;
+                arguments.AddRange(new[] { "-o", $"ProxyCommand=nc -X {type} -x {Quoted(settings.ProxyHost)}:{settings.ProxyHostPort}{proxyUser} %h %p" });
             }
 
             if (settings.UseX11Forwarding)
