@@ -69,10 +69,10 @@ namespace Tests
                 LocalVaultFile.Save(LocalVaultFile.GetPath("lastpass", "jane@example.com"), "master password", new[] { new LocalVault { Id = "v1", Name = "Personal", Items = { site } } });
                 var entry = ConnectionService.Connections.Single(c => c.Name == "Lab VNC");
 
-                EntryCredentialPageTests.Answer<LoginPasswordView>(prompt => prompt.Respond(ResponseType.Cancel));
+                LoginPromptTests.Answer<LoginPasswordView>(prompt => prompt.Respond(ResponseType.Cancel));
                 Assert.Throws<UserCancelConnectionException>(() => ConnectionService.Prepare(entry, credentialResolveMode: CredentialResolveMode.External));
 
-                EntryCredentialPageTests.Answer<LoginPasswordView>(prompt => { StartTests.FindAll<Entry>(prompt).Single().Text = "master password"; EntryWindowTests.ClickOk(prompt); });
+                LoginPromptTests.Answer<LoginPasswordView>(prompt => { StartTests.FindAll<Entry>(prompt).Single().Text = "master password"; EntryWindowTests.ClickOk(prompt); });
                 Assert.Equal("site-secret", ConnectionService.Prepare(entry, credentialResolveMode: CredentialResolveMode.External).HostPassword);
             });
         }

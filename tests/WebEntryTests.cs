@@ -24,33 +24,30 @@ namespace Tests
                 var window = ConnectionEditorManager.GetEditor(connection, descriptor, true);
                 var page = EntryWindowTests.Find<WebDataEntrySettingsView>(window);
                 EntryWindowTests.Find<Entry>(EntryWindowTests.Find<DataEntryGeneralSettingsView>(window)).Text = "Shop";
-                EntryWindowTests.SetText(page, "txtUrl", "http://127.0.0.1:8000/login");
-                EntryWindowTests.SetText(page, "txtUsername", "shopper");
-                EntryWindowTests.SetText(page, "txtPassword", "shop-secret");
-                EntryCredentialPageTests.Answer<WebDataEntrySecurityQuestionsWindow>(w =>
+                EntryCredentialPageTests.SetFields(page, "txtUrl", "http://127.0.0.1:8000/login", "txtUsername", "shopper", "txtPassword", "shop-secret");
+                LoginPromptTests.Answer<WebDataEntrySecurityQuestionsWindow>(w =>
                 {
-                    EntryWindowTests.SetText(w, "txtQuestion1", "First pet?");
-                    EntryWindowTests.SetText(w, "txtAnswer1", "Rex");
+                    EntryCredentialPageTests.SetFields(w, "txtQuestion1", "First pet?", "txtAnswer1", "Rex");
                     EntryWindowTests.ClickOk(w);
                 });
                 LoginPromptTests.Press(page, "Security questions...");
                 System.GC.Collect();
                 System.GC.WaitForPendingFinalizers();
-                EntryCredentialPageTests.Answer<WebDataEntryAdvancedSettingsWindow>(w =>
+                LoginPromptTests.Answer<WebDataEntryAdvancedSettingsWindow>(w =>
                 {
                     w.Username = "login";
                     w.WebBrowser = WebBrowserApplication.BuiltIn;
                     EntryWindowTests.ClickOk(w);
                 });
                 LoginPromptTests.Press(page, "Auto-fill settings...");
-                EntryCredentialPageTests.Answer<WebDataEntryAdvancedSettingsWindow>(w =>
+                LoginPromptTests.Answer<WebDataEntryAdvancedSettingsWindow>(w =>
                 {
                     w.Username = "other";
                     w.Respond(ResponseType.Cancel);
                 });
                 LoginPromptTests.Press(page, "Auto-fill settings...");
 
-                EntryCredentialPageTests.Answer<EquivalentUrlsWindow>(w =>
+                LoginPromptTests.Answer<EquivalentUrlsWindow>(w =>
                 {
                     LoginPromptTests.Press(w, "Add");
                     StartTests.FindAll<Entry>(w).Single().Text = "https://shop.example.test";
