@@ -143,7 +143,7 @@ namespace Tests
         /// <summary>
         /// A new entry of the type, named and then set up in its settings window, saved.
         /// </summary>
-        private static Connection Edit<T>(string name, Action<ConnectionSettingsWindow> fill) where T : IConnectionTypeDescriptor
+        internal static Connection Edit<T>(string name, Action<ConnectionSettingsWindow> fill) where T : IConnectionTypeDescriptor
         {
             var descriptor = ConnectionTypeManager.Descriptors.OfType<T>().Single(d => d.GetType() == typeof(T));
             var connection = ConnectionEditorManager.CreateConnection(descriptor, string.Empty);
@@ -208,7 +208,7 @@ namespace Tests
             return (T)view.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view);
         }
 
-        private static void SetFields(Widget view, params string[] fieldsAndTexts)
+        internal static void SetFields(Widget view, params string[] fieldsAndTexts)
         {
             for (var i = 0; i < fieldsAndTexts.Length; i += 2)
             {

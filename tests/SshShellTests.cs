@@ -88,7 +88,7 @@ namespace Tests
         /// <summary>
         /// Runs the main loop until the condition holds (at most 20 seconds); whether it does.
         /// </summary>
-        private static bool RunUntil(Func<bool> condition)
+        internal static bool RunUntil(Func<bool> condition)
         {
             var watch = Stopwatch.StartNew();
             while (!condition() && watch.Elapsed < TimeSpan.FromSeconds(20))

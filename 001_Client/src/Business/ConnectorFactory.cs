@@ -9,10 +9,11 @@ namespace Client.Business
     /// <summary>
     /// The connectors of the entry types this client opens itself: RDP in an RDPControl, VNC
     /// and Apple Remote Desktop in an ARDControl, the SSH shell (and the PuTTY type's native SSH
-    /// shell, its variant 2) in a terminal, each in a tab of the main window; a Dropbox
-    /// entry signs its account in (DropBoxConnector). A type
-    /// whose entries can't be opened outside the main window opens embedded; for other types,
-    /// or an external opening, there is no connector (null).
+    /// shell, its variant 2) in a terminal, a Web Browser entry in a web view, each in a tab of
+    /// the main window; a Dropbox entry signs its account in (DropBoxConnector). A type
+    /// whose entries can't be opened outside the main window opens embedded; opened external, a
+    /// Web Browser entry goes to the user's browser; for other types, or an external opening,
+    /// there is no connector (null).
     /// </summary>
     public class ConnectorFactory : Core.IConnectorFactory
     {
@@ -35,7 +36,7 @@ namespace Client.Business
 
             if (!embedded)
             {
-                return null;
+                return descriptor.ConnectionType == ConnectionType.Web ? new WebBrowserConnector(descriptor) : null;
             }
 
             switch (descriptor.ConnectionType)
@@ -48,6 +49,8 @@ namespace Client.Business
                 case ConnectionType.SSH:
                 case ConnectionType.Putty when variant == PuttyConnectionTypeDescriptor.SubModeSshShellIndex:
                     return new EmbeddedSessionConnector(descriptor, (connection, mode) => new SshShellEmbeddedView(connection, mode));
+                case ConnectionType.Web:
+                    return new EmbeddedSessionConnector(descriptor, (connection, mode) => new WebBrowserEmbeddedView(connection, mode));
                 case ConnectionType.DropBox:
                     return new DropBoxConnector(descriptor);
                 default:
