@@ -152,7 +152,7 @@ namespace Tests
         /// <summary>
         /// A new entry of the type, named and then set up in its settings window, saved.
         /// </summary>
-        private static Connection Edit<T>(string name, Action<ConnectionSettingsWindow> fill) where T : IConnectionTypeDescriptor
+        internal static Connection Edit<T>(string name, Action<ConnectionSettingsWindow> fill) where T : IConnectionTypeDescriptor
         {
             var descriptor = ConnectionTypeManager.Descriptors.OfType<T>().Single(d => d.GetType() == typeof(T));
             var connection = ConnectionEditorManager.CreateConnection(descriptor, string.Empty);
