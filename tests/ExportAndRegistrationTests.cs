@@ -114,9 +114,10 @@ namespace Tests
         }
 
         [OnlineTests.OnlineServiceFact]
-        public void ACallFailingAfterSignInIsToldByMyAccountInfoAndTheOnlineRegistration()
+        public void ACancelledSignInIsNotToldAndTheNextActionSignsInAgain()
         {
             var settings = TestSettings.Create("<Connections />");
+            var url = OptionManager.Options.RDMOUrl;
             try
             {
                 Application.Init();
@@ -125,19 +126,21 @@ namespace Tests
                 OptionManager.Options.DaldevelAccountApplicationPassword = ConfigurationManager.AppSettings["OnlineTestPassword"];
                 Assert.True(RDMOManager.Login(false, true));
 
-                // The user closed the sign-in page of an expired session: the client's calls fail.
-                ((RDMOWebApiClient)RDMOManager.WebProxy).UserCanceled = true;
-                ActionManager.ShowMyAccountInfo();
+                // The service is not there when the client signs in again: the sign-in page comes
+                // and is closed (with no user interface, none shows).
+                OptionManager.Options.RDMOUrl = "http://127.0.0.1:" + SessionTests.FreePort();
+                RDMOManager.WebProxy.ResetWebClient();
                 RegisterOnline();
+                Assert.False(RDMOManager.IsLogged);
 
-                Assert.Collection(
-                    this.ui.Calls.Where(c => c.StartsWith("ShowErrorMessage")),
-                    c => Assert.Equal("ShowErrorMessage " + MsgResources.NoInformationOnYourAccountCameFromTheOnlineService, c),
-                    c => Assert.StartsWith("ShowErrorMessage " + string.Format(MsgResources.AnErrorOccuredX, string.Empty), c));
-                Assert.True(string.IsNullOrEmpty(OptionManager.Options.RegistrationSerial));
+                OptionManager.Options.RDMOUrl = url;
+                ActionManager.ShowMyAccountInfo();
+                Assert.Equal("ShowMessage", this.ui.Calls.Single().Split(' ')[0]);
+                Assert.Contains(OptionManager.Options.DaldevelAccountUsername, this.ui.Calls.Single());
             }
             finally
             {
+                OptionManager.Options.RDMOUrl = url;
                 Directory.Delete(settings, true);
             }
         }

@@ -37,7 +37,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// <summary>
         /// Asks the online service for the licences of the account, signing it in first when none
         /// is, and applies the first valid one to this program; false when the sign-in fails, when
-        /// the service fails, or when it gives none valid here, which the user is told.
+        /// the service fails, or when it gives none valid here, which the user is told. A cancelled
+        /// sign-in is not told: it signs the account out, so the next call signs in again.
         /// </summary>
         public static bool ApplyUserLicense()
         {
@@ -56,6 +57,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
             catch (Exception ex)
             {
                 LogManager.LogSilentError(ex);
+                if (client.UserCanceled)
+                {
+                    Logout(false);
+                    return false;
+                }
+
                 UIService.ShowErrorMessage(string.Format(MsgResources.AnErrorOccuredX, ex.Message));
                 return false;
             }

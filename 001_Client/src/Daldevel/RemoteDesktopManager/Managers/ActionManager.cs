@@ -739,7 +739,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         /// <summary>
         /// Shows the information of the online account, signing it in first when none is; an
-        /// error when the online service gives none.
+        /// error when the online service gives none. A cancelled sign-in signs the account out.
         /// </summary>
         public static void ShowMyAccountInfo()
         {
@@ -760,6 +760,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
             catch (Exception ex)
             {
                 LogManager.LogSilentError(ex);
+                if (RDMOManager.WebProxy?.UserCanceled == true)
+                {
+                    RDMOManager.Logout(false);
+                    return;
+                }
             }
 
             UIService.ShowErrorMessage(MsgResources.NoInformationOnYourAccountCameFromTheOnlineService);
