@@ -116,6 +116,15 @@ namespace Tests
         }
 
         [OnlineServiceFact]
+        public void TheAccountSignedInWithoutANameLeavesItsNewTokenToTheDataSource()
+        {
+            OptionManager.Options.DaldevelAccountUsername = string.Empty;
+            OptionManager.Options.AddLucidRefreshToken(Account, RequestRefreshToken());
+            Assert.True(RDMOManager.Login(false, true));
+            Assert.NotEmpty(new RDMOConnectionDataSource { Server = Url, UserName = Account }.GetDataSources(Url, Account));
+        }
+
+        [OnlineServiceFact]
         public void OnlineDriveDataSourceSavesAndOpensItsFile()
         {
             var fileName = "tests-" + Guid.NewGuid().ToString("N") + ".dod";

@@ -61,17 +61,19 @@ namespace Daldevel.RemoteDesktopManager.Business
         public bool UseLegacyLoginMethod { get; set; }
 
         /// <summary>
-        /// Keeps the account's refresh token, as the last used.
+        /// Keeps the account's refresh token, as the last used; with no account named, in place
+        /// of the last one used (the one GetLucidRefreshToken gives then).
         /// </summary>
         public void AddLucidRefreshToken(string userName, string refreshToken)
         {
-            if (string.IsNullOrEmpty(userName) || string.IsNullOrEmpty(refreshToken))
+            if (string.IsNullOrEmpty(refreshToken))
             {
                 return;
             }
 
             lock (this.lucidRefreshTokens)
             {
+                userName = string.IsNullOrEmpty(userName) ? this.lucidRefreshTokens.FirstOrDefault()?.UserName : userName;
                 this.lucidRefreshTokens.RemoveAll(t => string.Equals(t.UserName, userName, StringComparison.OrdinalIgnoreCase));
                 this.lucidRefreshTokens.Insert(0, new LucidRefreshToken { UserName = userName, SafeToken = EncryptionManager.EncryptBasic(refreshToken, AccountKey()) });
             }
