@@ -127,7 +127,8 @@ namespace Tests
                 Assert.True(RDMOManager.Login(false, true));
 
                 // The service is not there when the client signs in again: the sign-in page comes
-                // and is closed (with no user interface, none shows).
+                // and is closed (with no sign-in pages registered, none shows).
+                ServiceLocator.Register<ILucidService>(null);
                 OptionManager.Options.RDMOUrl = "http://127.0.0.1:" + SessionTests.FreePort();
                 RDMOManager.WebProxy.ResetWebClient();
                 RegisterOnline();
