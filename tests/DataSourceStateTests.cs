@@ -32,7 +32,7 @@ namespace Tests
         public DataSourceStateTests()
         {
             this.ui.Answer = call => call.MethodName == nameof(IUIService.ShowPassPortalTwoFactorLogin) ? this.answers.Dequeue()
-                : call.MethodName == nameof(IUIService.ShowSQLiteLogin) || call.MethodName == nameof(IUIService.ShowSQLiteChangePassword) ? new SQLiteLoginResult(false, this.answers.Dequeue()) : (object)null;
+                : call.MethodName == nameof(IUIService.ShowSQLiteLogin) || call.MethodName == nameof(IUIService.ShowSQLiteChangePassword) ? new SQLiteLoginResult(this.answers.Peek() == null, this.answers.Dequeue()) : (object)null;
             ServiceLocator.Register((IUIService)this.ui.GetTransparentProxy());
             ServiceLocator.Register<ILocalizationService>(new DefaultLocalizationService());
         }
@@ -111,6 +111,18 @@ namespace Tests
             Assert.StartsWith("SQLite format 3", File.ReadAllText(database));
             Assert.True(DataSourceService.ChangeDataSource(new SQLiteConnectionDataSource { Database = database }));
             Assert.Equal("Router", ConnectionService.Connections.Single().Name);
+        }
+
+        [Fact]
+        public void OneCancelOfTheAskedPasswordLeavesTheSQLiteFileUnopened()
+        {
+            var database = Path.Combine(this.settings, "Asked.db");
+            Assert.True(DataSourceService.ChangeDataSource(new SQLiteConnectionDataSource { Database = database, RequiresPassword = true, Password = "asked-pass" }));
+
+            this.answers.Enqueue(null);
+            Assert.False(DataSourceService.ChangeDataSource(new SQLiteConnectionDataSource { Database = database, RequiresPassword = true, AlwaysAskForPassword = true }));
+            Assert.False(ConnectionManager.RefreshConnections());
+            Assert.Single(this.ui.Calls, c => c.StartsWith("ShowSQLiteLogin"));
         }
     }
 }

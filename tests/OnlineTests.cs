@@ -6,6 +6,11 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
+using Client;
+using Client.Menus;
+using Client.Views.Controls;
+using Client.Views.Login;
+using Client.Windows;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
@@ -122,6 +127,60 @@ namespace Tests
             OptionManager.Options.AddLucidRefreshToken(Account, RequestRefreshToken());
             Assert.True(RDMOManager.Login(false, true));
             Assert.NotEmpty(new RDMOConnectionDataSource { Server = Url, UserName = Account }.GetDataSources(Url, Account));
+        }
+
+        [OnlineServiceFact]
+        public void ACancelledSignInLeavesTheVaultUnopenedOrEndsTheSaveAloneAndTheNextOneSignsInAgain()
+        {
+            EntryWindowTests.WithProgram("<Connections />", () =>
+            {
+                OptionManager.Options.AddLucidRefreshToken(Account, RequestRefreshToken());
+                var vault = new RDMOConnectionDataSource { Server = Url, UserName = Account }.GetDataSources(Url, Account).First();
+                var entry = new Connection { Name = "Copied " + Guid.NewGuid().ToString("N"), ConnectionType = ConnectionType.RDPConfigured, Host = "lab.example.test" };
+                Assert.True(new RDMOConnectionDataSource { Server = Url, UserName = Account, DataSourceID = vault.DataSourceID }.SaveConnection(entry));
+                OptionManager.Options.RemoveLucidRefreshToken(Account);
+                var dataSource = new RDMOConnectionDataSource { Server = Url, UserName = Account, DataSourceID = vault.DataSourceID };
+
+                // Each sign-in page is closed (Escape) while cancelling holds.
+                var (pages, cancelling, message) = (0, true, (string)null);
+                GLib.Timeout.Add(100, () =>
+                {
+                    var page = Gtk.Window.ListToplevels().OfType<LucidAuthenticationView>().FirstOrDefault(w => w.Visible);
+                    if (cancelling && page != null)
+                    {
+                        pages++;
+                        page.Respond(Gtk.ResponseType.Cancel);
+                    }
+
+                    return true;
+                });
+                LoginPromptTests.Answer<Gtk.MessageDialog>(dialog => message = dialog.Text);
+                Assert.False(DataSourceService.ChangeDataSource(dataSource));
+                Assert.Equal(1, pages);
+
+                cancelling = false;
+                SignInViewTests.SignInWhenShown<LucidAuthenticationView>();
+                Assert.True(DataSourceService.ChangeDataSource(dataSource));
+                ActionManager.RefreshConnections();
+                var main = (MainWindow)UIManager.FrmMain;
+                ((ConnectionTreeView)main.TreeSource).SelectConnection(ConnectionService.FindConnection(entry.ID));
+                var duplicate = EntryCredentialPageTests.Field<Gtk.Button>(StartTests.FindAll<MainMenu>(main).Single(), "mnuCloneConnection");
+
+                // The service's session ends with no token left to renew it: the copy's save asks.
+                OptionManager.Options.RemoveLucidRefreshToken(Account);
+                dataSource.Client.WebClient.DaldevelLoginCredentials.BearerToken = "ended";
+                cancelling = true;
+                LoginPromptTests.Answer<ConnectionSettingsWindow>(window => EntryWindowTests.ClickOk(window));
+                duplicate.Click();
+                Assert.Equal(2, pages);
+                Assert.Null(message);
+
+                cancelling = false;
+                SignInViewTests.SignInWhenShown<LucidAuthenticationView>();
+                LoginPromptTests.Answer<ConnectionSettingsWindow>(window => EntryWindowTests.ClickOk(window));
+                duplicate.Click();
+                Assert.Equal(2, ConnectionService.Connections.Count(c => c.Name == entry.Name));
+            });
         }
 
         [OnlineServiceFact]

@@ -25,7 +25,7 @@ namespace Tests
     public class WebEntryTests
     {
         [Fact]
-        public void AWebBrowserEntryRefusesAnEmptyUrlAndOpensItsUrlInATabOrInTheUsersBrowser()
+        public void AWebBrowserEntryRefusesAnEmptyUrlAndOpensItsUrlTypedWithoutSchemeInATabOrInTheUsersBrowser()
         {
             var prefix = "http://127.0.0.1:" + SessionTests.FreePort() + "/";
             var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
@@ -47,7 +47,7 @@ namespace Tests
                     {
                         LoginPromptTests.Answer<MessageDialog>(dialog => { message = dialog.Text; dialog.Respond(ResponseType.Ok); });
                         Assert.Equal(ResponseType.None, EntryWindowTests.ClickOk(window));
-                        EntryCredentialPageTests.SetFields(EntryWindowTests.Find<WebBrowserConnectionSettingsView>(window), "txtUrl", prefix + "page.html");
+                        EntryCredentialPageTests.SetFields(EntryWindowTests.Find<WebBrowserConnectionSettingsView>(window), "txtUrl", prefix.Substring("http://".Length) + "page.html");
                     });
                     Assert.Equal(MsgResources.TheUrlIsRequired, message);
                     ConnectionService.RefreshConnections();

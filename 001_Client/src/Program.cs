@@ -1,6 +1,7 @@
 using System;
 using Client.Business;
 using Client.Windows;
+using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Kernel.Services;
 using Daldevel.RemoteDesktopManager.Managers;
@@ -26,6 +27,17 @@ namespace Client
         {
             Gtk.Application.Init();
             ThreadManager.SetUIThread();
+
+            // A cancelled sign-in or password prompt stops the action that asked for it, not the
+            // program; any other error in a GTK callback still ends it.
+            GLib.ExceptionManager.UnhandledException += args =>
+            {
+                if (!ErrorManager.IsException<UserCancelConnectionException>(args.ExceptionObject as Exception))
+                {
+                    Console.Error.WriteLine(args.ExceptionObject);
+                    args.ExitApplication = true;
+                }
+            };
             ServiceLocator.Register<IOptionService>(new DefaultOptionService());
             ServiceLocator.Get<IOptionService>().LoadOptions();
             LocalizationManager.Initialize();

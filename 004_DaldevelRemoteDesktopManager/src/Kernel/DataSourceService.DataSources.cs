@@ -208,7 +208,8 @@ namespace Daldevel.RemoteDesktopManager.Kernel
         }
 
         /// <summary>
-        /// Opens the data source; false when it can't be (told to the user by the data source).
+        /// Opens the data source; false when it can't be (told to the user by the data source) or
+        /// its sign-in or password prompt was cancelled.
         /// </summary>
         private static bool Open(BaseConnectionDataSource dataSource)
         {
@@ -220,7 +221,7 @@ namespace Daldevel.RemoteDesktopManager.Kernel
                 }
 
                 dataSource.Login();
-                if (!dataSource.UnlockTwoFactor(true))
+                if (dataSource.UserCancelled || !dataSource.UnlockTwoFactor(true))
                 {
                     return false;
                 }

@@ -20,7 +20,8 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         }
 
         /// <summary>
-        /// The current version of the database; -1 when it can't be read.
+        /// The current version of the database; -1 when it can't be read. A cancelled password
+        /// prompt goes on to the caller.
         /// </summary>
         public int DatabaseVersion
         {
@@ -39,7 +40,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                         return this.dataSource.ExecuteScalar($"SELECT DatabaseVersion FROM {this.dataSource.SQLTablePrefix}DatabaseInfo", dbConnection, null);
                     }
                 }
-                catch (Exception ex)
+                catch (Exception ex) when (!(ex is UserCancelConnectionException))
                 {
                     this.dataSource.LogSilentError(ex);
                     return -1;

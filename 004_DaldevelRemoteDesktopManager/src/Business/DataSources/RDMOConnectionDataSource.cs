@@ -125,6 +125,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 return false;
             }
 
+            this.EnsureLogged();
             return this.Client.DeleteConnection(connection);
         }
 

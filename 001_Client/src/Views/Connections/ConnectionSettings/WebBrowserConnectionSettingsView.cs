@@ -30,7 +30,8 @@ namespace Client.Views.Connections.ConnectionSettings
         }
 
         /// <summary>
-        /// An empty URL keeps the window open.
+        /// An empty URL keeps the window open; the type takes the text as a host (SetHost), so a
+        /// URL typed without its scheme gets one.
         /// </summary>
         public bool Save()
         {
@@ -40,7 +41,7 @@ namespace Client.Views.Connections.ConnectionSettings
                 return false;
             }
 
-            this.connection.WebBrowserUrl = this.txtUrl.Text.Trim();
+            this.connection.Host = this.txtUrl.Text.Trim();
             return true;
         }
     }
