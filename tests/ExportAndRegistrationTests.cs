@@ -134,6 +134,15 @@ namespace Tests
                 RegisterOnline();
                 Assert.False(RDMOManager.IsLogged);
 
+                // The same cancel through My Account Info shows nothing and signs the account out.
+                OptionManager.Options.RDMOUrl = url;
+                Assert.True(RDMOManager.Login(false, true));
+                OptionManager.Options.RDMOUrl = "http://127.0.0.1:" + SessionTests.FreePort();
+                RDMOManager.WebProxy.ResetWebClient();
+                ActionManager.ShowMyAccountInfo();
+                Assert.Empty(this.ui.Calls);
+                Assert.False(RDMOManager.IsLogged);
+
                 OptionManager.Options.RDMOUrl = url;
                 ActionManager.ShowMyAccountInfo();
                 Assert.Equal("ShowMessage", this.ui.Calls.Single().Split(' ')[0]);

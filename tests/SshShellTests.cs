@@ -2,7 +2,11 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using Client.Views.Sessions;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Kernel;
@@ -50,12 +54,27 @@ namespace Tests
             var log = Path.GetTempFileName();
             var sshPort = Environment.GetEnvironmentVariable("RDM_SSH_PORT");
             var proxy = Process.Start("ssh", $"-v -E {log} -N -D 127.0.0.1:{port} -o BatchMode=yes -p {sshPort} -i {Environment.GetEnvironmentVariable("RDM_SSH_KEY")} rdmftp@127.0.0.1");
+
+            // An HTTP proxy that asks nc for its user once, then refuses: the requests it read.
+            var httpProxy = new TcpListener(IPAddress.Loopback, 0);
+            httpProxy.Start();
+            var requests = Task.Run(() => new[] { "407 Proxy Authentication Required", "403 Forbidden" }.Select(answer =>
+            {
+                using (var client = httpProxy.AcceptTcpClient())
+                {
+                    var reader = new StreamReader(client.GetStream());
+                    var request = string.Join("\n", Enumerable.Range(0, 20).Select(_ => reader.ReadLine()).TakeWhile(line => !string.IsNullOrEmpty(line)).ToArray());
+                    var reply = Encoding.ASCII.GetBytes($"HTTP/1.0 {answer}\r\n\r\n");
+                    client.GetStream().Write(reply, 0, reply.Length);
+                    return request;
+                }
+            }).ToArray());
             var shell = "<Connection><ConnectionType>SSH</ConnectionType><Name>{0}</Name><Terminal><Host>127.0.0.1</Host><HostPort>" + sshPort
                 + "</HostPort><Username>rdmftp</Username><Password>rdmftp-password</Password><ProxyMode>Proxy</ProxyMode>{1}<ProxyHost>127.0.0.1</ProxyHost><ProxyHostPort>{2}</ProxyHostPort><AfterLoginCommands>echo proxied-$((6*7))</AfterLoginCommands></Terminal></Connection>";
             try
             {
                 EntryWindowTests.WithProgram("<Connections>" + string.Format(shell, "Proxied", "<ProxyType>Socks5</ProxyType>", port)
-                    + string.Format(shell, "Http", $"<ProxyType>Http</ProxyType><ProxyUsername>u$(touch {log}-made)</ProxyUsername>", SessionTests.FreePort()) + "</Connections>", () =>
+                    + string.Format(shell, "Http", $"<ProxyType>Http</ProxyType><ProxyUsername>u$(touch {log}-made)</ProxyUsername><ProxyPassword>proxy-pass</ProxyPassword>", ((IPEndPoint)httpProxy.LocalEndpoint).Port) + "</Connections>", () =>
                 {
                     Assert.True(SessionOpeningTests.WaitFor(() => File.ReadAllText(log).Contains("Local forwarding listening")), File.ReadAllText(log));
                     ActionManager.OpenConnection(ConnectionService.Connections.Single(c => c.Name == "Proxied"), OpenConnectionMode.Default);
@@ -69,11 +88,15 @@ namespace Tests
                     ActionManager.OpenConnection(ConnectionService.Connections.Single(c => c.Name == "Http"), OpenConnectionMode.Default);
                     Assert.True(SessionOpeningTests.WaitFor(() => message != null));
                     Assert.False(File.Exists(log + "-made"));
+                    Assert.True(requests.Wait(TimeSpan.FromSeconds(10)), "nc did not ask the proxy again with its user");
+                    var authorization = Regex.Match(requests.Result[1], "Proxy-Authorization: Basic (\\S+)").Groups[1].Value;
+                    Assert.Equal($"u$(touch {log}-made):proxy-pass", Encoding.ASCII.GetString(Convert.FromBase64String(authorization)));
                 });
             }
             finally
             {
                 proxy.Kill();
+                httpProxy.Stop();
                 File.Delete(log);
                 File.Delete(log + "-made");
             }
