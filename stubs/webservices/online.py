@@ -158,6 +158,8 @@ def add_account(user, password):
                                "registration": None,
                                "backup_expires": time.strftime("%Y-%m-%dT00:00:00", time.gmtime(time.time() - 30 * 86400))}
     vault = new_vault("Vault of " + user.split("@")[0])
+    # The account's own vault keeps its ID when the stand-in restarts, as a service's vaults do.
+    vault["id"] = str(uuid.uuid5(uuid.NAMESPACE_URL, "vault:" + user))
     STATE["accounts"][user]["vaults"][vault["id"]] = vault
 
 
