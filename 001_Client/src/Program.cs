@@ -38,6 +38,7 @@ namespace Client
                     args.ExitApplication = true;
                 }
             };
+
             ServiceLocator.Register<IOptionService>(new DefaultOptionService());
             ServiceLocator.Get<IOptionService>().LoadOptions();
             LocalizationManager.Initialize();
