@@ -124,24 +124,21 @@ namespace Tests
                 ServiceLocator.Register<IUIService>((IUIService)this.ui.GetTransparentProxy());
                 OptionManager.Options.DaldevelAccountUsername = ConfigurationManager.AppSettings["OnlineTestAccount"];
                 OptionManager.Options.DaldevelAccountApplicationPassword = ConfigurationManager.AppSettings["OnlineTestPassword"];
-                Assert.True(RDMOManager.Login(false, true));
 
-                // The service is not there when the client signs in again: the sign-in page comes
-                // and is closed (with no sign-in pages registered, none shows).
+                // The service is not there when the client signs in again, through the registration
+                // and then through My Account Info: the sign-in page comes and is closed (with no
+                // sign-in pages registered, none shows); nothing is told and the account is out.
                 ServiceLocator.Register<ILucidService>(null);
-                OptionManager.Options.RDMOUrl = "http://127.0.0.1:" + SessionTests.FreePort();
-                RDMOManager.WebProxy.ResetWebClient();
-                RegisterOnline();
-                Assert.False(RDMOManager.IsLogged);
-
-                // The same cancel through My Account Info shows nothing and signs the account out.
-                OptionManager.Options.RDMOUrl = url;
-                Assert.True(RDMOManager.Login(false, true));
-                OptionManager.Options.RDMOUrl = "http://127.0.0.1:" + SessionTests.FreePort();
-                RDMOManager.WebProxy.ResetWebClient();
-                ActionManager.ShowMyAccountInfo();
-                Assert.Empty(this.ui.Calls);
-                Assert.False(RDMOManager.IsLogged);
+                foreach (var action in new System.Action[] { RegisterOnline, ActionManager.ShowMyAccountInfo })
+                {
+                    OptionManager.Options.RDMOUrl = url;
+                    Assert.True(RDMOManager.Login(false, true));
+                    OptionManager.Options.RDMOUrl = "http://127.0.0.1:" + SessionTests.FreePort();
+                    RDMOManager.WebProxy.ResetWebClient();
+                    action();
+                    Assert.Empty(this.ui.Calls);
+                    Assert.False(RDMOManager.IsLogged);
+                }
 
                 OptionManager.Options.RDMOUrl = url;
                 ActionManager.ShowMyAccountInfo();

@@ -143,7 +143,7 @@ namespace Tests
 
                 // Each sign-in page is closed (Escape) while cancelling holds.
                 var (pages, cancelling, message) = (0, true, (string)null);
-                GLib.Timeout.Add(100, () =>
+                var closer = GLib.Timeout.Add(100, () =>
                 {
                     var page = Gtk.Window.ListToplevels().OfType<LucidAuthenticationView>().FirstOrDefault(w => w.Visible);
                     if (cancelling && page != null)
@@ -180,6 +180,7 @@ namespace Tests
                 LoginPromptTests.Answer<ConnectionSettingsWindow>(window => EntryWindowTests.ClickOk(window));
                 duplicate.Click();
                 Assert.Equal(2, ConnectionService.Connections.Count(c => c.Name == entry.Name));
+                GLib.Source.Remove(closer);
             });
         }
 
