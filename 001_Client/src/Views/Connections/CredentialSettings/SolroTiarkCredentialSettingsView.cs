@@ -92,10 +92,9 @@ namespace Client.Views.Connections.CredentialSettings
 
             credentialsConnection.Credentials.SolroTiarkApiVersion = (SolroTiarkApiVersion)this.cbVersion.Model.GetValue(providerIter, 1);
 
-            // Returns false when an authentication mode is selected and the version is not v10.
-            // When no mode is selected, the line after this reads the value through an iterator
-            // that GetActiveIter did not set.
-            if (this.cbAuthenticationMode.GetActiveIter(out providerIter) && credentialsConnection.Credentials.SolroTiarkApiVersion != SolroTiarkApiVersion.v10)
+            // Returns false when no authentication mode is selected, so the line after this
+            // only reads the value through an iterator that GetActiveIter has set.
+            if (!this.cbAuthenticationMode.GetActiveIter(out providerIter))
             {
                 return false;
             }
@@ -238,8 +237,7 @@ namespace Client.Views.Connections.CredentialSettings
             }
 
             var apiVersion = (SolroTiarkApiVersion)this.cbVersion.Model.GetValue(iter, 1);
-            // The authentication mode widgets are shown only for v10, which matches the version
-            // check in CommitChanges.
+            // The authentication mode widgets are shown only for v10.
             this.lblAuthenticationMode.Visible = this.cbAuthenticationMode.Visible = apiVersion == SolroTiarkApiVersion.v10;
         }
 
