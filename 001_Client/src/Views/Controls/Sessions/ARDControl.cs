@@ -285,6 +285,8 @@ namespace Client.Views.Controls.Sessions
 				case VNCEncoding.Ultra:
 					return Daldevel.NativeSessions.Encoding.Ultra;
 				case VNCEncoding.Tight:
+				case VNCEncoding.TightQualitySlow:
+				case VNCEncoding.TightQualityAverage:
 					return Daldevel.NativeSessions.Encoding.Tight;
 				case VNCEncoding.ZRLE:
 					return Daldevel.NativeSessions.Encoding.ZRLE;
