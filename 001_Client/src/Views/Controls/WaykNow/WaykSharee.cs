@@ -626,9 +626,9 @@ namespace Client.Views.Controls.WaykNow
         }
 
         /// <summary>
-        /// Returns the inverse of the native view-only flag.
+        /// Returns the native view-only flag.
         /// </summary>
-        public bool ViewOnlyMode => !this.nowInput.GetViewOnlyMode();
+        public bool ViewOnlyMode => this.nowInput.GetViewOnlyMode();
 
         public void SendActionEvent(NowInputActionFlags flags, NowInputAction code)
         {
