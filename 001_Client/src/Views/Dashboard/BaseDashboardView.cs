@@ -66,7 +66,7 @@ namespace Client.Views.Dashboard
             // text already generated.
             var html = HtmlExportManager.Export(new List<Connection> {connection}, connection.NameExpanded, parameters);
             
-            connection.Clone(false, true);
+            connection = connection.Clone(false, true);
             connection.AllowPasswordVariable = false;
             
             // Variables are replaced unless the entry is a text entry that has a PolpassManager
