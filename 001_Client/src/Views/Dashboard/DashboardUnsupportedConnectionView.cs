@@ -41,10 +41,11 @@ namespace Client.Views.Dashboard
                 DashboardActionType.EDIT_SESSION,
             };
             
-            // The web view is never added and ShowAll is not called, so this panel shows only what
-            // the builder file makes visible.
+            // The web view is never added and ShowAll is not called on the panel, so it shows only
+            // what the builder file makes visible plus the action list shown below.
             actionList = new DashboardActionList(AllowedActions);
             actionContainer.Add(actionList);
+            actionList.ShowAll();
         }
     }
 }
