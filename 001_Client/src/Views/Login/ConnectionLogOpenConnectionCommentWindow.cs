@@ -19,6 +19,7 @@ namespace Client.Views.Login
         [Builder.Object] private readonly Button butOk;
         [Builder.Object] private readonly TextView txtComment;
         [Builder.Object] private readonly Entry txtName;
+        private readonly bool isRequired;
         
         public ConnectionLogOpenConnectionCommentWindow(string name, bool isRequired, bool readOnly = false, string comment = "") : this(name, isRequired, readOnly, comment, BuilderHelper.CreateBuilder("Views.Login.ConnectionLogOpenConnectionCommentWindow"))
         {
@@ -33,6 +34,7 @@ namespace Client.Views.Login
             this.txtName.Text = name;
             this.txtComment.Sensitive = !readOnly;
             // OK starts enabled if the prefilled comment is non-blank or no comment is required.
+            this.isRequired = isRequired;
             this.butOk.Sensitive = !IsEmpty(comment) || !isRequired;
             this.butLastComment.Visible = !readOnly;
             
@@ -63,9 +65,8 @@ namespace Client.Views.Login
         private void OnCommentChanged(object sender, EventArgs args)
         {
             string sComment = this.txtComment.Buffer.Text;
-            // This ignores isRequired, so clearing the text disables OK even when a comment is
-            // optional.
-            this.butOk.Sensitive = !IsEmpty(sComment);
+            // Clearing the text disables OK only when a comment is required.
+            this.butOk.Sensitive = !IsEmpty(sComment) || !this.isRequired;
         }
         
         private void OnLastComment(object sender, EventArgs args)
