@@ -81,9 +81,9 @@ namespace Client.Views.Login
             // Password is never set before this point, so the field starts empty and stays
             // editable.
             this.txtPassword.Text = this.Password;
-            // A username that is already supplied is shown read-only, and likewise for database
-            // and password below.
-            this.txtUsername.Sensitive = string.IsNullOrEmpty(this.UserName);
+            // A username that is already supplied is shown read-only unless it is marked editable,
+            // and a supplied database or password below is shown read-only.
+            this.txtUsername.Sensitive = this.UserNameEditable || string.IsNullOrEmpty(this.UserName);
             this.txtDatabase.Sensitive = string.IsNullOrEmpty(this.database);
             this.txtPassword.Sensitive = string.IsNullOrEmpty(this.Password);
 
@@ -100,11 +100,12 @@ namespace Client.Views.Login
         }
 
         /// <summary>
-        /// Cancel is left as it is and the fields are not cleared, so callers should check the
+        /// Cancel is set and the fields are not cleared; callers may check Cancel or the
         /// response.
         /// </summary>
         private void OnCancel(object sender, EventArgs args)
         {
+            this.Cancel = true;
             this.Respond(ResponseType.Cancel);
             this.Hide();
         }
