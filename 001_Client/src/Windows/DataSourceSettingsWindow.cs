@@ -75,6 +75,7 @@ namespace Client.Windows
                 {
                     this.Respond(ResponseType.No);
                     this.Hide();
+                    return;
                 }
             }
         }
