@@ -59,6 +59,10 @@ namespace Client.Windows
                 this.emailInfo.Name = split[1];
             }
 
+            txtEmail.Text = StringUtils.NullToEmpty(this.emailInfo.Email);
+            txtName.Text = StringUtils.NullToEmpty(this.emailInfo.Name);
+            txtCompany.Text = StringUtils.NullToEmpty(this.emailInfo.CompanyName);
+
             if (!string.IsNullOrEmpty(body))
             {
                 this.emailInfo.Message = body;
