@@ -25,6 +25,8 @@ namespace Daldevel.NativeSessions
         private static readonly Dictionary<IntPtr, VNCSession> SessionsByContext = 
             new Dictionary<IntPtr, VNCSession>();
 
+        private static readonly object SessionsLock = new object();
+
         /// <summary>
         /// The delegates are kept in fields so they stay alive while native code holds pointers to
         /// them; a delegate that is only a local could be collected and the native call would then
@@ -124,7 +126,10 @@ namespace Daldevel.NativeSessions
 
             // Registered before Connect because the native library may raise callbacks during the
             // handshake, and callbacks for an unknown context are ignored.
-            VNCSession.SessionsByContext.Add(this.Context, this);
+            lock (VNCSession.SessionsLock)
+            {
+                VNCSession.SessionsByContext.Add(this.Context, this);
+            }
             
             var result = ARDNativeAPI.Connect(Context);
 
@@ -132,7 +137,10 @@ namespace Daldevel.NativeSessions
             // Connect can add a new entry without a duplicate-key exception.
             if (result < 0)
             {
-                VNCSession.SessionsByContext.Remove(this.Context);
+                lock (VNCSession.SessionsLock)
+                {
+                    VNCSession.SessionsByContext.Remove(this.Context);
+                }
                 ARDNativeAPI.Disconnect(this.Context);
 
                 return -1;
@@ -275,12 +283,12 @@ namespace Daldevel.NativeSessions
         {
             int displayIndex = -1;
 
-            if (!SessionsByContext.ContainsKey(context))
+            var session = VNCSession.FindSession(context);
+
+            if (session == null)
             {
                 return 0;
             }
-            
-            var session = VNCSession.SessionsByContext[context];
             
             DisplayInfo2 displayInfo = (DisplayInfo2) Marshal.PtrToStructure(
                 displayInfo2,
@@ -385,22 +393,24 @@ namespace Daldevel.NativeSessions
 
         private static void RegionUpdatedCallback(IntPtr context, int x, int y, int width, int height)
         {
-            if(!SessionsByContext.ContainsKey(context))
+            var session = VNCSession.FindSession(context);
+
+            if (session == null)
             {
                 return;
             }
-                    
-            SessionsByContext[context].RegionUpdated?.Invoke(x, y, width, height);
+
+            session.RegionUpdated?.Invoke(x, y, width, height);
         }
         
         private static void ServerClipboardCallback(IntPtr context, IntPtr ptr, int length)
         {
-            if (!SessionsByContext.ContainsKey(context))
+            VNCSession session = VNCSession.FindSession(context);
+
+            if (session == null)
             {
                 return;
             }
-            
-            VNCSession session = SessionsByContext[context];
             
             if (session.Configuration.DisableClipboard)
             {
@@ -423,12 +433,12 @@ namespace Daldevel.NativeSessions
 
         private static int VerifyCertificateCallback(IntPtr context, IntPtr data, int size)
         {
-            if (!SessionsByContext.ContainsKey(context))
+            var session = VNCSession.FindSession(context);
+
+            if (session == null)
             {
                 return -1;
             }
-            
-            var session = VNCSession.SessionsByContext[context];
 
             // Returns -1 when no handler is set or the context is unknown.
             return session.VerifyCertificate?.Invoke(data, size) ?? -1;
@@ -436,14 +446,14 @@ namespace Daldevel.NativeSessions
 
         private static void VncDisplayChangeCallback(IntPtr context, IntPtr updateRect)
         {
-            if (!SessionsByContext.ContainsKey(context))
-            {
-                return;
-            }
-            
            // Reached from within CheckEventHandles while UpdateProcess holds the old buffer's
-           // lock. The buffer is replaced without disposing the old one.
-           var session = VNCSession.SessionsByContext[context];
+           // lock. The old buffer is disposed by UpdateProcess once CheckEventHandles returns.
+           var session = VNCSession.FindSession(context);
+
+           if (session == null)
+           {
+               return;
+           }
 
            session.Width = (int)ARDNativeAPI.GetServerWidth(session.Context);
            session.Height = (int)ARDNativeAPI.GetServerHeight(session.Context);
@@ -454,6 +464,15 @@ namespace Daldevel.NativeSessions
            );
 
            session.DesktopSizeChanged?.Invoke(session.Width, session.Height);
+        }
+
+        private static VNCSession FindSession(IntPtr context)
+        {
+            lock (VNCSession.SessionsLock)
+            {
+                VNCSession session;
+                return VNCSession.SessionsByContext.TryGetValue(context, out session) ? session : null;
+            }
         }
 
         private void SetDisplayBuffer()
@@ -467,13 +486,17 @@ namespace Daldevel.NativeSessions
 
             // If the map is empty, for example because Disconnect ran before the thread started,
             // the thread exits without tearing anything down.
-            if (VNCSession.SessionsByContext == null ||
-                VNCSession.SessionsByContext.Count <= 0)
+            VNCSession session;
+            lock (VNCSession.SessionsLock)
             {
-                return;
+                if (VNCSession.SessionsByContext == null ||
+                    VNCSession.SessionsByContext.Count <= 0)
+                {
+                    return;
+                }
+
+                session = VNCSession.SessionsByContext[context];
             }
-            
-            var session = VNCSession.SessionsByContext[context];
 
             while (session.IsRunning)
             {
@@ -485,10 +508,17 @@ namespace Daldevel.NativeSessions
                 // The buffer is re-set on every pass so the native side always writes into the
                 // current MemoryBuffer, which may have been replaced after a resize. The lock
                 // keeps readers off it while it is written.
-                lock (session.MemoryBuffer.Lock)
+                var buffer = session.MemoryBuffer;
+                lock (buffer.Lock)
                 {
                     session.SetDisplayBuffer();
                     code = ARDNativeAPI.CheckEventHandles(session.Context);
+
+                    // The display change callback may have replaced the buffer during the call.
+                    if (!ReferenceEquals(buffer, session.MemoryBuffer))
+                    {
+                        buffer.Dispose();
+                    }
                 }
 
                 if (code < 0)
@@ -505,9 +535,15 @@ namespace Daldevel.NativeSessions
                     session.Width = (int)ARDNativeAPI.GetServerWidth(session.Context);
                     session.Height = (int)ARDNativeAPI.GetServerHeight(session.Context);
 
+                    var oldBuffer = session.MemoryBuffer;
                     session.MemoryBuffer = UnmanagedMemoryBuffer.NewInstance(
                         session.Width * session.Height * 4
                     );
+
+                    lock (oldBuffer.Lock)
+                    {
+                        oldBuffer.Dispose();
+                    }
 
                     session.DesktopSizeChanged?.Invoke(session.Width, session.Height);
                 }
@@ -515,9 +551,12 @@ namespace Daldevel.NativeSessions
             
             // Removed before the native disconnect, so late callbacks for this context are
             // ignored.
-            if (VNCSession.SessionsByContext.ContainsKey(this.Context))
+            lock (VNCSession.SessionsLock)
             {
-                VNCSession.SessionsByContext.Remove(this.Context);
+                if (VNCSession.SessionsByContext.ContainsKey(this.Context))
+                {
+                    VNCSession.SessionsByContext.Remove(this.Context);
+                }
             }
 
             // Exceptions from the native disconnect are dropped so the buffer is still disposed.
