@@ -46,6 +46,8 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         private string fileName;
         private string fullFileName;
         private readonly object fileWriteLock = new object();
+        private bool isRetryingRefresh;
+        private bool isRetryingUpload;
         private string server;
         private string userName;
 
@@ -934,7 +936,18 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
                 case HttpStatusCode.Forbidden:
                     daldevelDriveFileUrl = null;
-                    RefreshFromDaldevelOnlineDrive();
+                    if (!isRetryingRefresh)
+                    {
+                        isRetryingRefresh = true;
+                        try
+                        {
+                            RefreshFromDaldevelOnlineDrive();
+                        }
+                        finally
+                        {
+                            isRetryingRefresh = false;
+                        }
+                    }
                     break;
 
                 case HttpStatusCode.OK:
@@ -1055,10 +1068,18 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             catch (Microsoft.Azure.Storage.StorageException storageException)
             {
                 LogManager.LogSilentError(storageException);
-                if (storageException.RequestInformation.ErrorCode == "AuthenticationFailure")
+                if (storageException.RequestInformation.ErrorCode == "AuthenticationFailure" && !isRetryingUpload)
                 {
                     daldevelDriveFileUrl = null;
-                    return UploadToDaldevelOnlineDrive(content);
+                    isRetryingUpload = true;
+                    try
+                    {
+                        return UploadToDaldevelOnlineDrive(content);
+                    }
+                    finally
+                    {
+                        isRetryingUpload = false;
+                    }
                 }
 
                 OfflineManager.GoOffline(this, true);
