@@ -2602,7 +2602,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 			using (IDbConnection dbConnection = CreateDbConnection())
 			{
 				OpenConnection(dbConnection);
-				string sql = "delete UserRoamingSettings where UserID = ? AND SettingType = ?";
+				string sql = "delete " + SQLTablePrefix + "UserRoamingSettings where UserID = ? AND SettingType = ?";
 				List<IDbDataParameter> list = new List<IDbDataParameter>();
 				list.Add(CreateParameter("@UserID", GetGuidValue(userID)));
 				list.Add(CreateParameter("@SettingType", (int)favorite));
@@ -2631,7 +2631,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 				List<IDbDataParameter> list = new List<IDbDataParameter>();
 				list.Add(CreateParameter("@UserID", GetGuidValue(SecurityManager.UserInfoID)));
 				list.Add(CreateParameter("@SettingType", (int)settingType));
-				return ExecuteScalar("select count(*) from UserRoamingSettings where UserID = ? AND SettingType = ?", list.ToArray()) > 0;
+				return ExecuteScalar("select count(*) from " + SQLTablePrefix + "UserRoamingSettings where UserID = ? AND SettingType = ?", list.ToArray()) > 0;
 			}
 		}
 
@@ -2884,7 +2884,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 			// same order.
 			string text = "select c.ID, c.Data, c.SecurityGroup {ATTACHMENT-COUNT}{TODO-OPEN-COUNT}{HANDBOOK-COUNT} from {TABLE-PREFIX}Connections c{REPOSITORY}{VERSION-FILTER};{DELETED}{MAX-VERSION}{REPOSITORYEXISTS}";
 			text = text.Replace("{ATTACHMENT-COUNT}", SupportAttachmentCount ? ", c.AttachmentCount, c.AttachmentPrivateCount" : string.Empty);
-			text = text.Replace("{TODO-OPEN-COUNT}", SupportAttachmentCount ? ", c.TodoOpenCount" : string.Empty);
+			text = text.Replace("{TODO-OPEN-COUNT}", SupportTodoOpenCount ? ", c.TodoOpenCount" : string.Empty);
 			text = text.Replace("{HANDBOOK-COUNT}", SupportHandbookCount ? ", c.HandbookCount" : string.Empty);
 			dbCommand.CommandText = text;
 		}
@@ -3253,7 +3253,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 				list.Add(CreateParameter("@ModifiedLoggedUserName", SecurityManager.CurrentLoggedUserName));
 				list.Add(CreateParameter("@UserID", GetGuidValue(userID)));
 				list.Add(CreateParameter("@SettingType", (int)settingType));
-				ExecuteNonQuery("update UserRoamingSettings set Setting = ?, CacheID = ?, ModifiedUserName = ?, ModifiedLoggedUserName =? where UserID = ? AND SettingType = ?", list.ToArray());
+				ExecuteNonQuery("update " + SQLTablePrefix + "UserRoamingSettings set Setting = ?, CacheID = ?, ModifiedUserName = ?, ModifiedLoggedUserName =? where UserID = ? AND SettingType = ?", list.ToArray());
 			}
 		}
 
