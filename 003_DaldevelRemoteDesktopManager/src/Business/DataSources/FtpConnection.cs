@@ -184,6 +184,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             catch (Exception ex)
             {
                 LogManager.LogDebug("Exception: " + ex, DebugLevel.Error);
+                return false;
             }
             this._getConnectionsWaitHandle.WaitOne(5000);
 
@@ -616,6 +617,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             catch (Exception ex)
             {
                 LogManager.LogDebug("Exception: " + ex, DebugLevel.Error);
+                return false;
             }
             this._getConnectionsWaitHandle.WaitOne(5000);
 
