@@ -294,16 +294,16 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                     DataSource.ExecuteNonQuery(sql, dbTransaction, parameters);
 
                     var userName = user.UserSecurity.Name;
+                    if (integratedSecurity)
+                    {
+                        // Windows-authenticated logins are stored under a derived MySQL name,
+                        // so the same mapping used at creation is applied here.
+                        userName = MySQLConnectionDataSource.GetMySqlUserNameFromDomainName(userName);
+                    }
+
                     // The existence check runs on its own connection, outside this transaction.
                     if (UserExists(userName))
                     {
-                        if (integratedSecurity)
-                        {
-                            // Windows-authenticated logins are stored under a derived MySQL name,
-                            // so the same mapping used at creation is applied here.
-                            userName = MySQLConnectionDataSource.GetMySqlUserNameFromDomainName(userName);
-                        }
-
                         try
                         {
                             sql = $"DROP USER `{Business.MySQLHelper.ProtectBacktick(userName)}`";
@@ -496,7 +496,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 var mySqlUserName = MySQLConnectionDataSource.GetMySqlUserNameFromDomainName(userName);
                 // Windows logins are created under the derived MySQL name, with the domain account
                 // given as the authentication string for the Windows plugin.
-                sql = $"CREATE USER `{MySQLHelper.ProtectBacktick(mySqlUserName)}` IDENTIFIED WITH authentication_windows AS `{MySQLHelper.ProtectBacktick(userName)}`;";
+                sql = $"CREATE USER `{MySQLHelper.ProtectBacktick(mySqlUserName)}` IDENTIFIED WITH authentication_windows AS '{MySQLHelper.ProtectSingleQuote(userName)}';";
             }
             else
             {
