@@ -35,7 +35,7 @@ namespace Daldevel.RemoteDesktopManager.Business.WebAuthentication
             Endpoints endpoints = this.GetEndpoints();
             CookieContainer cookieContainer = this.GetCookieContainer(endpoints.AuthorizeEndpoint);
             if (cookieContainer.Count == 0 || this.AuthenticationContext.ForcePrompt)
-                return this.WebBrowserAuth(endpoints, defaultUser, true);
+                return this.WebBrowserAuth(endpoints, defaultUser, persistToken);
             string codeVerifier = this.GetCodeVerifier();
             string requestUrl = this.GetRequestUrl(endpoints, codeVerifier, defaultUser);
             HttpClient client = this.GetClient(cookieContainer);
@@ -43,12 +43,12 @@ namespace Daldevel.RemoteDesktopManager.Business.WebAuthentication
             // carrying the code.
             HttpResponseMessage result = client.GetAsync(new Uri(requestUrl)).Result;
             if (!result.IsSuccessStatusCode)
-                return this.WebBrowserAuth(endpoints, defaultUser, true);
+                return this.WebBrowserAuth(endpoints, defaultUser, persistToken);
             // After redirects, RequestMessage.RequestUri is the final URL, not the one that was
             // requested.
             string response = result.RequestMessage.RequestUri.ToString();
             if (!response.Contains(this.AuthenticationContext.RedirectUri))
-                return this.WebBrowserAuth(endpoints, defaultUser, true);
+                return this.WebBrowserAuth(endpoints, defaultUser, persistToken);
             return this.GetLoginParameters(response, endpoints, codeVerifier, persistToken);
         }
 
