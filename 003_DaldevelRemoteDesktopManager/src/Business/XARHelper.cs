@@ -65,11 +65,13 @@ namespace Daldevel.RemoteDesktopManager.Business
                 UseShellExecute = false,
                 RedirectStandardOutput = true
             });
+            string firstLine = process.StandardOutput.ReadLine();
+            process.StandardOutput.ReadToEnd();
             process.WaitForExit();
 
             // The first line of the listing is taken as the entry's relative path; no output gives
             // null.
-            return process.StandardOutput.ReadLine();
+            return firstLine;
         }
 
         private static string EscapeArgument(string value)
