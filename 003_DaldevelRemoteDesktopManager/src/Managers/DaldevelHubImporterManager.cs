@@ -77,7 +77,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // in step for later requests.
             context.OnUpdateLucidTokens += (sender, lucidTokens) =>
             {
-                HubClientImporter.UpdateTokens(tokens);
+                HubClientImporter.UpdateTokens(lucidTokens);
             };
 
             try
