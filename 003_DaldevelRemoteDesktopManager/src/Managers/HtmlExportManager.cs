@@ -261,7 +261,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
             if (Daldevel.Utils.StringUtils.IsNullOrEmpty(parameters.Password) && parameters.AllowUnencryptedPassword)
             {
-                return data;
+                return htmlEncode ? data.HtmlEncode() : data;
             }
 
             if (parameters.Mode == HtmlExportMode.ClearText)
