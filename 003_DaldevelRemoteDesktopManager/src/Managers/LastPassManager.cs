@@ -74,6 +74,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 credentialsConnection,
                 credentialResolveMode
             );
+            AddCachedVault(credentialsConnection.LastPassAccountName, vault);
 
             LogDebug(nameof(Init), "Exit");
         }
@@ -87,7 +88,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             LogDebug(nameof(SelectLastPassEntry), "Enter");
 
-            if (!IsInitialized)
+            if (!IsInitialized || GetCachedVault(credentialConnection.LastPassAccountName) != vault)
             {
                 Init(credentialConnection);
             }
