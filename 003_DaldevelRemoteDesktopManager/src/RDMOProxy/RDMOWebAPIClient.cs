@@ -227,7 +227,7 @@ namespace Daldevel.RemoteDesktopManager.RDMOProxy
             if (this.ExecuteAction(() =>
             {
                 return this.WebClient.DeleteConnection(connection.ID.ToString());
-            }).Result == SaveResult.Success)
+            })?.Result == SaveResult.Success)
             {
                 return true;
             }
@@ -821,6 +821,7 @@ namespace Daldevel.RemoteDesktopManager.RDMOProxy
                     return this.ResetLoginInfo(); // It is up to the application to show the message                
                 }
 
+                usingApplicationPassword = true;
                 return loginInfo;
             }
 
