@@ -45,9 +45,9 @@ namespace Daldevel.RemoteDesktopManager.Business
                     return new CredentialDynamicParameterBrowseResult(false);
                 }
 
-                // The web API client is looked up by the calling connection's ID, not the
-                // credential's.
-                var rdmCredentials = RDMOWebApiClientRegistry.Get(connection.ID);
+                // The web API client is looked up by the credential entry ID used for the
+                // connection above.
+                var rdmCredentials = RDMOWebApiClientRegistry.Get(credentials.ID);
                 // A vault ID that is not a valid GUID throws here and is caught below as a
                 // negative result.
                 HubVault vault = HubInstanceRegistry.Get(url, rdmCredentials.Email).GetVault(Guid.Parse(hubConnection.DaldevelHubVaultID)).Data;
