@@ -124,12 +124,16 @@ namespace Daldevel.RemoteDesktopManager.Business
             if (dataEntryConnectionTypeInfo != null)
             {
                 var dataEntryOtherValues = connection.DataEntry.GetDataEntryOtherValues(null);
+                if (dataEntryOtherValues == null)
+                {
+                    return new string[0];
+                }
 
                 // Column names are numbered from 1 in pairs. For example, three values give
                 // OtherName1, OtherValue1 … OtherName3, OtherValue3.
                 List<string> columns = new List<string>(dataEntryOtherValues.Length * 2);
-                // Unlike the HTML and XML exports, nothing here checks GetDataEntryOtherValues for
-                // null before reading Length.
+                // As in the HTML and XML exports, a null GetDataEntryOtherValues result yields no
+                // items.
                 for (int i = 0; i < dataEntryOtherValues.Length; i++)
                 {
                     var number = (i + 1).ToString();
@@ -151,6 +155,10 @@ namespace Daldevel.RemoteDesktopManager.Business
             if (dataEntryConnectionTypeInfo != null)
             {
                 var dataEntryOtherValues = connection.DataEntry.GetDataEntryOtherValues(null);
+                if (dataEntryOtherValues == null)
+                {
+                    return new string[0];
+                }
 
                 // Values are added in the same name-then-value order as the columns, so column 2k
                 // and 2k+1 hold the pair at index k.
