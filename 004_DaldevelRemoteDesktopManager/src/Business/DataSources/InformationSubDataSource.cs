@@ -162,8 +162,8 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
             // Numeric overload of AddRow, used between groups of rows.
             DataSourceInformationManager.AddRow(sb, 3);
-            DataSourceInformationManager.AddRow(sb, UIResources.lblIsDBOwner,  security.IsSystemAdministrator);
-            DataSourceInformationManager.AddRow(sb, UIResources.lblIsSysDBA,  security.IsDatabaseAdministrator);
+            DataSourceInformationManager.AddRow(sb, UIResources.lblIsDBOwner,  security.IsDatabaseAdministrator);
+            DataSourceInformationManager.AddRow(sb, UIResources.lblIsSysDBA,  security.IsSystemAdministrator);
             DataSourceInformationManager.AddRow(sb, UIResources.lblDataSourceID,  dataSource.ID.ToString().ToUpperInvariant());
             DataSourceInformationManager.AddRow(sb, UIResources.lblDatabaseID,  dataSource.DBID.ToUpperInvariant());
             DataSourceInformationManager.AddRow(sb, UIResources.lblOfflineMode, LocalizationService.GetEnumText(offlineMode), FormatManager.FormatFileSize(OfflineManager.OfflineFileSize(Parent)));
