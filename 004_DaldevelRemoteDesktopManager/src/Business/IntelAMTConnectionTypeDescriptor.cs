@@ -39,8 +39,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         }
 
         /// <summary>
-        /// Reads the separate Port field, while SetHostPort writes the port into the host string
-        /// instead.
+        /// Reads the separate Port field, which SetHostPort writes.
         /// </summary>
         public override int GetHostPort(Connection connection)
         {
@@ -99,9 +98,9 @@ namespace Daldevel.RemoteDesktopManager.Business
             {
                 return;
             }
-            // Rebuilds the host with the new port, but SetHost then trims the port off again, so
-            // the stored host ends up without it.
+            // The host is stored without a port; the port is kept in the Port field.
             SetHost(connection, BusinessHelper.BuildHost(BusinessHelper.TrimPort(connection.Intel.Host), port));
+            connection.Intel.Port = port;
         }
 
         public override void SetHostUserName(Connection connection, string userName)
