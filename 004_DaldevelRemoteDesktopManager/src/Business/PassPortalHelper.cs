@@ -232,6 +232,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
             if (credentials == null || !credentials.Response)
             {
+                result.Response = false;
                 result.Message = credentials?.Message;
                 return result;
             }
@@ -430,9 +431,9 @@ namespace Daldevel.RemoteDesktopManager.Business
                 return null;
             }
 
-            var firstResult = firstObjects["results"].Value<JObject>();
+            var firstResult = firstObjects["results"] as JObject;
 
-            if (firstResult["twofactor"].Value<bool>())
+            if (firstResult != null && firstResult["twofactor"].Value<bool>())
             {
                 LogManager.LogDebug(string.Format(DEBUG_LINE, "TwoFactor value is true"));
                 //Two Factor Stuffs
