@@ -144,7 +144,9 @@ namespace Daldevel.RemoteDesktopManager.Business
 				return;
 			}
 
-            connection.Url = BusinessManager.HelperService.TrimPort(host);
+            int port = BusinessManager.HelperService.ExtractPort(connection.Url, -1);
+            string trimmedHost = BusinessManager.HelperService.TrimPort(host);
+            connection.Url = port > 0 ? BusinessManager.HelperService.BuildHost(trimmedHost, port) : trimmedHost;
         }
 
 		public override void SetHostDomain(Connection connection, string domain)
