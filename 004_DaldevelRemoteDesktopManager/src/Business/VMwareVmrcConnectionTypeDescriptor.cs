@@ -73,9 +73,9 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// </summary>
         public static VMWareConsoleType DefaultConsoleType => VMWareConsoleType.Vcenter;
 
-        public static VMWareConsoleType[] HiddenConsoleTypes { get; }
+        public static VMWareConsoleType[] HiddenConsoleTypes { get; } = new VMWareConsoleType[0];
 
-        public static VMWareConsoleType[] DeprecatedConsoleTypes { get; }
+        public static VMWareConsoleType[] DeprecatedConsoleTypes { get; } = new VMWareConsoleType[0];
 
         /// <summary>
         /// Executable file name looked up when launching the console externally.
