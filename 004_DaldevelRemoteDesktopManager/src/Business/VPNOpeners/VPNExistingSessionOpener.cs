@@ -237,8 +237,8 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
                 existingConnectionProcess = connectionResult.Process;
             }
 
-            // Reported as opened even when OpenConnection returned null.
-            return new VpnResult(existingConnection, vpn, existingConnection.Name, true, existingConnectionProcess, this.Application, this.ApplicationSubType);
+            // Reported as opened only when OpenConnection returned a result.
+            return new VpnResult(existingConnection, vpn, existingConnection.Name, connectionResult != null, existingConnectionProcess, this.Application, this.ApplicationSubType);
         }
     }
 }
