@@ -23,11 +23,11 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
 
             if (!string.IsNullOrEmpty(vpnConnection.VPNCredentialConnectionID))
             {
-                tunnel.VPN.VPNCredentialConnectionID = vpnConnection.VPNCredentialConnectionID;
-                tunnel.VPN.CredentialConnectionGroup = vpnConnection.CredentialConnectionGroup;
-                tunnel.VPN.CredentialDynamicDescription = vpnConnection.CredentialDynamicDescription;
-                tunnel.VPN.CredentialDynamicValue = vpnConnection.CredentialDynamicValue;
-                tunnel.VPN.PrivateVaultSearchString = vpnConnection.PrivateVaultSearchString;
+                tunnel.CredentialConnectionID = vpnConnection.VPNCredentialConnectionID;
+                tunnel.CredentialConnectionGroup = vpnConnection.CredentialConnectionGroup;
+                tunnel.CredentialDynamicDescription = vpnConnection.CredentialDynamicDescription;
+                tunnel.CredentialDynamicValue = vpnConnection.CredentialDynamicValue;
+                tunnel.CredentialPrivateVaultSearchString = vpnConnection.PrivateVaultSearchString;
             }
 
             ConnectionOverrideService.ApplyOverride(tunnel, OverrideMode.ExistingSession);
