@@ -116,7 +116,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 SAFARI_APPLICATION_NAME,
                 GOOGLE_CHROME_APPLICATION_NAME,
                 "Internet Explorer",
-                "Mozilla Firefox",
+                FIREFOX_APPLICATION_NAME,
                 "Microsoft Edge",
                 "Opera"
             };
@@ -178,13 +178,14 @@ namespace Daldevel.RemoteDesktopManager.Business
             string password = string.Empty;
 
             // Credentials stay empty when the type does not support them, and the password stays
-            // empty unless revealing is both enabled and allowed for this entry.
+            // empty unless the export allows it and revealing is both enabled and allowed for this
+            // entry.
             if (this.SupportCredentials)
             {
                 userName = ConnectionTypeService.GetHostUserName(connection, false);
                 domain = ConnectionTypeService.GetHostDomain(connection, false);
 
-                if (!SecurityManager.RevealPasswordDisabled && SecurityManager.AllowRevealPassword(connection, false))
+                if (allowPassword && !SecurityManager.RevealPasswordDisabled && SecurityManager.AllowRevealPassword(connection, false))
                 {
                     password = ConnectionTypeService.GetHostPassword(connection, false);
                 }
