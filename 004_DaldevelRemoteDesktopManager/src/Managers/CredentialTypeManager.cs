@@ -933,6 +933,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
                                         SerializationManager.SaveObjectToString(credentialsConnection), owner), transformData: false);
             // Cid is restored by hand after the round trip.
             credentialsConnection.Cid = cid;
+            resolver = GetResolver(credentialsConnection);
+            resolver.CredentialResolveMode = credentialResolveMode;
 
             if (!resolver.Execute(connectionCredential, owner, destination))
                 return null;
