@@ -283,10 +283,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
             AddVariable("MACRO_PASSWORD", "General", "Returns the typing macro password", new[] { VariableMode.Default, VariableMode.Parent }, (connection, parent, uri, isAddhoc) => connection.Events.AfterConnectionTypingMacroPassword, true, false);
             AddVariable("TOOL_PASSWORD", "Tool", "Returns the tool password", new[] { VariableMode.Default, VariableMode.Parent }, (connection, parent, uri, isAddhoc) =>
             {
-                // TOOL_PASSWORD returns its own token when the entry disallows password variables;
-                // unlike the VPN and contact passwords it ignores the data source setting and the
-                // ad hoc flag.
-                if (!connection.AllowPasswordVariable)
+                // TOOL_PASSWORD returns its own token when the entry or the data source disallows
+                // password variables; unlike the VPN and contact passwords it ignores the ad hoc
+                // flag.
+                if (!connection.AllowPasswordVariable || Kernel.ConnectionService.DataSourceSettings.DisablePasswordVariable)
                 {
                     return "$TOOL_PASSWORD$";
                 }
@@ -858,9 +858,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
                 value = ProcessParentVariables(value, connection, parent, isAddhoc, 0);
 
-                // Unlike ReplaceVariables, this parent password replacement does not depend on
-                // isAddhoc.
-                if (parent != null && parent.AllowPasswordVariable && !Kernel.ConnectionService.DataSourceSettings.DisablePasswordVariable)
+                // As in ReplaceVariables, this parent password replacement is skipped when
+                // isAddhoc is set.
+                if (parent != null && parent.AllowPasswordVariable && !Kernel.ConnectionService.DataSourceSettings.DisablePasswordVariable && !isAddhoc)
                 {
                     value = Replace(value, PasswordParentVariable, () => Kernel.ConnectionService.ExtractPassword(parent, true));
                 }
