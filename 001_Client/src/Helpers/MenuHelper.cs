@@ -1,3 +1,4 @@
+using System;
 using Gtk;
 
 namespace Client.Helpers
@@ -22,6 +23,12 @@ namespace Client.Helpers
             }
 
             window.GetDevicePosition(pointer, out var x, out var y, out _);
+            // With no event, the menu does not know when the click that asked for it was made and
+            // takes its release for a click outside it: a release within half a second is ignored.
+            var shown = DateTime.UtcNow;
+            [GLib.ConnectBefore]
+            void OnButtonRelease(object sender, ButtonReleaseEventArgs args) => args.RetVal = DateTime.UtcNow - shown < TimeSpan.FromMilliseconds(500);
+            menu.ButtonReleaseEvent += OnButtonRelease;
             menu.PopupAtRect(window, new Gdk.Rectangle(x, y, 1, 1), Gdk.Gravity.NorthWest, Gdk.Gravity.NorthWest, null);
         }
     }
