@@ -53,6 +53,9 @@ namespace Tests
             Assert.Equal(3390, connection.HostPort);
             Assert.Equal(3389, ConnectionTypeService.GetDefaultPort(connection));
 
+            connection.Host = "other.example.com";
+            Assert.Equal("other.example.com:3390", connection.Url);
+
             connection.HostUserName = "admin";
             connection.HostDomain = "CORP";
             connection.HostPassword = "secret";
