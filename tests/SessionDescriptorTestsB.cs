@@ -35,6 +35,19 @@ namespace Tests
         }
 
         [Fact]
+        public void IntelAmtEntriesKeepTheirPortApartFromTheirHost()
+        {
+            var connection = new Connection { ConnectionType = ConnectionType.IntelAMT };
+
+            connection.Host = "amt1";
+            connection.HostPort = 16993;
+
+            Assert.Equal("amt1", connection.Intel.Host);
+            Assert.Equal(16993, connection.HostPort);
+            Assert.Equal("amt1:16993", ConnectionTypeManager.GetHostWithPort(connection));
+        }
+
+        [Fact]
         public void PortForwardEntriesSplitTheHostFromItsPortAndKeepThePortWhenNoneIsGiven()
         {
             var connection = new Connection { ConnectionType = ConnectionType.PortForward };
