@@ -63,6 +63,21 @@ namespace Tests
         }
 
         [Fact]
+        public void EntriesExportedToCsvWithoutAPasswordHoldNoPasswords()
+        {
+            var exportFile = Path.Combine(this.folder, "Export.csv");
+            var web = new Connection { ID = Guid.NewGuid(), Name = "Intranet", ConnectionType = ConnectionType.Web, WebBrowserUrl = "https://intranet.example.com" };
+            web.HostUserName = "webadmin";
+            web.HostPassword = "web-secret";
+
+            ServiceLocator.Get<Daldevel.RemoteDesktopManager.Services.IImportExportService>().ExportConnectionToCsvFile(new[] { web }, exportFile, null);
+
+            var csv = File.ReadAllText(exportFile);
+            Assert.Contains("webadmin", csv);
+            Assert.DoesNotContain("web-secret", csv);
+        }
+
+        [Fact]
         public void TheRibbonExportsAllEntriesToAnXmlFileAndImportsThemIntoAnotherDataSource()
         {
             Application.Init();
