@@ -116,6 +116,12 @@ namespace Tests
             Assert.Equal("root", prepared.HostUserName);
             Assert.Equal("linked-secret", prepared.HostPassword);
             Assert.True(string.IsNullOrEmpty(prepared.CredentialConnectionID));
+
+            // A user name holding the host of the entry using the credential gets that host.
+            credential.HostUserName = "$LINKED_OWNER_HOST$\\root";
+            entry.Host = "server01";
+            this.Use(credential, entry);
+            Assert.Equal("server01\\root", ConnectionService.Prepare(ConnectionService.FindConnection(entry.ID), credentialResolveMode: CredentialResolveMode.External).HostUserName);
         }
 
         [Fact]
