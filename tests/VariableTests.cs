@@ -59,6 +59,25 @@ namespace Tests
         }
 
         [Fact]
+        public void TheToolPasswordIsLeftUnresolvedWhenTheDataSourceDisablesPasswordVariables()
+        {
+            var connection = new Connection { ConnectionType = ConnectionType.RDPConfigured };
+            connection.Tools.UserName = "tooladmin";
+            connection.Tools.Password = "tool-secret";
+            var settings = ConnectionService.DataSourceSettings;
+            var saved = settings.DisablePasswordVariable;
+            settings.DisablePasswordVariable = true;
+            try
+            {
+                Assert.Equal("tooladmin $TOOL_PASSWORD$", VariableManager.ReplaceVariables("$TOOL_USERNAME$ $TOOL_PASSWORD$", connection));
+            }
+            finally
+            {
+                settings.DisablePasswordVariable = saved;
+            }
+        }
+
+        [Fact]
         public void RemoteCommandsOfAnEntryWithItsOwnProxyServerRunThereUnlessNoHostAccountIsGiven()
         {
             var connection = new Connection { ConnectionType = ConnectionType.RDPConfigured };
