@@ -7,6 +7,7 @@ using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Forms;
 using Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Services;
 using Gtk;
 using Xunit;
 
@@ -110,6 +111,7 @@ namespace Tests
         {
             var previousFolder = PasswordManagerAccess.Common.LocalVaultFile.Folder;
             PasswordManagerAccess.Common.LocalVaultFile.Folder = this.folder;
+            var previousUI = ServiceLocator.TryGet<IUIService>();
             try
             {
                 var site = new PasswordManagerAccess.Common.LocalVaultItem
@@ -131,10 +133,20 @@ namespace Tests
                 Assert.Equal("jane", account.Username);
                 Assert.True(LastPassManager.TryGetItem("1001", out var found));
                 Assert.Equal("s3cret", found.Password);
+
+                // An entry of another account is picked from that account's vault, not from the one loaded.
+                var payroll = new PasswordManagerAccess.Common.LocalVaultItem { Id = "2001", Name = "Payroll", Url = "https://pay.example.com", Secret = new PasswordManagerAccess.Common.LocalVaultSecret { Username = "john", Password = "pay" } };
+                PasswordManagerAccess.Common.LocalVaultFile.Save(PasswordManagerAccess.Common.LocalVaultFile.GetPath("lastpass", "john@example.com"), "john's password", new[] { new PasswordManagerAccess.Common.LocalVault { Id = "v2", Name = "Personal", Items = { payroll } } });
+                var ui = new MySQLTests.RecordingUI { Answer = call => call.MethodName == nameof(IUIService.ShowSelectLastPassEntry) ? new SelectLastPassEntryResult(false, "2001") : null };
+                ServiceLocator.Register((IUIService)ui.GetTransparentProxy());
+                var picked = LastPassManager.SelectLastPassEntry(new CredentialsConnection { LastPassAccountName = "john@example.com", LastPassPassword = "john's password" });
+                Assert.Equal(new[] { "Payroll" }, LastPassManager.AccountList().Select(a => a.Name));
+                Assert.Equal("pay", picked?.Password);
             }
             finally
             {
                 PasswordManagerAccess.Common.LocalVaultFile.Folder = previousFolder;
+                ServiceLocator.Register(previousUI);
             }
         }
 
