@@ -115,6 +115,27 @@ namespace Tests
         }
 
         [MySQLFact]
+        public void DeletingADomainUserDropsItsMySQLLogin()
+        {
+            // The MySQL login of the domain user LAB\name is named name.
+            var admin = Open();
+            var login = "rdmw" + Guid.NewGuid().ToString("N").Substring(0, 10);
+            admin.ExecuteNonQuery($"CREATE USER `{login}` IDENTIFIED BY 'Dom-pass-1'");
+            var user = UserEntity.Create();
+            user.UserSecurity.Name = @"LAB\" + login;
+            user.UserSecurity.CustomSecurity = SerializationManager.SaveObjectToString(new CustomSecurity { IntegratedSecurity = true });
+            try
+            {
+                Assert.True(admin.Security.DeleteUser(user));
+                Assert.Null(admin.ExecuteScalar<object>($"select 1 from mysql.user where user = '{login}'"));
+            }
+            finally
+            {
+                admin.ExecuteNonQuery($"DROP USER IF EXISTS `{login}`");
+            }
+        }
+
+        [MySQLFact]
         public void WrongPasswordIsRefusedWithTheProgramsMessage()
         {
             var previous = DataSourceService.DataSource;
