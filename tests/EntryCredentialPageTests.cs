@@ -125,6 +125,23 @@ namespace Tests
             });
         }
 
+        [Fact]
+        public void AVersion9SolroTiarkCredentialIsSavedWithTheUrlOfItsPage()
+        {
+            EntryWindowTests.WithProgram("<Connections />", () =>
+            {
+                var descriptor = CredentialTypeManager.Descriptors.OfType<SolroTiarkCredentialResolverConnectionTypeDescriptor>().Single();
+                var credential = ConnectionEditorManager.CreateConnection(descriptor, string.Empty);
+                credential.Name = "Vault";
+                credential.Credentials.SolroTiarkApiVersion = SolroTiarkApiVersion.v9;
+                var window = ConnectionEditorManager.GetEditor(credential, descriptor, true);
+                SetFields(EntryWindowTests.Find<SolroTiarkCredentialSettingsView>(window), "txtWebServiceURL", "https://vault.example.test");
+
+                Assert.Equal(ResponseType.Accept, EntryWindowTests.ClickOk(window));
+                Assert.Equal("https://vault.example.test", credential.Credentials.SolroTiarkUrl);
+            });
+        }
+
         [SessionTests.VncServerFact]
         public void AnArdEntryIsMadeOnTheVncPageAndOpensInATab()
         {
