@@ -84,6 +84,18 @@ namespace Tests
             });
         }
 
+        [Fact]
+        public void ShowingTheSelectedEntryOnTheDashboardLeavesItsPasswordVariableAllowed()
+        {
+            var entry = new Connection { ID = Guid.NewGuid(), ConnectionType = ConnectionType.VNC, Name = "Lab desktop", AllowPasswordVariable = true };
+            WithProgram(new[] { entry }, (main, menu, file) =>
+            {
+                ((ConnectionTreeView)main.TreeSource).SelectConnection(ConnectionService.FindConnection(entry.ID));
+                TestSettings.RunLoop(TimeSpan.FromSeconds(0.5));
+                Assert.True(ConnectionService.FindConnection(entry.ID).AllowPasswordVariable);
+            });
+        }
+
         /// <summary>
         /// Runs the test in the program started on a data source that holds the entries, with
         /// its main window, ribbon and data source file.
