@@ -80,6 +80,17 @@ namespace Tests
             });
             Assert.Equal("Patching", ConnectionService.BeginOpenConnection(entry, OpenConnectionMode.Default).Comment);
             Assert.Equal("Patching", OptionManager.OptionExtension.LastOpenPromptMru.First);
+
+            // An optional comment typed then cleared still leaves OK enabled.
+            DataSourceService.DataSourceSettings.OpenConnectionCommentRequired = false;
+            Answer<ConnectionLogOpenConnectionCommentWindow>(window =>
+            {
+                var buffer = StartTests.FindAll<TextView>(window).Single().Buffer;
+                buffer.Text = "Patching";
+                buffer.Text = "";
+                Press(window, StartTests.FindAll<Button>(window).Single(b => b.Label == "OK").Sensitive ? "OK" : "Cancel");
+            });
+            Assert.Equal("", ConnectionService.BeginOpenConnection(entry, OpenConnectionMode.Default)?.Comment);
         }
 
         [OnlineTests.OnlineServiceFact]
