@@ -71,7 +71,7 @@ namespace Tests
             web.HostUserName = "webadmin";
             web.HostPassword = "web-secret";
 
-            ServiceLocator.Get<Daldevel.RemoteDesktopManager.Services.IImportExportService>().ExportConnectionToCsvFile(new[] { web }, exportFile, null);
+            ServiceLocator.Get<IImportExportService>().ExportConnectionToCsvFile(new[] { web }, exportFile, null);
 
             var csv = File.ReadAllText(exportFile);
             Assert.Contains("webadmin", csv);
