@@ -3,7 +3,7 @@
 
 It stands in for the update feed that the update check reads (UpdateService: the first line of
 UpdateUrl + "/version.txt" is the newest version) and the page of the version history that the
-update window shows (UpdateUrl + "/history.html"). 001_Client/App.config points UpdateUrl at
+update window shows (UpdateUrl + "/history.html"). Client/App.config points UpdateUrl at
 http://127.0.0.1:8780/update.
 
     python3 stubs/webservices/server.py [--port 8780] [--version 2025.1.0.0]
