@@ -124,6 +124,8 @@ namespace Daldevel.RemoteDesktopManager.Business
             if (dataEntryConnectionTypeInfo != null)
             {
                 var dataEntryOtherValues = connection.DataEntry.GetDataEntryOtherValues(null);
+                // As in the HTML and XML exports, a null GetDataEntryOtherValues result yields no
+                // items.
                 if (dataEntryOtherValues == null)
                 {
                     return new string[0];
@@ -132,8 +134,6 @@ namespace Daldevel.RemoteDesktopManager.Business
                 // Column names are numbered from 1 in pairs. For example, three values give
                 // OtherName1, OtherValue1 … OtherName3, OtherValue3.
                 List<string> columns = new List<string>(dataEntryOtherValues.Length * 2);
-                // As in the HTML and XML exports, a null GetDataEntryOtherValues result yields no
-                // items.
                 for (int i = 0; i < dataEntryOtherValues.Length; i++)
                 {
                     var number = (i + 1).ToString();

@@ -33,8 +33,8 @@ namespace Client.Views.Login
 
             this.txtName.Text = name;
             this.txtComment.Sensitive = !readOnly;
-            // OK starts enabled if the prefilled comment is non-blank or no comment is required.
             this.isRequired = isRequired;
+            // OK starts enabled if the prefilled comment is non-blank or no comment is required.
             this.butOk.Sensitive = !IsEmpty(comment) || !isRequired;
             this.butLastComment.Visible = !readOnly;
             
