@@ -142,6 +142,59 @@ namespace Tests
             });
         }
 
+        [Fact]
+        public void ASubEntryAndANestedFolderEditedAgainKeepTheirFolderAndTheCredentialsOfTheirParent()
+        {
+            EntryWindowTests.WithProgram("<Connections />", () =>
+            {
+                const string ParentCredentials = "E2CC9029-CA3A-4308-BA54-16D5029BC8ED";
+                var parent = new Connection { ID = Guid.NewGuid(), Name = "Lab RDP", ConnectionType = ConnectionType.RDPConfigured, Url = "127.0.0.1" };
+                var child = new Connection { ID = Guid.NewGuid(), Name = "Lab RDP console", ConnectionType = ConnectionType.RDPConfigured, Url = "127.0.0.1", Parent = parent, CredentialConnectionID = ParentCredentials };
+                var descriptor = GroupConnectionTypeManager.Descriptors.OfType<GroupFolderConnectionTypeDescriptor>().Single();
+                var folder = ConnectionEditorManager.CreateConnection(descriptor, "Projects\\Projects");
+                folder.Name = "Projects";
+                folder.Parent = parent;
+                folder.CredentialConnectionID = ParentCredentials;
+
+                Assert.Equal(ResponseType.Accept, EntryWindowTests.ClickOk(ConnectionEditorManager.GetEditor(child, ConnectionTypeManager.Find(child), false)));
+                Assert.Equal(ResponseType.Accept, EntryWindowTests.ClickOk(ConnectionEditorManager.GetEditor(folder, descriptor, false)));
+
+                Assert.Equal(new[] { ParentCredentials, ParentCredentials, "Projects\\Projects" }, new[] { child.CredentialConnectionID, folder.CredentialConnectionID, folder.Group });
+            });
+        }
+
+        [MySQLTests.MySQLFact]
+        public void AnEntryAndAFolderInMyVaultKeepThePrivateCredentialChosenOnTheirGeneralPage()
+        {
+            EntryWindowTests.WithProgram("<Connections />", () =>
+            {
+                Assert.True(DataSourceService.ChangeDataSource(MySQLTests.Create(Environment.GetEnvironmentVariable("RDM_MYSQL_USER"), Environment.GetEnvironmentVariable("RDM_MYSQL_PASSWORD"))));
+                UIService.ViewMode = ViewMode.Personal;
+                var credential = new Connection { ID = Guid.NewGuid(), Name = "Mine " + Guid.NewGuid().ToString("N"), ConnectionType = ConnectionType.Credential };
+                try
+                {
+                    Assert.True(ConnectionEditorManager.Save(credential, null));
+                    const string PersonalCredentials = "245A4245-48E7-4DF5-9C4C-11861D8E1F81";
+                    var entry = new Connection { ID = Guid.NewGuid(), Name = "Lab RDP", ConnectionType = ConnectionType.RDPConfigured, Url = "127.0.0.1", CredentialConnectionID = PersonalCredentials, CredentialConnectionSavedPath = credential.NameFull };
+                    var descriptor = GroupConnectionTypeManager.Descriptors.OfType<GroupFolderConnectionTypeDescriptor>().Single();
+                    var folder = ConnectionEditorManager.CreateConnection(descriptor, "Servers");
+                    folder.Name = "Servers";
+                    folder.CredentialConnectionID = PersonalCredentials;
+                    folder.CredentialConnectionSavedPath = credential.NameFull;
+
+                    Assert.Equal(ResponseType.Accept, EntryWindowTests.ClickOk(ConnectionEditorManager.GetEditor(entry, ConnectionTypeManager.Find(entry), false)));
+                    Assert.Equal(ResponseType.Accept, EntryWindowTests.ClickOk(ConnectionEditorManager.GetEditor(folder, descriptor, false)));
+
+                    Assert.Equal(new[] { credential.ID.ToString(), credential.ID.ToString() }, new[] { entry.PersonalConnectionID, folder.PersonalConnectionID });
+                }
+                finally
+                {
+                    DataSourceService.PrivateDataSource.DeleteConnection(credential);
+                    UIService.ViewMode = ViewMode.Vault;
+                }
+            });
+        }
+
         [SessionTests.VncServerFact]
         public void AnArdEntryIsMadeOnTheVncPageAndOpensInATab()
         {

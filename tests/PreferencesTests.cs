@@ -44,6 +44,8 @@ namespace Tests
                 {
                     Check(window, "Check for updates at startup").Active = false;
                     Check(window, "Focus the opened session's tab when its entry is selected").Active = true;
+                    Check(window, "Disable drag and drop").Active = true;
+                    Choose(window, "cbShortcutOverlay", EnumHelper.GetLocalizedName(ShortcutOverlayMode.Hide));
                     Choose(window, "cbTheme", EnumHelper.GetLocalizedName(LinuxUITheme.Dark));
                     Choose(window, "cbCopyMode", EnumHelper.GetLocalizedName(TerminalCopyMode.PlainText));
                     Choose(window, "cbScreenDisplay", EnumHelper.GetLocalizedName(VNCSelectDisplayMode.AskForSelection));
@@ -62,6 +64,8 @@ namespace Tests
                 var options = OptionManager.Options;
                 Assert.False(options.CheckForUpdateAtStartup);
                 Assert.True(options.AutoFocusTabOnItemSelect);
+                Assert.True(options.DisableDragAndDrop);
+                Assert.Equal(ShortcutOverlayMode.Hide, options.ShortcutOverlayMode);
                 Assert.Equal(LinuxUITheme.Dark, options.LinuxTheme);
                 Assert.Equal(TerminalCopyMode.PlainText, options.TerminalCopyMode);
                 Assert.Equal(VNCSelectDisplayMode.AskForSelection, options.DefaultVNCSelectDisplayMode);

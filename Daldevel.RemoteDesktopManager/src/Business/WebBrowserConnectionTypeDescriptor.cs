@@ -192,7 +192,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             }
 
             var list = new List<string>(new string[] { host, url, port, userName, domain, password });
-            
+            this.GetCsvValuesCustom(connection, list);
             return list.ToArray();
         }
 

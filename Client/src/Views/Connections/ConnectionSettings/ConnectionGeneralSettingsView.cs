@@ -140,7 +140,7 @@ namespace Client.Views.Connections.ConnectionSettings
             }
 
             // Both credential links are reset before the new mode is applied, so switching away
-            // from SessionEntry leaves no stale saved path behind.
+            // from a chosen entry leaves no stale link or saved path behind.
             Connection.PersonalConnectionID = string.Empty;
             Connection.CredentialConnectionSavedPath = string.Empty;
 
@@ -148,13 +148,22 @@ namespace Client.Views.Connections.ConnectionSettings
             Connection.CredentialConnectionID = this.GetCredentialID(mode);
             // The prompt choice reaches the session (RDPControl asks for the credentials).
             Connection.PromptCredentials = mode == CredentialSourceMode.PasswordManagement;
-            if (mode == CredentialSourceMode.SessionEntry)
+            if (mode == CredentialSourceMode.SessionEntry || mode == CredentialSourceMode.MyPersonalCredentials)
             {
                 if (this.cbCredentials.GetActiveIter(out TreeIter data))
                 {
                     var credential = this.cbCredentials.Model.GetValue(data, 1) as Connection;
                     Connection.CredentialConnectionSavedPath = credential?.NameFull ?? string.Empty;
-                    Connection.CredentialConnectionID = credential?.ID.ToString() ?? Connection.CredentialConnectionID;
+                    // A private vault entry is linked by PersonalConnectionID; the source keeps its
+                    // own ID.
+                    if (mode == CredentialSourceMode.MyPersonalCredentials)
+                    {
+                        Connection.PersonalConnectionID = credential?.ID.ToString() ?? string.Empty;
+                    }
+                    else
+                    {
+                        Connection.CredentialConnectionID = credential?.ID.ToString() ?? Connection.CredentialConnectionID;
+                    }
                 }
             }
 
@@ -348,9 +357,9 @@ namespace Client.Views.Connections.ConnectionSettings
                 case "0C0C8D0A-CE6D-40E7-84D0-343D488E2DBA":
                     return CredentialSourceMode.SessionCredentials;
 
-                // Both the Inherited and ParentEntry ids map back to ParentEntry, so an entry
-                // saved as Inherited reloads with ParentEntry as its active source.
                 case "E2CC9029-CA3A-4308-BA54-16D5029BC8ED":
+                    return CredentialSourceMode.Inherited;
+
                 case "1310CF82-6FAB-4B7A-9EEA-3E2E451CA2CF":
                     return CredentialSourceMode.ParentEntry;
 
@@ -431,11 +440,11 @@ namespace Client.Views.Connections.ConnectionSettings
                 // Only folders that allow new entries are listed, each folder path once.
                 foreach (var group in listGroup.Select(conn => conn.Group).Distinct().ToArray())
                 {
-                    // Paths ending with this entry's name are left out of the list.
-                    if (!group.EndsWith(connection.Name))
+                    // Paths ending with this entry's name, once it has one, are left out of the list.
+                    if (connection.Name == string.Empty || !group.EndsWith(connection.Name))
                     {
                         TreeIter iter = store?.AppendValues(new object[] { group }) ?? TreeIter.Zero;
-                        if (group == selectedGroup)
+                        if (group == (selectedGroup ?? connection.Group))
                         {
                             cbFolderList.SetActiveIter(iter);
                         }

@@ -118,19 +118,28 @@ namespace Client.Views.Connections.GroupSettings
             }
             Connection.Group = completeGroupName;
             // Saved references are cleared first; only an entry selection with an active row
-            // writes a path back.
+            // writes a link and a path back.
             Connection.PersonalConnectionID = string.Empty;
             Connection.CredentialConnectionSavedPath = string.Empty;
 
             var source = GetCurrentCredentialSourceMode();
             Connection.CredentialConnectionID = GetCredentialID(source);
-            if (source == CredentialSourceMode.EntrySelection && cbCredentials.GetActiveIter(out var path))
+            if ((source == CredentialSourceMode.EntrySelection || source == CredentialSourceMode.PrivateEntrySelection) && cbCredentials.GetActiveIter(out var path))
             {
                 var conn = cbCredentials.Model.GetValue(path, COLUMN_CREDENTIAL_VALUE) as Connection;
                 // The path is stored by full name so LoadCredentials can reselect the same entry
                 // later.
                 Connection.CredentialConnectionSavedPath = conn?.NameFull ?? string.Empty;
-                Connection.CredentialConnectionID = conn?.ID.ToString() ?? Connection.CredentialConnectionID;
+                // A private vault entry is linked by PersonalConnectionID; the source keeps its
+                // own ID.
+                if (source == CredentialSourceMode.PrivateEntrySelection)
+                {
+                    Connection.PersonalConnectionID = conn?.ID.ToString() ?? string.Empty;
+                }
+                else
+                {
+                    Connection.CredentialConnectionID = conn?.ID.ToString() ?? Connection.CredentialConnectionID;
+                }
             }
             return true;
         }
@@ -227,9 +236,8 @@ namespace Client.Views.Connections.GroupSettings
         private string GetCompleteGroupName()
         {
             var parentGroup = Group;
-            // When the parent equals the name, the name alone is returned, so for example a group
-            // "A" with Group "A" yields "A" rather than "A\A".
-            if (parentGroup == TrimName(Connection.Name))
+            // At the root the name alone is returned; a group "A" in a folder "A" yields "A\A".
+            if (string.IsNullOrEmpty(parentGroup))
             {
                 return TrimName(Connection.Name);
             }
@@ -285,9 +293,8 @@ namespace Client.Views.Connections.GroupSettings
             {
                 case "0C0C8D0A-CE6D-40E7-84D0-343D488E2DBA":
                     return CredentialSourceMode.EmbeddedConnection;
-                // This ID is written for FromParent but is read back as KeePass, so a FromParent
-                // group reloads with KeePass selected.
                 case "E2CC9029-CA3A-4308-BA54-16D5029BC8ED":
+                    return CredentialSourceMode.FromParent;
                 case "1310CF82-6FAB-4B7A-9EEA-3E2E451CA2CF":
                     return CredentialSourceMode.KeePass;
                 case "88E4BE76-4C5B-4694-AA9C-D53B7E0FE0DC":

@@ -17,10 +17,9 @@ namespace Client.Views.Controls.WaykNow
     public class WaykSharee : ISession
     {
         /// <summary>
-        /// Nothing in this class assigns this field, so CreateInvitation, OpenLink, GetTargetID and
-        /// GetDenUrl depend on it being set elsewhere.
+        /// Made with the session, for CreateInvitation, OpenLink, GetTargetID and GetDenUrl.
         /// </summary>
-        private readonly NowInvitation nowInvitation;
+        private readonly NowInvitation nowInvitation = new NowInvitation();
         private NowAccess nowAccess;
         private NowApp nowApp;
         private NowAuth nowAuth;

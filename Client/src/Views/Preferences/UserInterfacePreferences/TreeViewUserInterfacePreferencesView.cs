@@ -54,13 +54,17 @@ namespace Client.Views.Preferences.UserInterfacePreferences
         }
 
         /// <summary>
-        /// Only the two auto-focus check boxes are written here. Returns true so the caller carries
-        /// on saving.
+        /// Writes each choice of the page. Returns true so the caller carries on saving.
         /// </summary>
         public bool Save()
         {
+            OptionManager.Options.ShortcutOverlayMode = GetActiveValue(cbShortcutOverlay, OptionManager.Options.ShortcutOverlayMode);
+            OptionManager.Options.JumpDisplayClue = GetActiveValue(cbJumpDisplayClue, OptionManager.Options.JumpDisplayClue);
             OptionManager.Options.AutoFocusTabOnItemSelect = chkAutoFocusTabOnItemSelect.Active;
             OptionManager.Options.AutoFocusItemOnTabSelect = chkAutoFocusItemOnTabSelect.Active;
+            OptionManager.Options.DisableDragAndDrop = chkDisableDragAndDrop.Active;
+            OptionManager.Options.LoadCredentialsInSessions = chkLoadCredentialsInSessions.Active;
+            OptionManager.Options.LoadSessionToolInSessions = chkLoadSessionToolInSessions.Active;
             return true;
         }
     }
