@@ -242,13 +242,9 @@ namespace Client.Views.Connections.GroupSettings
                 return TrimName(Connection.Name);
             }
 
-            if (!string.IsNullOrEmpty(parentGroup))
-            {
-                // Parts are joined with a backslash, for example parent "Servers" and name "Web"
-                // give "Servers\Web".
-                parentGroup += "\\";
-            }
-            return parentGroup + TrimName(Connection.Name);
+            // Parts are joined with a backslash, for example parent "Servers" and name "Web" give
+            // "Servers\Web".
+            return parentGroup + "\\" + TrimName(Connection.Name);
         }
 
         private string GetCredentialID(CredentialSourceMode mode)
